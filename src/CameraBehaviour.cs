@@ -1,0 +1,1227 @@
+using System;
+using UnityEngine;
+
+[AddComponentMenu("Scripts/Camera/CameraBehaviour")]
+public class CameraBehaviour : MonoBehaviour
+{
+	private const bool ENABLE_EDGE_SCROLLING = false;
+
+	private Vector3 cameraDestination = Vector3.zero;
+
+	private Vector2 m_translation = Vector2.zero;
+
+	private Vector2 m_pickingTranslate = Vector2.zero;
+
+	private Main m_mainClass;
+
+	private int m_indexZoom;
+
+	private float _touchZoomDist;
+
+	private bool m_limitInitialized;
+
+	private Vector3 m_limitMapUp;
+
+	private Vector3 m_limitMapDown;
+
+	private Vector3 m_limitMapRight;
+
+	private Vector3 m_limitMapLeft;
+
+	private Vector3 m_limitViewPosUpperLeft;
+
+	private Vector3 m_limitViewPosBottomRight;
+
+	private Vector3 m_LimitTranslationUpperLeft;
+
+	private Vector3 m_LimitTranslationBottomRight;
+
+	private Vector3 m_limitViewUp;
+
+	private Vector3 limitViewPosBottomRight;
+
+	private Vector3 m_limitViewLeft;
+
+	private Vector3 m_limitViewDown;
+
+	private Vector3 m_limitViewRight;
+
+	private Vector3 m_limitTranslationUp;
+
+	private Vector3 m_limitTranslationLeft;
+
+	private Vector3 m_limitTranslationDown;
+
+	private Vector3 m_limitTranslationRight;
+
+	private Vector3 m_cameraOffsetZ;
+
+	private float m_cameraSpeedMax;
+
+	private float m_viewWidth;
+
+	private float m_viewHeight;
+
+	private float m_smoothMarge;
+
+	private float m_cornerDistanceMin;
+
+	private bool m_enableLimitTranslation;
+
+	private bool m_previousHolding;
+
+	private Vector3 m_onHoldingPosition;
+
+	private Vector3 m_previousPosition = Vector3.zero;
+
+	private Cursor m_cursor;
+
+	private Vector3 m_cameraSwipeSpeed;
+
+	private Vector3 m_cameraSwipeInitSpeed;
+
+	private bool m_GoTo = true;
+
+	private Vector3 m_GoToDestination = Vector3.zero;
+
+	public bool m_unlockCamera;
+
+	private bool m_lockTranslation;
+
+	private bool m_disableSquareLimit;
+
+	private bool m_lockZoom;
+
+	public Vector3 LimitViewPosUpperLeft
+	{
+		get
+		{
+			return this.m_limitViewPosUpperLeft;
+		}
+		set
+		{
+			this.m_limitViewPosUpperLeft = value;
+		}
+	}
+
+	public Vector3 LimitViewPosBottomRight
+	{
+		get
+		{
+			return this.m_limitViewPosBottomRight;
+		}
+		set
+		{
+			this.m_limitViewPosBottomRight = value;
+		}
+	}
+
+	/// <summary>
+	/// True when unlocked explicitly or while in decoration mode. Setting it re-zooms so that
+	/// limits and the zoom mode are rebuilt.
+	/// </summary>
+	public bool freeCamera
+	{
+		get
+		{
+			return this.m_unlockCamera || this.m_mainClass.IsDecorMode;
+		}
+		set
+		{
+			this.m_unlockCamera = value;
+			this.UpdateZoom(0f);
+		}
+	}
+
+	private void Awake()
+	{
+	}
+
+	private void Start()
+	{
+		Camera.main.clearFlags = CameraClearFlags.Color;
+		this.m_indexZoom = 1;
+		Camera.main.orthographicSize = Const.ZOOM_TAB[this.m_indexZoom];
+		this.m_mainClass = Main.Instance;
+		this.m_cameraSpeedMax = 400f;
+		this.cameraDestination = Camera.main.transform.position;
+		this.m_cursor = Cursor.Instance;
+		Camera.main.backgroundColor = Color.black;
+	}
+
+	private void Update()
+	{
+		if (Main.Instance.isGamePaused && !this.m_mainClass.IsDecorMode)
+		{
+			return;
+		}
+		float num = 0f;
+		// The scroll wheel is ignored off-screen, under popups, or while camera input is locked.
+		if (Main.Instance.cursor.isMouseOnScreen && !Main.Instance.isCameraInputLocked && !PopupManager.instance.IsPopupShown)
+		{
+			num = Input.GetAxis("Mouse ScrollWheel");
+		}
+		// Zoom also runs while limits are uninitialised, so the limits get built on the first
+		// usable frame.
+		if (num != 0f || !this.m_limitInitialized)
+		{
+			if (Main.isMouseOverGUI())
+			{
+				return;
+			}
+			this.UpdateZoom(num * 100f);
+		}
+		if (this.m_mainClass.InputAuthorized || this.m_mainClass.IsDecorMode)
+		{
+			if (Main.isMouseOverGUI())
+			{
+				return;
+			}
+			this.UpdateTranslation(false);
+		}
+		if (Input.touchCount == 2 && Input.GetTouch(0).phase == TouchPhase.Moved && Input.GetTouch(1).phase == TouchPhase.Moved)
+		{
+			Vector2 a = Input.GetTouch(0).position - Input.GetTouch(1).position;
+			Vector2 a2 = Input.GetTouch(0).position - Input.GetTouch(0).deltaPosition - (Input.GetTouch(1).position - Input.GetTouch(1).deltaPosition);
+			float num2 = a.magnitude - a2.magnitude;
+			float num3 = Input.GetTouch(0).deltaPosition.magnitude / Input.GetTouch(0).deltaTime;
+			float num4 = Input.GetTouch(1).deltaPosition.magnitude / Input.GetTouch(1).deltaTime;
+			this._touchZoomDist += num2;
+			// Pinch distance accumulates until it reaches 50 pixels, and then exactly one zoom
+			// step is applied.
+			if (Mathf.Abs(this._touchZoomDist) >= 50f)
+			{
+				this.UpdateZoom(this._touchZoomDist);
+				this._touchZoomDist = 0f;
+			}
+		}
+	}
+
+	public void InitCamera()
+	{
+		this.UpdateZoom(0f);
+		this.UpdateTranslation(true);
+	}
+
+	public void SetZoomIndex(int _indexZoom)
+	{
+		this.m_indexZoom = Mathf.Clamp(_indexZoom, 0, Const.ZOOM_TAB.Length - 1);
+		this.UpdateZoom(0f);
+	}
+
+	/// <summary>
+	/// Rebuilds every limit after a zoom step. Zooming is skipped entirely while LockZoom is set,
+	/// and limits count as initialised only once the ground and grid exist.
+	/// </summary>
+	public void UpdateZoom(float changeValue = 0f)
+	{
+		if (this.m_lockZoom)
+		{
+			return;
+		}
+		this.m_limitInitialized = false;
+		float num = Camera.main.orthographicSize;
+		if (this.freeCamera)
+		{
+			// The free zoom step grows with the current size. For example, at size 400 the step is
+			// 100 + 400/20 = 120.
+			float num2 = 100f + num / 20f;
+			if (changeValue < 0f)
+			{
+				num += num2;
+			}
+			else if (changeValue > 0f)
+			{
+				num -= num2;
+			}
+		}
+		else
+		{
+			if (changeValue < 0f)
+			{
+				this.m_indexZoom--;
+				this.m_indexZoom = Mathf.Max(0, this.m_indexZoom);
+			}
+			else if (changeValue > 0f)
+			{
+				this.m_indexZoom++;
+				this.m_indexZoom = Mathf.Min(Const.ZOOM_TAB.Length - 1, this.m_indexZoom);
+			}
+			this.m_indexZoom = Mathf.Clamp(this.m_indexZoom, 0, Const.ZOOM_TAB.Length - 1);
+			num = Const.ZOOM_TAB[this.m_indexZoom];
+		}
+		// 140 is the smallest orthographic size allowed in both modes.
+		num = Mathf.Max(140f, num);
+		Camera.main.orthographicSize = num;
+		OutsideGround outsideGround = Main.Instance.GetOutsideGround();
+		if (outsideGround != null && Main.Instance.grid != null)
+		{
+			this.m_cameraOffsetZ = base.transform.position;
+			this.m_cameraOffsetZ.x = 0f;
+			this.m_cameraOffsetZ.y = 0f;
+			this.ComputeMapLimits();
+			this.ComputeLimits();
+			this.ComputeSquareLimits();
+			// Translation corners that come within half the corner distance of the square box are
+			// snapped onto it, which avoids thin slivers between the two limits.
+			if (!this.m_lockTranslation && !this.m_disableSquareLimit)
+			{
+				float num3 = this.m_cornerDistanceMin / 2f;
+				float num4 = this.m_LimitTranslationUpperLeft.x - this.m_limitTranslationLeft.x;
+				if (num4 > 0f && num4 < num3)
+				{
+					this.m_limitTranslationLeft.x = this.m_LimitTranslationUpperLeft.x;
+				}
+				num4 = this.m_limitTranslationLeft.y - this.m_LimitTranslationBottomRight.y;
+				if (num4 > 0f && num4 < num3)
+				{
+					this.m_limitTranslationLeft.y = this.m_LimitTranslationBottomRight.y;
+				}
+				num4 = this.m_limitTranslationLeft.y - this.m_LimitTranslationUpperLeft.y;
+				if (num4 > 0f)
+				{
+					this.m_limitTranslationLeft.y = this.m_LimitTranslationUpperLeft.y;
+				}
+				num4 = this.m_limitTranslationRight.x - this.m_LimitTranslationBottomRight.x;
+				if (num4 > 0f && num4 < num3)
+				{
+					this.m_limitTranslationRight.x = this.m_LimitTranslationBottomRight.x;
+				}
+				num4 = this.m_limitTranslationRight.y - this.m_LimitTranslationBottomRight.y;
+				if (num4 > 0f && num4 < num3)
+				{
+					this.m_limitTranslationRight.y = this.m_LimitTranslationBottomRight.y;
+				}
+				num4 = this.m_limitTranslationRight.y - this.m_LimitTranslationUpperLeft.y;
+				if (num4 > 0f)
+				{
+					this.m_limitTranslationRight.y = this.m_LimitTranslationUpperLeft.y;
+				}
+			}
+			if (this.freeCamera)
+			{
+				float num5 = Mathf.Abs(this.m_limitViewRight.x - this.m_limitViewDown.x);
+				// The free-camera speed scales with the view width relative to the diamond width,
+				// so a wider zoom pans faster.
+				this.m_cameraSpeedMax = 400f + 14600f * this.m_viewWidth / num5;
+			}
+			else
+			{
+				this.m_indexZoom = Mathf.Min(Const.ZOOM_TAB.Length - 1, this.m_indexZoom);
+				// In stepped mode the speed runs from 1800 at index 0 down to 400 at the last
+				// index.
+				float num6 = 1f - (float)this.m_indexZoom / (float)(Const.ZOOM_TAB.Length - 1);
+				num6 = Mathf.Clamp01(num6);
+				this.m_cameraSpeedMax = 400f + 1400f * num6;
+			}
+			this.m_limitInitialized = true;
+		}
+		// The camera is re-clamped right after zooming because the new view size changes the
+		// limits. Any go-to in progress is cancelled.
+		if (!this.freeCamera && !this.m_lockTranslation)
+		{
+			this.m_GoTo = false;
+			this.m_previousPosition = base.transform.position;
+			this.ApplyLimits();
+			this.ApplySquareLimits();
+		}
+	}
+
+	public void forceZoomLevel(float zoomLevel)
+	{
+		Camera.main.orthographicSize = zoomLevel;
+	}
+
+	public bool LockZoom
+	{
+		get
+		{
+			return this.m_lockZoom;
+		}
+		set
+		{
+			this.m_lockZoom = value;
+		}
+	}
+
+	public float ZoomLevel
+	{
+		get
+		{
+			return Camera.main.orthographicSize;
+		}
+	}
+
+	/// <summary>
+	/// Clamps a world point into the ground rectangle posMin..posMax in ground coordinates. An
+	/// overflow on one axis is moved onto the other axis so the point slides along the diamond
+	/// edge. It always returns false; only posWorld reports the change.
+	/// </summary>
+	private bool ClampWorldPosInsideMap(ref Vector3 posWorld, Vector2 posMin, Vector2 posMax)
+	{
+		Vector2 groundPositionFromWorldPosition = Utils.getGroundPositionFromWorldPosition(posWorld);
+		bool flag = false;
+		if (groundPositionFromWorldPosition.x > posMax.x)
+		{
+			float num = groundPositionFromWorldPosition.x - posMax.x;
+			groundPositionFromWorldPosition.x = posMax.x;
+			groundPositionFromWorldPosition.y += num;
+			flag = true;
+		}
+		else if (groundPositionFromWorldPosition.x < posMin.x)
+		{
+			float num2 = posMin.x - groundPositionFromWorldPosition.x;
+			groundPositionFromWorldPosition.x = posMin.x;
+			groundPositionFromWorldPosition.y += num2;
+			flag = true;
+		}
+		if (groundPositionFromWorldPosition.y > posMax.y)
+		{
+			float num3 = groundPositionFromWorldPosition.y - posMax.y;
+			groundPositionFromWorldPosition.y = posMax.y;
+			groundPositionFromWorldPosition.x += num3;
+			flag = true;
+		}
+		else if (groundPositionFromWorldPosition.y < posMin.y)
+		{
+			float num4 = posMin.y - groundPositionFromWorldPosition.y;
+			groundPositionFromWorldPosition.y = posMin.y;
+			groundPositionFromWorldPosition.x += num4;
+			flag = true;
+		}
+		// Shifting y above can push x back out of range, so x is clamped a second time without any
+		// shift.
+		if (groundPositionFromWorldPosition.x > posMax.x)
+		{
+			groundPositionFromWorldPosition.x = posMax.x;
+			flag = true;
+		}
+		else if (groundPositionFromWorldPosition.x < posMin.x)
+		{
+			groundPositionFromWorldPosition.x = posMin.x;
+			flag = true;
+		}
+		if (flag)
+		{
+			posWorld = Utils.getWorldPositionFromQuarter(groundPositionFromWorldPosition);
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Builds the four world corners of the map diamond and, outside decoration mode, shrinks them
+	/// toward the built grid plus a margin. It also stores the view size and the smoothing margin,
+	/// which is 20% of the smaller view side.
+	/// </summary>
+	private void ComputeMapLimits()
+	{
+		Vector3 a = Camera.main.ScreenToWorldPoint(Vector3.zero);
+		Vector3 position = new Vector3((float)Screen.width, (float)Screen.height, 0f);
+		Vector3 a2 = Camera.main.ScreenToWorldPoint(position);
+		this.m_viewWidth = Mathf.Abs(a2.x - a.x);
+		this.m_viewHeight = Mathf.Abs(a.y - a2.y);
+		float num = 0.2f;
+		float b = Mathf.Min(this.m_viewWidth, this.m_viewHeight);
+		this.m_smoothMarge = b * num;
+		this.m_limitMapUp = default(Vector3);
+		this.m_limitMapDown = default(Vector3);
+		this.m_limitMapRight = default(Vector3);
+		this.m_limitMapLeft = default(Vector3);
+		float num2 = Mathf.Abs(38.9143f);
+		float num3 = Mathf.Abs(-77.81181f);
+		this.m_limitMapUp.y = num2 * 6f;
+		this.m_limitMapDown.y = -num2 * 406f;
+		this.m_limitMapRight.x = num3 * 206f;
+		this.m_limitMapLeft.x = -this.m_limitMapRight.x;
+		this.m_limitMapRight.y = this.m_limitMapDown.y / 2f + num2;
+		this.m_limitMapLeft.y = this.m_limitMapDown.y / 2f + num2;
+		// All four corners are offset by quarter (-1,-1) so they line up with the grid's origin.
+		Vector3 worldPositionFromQuarter = Utils.getWorldPositionFromQuarter(-1, -1);
+		this.m_limitMapUp += worldPositionFromQuarter;
+		this.m_limitMapDown += worldPositionFromQuarter;
+		this.m_limitMapLeft += worldPositionFromQuarter;
+		this.m_limitMapRight += worldPositionFromQuarter;
+		this.m_cornerDistanceMin = 1422.2222f;
+		if (!this.m_mainClass.IsDecorMode)
+		{
+			Vector3 a3 = new Vector3(Main.Instance.grid.limitGridUp.x, Main.Instance.grid.limitGridUp.y, 0f);
+			Vector3 a4 = new Vector3(Main.Instance.grid.limitGridLeft.x, Main.Instance.grid.limitGridLeft.y, 0f);
+			Vector3 a5 = new Vector3(Main.Instance.grid.limitGridDown.x, Main.Instance.grid.limitGridDown.y, 0f);
+			Vector3 a6 = new Vector3(Main.Instance.grid.limitGridRight.x, Main.Instance.grid.limitGridRight.y, 0f);
+			a3.y += num2 * 7f;
+			a5.y -= num2 * 7f;
+			a6.x += num3 * 7f;
+			a4.x += -num3 * 7f;
+			if (Main.Instance.isAddRoomMod)
+			{
+				float num4 = Mathf.Abs(-583.7145f);
+				a3.y += num4;
+				a5.y -= num4;
+				a4.x -= num4;
+				a6.x += num4;
+			}
+			// These keep the left and right corners at least m_cornerDistanceMin away from the up
+			// corner horizontally and half that below it vertically, so the diamond never
+			// collapses to a sliver.
+			float num5 = this.m_cornerDistanceMin / 2f;
+			a4.x = Mathf.Min(a4.x, a3.x - this.m_cornerDistanceMin);
+			a4.y = Mathf.Min(a4.y, a3.y - num5);
+			a6.x = Mathf.Max(a6.x, a3.x + this.m_cornerDistanceMin);
+			a6.y = Mathf.Min(a6.y, a3.y - num5);
+			a5.y = Mathf.Min(a5.y, a3.y - num5);
+			// The one-unit inset keeps clamped corners strictly inside the map rectangle.
+			Vector2 posMin = Utils.getGroundPositionFromWorldPosition(this.m_limitMapUp);
+			posMin.x += 1f;
+			posMin.y += 1f;
+			Vector2 posMax = Utils.getGroundPositionFromWorldPosition(this.m_limitMapDown);
+			posMax.x -= 1f;
+			posMax.y -= 1f;
+			this.ClampWorldPosInsideMap(ref a5, posMin, posMax);
+			this.ClampWorldPosInsideMap(ref a3, posMin, posMax);
+			this.ClampWorldPosInsideMap(ref a6, posMin, posMax);
+			this.ClampWorldPosInsideMap(ref a4, posMin, posMax);
+			// A grid corner replaces a map corner only when it is tighter, so the limits never
+			// grow past the map.
+			if (a5.y > this.m_limitMapDown.y)
+			{
+				this.m_limitMapDown = a5;
+			}
+			if (a3.y < this.m_limitMapUp.y)
+			{
+			}
+			if (a6.x < this.m_limitMapRight.x)
+			{
+				this.m_limitMapRight = a6;
+			}
+			if (a4.x > this.m_limitMapLeft.x)
+			{
+				this.m_limitMapLeft = a4;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Builds an axis-aligned box around the diamond, with four tiles of padding, that the camera
+	/// centre must stay inside.
+	/// </summary>
+	private void ComputeSquareLimits()
+	{
+		float num = this.m_viewWidth * 0.5f;
+		float num2 = this.m_viewHeight * 0.5f;
+		float num3 = Mathf.Abs(38.9143f);
+		float num4 = Mathf.Abs(-77.81181f);
+		float num5 = 4f * num4;
+		float num6 = 4f * num3;
+		this.m_limitViewPosUpperLeft = new Vector3(this.m_limitMapLeft.x - num5, this.m_limitMapUp.y + num6, 0f);
+		this.m_limitViewPosBottomRight = new Vector3(this.m_limitMapRight.x + num5, this.m_limitMapDown.y - num6, 0f);
+		this.m_LimitTranslationUpperLeft = new Vector3(this.m_limitViewPosUpperLeft.x + num, this.m_limitViewPosUpperLeft.y - num2, 0f);
+		this.m_LimitTranslationBottomRight = new Vector3(this.m_limitViewPosBottomRight.x - num, this.m_limitViewPosBottomRight.y + num2, 0f);
+		if (!this.freeCamera)
+		{
+			// If the box is narrower than the view, the camera is centred and translation is
+			// locked until the next zoom.
+			if (this.m_LimitTranslationUpperLeft.x > this.m_LimitTranslationBottomRight.x || this.m_LimitTranslationUpperLeft.y < this.m_LimitTranslationBottomRight.y)
+			{
+				float num7 = (this.m_LimitTranslationUpperLeft.x - this.m_LimitTranslationBottomRight.x) / 2f;
+				this.m_LimitTranslationUpperLeft.x -= num7;
+				this.m_LimitTranslationBottomRight.x = this.m_LimitTranslationUpperLeft.x;
+				float num8 = (this.m_LimitTranslationBottomRight.y - this.m_LimitTranslationUpperLeft.y) / 2f;
+				this.m_LimitTranslationBottomRight.y -= num8;
+				this.m_LimitTranslationUpperLeft.y += num8;
+				this.m_lockTranslation = true;
+				base.transform.position = this.m_LimitTranslationUpperLeft + this.m_cameraOffsetZ;
+			}
+			else
+			{
+				this.m_lockTranslation = false;
+				// The square limit is turned off when the box and the diamond do not overlap
+				// consistently, so the two clamps cannot fight. The m_limitTranslationDown.x
+				// comparison is kept as written.
+				if (this.m_LimitTranslationUpperLeft.x >= this.m_limitTranslationLeft.x && this.m_LimitTranslationBottomRight.y >= this.m_limitTranslationDown.x && this.m_LimitTranslationBottomRight.x <= this.m_limitTranslationRight.x)
+				{
+					if (this.m_LimitTranslationUpperLeft.y < this.m_limitTranslationDown.y || this.m_LimitTranslationUpperLeft.x > this.m_limitTranslationRight.x || this.m_LimitTranslationBottomRight.y > this.m_limitTranslationUp.y || this.m_LimitTranslationBottomRight.x < this.m_limitTranslationLeft.x)
+					{
+						this.m_disableSquareLimit = true;
+					}
+					else
+					{
+						this.m_disableSquareLimit = false;
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// View limits are the map corners pushed out by the outside-tile margin. They are then squared
+	/// up in ground space so that down, left and right share the widest extents with up.
+	/// </summary>
+	private void ComputeLimits()
+	{
+		float num = Mathf.Abs(38.9143f);
+		float num2 = Mathf.Abs(-77.81181f);
+		float num3 = OutsideGround.GetOutsideTilesMarge() * num2;
+		float num4 = OutsideGround.GetOutsideTilesMarge() * num;
+		this.m_limitViewUp = new Vector3(this.m_limitMapUp.x, this.m_limitMapUp.y + num4, 0f);
+		this.m_limitViewDown = new Vector3(this.m_limitMapDown.x, this.m_limitMapDown.y - num4 + num, 0f);
+		this.m_limitViewRight = new Vector3(this.m_limitMapRight.x + num3, this.m_limitMapRight.y + num, 0f);
+		this.m_limitViewLeft = new Vector3(this.m_limitMapLeft.x - num3, this.m_limitMapLeft.y + num, 0f);
+		Vector2 groundPositionFromWorldPosition = Utils.getGroundPositionFromWorldPosition(this.m_limitViewLeft);
+		Vector2 groundPositionFromWorldPosition2 = Utils.getGroundPositionFromWorldPosition(this.m_limitViewRight);
+		Vector2 groundPositionFromWorldPosition3 = Utils.getGroundPositionFromWorldPosition(this.m_limitViewDown);
+		Vector2 groundPositionFromWorldPosition4 = Utils.getGroundPositionFromWorldPosition(this.m_limitViewUp);
+		float num5 = groundPositionFromWorldPosition3.x;
+		float num6 = groundPositionFromWorldPosition3.y;
+		if (groundPositionFromWorldPosition2.x > num5)
+		{
+			num5 = groundPositionFromWorldPosition2.x;
+		}
+		if (groundPositionFromWorldPosition.y > num6)
+		{
+			num6 = groundPositionFromWorldPosition.y;
+		}
+		groundPositionFromWorldPosition3.x = num5;
+		groundPositionFromWorldPosition3.y = num6;
+		groundPositionFromWorldPosition2.x = num5;
+		groundPositionFromWorldPosition.y = num6;
+		groundPositionFromWorldPosition2.y = groundPositionFromWorldPosition4.y;
+		groundPositionFromWorldPosition.x = groundPositionFromWorldPosition4.x;
+		this.m_limitViewDown = Utils.getWorldPositionFromQuarter(groundPositionFromWorldPosition3);
+		this.m_limitViewLeft = Utils.getWorldPositionFromQuarter(groundPositionFromWorldPosition);
+		this.m_limitViewRight = Utils.getWorldPositionFromQuarter(groundPositionFromWorldPosition2);
+		this.ComputeTranslationLimits();
+		// When the view is larger than the allowed area, opposite translation corners are
+		// collapsed to their midpoint so the camera stays centred.
+		if (!this.freeCamera)
+		{
+			if (this.m_limitTranslationUp.y < this.m_limitTranslationDown.y)
+			{
+				float num7 = (this.m_limitTranslationDown.y - this.m_limitTranslationUp.y) / 2f;
+				this.m_limitTranslationUp.y -= num7;
+				this.m_limitTranslationDown.y = this.m_limitTranslationUp.y;
+			}
+			if (this.m_limitTranslationRight.x < this.m_limitTranslationLeft.x)
+			{
+				float num8 = (this.m_limitTranslationLeft.x - this.m_limitTranslationRight.x) / 2f;
+				this.m_limitTranslationLeft.x -= num8;
+				this.m_limitTranslationRight.x = this.m_limitTranslationLeft.x;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The translation corners are the view-limit corners moved inward by half the view. Each one
+	/// is found where two half-view-offset edges cross, with a plain offset used as a fallback when
+	/// they do not intersect.
+	/// </summary>
+	private void ComputeTranslationLimits()
+	{
+		float num = this.m_viewWidth * 0.5f;
+		float num2 = this.m_viewHeight * 0.5f;
+		Vector3 vector = new Vector3(this.m_limitViewUp.x + num, this.m_limitViewUp.y - num2, 0f);
+		Vector3 vector2 = new Vector3(this.m_limitViewUp.x - num, this.m_limitViewUp.y - num2, 0f);
+		Vector3 vector3 = new Vector3(this.m_limitViewDown.x + num, this.m_limitViewDown.y + num2, 0f);
+		Vector3 vector4 = new Vector3(this.m_limitViewDown.x - num, this.m_limitViewDown.y + num2, 0f);
+		Vector3 vector5 = new Vector3(this.m_limitViewRight.x - num, this.m_limitViewRight.y - num2, 0f);
+		Vector3 vector6 = new Vector3(this.m_limitViewRight.x - num, this.m_limitViewRight.y + num2, 0f);
+		Vector3 vector7 = new Vector3(this.m_limitViewLeft.x + num, this.m_limitViewLeft.y - num2, 0f);
+		Vector3 vector8 = new Vector3(this.m_limitViewLeft.x + num, this.m_limitViewLeft.y + num2, 0f);
+		if (!this.GetIntersection(ref this.m_limitTranslationUp, vector7, vector, vector2, vector5))
+		{
+			this.m_limitTranslationUp = new Vector3(this.m_limitViewUp.x, this.m_limitViewUp.y - num2, 0f);
+		}
+		if (!this.GetIntersection(ref this.m_limitTranslationDown, vector8, vector3, vector4, vector6))
+		{
+			this.m_limitTranslationDown = new Vector3(this.m_limitViewDown.x, this.m_limitMapDown.y + num2, 0f);
+		}
+		if (!this.GetIntersection(ref this.m_limitTranslationRight, vector2, vector5, vector6, vector4))
+		{
+			this.m_limitTranslationRight = new Vector3(this.m_limitViewRight.x - num, this.m_limitViewRight.y, 0f);
+		}
+		if (!this.GetIntersection(ref this.m_limitTranslationLeft, vector, vector7, vector8, vector3))
+		{
+			this.m_limitTranslationLeft = new Vector3(this.m_limitViewLeft.x + num, this.m_limitViewLeft.y, 0f);
+		}
+	}
+
+	private bool GetIntersection(ref Vector3 intersection, Vector3 point_1_A, Vector3 point_1_B, Vector3 point_2_A, Vector3 point_2_B)
+	{
+		intersection = Vector3.zero;
+		Vector3 lhs = point_1_B - point_1_A;
+		Vector3 rhs = point_2_B - point_2_A;
+		Vector3 lhs2 = point_2_A - point_1_A;
+		Vector3 rhs2 = Vector3.Cross(lhs, rhs);
+		Vector3 vector = Vector3.Cross(lhs2, rhs);
+		float num = Vector3.Dot(lhs2, rhs2);
+		// The coplanarity test uses a 1e-5 tolerance; with parallel segments rhs2 is zero and the
+		// division yields NaN, which fails the range check, so false is returned.
+		if (num < 1E-05f && num > -1E-05f)
+		{
+			// num2 is the parameter along the first segment, so 0..1 means the hit lies between
+			// point_1_A and point_1_B.
+			float num2 = Vector3.Dot(vector, rhs2) / rhs2.sqrMagnitude;
+			if (num2 >= 0f && num2 <= 1f)
+			{
+				intersection = point_1_A + lhs * num2;
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private void UpdateTranslation(bool forceLimit = false)
+	{
+		this.ComputeTranslation();
+		this.m_previousPosition = base.transform.position;
+		if (this.m_translation.x != 0f || this.m_translation.y != 0f)
+		{
+			base.transform.position = new Vector3(this.m_translation.x + base.transform.position.x, this.m_translation.y + base.transform.position.y, base.transform.position.z);
+		}
+		// The square clamp runs before and after the diamond clamp because each one can push the
+		// camera out of the other.
+		if (!this.freeCamera && !this.m_lockTranslation || forceLimit)
+		{
+			if (this.ApplySquareLimits())
+			{
+				this.m_GoTo = false;
+			}
+			if (this.ApplyLimits())
+			{
+				this.m_GoTo = false;
+			}
+			if (this.ApplySquareLimits())
+			{
+				this.m_GoTo = false;
+			}
+		}
+	}
+
+	public void ReinitLimit()
+	{
+		this.m_limitInitialized = false;
+	}
+
+	private float GetSmoothFactor(float ratio)
+	{
+		float num = 1f - ratio;
+		num *= num;
+		return 1f - num;
+	}
+
+	private bool ApplySquareLimits()
+	{
+		bool result = false;
+		if (this.m_limitInitialized && !this.m_disableSquareLimit)
+		{
+			float x = base.transform.position.x;
+			float num = 0f;
+			if (x < this.m_LimitTranslationUpperLeft.x)
+			{
+				num = this.m_LimitTranslationUpperLeft.x - x;
+			}
+			else if (x > this.m_LimitTranslationBottomRight.x)
+			{
+				num = this.m_LimitTranslationBottomRight.x - x;
+			}
+			float y = base.transform.position.y;
+			float num2 = 0f;
+			if (y > this.m_LimitTranslationUpperLeft.y)
+			{
+				num2 = this.m_LimitTranslationUpperLeft.y - y;
+			}
+			else if (y < this.m_LimitTranslationBottomRight.y)
+			{
+				num2 = this.m_LimitTranslationBottomRight.y - y;
+			}
+			if (num2 != 0f || num != 0f)
+			{
+				result = true;
+				base.transform.position = new Vector3(num + base.transform.position.x, num2 + base.transform.position.y, base.transform.position.z);
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Perpendicular projection of toProject onto the infinite line through line1 and line2. A
+	/// vertical line divides by zero.
+	/// </summary>
+	private Vector3 Project(Vector3 line1, Vector3 line2, Vector3 toProject)
+	{
+		float num = (line2.y - line1.y) / (line2.x - line1.x);
+		float num2 = line1.y - num * line1.x;
+		float num3 = (num * toProject.y + toProject.x - num * num2) / (num * num + 1f);
+		float num4 = (num * num * toProject.y + num * toProject.x + num2) / (num * num + 1f);
+		return new Vector3(num3, num4, 0f);
+	}
+
+	/// <summary>
+	/// Keeps the camera inside the diamond spanned by the four translation corners. It returns true
+	/// when the position was changed, so callers can cancel an animated go-to.
+	/// </summary>
+	private bool ApplyLimits()
+	{
+		bool result = false;
+		if (this.m_limitInitialized)
+		{
+			// Corner clamping runs first because past a corner the projection onto an edge would
+			// land outside the diamond.
+			if (this.ApplyCornerLimits())
+			{
+				return true;
+			}
+			Vector3 a = this.m_limitTranslationUp - this.m_limitTranslationDown;
+			a.z = 0f;
+			Vector3 a2 = this.m_limitTranslationRight - this.m_limitTranslationLeft;
+			a2.z = 0f;
+			// A degenerate diamond with zero width or height has no edges to project onto, so the
+			// camera is pinned to the up corner.
+			if (a2.x == 0f && a2.y == 0f)
+			{
+				base.transform.position = this.m_limitTranslationUp + this.m_cameraOffsetZ;
+				return true;
+			}
+			if (a.x == 0f && a.y == 0f)
+			{
+				base.transform.position = this.m_limitTranslationUp + this.m_cameraOffsetZ;
+				return true;
+			}
+			Vector3 a3 = base.transform.position - this.m_limitTranslationDown;
+			a3.z = 0f;
+			Vector3 a4 = base.transform.position - this.m_limitTranslationLeft;
+			a4.z = 0f;
+			// The signs of these two z cross products tell which side of each diagonal the camera
+			// is on, and that picks the single edge of the diamond facing it.
+			Vector3 lhs = Vector3.Cross(a2, a4);
+			Vector3 lhs2 = Vector3.Cross(a, a3);
+			float z = lhs2.z;
+			float z2 = lhs.z;
+			// On a diagonal the quadrant is ambiguous, so nothing is clamped this frame.
+			if (z == 0f || z2 == 0f)
+			{
+				return false;
+			}
+			Vector3 line;
+			Vector3 line2;
+			if (z < 0f)
+			{
+				if (z2 < 0f)
+				{
+					line = this.m_limitTranslationRight;
+					line2 = this.m_limitTranslationDown;
+				}
+				else
+				{
+					line = this.m_limitTranslationUp;
+					line2 = this.m_limitTranslationRight;
+				}
+			}
+			else if (z2 < 0f)
+			{
+				line = this.m_limitTranslationDown;
+				line2 = this.m_limitTranslationLeft;
+			}
+			else
+			{
+				line = this.m_limitTranslationLeft;
+				line2 = this.m_limitTranslationUp;
+			}
+			Vector3 b = this.Project(line, line2, base.transform.position);
+			Vector3 lhs3 = b - base.transform.position;
+			Vector3 rhs = line2 - line;
+			Vector3 lhs4 = Vector3.Cross(rhs, lhs3);
+			// The camera is moved only when it lies outside the chosen edge, which shows as a
+			// negative z of the cross product.
+			if (lhs4.z < 0f)
+			{
+				result = true;
+				b.z = base.transform.position.z;
+				base.transform.position = b;
+				// Movement lost to the clamp is given back along the edge so the camera slides
+				// instead of sticking. For example, a translation of 10 with 4 travelled leaves 6
+				// applied along the edge direction.
+				float num = Mathf.Sqrt(this.m_translation.x * this.m_translation.x + this.m_translation.y * this.m_translation.y);
+				if (num > 0f)
+				{
+					Vector3 vector = base.transform.position - this.m_previousPosition;
+					float f = Mathf.Sqrt(vector.x * vector.x + vector.y * vector.y);
+					float d = num - f;
+					if (d > 0f)
+					{
+						rhs.Normalize();
+						Vector3 vector2 = d * rhs;
+						// The leftover movement's signs follow the input direction, so the slide
+						// goes the way the player was pushing and never reverses.
+						if (this.m_translation.x > 0f)
+						{
+							vector2.x = Mathf.Abs(vector2.x);
+							if (rhs.x > 0f)
+							{
+								vector2.y = -Mathf.Abs(vector2.y);
+							}
+							else
+							{
+								vector2.y = Mathf.Abs(vector2.y);
+							}
+						}
+						else if (this.m_translation.x < 0f)
+						{
+							vector2.x = -Mathf.Abs(vector2.x);
+							if (rhs.x > 0f)
+							{
+								vector2.y = -Mathf.Abs(vector2.y);
+							}
+							else
+							{
+								vector2.y = Mathf.Abs(vector2.y);
+							}
+						}
+						else if (this.m_translation.y > 0f)
+						{
+							vector2.y = Mathf.Abs(vector2.y);
+							if (rhs.y > 0f)
+							{
+								vector2.x = Mathf.Abs(vector2.x);
+							}
+							else
+							{
+								vector2.x = -Mathf.Abs(vector2.x);
+							}
+						}
+						else if (this.m_translation.y < 0f)
+						{
+							vector2.y = -Mathf.Abs(vector2.y);
+							if (rhs.y > 0f)
+							{
+								vector2.x = Mathf.Abs(vector2.x);
+							}
+							else
+							{
+								vector2.x = -Mathf.Abs(vector2.x);
+							}
+						}
+						base.transform.position = new Vector3(vector2.x + base.transform.position.x, vector2.y + base.transform.position.y, base.transform.position.z);
+					}
+				}
+				// The slide may have carried the camera past a corner, so the corners are checked
+				// again.
+				if (this.ApplyCornerLimits())
+				{
+					return true;
+				}
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Snaps to a corner when the camera is beyond it or exactly on it. The checks are ordered up,
+	/// down, left, right, and only the first match is applied.
+	/// </summary>
+	private bool ApplyCornerLimits()
+	{
+		Vector3 position = base.transform.position;
+		if (position.y > this.m_limitTranslationUp.y || (position.y == this.m_limitTranslationUp.y && position.x == this.m_limitTranslationUp.x))
+		{
+			base.transform.position = this.m_limitTranslationUp + this.m_cameraOffsetZ;
+			return true;
+		}
+		if (position.y < this.m_limitTranslationDown.y || (position.y == this.m_limitTranslationDown.y && position.x == this.m_limitTranslationDown.x))
+		{
+			base.transform.position = this.m_limitTranslationDown + this.m_cameraOffsetZ;
+			return true;
+		}
+		if (position.x < this.m_limitTranslationLeft.x || (position.y == this.m_limitTranslationLeft.y && position.x == this.m_limitTranslationLeft.x))
+		{
+			base.transform.position = this.m_limitTranslationLeft + this.m_cameraOffsetZ;
+			return true;
+		}
+		if (position.x > this.m_limitTranslationRight.x || (position.y == this.m_limitTranslationRight.y && position.x == this.m_limitTranslationRight.x))
+		{
+			base.transform.position = this.m_limitTranslationRight + this.m_cameraOffsetZ;
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Builds this frame's camera move. Priority goes to keys, then a pending picking drag, edge
+	/// scrolling, swipe inertia, and finally an animated go-to, which any other movement cancels.
+	/// </summary>
+	private void ComputeTranslation()
+	{
+		this.m_translation.x = 0f;
+		this.m_translation.y = 0f;
+		if (this.m_lockTranslation || PopupManager.instance.IsPopupShown)
+		{
+			if (!this.freeCamera)
+			{
+				return;
+			}
+		}
+		Vector2 vector = Vector2.zero;
+		float num = Time.deltaTime * this.m_cameraSpeedMax;
+		if (!Main.Instance.isCameraInputLocked)
+		{
+			vector.x = Input.GetAxis("Horizontal");
+			vector.y = Input.GetAxis("Vertical");
+		}
+		// A picking drag is applied once, inverted, and then consumed.
+		if (vector.SqrMagnitude() == 0f && this.m_pickingTranslate.SqrMagnitude() > 0f)
+		{
+			this.m_translation = -this.m_pickingTranslate;
+			this.m_pickingTranslate.x = 0f;
+			this.m_pickingTranslate.y = 0f;
+			return;
+		}
+		float num2 = (float)Mathf.Min(Screen.width, Screen.height);
+		if (this.m_cursor != null && this.m_cursor.isMouseOnScreen && this.m_cursor.IsCursorVisible() && !Main.Instance.isCameraInputLocked && ((Main.Instance.myPerfectMan != null && Main.Instance.myPerfectMan.isSelected) || Main.Instance.GetEditionMode()))
+		{
+			float num3 = num2 / 6f;
+			float num4 = num2 / 5f;
+			float num5 = 1f;
+			Vector3 screenPosition = this.m_cursor.GetDecaledScreenPosition();
+			if ((double)screenPosition.y > (double)Screen.height / 2.0)
+			{
+				screenPosition = this.m_cursor.GetScreenPosition();
+			}
+			// While an object is held, edge scrolling waits until the cursor has moved and touched
+			// the screen border, so picking an object near the edge does not scroll the view.
+			if (this.m_mainClass.pickingContext != null && (this.m_mainClass.pickingContext.IsHoldingObject() || DisasterManager.instance.isDisaster))
+			{
+				num5 = num2 / 8f;
+				if (!this.m_previousHolding)
+				{
+					this.m_onHoldingPosition = screenPosition;
+					this.m_enableLimitTranslation = false;
+				}
+				else if (!this.m_enableLimitTranslation)
+				{
+					Vector3 a = screenPosition - this.m_onHoldingPosition;
+					if (a.sqrMagnitude > 5f)
+					{
+						if (screenPosition.y < 1f || screenPosition.x < 1f || screenPosition.y > (float)(Screen.height - 2) || screenPosition.x > (float)(Screen.width - 2))
+						{
+							this.m_enableLimitTranslation = true;
+						}
+					}
+				}
+				this.m_previousHolding = true;
+			}
+			else
+			{
+				this.m_previousHolding = false;
+				this.m_enableLimitTranslation = true;
+			}
+			if (vector.SqrMagnitude() == 0f && screenPosition.x >= -num3 && screenPosition.x < (float)Screen.width + num3 && screenPosition.y >= -num3 && screenPosition.y < (float)Screen.height + num3)
+			{
+				vector.x = 0f;
+				vector.y = 0f;
+				if (screenPosition.x <= num5)
+				{
+					vector.x = -1f;
+				}
+				else if (screenPosition.x >= (float)(Screen.width - 1) - num5)
+				{
+					vector.x = 1f;
+				}
+				if (screenPosition.y <= num5)
+				{
+					vector.y = -1f;
+				}
+				else if (screenPosition.y >= (float)(Screen.height - 1) - num5)
+				{
+					vector.y = 1f;
+				}
+				// Near a corner the diagonal band is wider (num4) than the edge band, and the
+				// direction is normalised so diagonal speed matches straight speed.
+				if (vector.x != 0f)
+				{
+					if (screenPosition.y <= num4)
+					{
+						vector.y = -1f;
+					}
+					else if (screenPosition.y >= (float)(Screen.height - 1) - num4)
+					{
+						vector.y = 1f;
+					}
+					vector.Normalize();
+				}
+				else if (vector.y != 0f)
+				{
+					if (screenPosition.x <= num4)
+					{
+						vector.x = -1f;
+					}
+					else if (screenPosition.x >= (float)(Screen.width - 1) - num4)
+					{
+						vector.x = 1f;
+					}
+					vector.Normalize();
+				}
+			}
+			if (vector.SqrMagnitude() == 0f)
+			{
+				this.m_enableLimitTranslation = true;
+			}
+			else if (!this.m_enableLimitTranslation)
+			{
+				vector = Vector3.zero;
+			}
+		}
+		this.m_translation = vector * num;
+		if (this.m_translation.sqrMagnitude != 0f)
+		{
+			if (this.m_cameraSwipeSpeed.sqrMagnitude > 0f)
+			{
+				this.ResetSpeed();
+			}
+		}
+		else if (this.m_cameraSwipeSpeed.sqrMagnitude > 0f)
+		{
+			this.m_translation = this.m_cameraSwipeSpeed * Time.deltaTime;
+			if (this.m_cameraSwipeSpeed.sqrMagnitude < 1f)
+			{
+				this.ResetSpeed();
+			}
+			else
+			{
+				// Swipe deceleration is gentle while speed is above 70% of the start speed and
+				// grows as the speed falls. The speed is zeroed rather than reversed once the step
+				// exceeds it.
+				float num6 = this.m_cameraSwipeSpeed.sqrMagnitude / this.m_cameraSwipeInitSpeed.sqrMagnitude;
+				if (num6 > 0.7f)
+				{
+					num6 = this.m_cameraSwipeInitSpeed.magnitude / 1.5f;
+				}
+				else
+				{
+					num6 = this.m_cameraSwipeInitSpeed.magnitude * (1f - num6 * num6);
+				}
+				Vector3 a2 = -this.m_cameraSwipeSpeed.normalized * num6 * Time.deltaTime;
+				if (this.m_cameraSwipeSpeed.sqrMagnitude <= a2.sqrMagnitude)
+				{
+					this.m_cameraSwipeSpeed = Vector3.zero;
+				}
+				else
+				{
+					this.m_cameraSwipeSpeed += a2;
+				}
+			}
+		}
+		if (this.m_GoTo && !Main.Instance.IsDecorMode)
+		{
+			if (this.m_translation.sqrMagnitude > 0f)
+			{
+				this.m_GoTo = false;
+			}
+			else
+			{
+				Vector3 a3 = this.m_GoToDestination - base.transform.position;
+				a3.z = 0f;
+				float num7 = a3.magnitude;
+				a3.Normalize();
+				float num8 = num2 / 12f;
+				Vector3 lhs = Camera.main.WorldToScreenPoint(this.m_GoToDestination) - Camera.main.WorldToScreenPoint(base.transform.position);
+				lhs.z = 0f;
+				float num9 = lhs.magnitude;
+				// Within a twelfth of the screen from the target, the speed eases quadratically,
+				// never below 5% of full speed.
+				float num10 = num9 / num8;
+				num10 *= num10;
+				if (num10 < 0.95f)
+				{
+					num *= num10 + 0.05f;
+				}
+				if (num > num7)
+				{
+					num = num7;
+					this.m_GoTo = false;
+				}
+				else if (num7 < 1f)
+				{
+					this.m_GoTo = false;
+				}
+				this.m_translation = a3 * num;
+			}
+		}
+	}
+
+	public void ResetSpeed()
+	{
+		this.m_cameraSwipeSpeed = Vector3.zero;
+		this.m_cameraSwipeInitSpeed = Vector3.zero;
+	}
+
+	public void SetSwipeSpeed(Vector3 speed)
+	{
+		this.m_cameraSwipeSpeed = speed;
+		// Swipe speed is capped at three times the maximum pan speed.
+		if (this.m_cameraSwipeSpeed.sqrMagnitude > this.m_cameraSpeedMax * this.m_cameraSpeedMax * 3f * 3f)
+		{
+			this.m_cameraSwipeSpeed.Normalize();
+			this.m_cameraSwipeSpeed = this.m_cameraSwipeSpeed * this.m_cameraSpeedMax * 3f;
+		}
+		this.m_cameraSwipeInitSpeed = this.m_cameraSwipeSpeed;
+	}
+
+	public void PickingTranslate(float x, float y)
+	{
+		this.m_pickingTranslate.x = x;
+		this.m_pickingTranslate.y = y;
+	}
+
+	public void GoTo(Vector2 vPos)
+	{
+		this.GoTo(vPos.x, vPos.y);
+	}
+
+	public void GoTo(float x, float y)
+	{
+		this.m_GoTo = true;
+		this.m_GoToDestination.x = x;
+		this.m_GoToDestination.y = y;
+	}
+
+	public void GoToImmediately(Vector2 vPos)
+	{
+		this.GoToImmediately(vPos.x, vPos.y);
+	}
+
+	public void GoToImmediately(float x, float y)
+	{
+		Vector3 position = base.transform.position;
+		position.x = x;
+		position.y = y;
+		base.transform.position = position;
+		this.UpdateTranslation(true);
+	}
+
+	public void GoToQuarterImmediately(int qx, int qy)
+	{
+		Vector3 worldPositionFromQuarter = Utils.getWorldPositionFromQuarter(qx, qy);
+		Vector3 position = base.transform.position;
+		position.x = worldPositionFromQuarter.x;
+		position.y = worldPositionFromQuarter.y;
+		base.transform.position = position;
+		this.UpdateTranslation(true);
+	}
+
+	public Vector3 GetOldPos()
+	{
+		return base.transform.position;
+	}
+
+	public void GoToQuarter(int qx, int qy)
+	{
+		Vector3 worldPositionFromQuarter = Utils.getWorldPositionFromQuarter(qx, qy);
+		this.m_GoTo = true;
+		this.m_GoToDestination.x = worldPositionFromQuarter.x;
+		this.m_GoToDestination.y = worldPositionFromQuarter.y;
+	}
+
+	public void SetCursor(Cursor cursor)
+	{
+		this.m_cursor = cursor;
+	}
+}

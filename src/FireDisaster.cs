@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FireDisaster : Disaster
+{
+	public FireDisaster(FireDisasterModel disasterModel) : base(disasterModel)
+	{
+
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class RoachsDisaster : Disaster
+{
+	public RoachsDisaster(RoachsDisasterModel disasterModel) : base(disasterModel)
+	{
+
+	}
+}
