@@ -1651,7 +1651,7 @@ public class AIController : MonoBehaviour
             m_isNextBehaviorLocked = false;
         }
     }
-    public void PlayAnimTag(int animTag, bool stoppable, Element elem, DelegateStartSequence OnAnimStart, DelegateAnimStateEnd OnAnimEnd)
+    public void PlayAnimTag(int animTag, bool stoppable, Element elem = null, DelegateStartSequence OnAnimStart = null, DelegateAnimStateEnd OnAnimEnd = null)
     {
         m_isNextBehavior = true;
         m_nextBehaviorID = BehaviorModel.BEHAVIORS.PLAY_ANIM;

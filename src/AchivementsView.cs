@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using MelviFen.Unity;
-using MelviFen.Core.Generic;
 
 /// <summary>
 /// Achivement item. managment.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MelviFen;
 using MelviFen.Unity;
 
 /// <summary>
@@ -228,8 +227,8 @@ public class AvatarHelper
 			// A single loader on the first plane fills every plane once the texture arrives; with
 			// no slots, nothing is loaded.
 			ObjectLoader			_loader	= goList[0].AddComponent<ObjectLoader>();
-			ObjectLoader.WwwRes 	_file	= ObjectFactory.instance.GetTexturePng("pnj/android/", _pnjImageAlt);
-			ObjectLoader.CallBackLoad func	=
+			WwwRes 					_file	= ObjectFactory.instance.GetTexturePng("pnj/android/", _pnjImageAlt);
+			CallBackLoad 			func	=
 			(ObjectLoader obj) =>
 			{
 				for (int i=0; i<goList.Count; ++i)

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ICSharpCode.SharpZipLib.GZip;
 using System.IO.Compression;
 using ICSharpCode.SharpZipLib.Zip;
-using CommonVars;
 
 
 public class CharacterSnapShot : MonoBehaviour {

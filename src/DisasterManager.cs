@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GDConst;
+using static GDConst;
 
 public class DisasterManager : MonoBehaviour {
 

@@ -271,7 +271,7 @@ public class FacebookUtilJS : FacebookUtilBase
             if (_giftParam.m_isLoveBox)
             {
                 // Show Love box invitation Selector
-                Main.Instance.openPopup_FriendSelector(_type == Const.TYPE_GIFT.FROM_POPUP_NEED_ENERGY ? PopupSelectFriend.MODE.LOVEBOX_ASK : PopupSelectFriend.MODE.LOVEBOX, cbSelect, null, null, null, true);
+                Main.Instance.openPopup_FriendSelector(_type == Const.TYPE_GIFT.FROM_POPUP_NEED_ENERGY ? PopupSelectFriend.MODE.LOVE_BOX_ASK : PopupSelectFriend.MODE.LOVE_BOX, cbSelect, null, null, null, true);
             }
             else
             {
@@ -906,7 +906,7 @@ public class FacebookUtilSDK : FacebookUtilBase
             if (_giftParam.m_isLoveBox)
             {
                 // Show Love box invitation Selector
-                Main.Instance.openPopup_FriendSelector(_type == Const.TYPE_GIFT.FROM_POPUP_NEED_ENERGY ? PopupSelectFriend.MODE.LOVEBOX_ASK : PopupSelectFriend.MODE.LOVEBOX, cbSelect, null, null, null, true);
+                Main.Instance.openPopup_FriendSelector(_type == Const.TYPE_GIFT.FROM_POPUP_NEED_ENERGY ? PopupSelectFriend.MODE.LOVE_BOX_ASK : PopupSelectFriend.MODE.LOVE_BOX, cbSelect, null, null, null, true);
             }
             else
             {

@@ -51,6 +51,101 @@ public static class Log
     public const int LOG_ERROR    = 4;
     public const int LOG_CRITICAL = 8;
     #endregion
+
+    #region LOG_CATEGORY_NAMES
+    // Category names the callers pass as logType; each is one of the LOGTYPE_* bits above, or -1
+    // (every bit: shown whatever the enabled types) for the general ones. 0 selects nothing.
+    public const int NETWORK = LOGTYPE_HTTP;
+    public const int INPUT = LOGTYPE_GAMEPLAY;
+    public const int BREAKDOWN = LOGTYPE_GAMEPLAY;
+
+    public static class LOG_FLAG
+    {
+        public const int LOG_FLAG_FACEBOOK = LOGTYPE_FACEBOOK;
+        public const int LOG_FLAG_ERROR = -1;
+        public const int LOG_FLAG_DEBUG_MODE = -1;
+    }
+
+    public static class Layer
+    {
+        public const int Facebook = LOGTYPE_FACEBOOK;
+        public const int Main = LOGTYPE_GAME_FLOW;
+        public const int Web = LOGTYPE_HTTP;
+    }
+
+    public static class Channel
+    {
+        public const int HONEY_TRACKS = LOGTYPE_HONEY_TRACK;
+    }
+
+    public static class CHANNEL
+    {
+        public const int HUD = LOGTYPE_GUI_MANAGER;
+    }
+
+    public static class ErrorLevel
+    {
+        public const int INFO = -1;
+    }
+
+    public static class Filter
+    {
+        public const int BONUS = LOGTYPE_GAMEPLAY;
+        public const int FRIEND = LOGTYPE_FRIENDS;
+        public const int NET = LOGTYPE_HTTP;
+    }
+
+    public static class FILTER
+    {
+        public const int POUF = LOGTYPE_ANIMATION;
+    }
+
+    public static class Levels
+    {
+        public const int AUTHENTIFICATION = LOGTYPE_MOBILE_UUID;
+        public const int PURCHASES = LOGTYPE_CURRENCY;
+        public const int VERBOSE = -1;
+    }
+
+    public static class LogMask
+    {
+        public const int DEBUG = -1;
+        public const int WEB = LOGTYPE_HTTP;
+    }
+
+    public static class LogType
+    {
+        public const int DBG = -1;
+        public const int F_CRITICAL_ERROR = -1;
+        public const int W_AB_TEST = LOGTYPE_CONFIG;
+        public const int W_CLOUD_SAVE = LOGTYPE_LOAD_PLAYER;
+        public const int W_CONSOLE = -1;
+        public const int W_GENERAL_OPERATIONS = LOGTYPE_GAME_FLOW;
+        public const int W_STARTING_STATE = LOGTYPE_STARTING_GAME;
+    }
+
+    public static class NetworkDebugLevel
+    {
+        public const int NONE = 0;
+    }
+
+    public static class Tag
+    {
+        public const int LoadStep = LOGTYPE_LOAD_PLAYER;
+        public const int Loading = LOGTYPE_STARTING_GAME;
+    }
+
+    public static class Type
+    {
+        public const int MISSIONS = LOGTYPE_MISSION;
+    }
+
+    public static class ZONE
+    {
+        public const int ZONE_CONNECTION = LOGTYPE_FACEBOOK;
+        public const int ZONE_GENERAL_ERROR = -1;
+    }
+    #endregion
     
     // Variables
     static private StreamWriter m_writer;

@@ -3,12 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 
 using MelviFen.Unity;
-using MelviFen.UnityNotification;
 
 using System.Linq;
 using System;
-using SimpleMovieModule;
-using com.spilgames.vod.controller;
 
 /* This is called Main. It is a mighty Main! All around the main code rotates. You know it my friend! */
 public partial class Main : MonoBehaviour

@@ -4,13 +4,6 @@ using UnityEngine;
 
 public partial class Main : MonoBehaviour
 {
-	public enum FOLLOW_TRANSACTION {
-		NONE,
-		PROCESS_CONFIRM,
-		NOT_CONFIRMED,
-		IS_CONFIRMED
-	};
-
 	#region Stock
 	public bool StoreFood(Element elem)
 	{
@@ -697,7 +690,7 @@ public partial class Main : MonoBehaviour
 				default:
 				{
 					// Furniture without enough funds is remembered here. ReopenShop retries the
-					// purchase once the transaction reaches IS_CONFIRMED.
+					// purchase once the currency purchase has succeeded.
 					if (!CheckEnoughMoney(m_player, priceMoney, priceLove, false))
 					{
 						m_isReplaceItemBuy = true;
@@ -797,8 +790,7 @@ public partial class Main : MonoBehaviour
 		{
 			if(m_isReplaceItemBuy)
 			{
-				// The comparison relies on the enum order: IS_CONFIRMED is the last value.
-				if(this.TransactionSate >= FOLLOW_TRANSACTION.IS_CONFIRMED)
+				if(this.TransactionSate == FOLLOW_TRANSACTION.SUCCEED_CURENCY)
 				{
 					m_readyToReopenPopup = false;
 					m_isReplaceItemBuy = false;

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using GAMEANALYTICS;
-using Unibill.Impl;
 using System.Xml.Serialization;
 using ICSharpCode.SharpZipLib.Core;
 
@@ -391,7 +389,7 @@ public partial class Main : MonoBehaviour
         m_isGiftElemCurrentlyBuying = false;
     }
 
-    public bool CheckEnoughMoney(PlayerModel playerToTest, int coinPrice, int lovePrice, bool _openPopupNoMoney)
+    public bool CheckEnoughMoney(PlayerModel playerToTest, int coinPrice, int lovePrice, bool _openPopupNoMoney = true)
     {
         if (playerToTest == null)
         {
@@ -423,7 +421,7 @@ public partial class Main : MonoBehaviour
         return CheckEnoughMoney(playerToTest, coinPrice, lovePrice, _openPopupNoMoney);
     }
 
-    public bool CheckEnoughMoney(ItemModel _itemModel, bool _openPopupNoMoney)
+    public bool CheckEnoughMoney(ItemModel _itemModel, bool _openPopupNoMoney = true)
     {
         if (_itemModel == null || !_itemModel.isBuyable)
         {

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ICSharpCode.SharpZipLib.Zip;
 using MelviFen.Unity;
-using MelviFen.UnityMovieClip;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Debug = UnityEngine.Debug;
 
 //---------------------------------------------------------------------------

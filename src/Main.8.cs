@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using MelviFen;
 using MelviFen.Unity;
 
 public partial class Main : MonoBehaviour
@@ -25,22 +24,13 @@ public partial class Main : MonoBehaviour
         FACEBOOK_NOTIF_INVITATION,
         MEN_IN_GREY
     }
-	public enum StartingState
-	{
-		None,
-		Begin,
-		LogoMelvifen,
-		LogoFenvidor,
-		ServerConfig,
-		MenuConnect,
-		AuthenticateUUID,
-		AuthenticateFacebook,
-		AuthenticateRestart,
-		AuthenticateFake,
-		Loading,
-		Completed
-	}
 	
+	/// <summary>Unity layers used by the game's rendering; GUI is the visible GUI layer (see GUIElemBase.SetClipVisible).</summary>
+	public enum SRP_LAYER
+	{
+		GUI = 11
+	}
+
 	/// <summary>
 	/// Steps a purchase transaction can be in; NONE is pinned to zero so a default value means no
 	/// transaction.

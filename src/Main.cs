@@ -218,6 +218,7 @@ public partial class Main : MonoBehaviour {
 	private bool m_isPopupMailFullWarningMustBeDisplayed = false;
 	private bool m_isPopupMailFullWarningHasBeenDisplayed = false;
 	private Main.STARTUP_ENTRY m_startupEntry;
+	private bool m_isFromInvitation { get { return m_startupEntry == Main.STARTUP_ENTRY.FACEBOOK_NOTIF_INVITATION; } }
 	private bool m_isGameLoading = true;
 	private bool m_isFirstRun = false;
 	private bool m_isMenInGrey = false;
@@ -233,14 +234,7 @@ public partial class Main : MonoBehaviour {
 	private bool m_isReplaceItemBuy = false;
 	private ItemModel m_lastItemBuy;
     private ShopModel.TYPE_SHOP2 m_lastItemShopType;
-	public enum FOLLOW_TRANSACTION {
-		WAIT,
-		PROCESS,
-		REFRESH_NEEDED,
-		RESYNC_NEEDED,
-		FAIL
-	}
-	private Main.FOLLOW_TRANSACTION m_transactionState = Main.FOLLOW_TRANSACTION.WAIT;
+	private Main.FOLLOW_TRANSACTION m_transactionState = Main.FOLLOW_TRANSACTION.NONE;
 	private Main.StartingState m_startingState = Main.StartingState.Begin;
 	private Main.StartingState m_previousStartingState = Main.StartingState.None;
 	private float m_pauseDeltaTime = 0f;
@@ -265,11 +259,6 @@ public partial class Main : MonoBehaviour {
 	private string m_uniqueId;
 	//linked to the cilent app
 	private PlayerModel m_player;
-	public PlayerModel Player {
-		get {
-			return this.m_player;
-		}
-	}
 	/// <summary>
 	/// Added for Cooperation
 	/// </summary>

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using MelviFen;
-using com.ootii.Messages;
 
 
 

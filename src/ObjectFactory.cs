@@ -697,7 +697,7 @@ public class ObjectFactory : MonoBehaviour
     /// With setID false the element model gets id 0; otherwise the ElementModel constructor assigns
     /// the id.
     /// </summary>
-    public Element createObject(ItemModel itemModel, Vector2 pos, string state, Transform parent, bool setID = true)
+    public Element createObject(ItemModel itemModel, Vector2 pos, string state, Transform parent = null, bool setID = true)
 	{
 		ElementModel elemModel;
 		if (setID)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MelviFen.UnityMovieClip;
 
 /// <summary>
 /// Objective parsed from XML. paramType and paramValue are parallel lists, one entry per child of

@@ -1,6 +1,6 @@
 using UnityEngine;
 using MelviFen.Unity ;
-using GDConst ;
+using static GDConst;
 
 
 

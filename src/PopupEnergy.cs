@@ -1,5 +1,4 @@
 using UnityEngine;
-using EnumHelpers;
 using MelviFen.Unity;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MelviFen.Unity;
-using FacebookAPI;
 using UnityEngine;
 using Facebook;
 

@@ -1,6 +1,5 @@
 using System;
 using MelviFen.Unity;
-using FacebookAPI;
 using UnityEngine;
 using Facebook;
 

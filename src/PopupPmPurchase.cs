@@ -1,5 +1,4 @@
 using System.Collections;
-using MelviFen;
 using MelviFen.Unity;
 using UnityEngine;
 

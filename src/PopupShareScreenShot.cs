@@ -258,7 +258,7 @@ public class PopupShareScreenShot : PopupBase {
 #if UNITY_ANDROID
 		HoneyTracksUtil.FBSharing("Building new room");
 #endif
-		if (MobileSession.ActiveSessionType == MobileSession.SessionType.ANONYMOUS) {
+		if (MobileSession.ActiveSessionType == MobileSessionType.MobileUUID) {
 			MobileSession.AskMigrate();
 			return true;
 		}

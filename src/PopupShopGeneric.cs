@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MelviFen;
 using MelviFen.Unity;
 using UnityEngine;
 using System.Linq;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using IS3DM.UI;
 
 /// <summary>
 /// Describes one resource to load: its kind, path, name and optional preview type.
@@ -83,7 +82,7 @@ public static class ResUtils
   /// Returns null for a null ResParam before adding any component. Otherwise an ObjectLoader is
   /// always added to _goAttachLoader, which must not be null.
   /// </summary>
-  static public ObjectLoader LoadResource(ResParam _resParam, GameObject _goAttachLoader, CallBackLoad _cbOnLoadSuccess, CallBackLoad _cbOnLoadError, params object[] objList)
+  static public ObjectLoader LoadResource(ResParam _resParam, GameObject _goAttachLoader, CallBackLoad _cbOnLoadSuccess, CallBackLoad _cbOnLoadError = null, params object[] objList)
   {
     if (_resParam == null)
     {
@@ -177,7 +176,7 @@ public static class ResUtils
     return ol;
   }
 
-  static public ObjectLoader LoadAudioClip(string _strPath, string _strNameSound, GameObject _goAttachLoader, CallBackLoad _cbOnLoadSuccess, CallBackLoad _cbOnLoadError, params object[] objList)
+  static public ObjectLoader LoadAudioClip(string _strPath, string _strNameSound, GameObject _goAttachLoader, CallBackLoad _cbOnLoadSuccess, CallBackLoad _cbOnLoadError = null, params object[] objList)
   {
     ObjectLoader ol = _goAttachLoader.AddComponent<ObjectLoader>();
 

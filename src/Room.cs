@@ -5,7 +5,7 @@ using System;
 using MelviFen.Unity;
 
 public class Room : MonoBehaviour {
-	public enum RoomStatus {INCOMPLETE, COMPLETE};
+	public enum RoomStatus {INCOMPLETE, COMPLETE, BUILDING = INCOMPLETE, AREA = INCOMPLETE}; // BUILDING and AREA: names used for a room still under construction
 
 	protected const int MAX_ELEMENT_IN_ROOM = 300;
 	protected const int MAX_WALL_ELEMENT_IN_ROOM = 300;

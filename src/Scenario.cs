@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using MelviFen.BinUtility;
-using MelviFen.UnityMovieClip;
 
 /// <summary>
 /// One run of a scenario. States advance one step at a time INACTIVE -&gt; INTRO -&gt; VALIDATION

@@ -433,7 +433,7 @@ public static class Utils
 		return (elem1.position - elem2.position).magnitude;
 	}
 
-	public static void SetLayerRecursively(GameObject obj, int layer)
+	public static void SetLayerRecursively(this GameObject obj, int layer)
 	{
 		obj.layer = layer;
 		foreach (Transform child in obj.transform)

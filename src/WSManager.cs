@@ -491,7 +491,7 @@ public class WSManager : MonoBehaviour
     /// context is stored before sending so that OnGiftResult can find it by the gift's unique id.
     /// </summary>
     public void SendGift(Const.TYPE_GIFT _type, bool _isLoveBox, bool _isGiftBack, ElementModel _elementModel, CallBackFacebookGiftResult _callBackResult, PlayerModel _playerToSend = null) {
-        if (MobileSession.ActiveSessionType == MobileSession.SessionType.ANONYMOUS) {
+        if (MobileSession.ActiveSessionType == MobileSessionType.MobileUUID) {
             MobileSession.AskMigrate();
             return;
         }
@@ -509,7 +509,7 @@ public class WSManager : MonoBehaviour
     /// item in EndSendGift.
     /// </summary>
     public void SendGift(Const.TYPE_GIFT _type, bool _isLoveBox, bool _isGiftBack, uint _itemModelId, ShopModel.TYPE_SHOP2 _fromShop, CallBackFacebookGiftResult _callBackResult, PlayerModel _playerToSend = null) {
-        if (MobileSession.ActiveSessionType == MobileSession.SessionType.ANONYMOUS) {
+        if (MobileSession.ActiveSessionType == MobileSessionType.MobileUUID) {
             MobileSession.AskMigrate();
             return;
         }

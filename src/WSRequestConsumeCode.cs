@@ -152,9 +152,9 @@ public class WSRequestConsumeCode : WSRequestModel {
 
 		// Index 8 is SHAPE_FACE, 13 is SHAPE_EARS and 11 is SHAPE_NOSE, stored under the listed
 		// filter keys. Index 2 (timestamp) and indices 15 and up are decoded but never read.
-		m.currentHead.Add			( (UInt32)InventoryFilter.Types.BEARD,	(UInt32)(int)param [startIndex + 8] );
-		m.currentHead.Add			( (UInt32)InventoryFilter.Types.MOUTH,	(UInt32)(int)param [startIndex + 13] );
-		m.currentHead.Add			( (UInt32)InventoryFilter.Types.HAIR,	(UInt32)(int)param [startIndex + 11] );
+		m.currentHead.Add			( (UInt32)ItemModel.ItemType.MORPH_FACE_TYPE,	(UInt32)(int)param [startIndex + 8] );
+		m.currentHead.Add			( (UInt32)ItemModel.ItemType.MORPH_EARS_TYPE,	(UInt32)(int)param [startIndex + 13] );
+		m.currentHead.Add			( (UInt32)ItemModel.ItemType.MORPH_NOSE_TYPE,	(UInt32)(int)param [startIndex + 11] );
 
 		Main.Instance.AddFriendPlayer (m, true);
 	}

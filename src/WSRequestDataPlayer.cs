@@ -760,8 +760,8 @@ public class WSRequestDataPlayer : WSRequestModel
         elemToRet.SetDirt(cleanGauge, cleanTime);
         elemToRet.SetUseCount(usedCount);
         elemToRet.SetOrientationValue(orient);
-        elemToRet.QuarterWidth = heightId;
-        elemToRet.QuarterHeight = widthId;
+        elemToRet.QuarterWidth = (uint)heightId;
+        elemToRet.QuarterHeight = (uint)widthId;
 
         // Items with no location are queued on Main for placement later.
         if (loco == LocalizationObject.LOCATION_UNDEFINED)
@@ -1753,8 +1753,8 @@ public class WSRequestDataPlayer : WSRequestModel
 
         object[] dataBS = new object[0];
         List<WSManager.DataSize> sizeDatas = new List<WSManager.DataSize>();
-        foreach (KeyValuePair<WSConst.DataCharac, WSManager.DataSize> data in m_dataCharacSize)
-            sizeDatas.Add(data.Value);
+        foreach (KeyValuePair<WSConst.DataCharac, WSManager.DataSize> dataCharac in m_dataCharacSize)
+            sizeDatas.Add(dataCharac.Value);
 
         dataBS = WSBinaryString.ConvertByte(sizeDatas, datasPlayerBytes);
 

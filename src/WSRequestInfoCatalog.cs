@@ -49,7 +49,7 @@ public class WSRequestInfoCatalog : WSRequestModel
 				jSONInStream.List("packets", delegate(int index, JSONInStream elementStream)
 				{
 					int num = 0;
-					PackCreditsDescriptions packCreditsDescriptions = new PackCreditsDescriptions(null);
+					PackCreditsDescriptions packCreditsDescriptions = new PackCreditsDescriptions();
 					// Each entry's fields are read from its inner element "0".
 					elementStream.Start("0");
 					elementStream.Content("id", out num);

@@ -500,7 +500,7 @@ public class WwwResCache
     }
 
     protected static uint CalcCrc32_SharpZipLib(byte[] data) {
-        var sum = new ICSharpCode.SharpZipLib.Checksums.Crc32();
+        var sum = new ICSharpCode.SharpZipLib.Checksum.Crc32();
         sum.Update(data);
         return (uint)sum.Value;
     }

@@ -1,0 +1,4 @@
+/// <summary>
+/// Called by an ObjectLoader when its resource is loaded, or when loading failed (error set).
+/// </summary>
+public delegate void CallBackLoad(ObjectLoader loader);

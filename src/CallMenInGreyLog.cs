@@ -1,0 +1,25 @@
+/// <summary>
+/// Records the men in grey called: the love points and money the player keeps, the price paid and
+/// the kind of call.
+/// </summary>
+public class CallMenInGreyLog : ActionLog {
+    private int _lovePoints;
+    private int _money;
+    private int _price;
+    private int _callType;
+
+    public CallMenInGreyLog(int lovePoints, int money, int price, int callType) {
+        _lovePoints = lovePoints;
+        _money = money;
+        _price = price;
+        _callType = callType;
+    }
+
+    public override void Serialize(JSONOutStream outStream) {
+        outStream.Content("actionType", (int)WSConst.ActionType.TYPE_CALLMENINGREY)
+            .Content("love", _lovePoints)
+            .Content("money", _money)
+            .Content("price", _price)
+            .Content("type", _callType);
+    }
+}

@@ -1,0 +1,7 @@
+public class JSONNullFieldValue : JSONFieldValue
+{
+	public override string Serialize()
+	{
+		return "null";
+	}
+}

@@ -1,0 +1,18 @@
+// Part of the stand-in for the Unity engine: a capsule collider, hit as its bounding box.
+namespace UnityEngine {
+	public class CapsuleCollider : Collider {
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+		// the axis of the height: 0 x, 1 y, 2 z
+		public int direction { get; set; } = 1;
+
+		internal override bool LocalBox(out Vector3 center, out Vector3 size) {
+			center = this.center;
+			float d = radius * 2f;
+			float h = Mathf.Max(height, d);
+			size = new Vector3(direction == 0 ? h : d, direction == 1 ? h : d, direction == 2 ? h : d);
+			return true;
+		}
+	}
+}

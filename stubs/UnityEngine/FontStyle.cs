@@ -1,0 +1,9 @@
+// Part of the stand-in for the Unity engine: font styles of TextMesh and GUIStyle.
+namespace UnityEngine {
+	public enum FontStyle {
+		Normal = 0,
+		Bold = 1,
+		Italic = 2,
+		BoldAndItalic = 3
+	}
+}

@@ -1,0 +1,68 @@
+// Part of the stand-in for the Unity engine: IMGUI. Nothing is drawn; a button (or toggle, toolbar
+// entry) reports a click in the frame in which the host clicked its label (EngineHost.ClickGUI).
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public class GUI {
+		public delegate void WindowFunction(int id);
+
+		internal static readonly List<string> s_pendingClicks = new List<string>();
+		internal static readonly List<string> s_clicks = new List<string>();
+		private static GUISkin s_skin;
+
+		public static Color color { get; set; } = Color.white;
+
+		public static GUISkin skin {
+			get {
+				if (s_skin == null) s_skin = new GUISkin();
+				return s_skin;
+			}
+			set { s_skin = value; }
+		}
+
+		internal static string FocusedControl { get; private set; } = string.Empty;
+
+		// True once, for the first control drawn this frame with the label the host clicked.
+		internal static bool TakeClick(string label) {
+			if (label == null) return false;
+			int i = s_clicks.IndexOf(label);
+			if (i < 0) return false;
+			s_clicks.RemoveAt(i);
+			return true;
+		}
+
+		internal static void AdvanceFrame() {
+			foreach (string label in s_clicks) {
+				System.Console.WriteLine("[GUI] click on \"" + label + "\": no control with this label was drawn");
+			}
+			s_clicks.Clear();
+			s_clicks.AddRange(s_pendingClicks);
+			s_pendingClicks.Clear();
+		}
+
+		public static void FocusControl(string name) {
+			FocusedControl = name ?? string.Empty;
+		}
+
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) {
+			if (func != null) func(id);
+			return clientRect;
+		}
+
+		public static bool Button(Rect position, string text) {
+			return TakeClick(text);
+		}
+
+		public static void Box(Rect position, string text) {
+		}
+
+		public static void Box(Rect position, string text, GUIStyle style) {
+		}
+
+		public static void Label(Rect position, string text) {
+		}
+
+		public static void DrawTexture(Rect position, Texture image) {
+		}
+	}
+}

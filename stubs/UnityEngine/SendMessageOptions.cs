@@ -1,0 +1,4 @@
+// Part of the stand-in for the Unity engine (UnityEngine.SendMessageOptions).
+namespace UnityEngine {
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+}

@@ -1,0 +1,4 @@
+// Part of the stand-in for the Unity engine (UnityEngine.Space).
+namespace UnityEngine {
+	public enum Space { World = 0, Self = 1 }
+}

@@ -1,0 +1,39 @@
+// Part of the stand-in for the Unity engine (UnityEngine.Vector2).
+namespace UnityEngine {
+	public struct Vector2 {
+		public float x, y;
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+		public float this[int index] {
+			get { return index == 0 ? x : index == 1 ? y : throw new System.IndexOutOfRangeException("Invalid Vector2 index!"); }
+			set { if (index == 0) x = value; else if (index == 1) y = value; else throw new System.IndexOutOfRangeException("Invalid Vector2 index!"); }
+		}
+		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
+		public static Vector2 one { get { return new Vector2(1f, 1f); } }
+
+		public float magnitude { get { return Mathf.Sqrt(x * x + y * y); } }
+		public float sqrMagnitude { get { return x * x + y * y; } }
+		public float SqrMagnitude() { return x * x + y * y; }
+		public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
+		public void Normalize() { float m = magnitude; if (m > 1E-05f) this = this / m; else this = zero; }
+		public void Set(float newX, float newY) { x = newX; y = newY; }
+
+		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
+		public static float SqrMagnitude(Vector2 a) { return a.x * a.x + a.y * a.y; }
+
+		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
+		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
+		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
+		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
+		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
+		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
+		public static bool operator ==(Vector2 a, Vector2 b) { return SqrMagnitude(a - b) < 9.99999944E-11f; }
+		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
+		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
+		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
+
+		public override bool Equals(object other) { return other is Vector2 v && x.Equals(v.x) && y.Equals(v.y); }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
+		public override string ToString() { return UnityString.Format("({0:F1}, {1:F1})", x, y); }
+	}
+}

@@ -1,0 +1,11 @@
+// Part of the stand-in for the Unity engine: what an animation does at its end (Unity's values).
+namespace UnityEngine {
+	public enum WrapMode {
+		Default = 0,
+		Once = 1,
+		Clamp = 1,
+		Loop = 2,
+		PingPong = 4,
+		ClampForever = 8
+	}
+}
