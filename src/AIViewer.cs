@@ -116,7 +116,7 @@ public class AIViewer : MonoBehaviour
 			m_isMouseOver = true;
 
 			// - stop missions
-			MissionsManager.Instance.RemoveAllMissions();
+			MissionsManager.Instance.RemoveAllMissions(true);
 
 			// - stop scenarios
 			ScenarioManager.instance.StopScenario();
@@ -338,7 +338,7 @@ public class AIViewer : MonoBehaviour
 		GUILayout.Space (10);
 		GUILayout.Label ("Behavior : " + behaviorName);
 
-		if (this.aiController.currentBehavior != null && this.aiController.currentBehavior.behaviorID == BehaviorModel.BEHAVIOR_ID.IDLE)
+		if (this.aiController.currentBehavior != null && this.aiController.currentBehavior.behaviorID == BehaviorModel.BEHAVIORS.IDLE)
 		{
 			GUILayout.Label ("Decision Timer : " + this.aiController.decisionTimer.ToString("F3"));
 			GUILayout.Label ("Get Bored Timer : " + this.aiController.getBoredTimer.ToString("F3"));

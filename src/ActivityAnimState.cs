@@ -675,7 +675,7 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 		{
 			return true;
 		}
-		if (elem.onlyforOrientation == AnimationModel.AnimOrientationOnly.ANIMONLY_NONE)
+		if (elem.onlyforOrientation == AnimationModel.AnimOrientationOnly.ANIMONLY_BOTH)
 		{
 			return true;
 		}

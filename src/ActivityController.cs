@@ -161,7 +161,7 @@ public class ActivityController : MonoBehaviour
                 case Activity.ACTIVITY_STATES.MOVING:
                     // Only the standing state enables the effect; EnableActivityFx has an empty
                     // body here, so this has no effect yet.
-                    if (m_perfectMan.currentState == (uint)CharacterConstants.CHARACTER_STATE.STANDING)
+                    if (m_perfectMan.currentState == (uint)CharacterConstants.ANIMATION_STATES.STAND)
                     {
                         EnableActivityFx(true);
                     }

@@ -404,7 +404,7 @@ public class AnimState : MonoBehaviour, IAnimationState
 	
 	void SetCharacInObject()
 	{
-		if (_elemToUse != null && _perfectMan.InsideObject == PERFECT_MAN_IN_OBJECT_STATE.OUT && false == m_isPMSequence)
+		if (_elemToUse != null && _perfectMan.InsideObject == CharacterConstants.TypeInsideObject.OUTSIDE && false == m_isPMSequence)
 		{
 			_perfectMan.SetCharacInMiddleOfObject(_elemToUse, _target, false);
 		}

@@ -181,7 +181,7 @@ public class Character : Element
 
         _loaderDictionnary = new Dictionary<uint, ObjectLoader[]>();
 
-        ElementModel elemModel = new ElementModel(0, new ItemModel(0, string.Empty, string.Empty), pos, string.Empty, 0, ElementModel.ElemState.NORMAL);
+        ElementModel elemModel = new ElementModel(0, new ItemModel(0, string.Empty, string.Empty, (uint)ItemModel.ItemType.PERFECT_MAN), pos, string.Empty, 0, ElementModel.ElemState.NORMAL);
         this.SetElement(0, elemModel, parent, null);
         _isLoaded = false;
 
@@ -679,7 +679,7 @@ public class Character : Element
                     _currentAnimState = this.gameObject.AddComponent<GrabAnimState>();
                     break;
 
-                case (uint)CharacterConstants.ANIMATION_STATES.PREVIEW:
+                case (uint)CharacterConstants.ANIMATION_STATES.PREVIEWANIM:
                     _currentAnimState = this.gameObject.AddComponent<PreviewAnimState>();
                     break;
 
@@ -728,7 +728,7 @@ public class Character : Element
             // Back to base => stand
             if (_isElemVisible)
             {
-                if(_currentAnimStateID != (uint)CharacterConstants.ANIMATION_STATES.PREVIEW)
+                if(_currentAnimStateID != (uint)CharacterConstants.ANIMATION_STATES.PREVIEWANIM)
                 {
                     SetAnimState((uint)CharacterConstants.ANIMATION_STATES.STAND);
                 }
@@ -1420,7 +1420,7 @@ public class Character : Element
 
         // Only TATTO items count as skin-head textures. Anything else resets the head to the
         // default texture and caches id 0.
-        if (itemModel != null && itemModel.itemTypeId == (uint)ItemModel.ItemType.TATTO)
+        if (itemModel != null && itemModel.itemTypeId == (uint)ItemModel.ItemType.TATOO)
         {
             Log.Print("SetSkinHeadTexture skinHead cur=" + playerToApply.currentSkinHeadTexture + " new=" + itemModel.id, 16384);
             playerToApply.currentSkinHeadTexture = itemModel.id;
@@ -2151,7 +2151,7 @@ public class Character : Element
         }
 
         ItemModel modelSkinHead = ItemModel.GetItemModel(playerToApply.currentSkinHeadTexture);
-        List<ItemModel> newModelSkinHeadList = ItemModel.GetItemModelType(ItemModel.ItemType.TATTO);
+        List<ItemModel> newModelSkinHeadList = ItemModel.GetItemModelType(ItemModel.ItemType.TATOO);
         newModelSkinHeadList.Remove(modelSkinHead);
         ItemModel newModelSkinHead = newModelSkinHeadList[UnityEngine.Random.Range(0, newModelSkinHeadList.Count)];
 
@@ -2176,12 +2176,12 @@ public class Character : Element
         }
 
         ItemModel modelVisage = null;
-        if (playerToApply.currentHead.ContainsKey((uint)ItemModel.ItemType.FACE_TYPE))
+        if (playerToApply.currentHead.ContainsKey((uint)ItemModel.ItemType.MORPH_FACE_TYPE))
         {
-            modelVisage = ItemModel.GetItemModel(playerToApply.currentHead[(uint)ItemModel.ItemType.FACE_TYPE]);
+            modelVisage = ItemModel.GetItemModel(playerToApply.currentHead[(uint)ItemModel.ItemType.MORPH_FACE_TYPE]);
         }
 
-        List<ItemModel> newModelVisageList = ItemModel.GetItemModelType(ItemModel.ItemType.FACE_TYPE);
+        List<ItemModel> newModelVisageList = ItemModel.GetItemModelType(ItemModel.ItemType.MORPH_FACE_TYPE);
         newModelVisageList.Remove(modelVisage);
         ItemModel newModelVisage = newModelVisageList[UnityEngine.Random.Range(0, newModelVisageList.Count)];
 
@@ -2203,12 +2203,12 @@ public class Character : Element
         }
 
         ItemModel modelVisage = null;
-        if (playerToApply.currentHead.ContainsKey((uint)ItemModel.ItemType.NOSE_TYPE))
+        if (playerToApply.currentHead.ContainsKey((uint)ItemModel.ItemType.MORPH_NOSE_TYPE))
         {
-            modelVisage = ItemModel.GetItemModel(playerToApply.currentHead[(uint)ItemModel.ItemType.NOSE_TYPE]);
+            modelVisage = ItemModel.GetItemModel(playerToApply.currentHead[(uint)ItemModel.ItemType.MORPH_NOSE_TYPE]);
         }
 
-        List<ItemModel> newModelVisageList = ItemModel.GetItemModelType(ItemModel.ItemType.NOSE_TYPE);
+        List<ItemModel> newModelVisageList = ItemModel.GetItemModelType(ItemModel.ItemType.MORPH_NOSE_TYPE);
         newModelVisageList.Remove(modelVisage);
         ItemModel newModelVisage = newModelVisageList[UnityEngine.Random.Range(0, newModelVisageList.Count)];
 
@@ -2230,12 +2230,12 @@ public class Character : Element
         }
 
         ItemModel modelVisage = null;
-        if (playerToApply.currentHead.ContainsKey((uint)ItemModel.ItemType.EAR_TYPE))
+        if (playerToApply.currentHead.ContainsKey((uint)ItemModel.ItemType.MORPH_EARS_TYPE))
         {
-            modelVisage = ItemModel.GetItemModel(playerToApply.currentHead[(uint)ItemModel.ItemType.EAR_TYPE]);
+            modelVisage = ItemModel.GetItemModel(playerToApply.currentHead[(uint)ItemModel.ItemType.MORPH_EARS_TYPE]);
         }
 
-        List<ItemModel> newModelVisageList = ItemModel.GetItemModelType(ItemModel.ItemType.EAR_TYPE);
+        List<ItemModel> newModelVisageList = ItemModel.GetItemModelType(ItemModel.ItemType.MORPH_EARS_TYPE);
         newModelVisageList.Remove(modelVisage);
         ItemModel newModelVisage = newModelVisageList[UnityEngine.Random.Range(0, newModelVisageList.Count)];
 
@@ -2448,32 +2448,32 @@ public class Character : Element
         }
         // Both players must hold NOSE, EAR and FACE entries, because the indexer throws on a
         // missing key.
-        if (_playerInfo.currentHead[(uint)ItemModel.ItemType.NOSE_TYPE] != TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.NOSE_TYPE])
+        if (_playerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_NOSE_TYPE] != TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_NOSE_TYPE])
         {
-            ItemModel OldItem = ItemModel.GetItemModel(_playerInfo.currentHead[(uint)ItemModel.ItemType.NOSE_TYPE]);
-            ItemModel newItem = ItemModel.GetItemModel(TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.NOSE_TYPE]);
+            ItemModel OldItem = ItemModel.GetItemModel(_playerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_NOSE_TYPE]);
+            ItemModel newItem = ItemModel.GetItemModel(TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_NOSE_TYPE]);
 
             SetBonusItemAppearance(OldItem, newItem);
 
-            newR.Add((int)WSConst.AppearanceChange.PHYSIC_SHAPE_NOSE, (int)TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.NOSE_TYPE]);
+            newR.Add((int)WSConst.AppearanceChange.PHYSIC_SHAPE_NOSE, (int)TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_NOSE_TYPE]);
         }
-        if (_playerInfo.currentHead[(uint)ItemModel.ItemType.EAR_TYPE] != TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.EAR_TYPE])
+        if (_playerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_EARS_TYPE] != TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_EARS_TYPE])
         {
-            ItemModel OldItem = ItemModel.GetItemModel(_playerInfo.currentHead[(uint)ItemModel.ItemType.EAR_TYPE]);
-            ItemModel newItem = ItemModel.GetItemModel(TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.EAR_TYPE]);
+            ItemModel OldItem = ItemModel.GetItemModel(_playerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_EARS_TYPE]);
+            ItemModel newItem = ItemModel.GetItemModel(TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_EARS_TYPE]);
 
             SetBonusItemAppearance(OldItem, newItem);
 
-            newR.Add((int)WSConst.AppearanceChange.PHYSIC_SHAPE_EARS, (int)TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.EAR_TYPE]);
+            newR.Add((int)WSConst.AppearanceChange.PHYSIC_SHAPE_EARS, (int)TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_EARS_TYPE]);
         }
-        if (_playerInfo.currentHead[(uint)ItemModel.ItemType.FACE_TYPE] != TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.FACE_TYPE])
+        if (_playerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_FACE_TYPE] != TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_FACE_TYPE])
         {
-            ItemModel OldItem = ItemModel.GetItemModel(_playerInfo.currentHead[(uint)ItemModel.ItemType.FACE_TYPE]);
-            ItemModel newItem = ItemModel.GetItemModel(TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.FACE_TYPE]);
+            ItemModel OldItem = ItemModel.GetItemModel(_playerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_FACE_TYPE]);
+            ItemModel newItem = ItemModel.GetItemModel(TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_FACE_TYPE]);
 
             SetBonusItemAppearance(OldItem, newItem);
 
-            newR.Add((int)WSConst.AppearanceChange.PHYSIC_SHAPE_FACE, (int)TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.FACE_TYPE]);
+            newR.Add((int)WSConst.AppearanceChange.PHYSIC_SHAPE_FACE, (int)TempPlayerInfo.currentHead[(uint)ItemModel.ItemType.MORPH_FACE_TYPE]);
         }
         if (_playerInfo.currentSkinColor != TempPlayerInfo.currentSkinColor)
         {
@@ -5343,6 +5343,8 @@ public class Character : Element
     {
         public int fromShop;
         public bool isUseLove;
+        // Id of the catch the food came from (0 = none).
+        public int catchId;
     }
 
     private struct GainWait
@@ -5361,6 +5363,16 @@ public class Character : Element
         public bool sendWs;
     }
     private List<GaugeNotificationWait> m_listGaugeNotificationWaiting;
+
+    /// <summary>
+    /// Layers of popups showing the character: the GUI popup layer (11), and the scissored scroll layer
+    /// (18) of shop buttons; the GUI pick ray tests both.
+    /// </summary>
+    public enum CHARACTER_LAYER
+    {
+        POPUP_CHARACTER = 11,
+        POPUP_SHOP_BUTTON = 18,
+    }
 
     public enum InterfaceAnimState
     {

@@ -14,6 +14,12 @@ public class Character3D : MonoBehaviour
     public Charac3DAnimPlayer _currentAnimPlayer;
     public static AnimationModel animationModel;
 
+    /// <summary>Layer of a popup showing the character: the GUI popup layer, seen and picked by the GUI camera.</summary>
+    public enum CAMERA_MASK
+    {
+        POPUP = 11,
+    }
+
 	private float _onPauseAnimationTime;
     private float _onPauseAsset3dAnimationTime;
     private bool _isPaused;
@@ -1238,7 +1244,7 @@ public class Character3D : MonoBehaviour
     /// Replacing a beard destroys the previous beard texture immediately. A texture given without a
     /// mesh is applied straight onto the head material's _MainTex instead.
     /// </summary>
-    public void SetBeard(GameObject beard, Texture2D texBeard, bool dirtyBeard, float dirtyratio)
+    public void SetBeard(GameObject beard, Texture2D texBeard, bool dirtyBeard = false, float dirtyratio = 0f)
     {
         _dirtyBeard = dirtyBeard;
         _dirtyBeardRatio = dirtyratio;
@@ -1336,7 +1342,7 @@ public class Character3D : MonoBehaviour
         }
     }
 
-    public void SetHair(GameObject hair, Texture2D texture, bool dirtyHair, float dirtyratio)
+    public void SetHair(GameObject hair, Texture2D texture, bool dirtyHair = false, float dirtyratio = 0f)
     {
         Material mat = null;
         _dirtyHair = dirtyHair;

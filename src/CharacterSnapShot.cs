@@ -108,7 +108,7 @@ public class CharacterSnapShot : MonoBehaviour {
 					StartLoadingImage();
 				}
 				break;
-			case PlayerModel.PlateformFromType.LOCAL:
+			case PlayerModel.PlateformFromType.MPM:
 				m_state = State.Loading;
 			    Resources.UnloadUnusedAssets();
 				ResUtils.LoadResource(ObjectFactory.instance.getCharacterBundle(),gameObject,new CallBackLoad(LoadCharac),new CallBackLoad(OnError));
@@ -306,7 +306,7 @@ public class CharacterSnapShot : MonoBehaviour {
 		ItemModel item;
 		if(m_infoPlayer.currentSkinHeadTexture!=0){
 			item =  ItemModel.GetItemModel(m_infoPlayer.currentSkinHeadTexture);
-			if(item.itemTypeId == (uint)ItemModel.ItemType.CLOTH_OBJECT_SKIN){
+			if(item.itemTypeId == (uint)ItemModel.ItemType.TATOO){
 				SetSkinHead( item.nameResources );
 			}else{
 				SetSkinHead( "texture_mpm_no_text" );

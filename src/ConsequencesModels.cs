@@ -106,7 +106,7 @@ public class EatFoodConsequenceModel : ConsequenceModel
 	
 	protected override bool	SpecificApplyConsequence(Character perfectman , float percent = 1f)
 	{
-			perfectman.Eat(m_elemEat);
+			perfectman.Eat(m_elemEat, true, false);
 			return true;
 	}
 	

@@ -602,7 +602,7 @@ public class DisasterManager : MonoBehaviour {
 			Disaster disaster = m_disasterList[disasterType];
 			// FindSource must also find a source, so this overload can refuse a type the plain
 			// check would allow.
-			if (disaster != null && CanBeStarted() && disaster.FindSource())
+			if (disaster != null && CanBeStarted() && disaster.FindSource(false))
 			{
 				return true;
 			}

@@ -22,7 +22,7 @@ public class DisasterObject : StandardObject
 	private float m_destroyTimer = 0.0f;
 	public Disaster m_disaster;
 	
-	DisasterModel.DISASTER_TYPE disasterType = DisasterModel.DISASTER_TYPE.UNKNOW;
+	DisasterModel.DISASTER_TYPE disasterType = (DisasterModel.DISASTER_TYPE)(-1); // no type until the disaster is known
 	
 	//disparition
 	float m_disapearanceDuration = 0.0f;

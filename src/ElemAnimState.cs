@@ -102,7 +102,7 @@ public class ElemAnimState : MonoBehaviour, IAnimationState
     
     public virtual int GetStateType()
     {
-        return (int)Character.eStateType.STYPE_TIMEOUT;
+        return (int)CharacterConstants.ANIMATION_STATES.ELEM_ANIM;
     }
 
     /// <summary>

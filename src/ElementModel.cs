@@ -502,7 +502,11 @@ public class ElementModel
 		float dirtRatio = GetCurrentDirt() / 100f;
 		float factor = 1f - usuryRatio * gd.priceSell_UsuryFactor - dirtRatio * gd.priceSell_DirtFactor;
 		int price = Mathf.Max(1, Mathf.RoundToInt(basePrice * Mathf.Clamp01(factor)));
-		bool badCondition = gd.priceSell_BadCondition_limit > 0f && (Mathf.Max(usuryRatio, dirtRatio) * 100f >= gd.priceSell_BadCondition_limit);
+		// The limit is a wear percentage (a value up to 1 is read as a ratio).
+		float limit = gd.priceSell_BadCondition_limit;
+		if (limit > 0f && limit <= 1f)
+			limit *= 100f;
+		bool badCondition = limit > 0f && (Mathf.Max(usuryRatio, dirtRatio) * 100f >= limit);
 		if (badCondition && gd.priceSell_BadCondition_MaxPrice >= 0)
 			price = Mathf.Min(price, Mathf.Max(1, gd.priceSell_BadCondition_MaxPrice));
 		return price;

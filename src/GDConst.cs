@@ -103,4 +103,13 @@ public static class GDConst
 	public enum SKILLS	{ SPORT, BRICOLAGE, ART, NATURE, CLEANNESS, COOK, FASHION, INGENOUS, NB_SKILLS };
 	
 	#endregion
+
+	#region "Counts"
+	/// <summary>Array sizes of the player's gauges and skills.</summary>
+	public static class GD
+	{
+		public const int GAUGE_COUNT = (int)GAUGES.NB_GAUGE;
+		public const int SKILLS_COUNT = (int)SKILLS.NB_SKILLS;
+	}
+	#endregion
 }

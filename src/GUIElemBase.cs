@@ -198,7 +198,7 @@ public class GUIElemBase : MonoBehaviour {
 
         if (bBuddies && _clips == null) {
             _clips = FindAllByTag("btn_friends");
-            _bVisible = PopupMobileBuddiesState.BuddiesState.GuiElemVisible != MobileBuddiesState.GuiElem.None;
+            _bVisible = PopupMobileBuddiesState.BuddiesState.GuiElemVisible != 0;
         }
     }
 

@@ -4,6 +4,10 @@ using System.ComponentModel;
 using MelviFen.Unity;
 
 public class GUIManager : MonoBehaviour {
+    // Layers: GUI is the visible GUI layer, HIDDEN the one a hidden clip is moved to (see GUIElemBase.SetClipVisible).
+    public const int LAYER_GUI = 11;
+    public const int LAYER_HIDDEN = 17;
+    public const int POPUP_LAYER = (int)PopupBase.LAYER.POPUP;
     public enum GUI_ELEM_TYPE {
         [DescriptionAttribute("* NONE")]
         NONE = 0,

@@ -10,7 +10,7 @@ public class GrabAnimState : AnimState
 
     public override int GetStateType()
     {
-        return (int)Character.eStateType.STYPE_GRAB;
+        return (int)CharacterConstants.ANIMATION_STATES.GRAB;
     }
     
     public override void SetParams(params object[] parameters)

@@ -1134,7 +1134,7 @@ public class HUDFooter2 : GUIElemBase
         {
             // Assumes PMStates holds an OutState at the OUT index; the countdown is shown in
             // seconds under the localised label.
-            int timer = (Main.Instance.Player.PMStates[(int)CharacterConstants.STATE.OUT] as OutState).outTimer;
+            int timer = (Main.Instance.Player.PMStates[(int)PMState.TYPE.OUT] as OutState).outTimer;
             string textFinal = MelviFen.Unity.UTextManager.GetText(OUT_LAYER_TEXT_ID);
             textFinal += "\n" + timer + "s";
             foreach (UMovieClipText txt in m_outLayerTexts)

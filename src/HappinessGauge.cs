@@ -423,7 +423,7 @@ public class HappinessGauge : MonoBehaviour
 			}
 		}
 		// start spark when gauge is incress more than X% from last update
-		else if(timeToSet > m_lastMoodValue && timeToSet - m_lastMoodValue > GDModel.instance.gaugesSparkThreshold[(int)CharacterConstants.TYPE_GAUGES.HAPPINESS]/100f)
+		else if(timeToSet > m_lastMoodValue && timeToSet - m_lastMoodValue > GDModel.instance.gaugesSparkThreshold[(int)GDConst.GAUGES.HAPPINESS]/100f)
 		{
 			PlaySpark();
 		}
@@ -623,7 +623,7 @@ public class HappinessGauge : MonoBehaviour
 		// happiness.
 		if (m_enableGauge && m_moodAppeared && m_playerModel != null &&
 		    m_playerModel == _event.player && 
-		    _event.gaugeType == GDGameConst.GAUGES.HAPPINESS)
+		    _event.gaugeType == GDConst.GAUGES.HAPPINESS)
 			StartCoroutine(OnSetGaugeMaxCoroutine());
 	}	
 	IEnumerator OnSetGaugeMaxCoroutine()

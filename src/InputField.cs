@@ -67,7 +67,7 @@ public class InputField : MonoBehaviour {
 	/// still pass the callbacks and a user param.
 	/// </summary>
 	public static InputField CreateComponent(GameObject _gameObject, MelviFen.Unity.UMovieClipText _mcText, int _maxLength, bool _setFocus, CallBackOnValid _onValid
-		, CallBackOnChange _onChange, object _userParam = null, CHARSET _validCharset  = CHARSET.ALL, CONVERT _convertMode = CONVERT.NONE, string _defaultText = "") {
+		, CallBackOnChange _onChange = null, object _userParam = null, CHARSET _validCharset  = CHARSET.ALL, CONVERT _convertMode = CONVERT.NONE, string _defaultText = "") {
 		InputField field = _gameObject.AddComponent<InputField>();
 		field.Init(_mcText, _maxLength, _defaultText, _validCharset, _convertMode , _setFocus, _onValid, _onChange, _userParam);
 		return field;

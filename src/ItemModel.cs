@@ -2536,6 +2536,21 @@ public class ItemModel : IComparable<ItemModel>
         [Description("Dechirure mur")]
         WASTE_WALL=401,
 
+        [Description("Ami malade")]
+        SICK_FRIEND = 402,
+
+        [Description("Chevalet")]
+        EASEL = 403,
+
+        [Description("Fronde salissante")]
+        FROND_DIRT = 404,
+
+        [Description("Piece a ramasser")]
+        CURRENCY_EARNER = 405,
+
+        [Description("Objet pop")]
+        POPOBJECT_TYPE = 406,
+
    
     }
 
@@ -2583,6 +2598,15 @@ public class ItemModel : IComparable<ItemModel>
         }
     }
 
+
+	/// <summary>
+	/// Values of CategoryBonus.category: 0 is no category, 1 and up are the skills
+	/// (GDConst.SKILLS + 1).
+	/// </summary>
+	public static class BonusCategory
+	{
+		public const int NONE = 0;
+	}
 
 	public class CategoryBonus
 	{

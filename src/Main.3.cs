@@ -213,7 +213,7 @@ public partial class Main : MonoBehaviour
                     {
                         isFree = false;
                     }
-                    else if (item.itemTypeId == (uint)ItemModel.ItemType.CAT)
+                    else if (item.itemTypeId == (uint)ItemModel.ItemType.ANIMALS)
                     {
                         isFree = true;
                     }

@@ -179,7 +179,7 @@ public partial class Main : MonoBehaviour
 				{
 					(_elem as StandardObject).RemoveAllObjectsOn(true);
 				}
-				if(_elem.ElemModel.itemModel.itemTypeId == (uint)ItemModel.ItemType.ELEMENT_VERANDA)
+				if(_elem.ElemModel.itemModel.itemTypeId == (uint)ItemModel.ItemType.DECOR)
                 {
                     m_outside.RemoveElement(_elem);
                 }
@@ -718,9 +718,9 @@ public partial class Main : MonoBehaviour
 
 						// TO BUY is preview
 						MonoBehaviour monoGraphElement = null;
-						if (itemToBuy.itemTypeId == (uint)ItemModel.ItemType.TOP ||
-						    itemToBuy.itemTypeId == (uint)ItemModel.ItemType.BOTTOM ||
-						    (itemToBuy.itemTypeId == (uint)ItemModel.ItemType.ELEMENT_VERANDA && itemToBuy.decorType == ItemModel.TYPE_DECOR.ELEMENT_SOL))
+						if (itemToBuy.itemTypeId == (uint)ItemModel.ItemType.WALL_TYPE ||
+						    itemToBuy.itemTypeId == (uint)ItemModel.ItemType.GROUND_TYPE ||
+						    (itemToBuy.itemTypeId == (uint)ItemModel.ItemType.DECOR && itemToBuy.decorType == ItemModel.TYPE_DECOR.ELEMENT_SOL))
 						{
 							monoGraphElement = ObjectFactory.instance.createObjectPreview(elemBuy, parentGUI.gameObject, true, 40, (int)Config.Layers.PreviewItem);
 						}

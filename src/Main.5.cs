@@ -43,8 +43,8 @@ public partial class Main : MonoBehaviour
                 if (CheckEnoughMoney(m_player, moneyPrice, lovePrice, false))
                 {
                     // check placement possibility 
-                    if (m_elemModelCurrentlyBuying.itemModel.itemTypeId != (uint)ItemModel.ItemType.FLOOR &&
-                         m_elemModelCurrentlyBuying.itemModel.itemTypeId != (uint)ItemModel.ItemType.WALL &&
+                    if (m_elemModelCurrentlyBuying.itemModel.itemTypeId != (uint)ItemModel.ItemType.GROUND_TYPE &&
+                         m_elemModelCurrentlyBuying.itemModel.itemTypeId != (uint)ItemModel.ItemType.WALL_TYPE &&
                          m_elemModelCurrentlyBuying.itemModel.itemTypeId != (uint)ItemModel.ItemType.ROOM) // check just for elements not wall or floor paint or room
                     {
                         // Placing on a support needs both sides to agree: the target must accept
@@ -160,7 +160,7 @@ public partial class Main : MonoBehaviour
 
                         }
 
-                        if (m_elemModelCurrentlyBuying.itemModel.itemTypeId == (uint)ItemModel.ItemType.FLOOR)
+                        if (m_elemModelCurrentlyBuying.itemModel.itemTypeId == (uint)ItemModel.ItemType.GROUND_TYPE)
                         {
                             // The floor paint is recorded on the room so later valuations and
                             // saves see the new floor.
@@ -172,7 +172,7 @@ public partial class Main : MonoBehaviour
                         }
                     }
 
-                    if (m_elemModelCurrentlyBuying.itemModel.itemTypeId == (uint)ItemModel.ItemType.WALL)
+                    if (m_elemModelCurrentlyBuying.itemModel.itemTypeId == (uint)ItemModel.ItemType.WALL_TYPE)
                     {
                         WallSection wallSection = (WallSection)m_grahicViewElemCurrentlyBuying;
                         ActionLoggerManager.instance.AddAction(new ChangeWallPaintLog(wallSection.roomId, wallSection.orientation, m_elemModelCurrentlyBuying, (int)m_elemModelCurrentlyBuying.shopFrom, m_elemModelCurrentlyBuying.itemModel.isLovePrice, m_player.Money, m_player.LovePoints, isMission, missionId, shopType));
@@ -180,7 +180,7 @@ public partial class Main : MonoBehaviour
                         // Repainting a wall also clears the wastes on that section.
                         wallSection.cleanWastes();
                     }
-                    else if (m_elemModelCurrentlyBuying.itemModel.itemTypeId == (uint)ItemModel.ItemType.FLOOR)
+                    else if (m_elemModelCurrentlyBuying.itemModel.itemTypeId == (uint)ItemModel.ItemType.GROUND_TYPE)
                     {
                         ActionLoggerManager.instance.AddAction(new ChangeGroundPaintLog(((GroundPlane)m_grahicViewElemCurrentlyBuying).roomId, m_elemModelCurrentlyBuying, 1, m_elemModelCurrentlyBuying.itemModel.isLovePrice, m_player.Money, m_player.LovePoints, isMission, missionId, shopType));
                     }
@@ -287,9 +287,9 @@ public partial class Main : MonoBehaviour
                     PopupNoMoney.CallBackPopupNoMoney callBackPopupNoMoney =
                     delegate(PopupNoMoney.RESULT result, System.Object cbparam)
                     {
-                        if (result == PopupNoMoney.RESULT.OK)
+                        if (result == PopupNoMoney.RESULT.CANCEL)
                         {
-                            // Accepting the no-money popup drops the replace-item mode.
+                            // Closing the no-money popup without buying credits drops the replace-item mode.
                             m_isReplaceItemBuy = false;
                         }
                     };
@@ -349,7 +349,7 @@ public partial class Main : MonoBehaviour
             {
                 Destroy(m_grahicViewElemCurrentlyBuying);
             }
-            else if (m_elemModelCurrentlyBuying.itemModel.itemTypeId == (uint)ItemModel.ItemType.WALL)
+            else if (m_elemModelCurrentlyBuying.itemModel.itemTypeId == (uint)ItemModel.ItemType.WALL_TYPE)
             {
                 WallSection wsTmp = m_grahicViewElemCurrentlyBuying as WallSection;
                 if (wsTmp != null)
@@ -359,7 +359,7 @@ public partial class Main : MonoBehaviour
                     wsTmp.RestoreOldItem();
                 }
             }
-            else if (m_elemModelCurrentlyBuying.itemModel.itemTypeId == (uint)ItemModel.ItemType.FLOOR)
+            else if (m_elemModelCurrentlyBuying.itemModel.itemTypeId == (uint)ItemModel.ItemType.GROUND_TYPE)
             {
                 GroundPlane wsTmp = m_grahicViewElemCurrentlyBuying as GroundPlane;
                 if (wsTmp != null)
@@ -367,8 +367,8 @@ public partial class Main : MonoBehaviour
                     wsTmp.RestoreOldItem();
                 }
             }
-            else if (m_elemModelCurrentlyBuying.itemModel.itemTypeId != (uint)ItemModel.ItemType.WALL &&
-                m_elemModelCurrentlyBuying.itemModel.itemTypeId != (uint)ItemModel.ItemType.FLOOR &&
+            else if (m_elemModelCurrentlyBuying.itemModel.itemTypeId != (uint)ItemModel.ItemType.WALL_TYPE &&
+                m_elemModelCurrentlyBuying.itemModel.itemTypeId != (uint)ItemModel.ItemType.GROUND_TYPE &&
                 m_elemModelCurrentlyBuying.itemModel.itemTypeId != (uint)ItemModel.ItemType.ROOM)
             {
                 Element elemTmp = m_grahicViewElemCurrentlyBuying as Element;

@@ -1015,7 +1015,7 @@ public MissionModel(XMLNode missionNode = null)
         isActivityResultForced = (achievementInt == 0) ? false : true;
         
         int resultForcedInt = Utils.GetXMLNodeAttributeInteger(missionNode, "activityResultForcedType", 
-                                                               (int)ActivityModel.RESULT_TYPE.LOSE);
+                                                               (int)ActivityModel.RESULT_TYPE.FAILURE);
         activityResultForcedType = (ActivityModel.RESULT_TYPE)resultForcedInt;
 
         ParseDayList (missionNode.attributes["daily"]);

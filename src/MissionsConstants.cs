@@ -21,7 +21,9 @@ public class MissionsConstants
 		FAIL,
 		FINISH,
 		REFUSE,
-		KILLED
+		KILLED,
+		// A mission waiting for the player's accept: the same step as INTRO.
+		WAIT = INTRO
 	}
 
 	public enum Objectif

@@ -93,7 +93,7 @@ public class MoveConsequenceModel : ConsequenceModel
         {
             // While walking around, an away character re-checks its surroundings for activities on
             // each tick.
-            if (perfectman.PlayerInfo.GetHappinessState() == CharacterConstants.CHARACTER_HAPPINESS.AWAY)
+            if (perfectman.PlayerInfo.GetHappinessState() == GDConst.HAPPINESS_STATE.RED)
             {
                 perfectman.aiController.CheckEnvirronementForActivities();
             }

@@ -1485,6 +1485,52 @@ public class ObjectFactory : MonoBehaviour
 	/// An entry is released only once nothing uses it (nbUse is 0) and it has not been touched for
 	/// more than 30 s of game time. Entries still in use are never collected here.
 	/// </summary>
+	/// <summary>
+	/// A user of a loader is done with it: one use is released and the last-use time refreshed, so
+	/// an unused loader is deleted 30 s later (FixedUpdate). A replaced loader kept for a retry is
+	/// disposed with its last use. A loader that is in no table is left alone.
+	/// </summary>
+	public void SaveBundle(WwwRes loader)
+	{
+		if (loader == null)
+		{
+			return;
+		}
+		Dictionary<string, ObjectFactory.WWWCount>[] tables = new Dictionary<string, ObjectFactory.WWWCount>[] { this._gameObjectsList, this._previewList, this._soundList };
+		foreach (Dictionary<string, ObjectFactory.WWWCount> table in tables)
+		{
+			foreach (KeyValuePair<string, ObjectFactory.WWWCount> pair in table)
+			{
+				if (pair.Value.loader == loader)
+				{
+					ObjectFactory.WWWCount value = pair.Value;
+					value.nbUse = Mathf.Max(value.nbUse - 1, 0);
+					value.count = Time.time;
+					table[pair.Key] = value;
+					return;
+				}
+			}
+		}
+		foreach (KeyValuePair<string, ObjectFactory.WWWCount> pair in this._retryList)
+		{
+			if (pair.Value.loader == loader)
+			{
+				ObjectFactory.WWWCount value = pair.Value;
+				value.nbUse = Mathf.Max(value.nbUse - 1, 0);
+				if (value.nbUse == 0)
+				{
+					this._retryList.Remove(pair.Key);
+					value.loader.Dispose();
+				}
+				else
+				{
+					this._retryList[pair.Key] = value;
+				}
+				return;
+			}
+		}
+	}
+
 	private List<string> GetKeyToDelete(Dictionary<string, ObjectFactory.WWWCount> dictionnary)
 	{
 		List<string> keys = new List<string>();

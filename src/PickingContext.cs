@@ -261,7 +261,7 @@ public class PickingContext : MonoBehaviour
 			{
                 // Before the countdown the disaster hides picking: NOTHING if paused, otherwise
                 // INVISIBLE.
-                if(DisasterManager.instance.currentDisaster.state < DisasterManager.DisasterState.DISASTER_STATE_COUNTDOWN)
+                if(DisasterManager.instance.currentDisaster.state < Disaster.DISASTER_STATE.PLAY)
                 {
                     if(Main.Instance.isGamePaused)
                         ChangePickingState((int)PickingState.NOTHING_PICKER);
@@ -663,7 +663,7 @@ public class PickingContext : MonoBehaviour
 					{
                         if ((lRooter.rootElement as global::EditableObject) is OutsideObject || (lRooter.rootElement as global::EditableObject) is StandardObject || (lRooter.rootElement as global::EditableObject) is ContainerObject || (lRooter.rootElement as global::EditableObject).GetType() == typeof(WallObject))
                         {
-                            if (DisasterManager.instance.isDisaster && lRooter.rootElement.itemModel != null && lRooter.rootElement.itemModel.itemTypeId == (uint)EditableObject.ObjectEnum.KEEP_PLACE)
+                            if (DisasterManager.instance.isDisaster && lRooter.rootElement.itemModel != null && lRooter.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.DISASTER)
                             {
                                 continue;
                             }
@@ -732,7 +732,7 @@ public class PickingContext : MonoBehaviour
                             }
                         }
                         else if (elemHit.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.WALL_DECORATION || elemHit.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.DISASTER 
-                        || elemHit.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.POLLUTION_TYPE || elemHit.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.WALL_OBJECT)
+                        || elemHit.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.WASTE_WALL || elemHit.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.WALL_OBJECT_TYPE)
                         {
                             _curPickingState = (int)PickingState.WALL_OBJECT_PICKER;
                         }

@@ -1598,7 +1598,7 @@ public class PlayerModel
     }
 
     // Set Value of Gauges
-    public void SetGauge(GDConst.GAUGES _gaugeIndex, int gaugeValue, int negate, bool sendWS = true, float gameTime = -1)
+    public void SetGauge(GDConst.GAUGES _gaugeIndex, int gaugeValue, int negate = 0, bool sendWS = true, float gameTime = -1)
     {
         // Negative values are stored as 0. When the maximum is above zero, values above it are cut
         // to the maximum. The computed remainder is not used further in this method.
@@ -4390,12 +4390,12 @@ public class PlayerModel
                         else if (itemModel.itemTypeId == 400)
                         {
                             // love or money
-                            mailInfoType = (data.originType == sPendingItemData.OriginType.INVITE) ? MailInfo.TYPE.INVITE_CURRENCY : MailInfo.TYPE.GIFT_CURRENCY;
+                            mailInfoType = (data.originType == sPendingItemData.OriginType.INVITE) ? MailInfo.TYPE.INVITE_ENERGY : MailInfo.TYPE.ENERGY;
                         }
                         else
                         {
                             // Normal
-                            mailInfoType = (data.originType == sPendingItemData.OriginType.INVITE) ? MailInfo.TYPE.INVITE : MailInfo.TYPE.GIFT;
+                            mailInfoType = (data.originType == sPendingItemData.OriginType.INVITE) ? MailInfo.TYPE.INVITE_GIFT : MailInfo.TYPE.GIFT;
                             elemModel.SetUsury((uint)param.m_giftUsury, Main.Instance.UsuryTime, false);
                             elemModel.SetQualityMax((uint)param.m_giftQuality);
                             elemModel.SetDirt(param.m_giftDirt, Main.Instance.DirtTime);

@@ -409,7 +409,7 @@ public class PopupBuyAppearance : PopupShopBase
             PlayerModel newPlayerModel = m_player.Clone();
 
             PopupManager.instance.OpenPopup("popup_share_screen_shot",
-                (m_buyAppearanceType == BUY_APPEARENCE_TYPE.HAIR) ? PopupShareScreenShot.ShareType.HAIR : PopupShareScreenShot.ShareType.BUY,
+                (m_buyAppearanceType == BUY_APPEARENCE_TYPE.HAIR) ? PopupShareScreenShot.ShareType.BEFORE_AFTER_HAIRCUT : PopupShareScreenShot.ShareType.BEFORE_AFTER_SURGERY,
                 m_oldPlayerModel,
                 newPlayerModel, 
                 true);

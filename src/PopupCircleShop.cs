@@ -374,9 +374,9 @@ public class PopupCircleShop : PopupShopBase {
 		case ShopType.NEW:
 
 			ClosePopup ();
-			// The filter depends on the player's currency: with a promo coin, only free offers are
-			// listed, otherwise free and promo offers.
-			PopupManager.instance.OpenPopup("popup_credits", Main.Instance.Player, Main.Instance.Player.GetCurrencyData().HasPromoCoin() ? PopupBuyCredits.FILTER.FREE_ONLY : PopupBuyCredits.FILTER.FREE_AND_PROMO, null, null);
+			// The filter depends on the player's currency: with a promo coin, only the love offers are
+			// listed, otherwise all offers.
+			PopupManager.instance.OpenPopup("popup_credits", Main.Instance.Player, Main.Instance.Player.GetCurrencyData().HasPromoCoin() ? PopupBuyCredits.FILTER.FILTER_LOVE : PopupBuyCredits.FILTER.FILTER_ALL, null, null);
 			break;
 		
 		case ShopType.SURGERY:

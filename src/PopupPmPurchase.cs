@@ -68,7 +68,7 @@ public class PopupPmPurchase : PopupBase
         // Any gap in the scenario chain closes the popup before the asset loads, so InitPopup and
         // the button callbacks never run with a null scenario.
         if(_scenario == null || _scenario.model == null || _scenario.model.scenarioPopup == null
-            || _scenario.model.scenarioPopup.popupType != ScenarioPopupModel.POPUP_TYPE.PM_PURCHASE)
+            || _scenario.model.scenarioPopup.popupType != ScenarioPopupModel.POPUP_TYPE.OBJECT)
         {
             ClosePopup();
             return;

@@ -59,7 +59,7 @@ public class PopupShopFooterShower {
 			if (popup == "popup_credits") {
                 // The credits shop is filtered to exclude coin offers when the player already has
                 // a promo coin.
-                PopupManager.instance.OpenPopup(popup, Main.Instance.Player, (Main.Instance.Player.GetCurrencyData().HasPromoCoin()) ? (PopupBuyCredits.FILTER.NOT_ALLOWED_COINS) : (PopupBuyCredits.FILTER.NONE), null, null);
+                PopupManager.instance.OpenPopup(popup, Main.Instance.Player, (Main.Instance.Player.GetCurrencyData().HasPromoCoin()) ? (PopupBuyCredits.FILTER.FILTER_LOVE) : (PopupBuyCredits.FILTER.FILTER_ALL), null, null);
 			} else {
 				PopupManager.instance.OpenPopup(popup);
 			}

@@ -855,7 +855,7 @@ public class PopupWardrobe : PopupBase
       listParam.Add(ccaap);
       listParam.Add(new ForceResultInfosActivityParam(ActivityModel.RESULT_TYPE.SUCCESS));
 
-      DoSomethingCommand doSomeCommand = new DoSomethingCommand((uint)ActivityModel.KickType.KICK_CHANGE_CLOTHS, Main.Instance.grid.WardRobe, 0, false, false, WSConst.ActivityBreakType.ACTIVITY_BREAK_UNKNOWN, listParam);
+      DoSomethingCommand doSomeCommand = new DoSomethingCommand(ActivityModel.GET_DRESSED_ACTIVITY_ID, Main.Instance.grid.WardRobe, 0, false, false, WSConst.ActivityBreakType.ACTIVITY_BREAK_UNKNOWN, listParam);
       Main.Instance.Player.perfectMan.aiController.SetPlayerCommand(doSomeCommand);
     }
     ClosePopup();

@@ -134,7 +134,7 @@ public class Quarter : GroundElement
 			{
 
 				// Carpets never block anything; characters are handled separately below.
-				if (elem.itemModel.itemTypeId != (uint)ItemModel.ItemType.CARPET_TYPE && elem.itemModel.itemTypeId != (uint)ItemModel.ItemType.MAN)
+				if (elem.itemModel.itemTypeId != (uint)ItemModel.ItemType.CARPET && elem.itemModel.itemTypeId != (uint)ItemModel.ItemType.PERFECT_MAN)
 				{
                     // Objects stacked on another object do not occupy the quarter themselves;
                     // their support does.
@@ -160,7 +160,7 @@ public class Quarter : GroundElement
 	                	}
 					}
                 }
-				else if ((elem.itemModel.itemTypeId == (uint)ItemModel.ItemType.MAN))
+				else if ((elem.itemModel.itemTypeId == (uint)ItemModel.ItemType.PERFECT_MAN))
 				{
 					Character m_characterOccupant = elem as Character;
 					
@@ -219,7 +219,7 @@ public class Quarter : GroundElement
 		List<EditableObject> objList = new List<EditableObject>();
 		foreach (Element oElem in ListElementOnQuarter)
 		{
-			if (oElem.itemModel != null && oElem.itemModel.itemTypeId != (uint) ItemModel.ItemType.MAN )
+			if (oElem.itemModel != null && oElem.itemModel.itemTypeId != (uint) ItemModel.ItemType.PERFECT_MAN )
 			{
 				EditableObject elem = oElem as EditableObject;
 				 // For a supporting object with items on it, the usable items on top are returned

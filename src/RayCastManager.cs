@@ -7,6 +7,8 @@ using UnityEngine;
 /// </summary>
 public class RayCastManager : MonoBehaviour
 {
+    // Mask of Unity's Default layer, where the scene's elements sit.
+    public const int DEFAULT = 1 << 0;
     private static RayCastManager m_Instance = null;
     public static RayCastManager Instance
     {

@@ -4,8 +4,9 @@ using UnityEngine;
 /// <summary>
 /// A room being placed in decor mode (item type 101): its footprint (roomWidth x roomHeight, turned
 /// by Rotate) follows the pointer as a zone of quads, green where a new room may be built (inside
-/// the map, on no existing room, next to one), red elsewhere. Leaving edition mode asks for the
-/// purchase with the room it would build; the room is created by the purchase confirmation.
+/// the map, on no existing room, next to one), red elsewhere. Leaving edition mode on a valid
+/// place asks for the purchase with the room it would build (the room is created by the purchase
+/// confirmation); on an invalid place the bought room is dropped.
 /// </summary>
 public class RoomEdition : EditableObject
 {
@@ -98,14 +99,19 @@ public class RoomEdition : EditableObject
 			DestroyOccupancyZone();
 			m_editionMode = false;
 
-			// The room that the purchase would build; PositionOk tells the confirmation whether it
-			// may be built.
+			if (!valid)
+			{
+				// No room can be built there: the bought room is dropped.
+				DestroyElement(false);
+				return false;
+			}
+			// The room that the purchase builds once confirmed.
 			RoomInformation room = new RoomInformation(itemModel, width, height, _currentZonePosition,
 			                                           Room.RoomStatus.INCOMPLETE, itemModel.buildduration * 60.0, 0.0);
-			room.PositionOk = valid;
+			room.PositionOk = true;
 			room.Rotated = m_rotated;
 			Main.Instance.AskConfirmBuy(this, _model, null, room);
-			return valid;
+			return true;
 		}
 		return false;
 	}

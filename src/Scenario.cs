@@ -332,7 +332,7 @@ public class Scenario
 			CreateScenarioObject();
 
 			if (model.scenarioPopup != null) {
-				if (model.scenarioPopup.popupType == ScenarioPopupModel.POPUP_TYPE.PMPURCHASE) {
+				if (model.scenarioPopup.popupType == ScenarioPopupModel.POPUP_TYPE.OBJECT) {
 					PopupManager.instance.OpenPopup("popup_pm_purchase");
 				}
 				else if (model.scenarioPopup.popupType == ScenarioPopupModel.POPUP_TYPE.POSTIT) {

@@ -81,7 +81,7 @@ public class ScrollBar
 	}
 
 
-	public void SetNbElems(int minValue,int maxValue , int incValue,int curValue)
+	public void SetNbElems(int minValue,int maxValue , int incValue,int curValue = 0)
 	{
 		// The curValue argument is not used; the position always restarts at minValue.
 		_curValue =  minValue ;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public delegate void CallBackTooltipLauncher( ToolTipLauncher launcher );
+public delegate bool CallBackTooltipLauncher( ToolTipLauncher launcher );
 
 public class ToolTipLauncher : MonoBehaviour
 {

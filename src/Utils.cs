@@ -1259,7 +1259,7 @@ public static class Utils
 		}
 	}
 
-	public static void SetClipLayerRendererEnabled(MelviFen.Unity.UMovieClip mc, string strLayerName, bool bRendererEnable, bool bIncludeInactive)
+	public static void SetClipLayerRendererEnabled(MelviFen.Unity.UMovieClip mc, string strLayerName, bool bRendererEnable, bool bIncludeInactive = false)
 	{
 		if(mc == null)
 		{

@@ -883,4 +883,42 @@ public class WSConst
     public static string URL_BASE_URL_OG_VIDEO = URL_OPENGRAPH_BASE + "resources/opengraph/video/";
 
     public static string HONEYTRACKS_API_KEY = "YOUR_HONEYTRACKS_API_KEY";
+
+    /// <summary>
+    /// Ids of the activities (activity data) that the code starts by itself.
+    /// </summary>
+    public enum ACTIVITY : uint
+    {
+        ACTIVITY_EAT = ActivityModel.LOOK_FOR_EAT_ACTIVITY_ID,
+        ACTIVITY_PAINT = 27,
+        ACTIVITY_ROAM = ActivityModel.HAPPY_NEW_OBJECT_ACTIVITY_ID,
+        ACTIVITY_GET_DRESSED = ActivityModel.GET_DRESSED_ACTIVITY_ID
+    }
+
+    /// <summary>
+    /// Activity ids reported to the analytics.
+    /// </summary>
+    public enum ACTIVITY_TYPE
+    {
+        SLEEP = (int)ActivityModel.SLEEP_ACTIVITY_ID
+    }
+
+    /// <summary>
+    /// Ids of animation tags (AnimTags data) played on the PM's interface model.
+    /// </summary>
+    public enum AnimTagID
+    {
+        ANIM_TAG_EAT = 10,
+        ANIM_TAG_BOREDOM = 11,
+        ANIM_TAG_SLEEP_START = 12,
+        ANIM_TAG_SLEEP_PROCESS = 13
+    }
+
+    /// <summary>
+    /// Unity layers of the game scene (the character renders are picked on this layer).
+    /// </summary>
+    public enum LAYER
+    {
+        LAYER_CHARACTERS = 13
+    }
 }

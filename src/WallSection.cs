@@ -573,7 +573,7 @@ public class WallSection : Element
 		Room r = Main.Instance.GetRoom(roomId);
 		List<Element> elems = r.listWallElements;
 		foreach(Element e in elems){
-            if (e.ElemModel.itemModel.itemTypeId == (uint)EObjectType.WASTE) {
+            if (e.ElemModel.itemModel.itemTypeId == (uint)ItemModel.ItemType.WASTE_WALL) {
 				// A wall with equal start and end x runs along y; debris counts when it lies on
 				// the wall's line and within both ends inclusive.
 				if (StartPosWall.x == EndPosWall.x) {

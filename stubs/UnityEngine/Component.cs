@@ -8,6 +8,8 @@ namespace UnityEngine {
 
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return m_gameObject != null ? m_gameObject.m_transform : null; } }
+		/// <summary>Unity 4: the GameObject's active flag, through the component.</summary>
+		public bool active { get { return m_gameObject.active; } set { m_gameObject.active = value; } }
 		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 		public override string name {
 			get { return m_gameObject != null ? m_gameObject.name : base.name; }

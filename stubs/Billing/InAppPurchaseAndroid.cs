@@ -1,5 +1,5 @@
 // Stand-in for the maker's MelviFen.InApp store library (MelviFen.InApp.InAppPurchaseAndroid, its Google Play
-// binding). It lives in src, not stubs/Sdk, because it derives from InAppPurchaseBase (InApp.cs). No store is
+// binding). It is compiled into the game (src/Game.csproj takes stubs/Billing), not into stubs/Sdk, because it derives from InAppPurchaseBase (InApp.cs). No store is
 // reached: it answers UNPAID.
 // - Products: a small fixed catalogue (credits_pack_1..4, EUR); a requested id outside it is not listed.
 // - AddPayment ends refused (Purchased == false) through the callback the caller gave, unless a test called

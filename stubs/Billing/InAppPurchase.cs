@@ -1,5 +1,5 @@
 // Stand-in for the maker's MelviFen.InApp store library (MelviFen.InApp.InAppPurchase): the product and
-// transaction records the store hands back. It lives in src, not stubs/Sdk, because it derives from
+// transaction records the store hands back. It is compiled into the game (src/Game.csproj takes stubs/Billing), not into stubs/Sdk, because it derives from
 // InAppPurchaseBase (src/MelviFen/InApp/InApp.cs). The store itself is InAppPurchaseAndroid, which answers
 // unpaid.
 // TEST-ONLY: SetPaidForTest(productId) lets the next payment of that product succeed. Only a test calls it;
