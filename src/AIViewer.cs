@@ -338,7 +338,7 @@ public class AIViewer : MonoBehaviour
 		GUILayout.Space (10);
 		GUILayout.Label ("Behavior : " + behaviorName);
 
-		if (this.aiController.currentBehavior != null && this.aiController.currentBehavior.behaviorID == BehaviorModel.BEHAVIORS.IDLE)
+		if (this.aiController.currentBehavior != null && this.aiController.currentBehavior.behaviorID == BehaviorModel.BEHAVIORS.DO_NOTHING)
 		{
 			GUILayout.Label ("Decision Timer : " + this.aiController.decisionTimer.ToString("F3"));
 			GUILayout.Label ("Get Bored Timer : " + this.aiController.getBoredTimer.ToString("F3"));

@@ -1690,7 +1690,7 @@ public class ActivityModel {
 			bool isFun = false;
 			foreach (int behaviorID in behaviorIdList) {
 				// Counts as fun when any behavior is either of the two listed.
-				if (behaviorID == (int)BehaviorModel.BEHAVIORS.GOOFER || behaviorID == (int)BehaviorModel.BEHAVIORS.ORDERLY) {
+				if (behaviorID == (int)BehaviorModel.BEHAVIORS.FUN_BETISE || behaviorID == (int)BehaviorModel.BEHAVIORS.FUN_SAMUSER) {
 					isFun = true;
 					break;
 				}
@@ -1710,7 +1710,7 @@ public class ActivityModel {
 				sortType = Element.ELEM_SORT_TYPE.SLEEP;
 			} else if (behaviorIdList != null) {
 				foreach (int bID in behaviorIdList) {
-					if (bID == (int)BehaviorModel.BEHAVIORS.NOTORDERLY) {
+					if (bID == (int)BehaviorModel.BEHAVIORS.FUN_BETISE) {
 						sortType = Element.ELEM_SORT_TYPE.STUPIDITY;
 						break;
 					}

@@ -38,12 +38,6 @@ public class BehaviorModel {
 		FUN_SAMUSER,
 		MAIN_OTHER,
 		SICK,
-		// Other names of the behaviours above: idle is doing nothing; a goofer does silly things
-		// and picks the worst items (not orderly); orderly fun is amusing oneself.
-		IDLE = DO_NOTHING,
-		GOOFER = FUN_BETISE,
-		NOTORDERLY = FUN_BETISE,
-		ORDERLY = FUN_SAMUSER,
 	}
 	
 	[SerializeField]

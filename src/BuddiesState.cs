@@ -108,6 +108,7 @@ public class BuddiesState : MonoBehaviour, IBuddiesState, IFooterState
 	private void Init()
 	{
 		//Rien
+		InitButtons();
 	}
 
 	/// <summary>

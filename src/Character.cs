@@ -4584,7 +4584,7 @@ public class Character : Element
                     wearOtherClothes = true;
                     if (aiController != null && aiController.isAIEnabled)
                     {
-                        if (aiController.currentBehavior == null || aiController.currentBehavior.behaviorID == BehaviorModel.BEHAVIORS.IDLE)
+                        if (aiController.currentBehavior == null || aiController.currentBehavior.behaviorID == BehaviorModel.BEHAVIORS.DO_NOTHING)
                         {
                             aiController.EndBehavior(true);
                             Activity activity = new Activity((uint)WSConst.ACTIVITY.ACTIVITY_GET_DRESSED);

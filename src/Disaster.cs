@@ -165,7 +165,7 @@ public class Disaster
 			// The character is steered only while idle and standing still, so commands the player
 			// gives are not overridden.
 			if (Main.Instance.myPerfectMan.aiController.currentBehavior == null || 
-			    Main.Instance.myPerfectMan.aiController.currentBehavior.behaviorID == BehaviorModel.BEHAVIORS.IDLE)
+			    Main.Instance.myPerfectMan.aiController.currentBehavior.behaviorID == BehaviorModel.BEHAVIORS.DO_NOTHING)
 			{
 				if(!Main.Instance.myPerfectMan.isMoving)
 				{

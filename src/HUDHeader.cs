@@ -425,6 +425,13 @@ public class HUDHeader : GUIElemBase {
 	}
 
 	protected void InitOptions() {
+		// The options button and its drop-down of option buttons drive an OptionsBehaviour.
+		UMovieClipBase mcBtnOptions = guiMovieClip.FindByTag(BTN_OPTIONS);
+		UMovieClip mcBtnOptionsRoll = guiMovieClip.FindByTag(BTN_OPTIONS_ROLL) as UMovieClip;
+		if (mcBtnOptions != null && mcBtnOptionsRoll != null && mcBtnOptions.GetComponent<GUIButton>() != null) {
+			m_optionsBehaviour = gameObject.AddComponent<OptionsBehaviour>();
+			m_optionsBehaviour.SetParams(mcBtnOptions.GetComponent<GUIButton>(), mcBtnOptionsRoll);
+		}
 	}
 
 	protected void InitMissions()

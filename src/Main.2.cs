@@ -723,6 +723,9 @@ public partial class Main : MonoBehaviour
 
     public void PlayGameIntro()
     {
+        // The camera stays locked until the intro animation ends (OnIntroAnimEnd unlocks it).
+        isCameraInputLocked = true;
+        StartCoroutine(AnimIntroCoroutine());
     }
 
     private IEnumerator WaitIntroPreloadingEnd()

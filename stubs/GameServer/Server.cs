@@ -89,6 +89,16 @@ namespace GameServer {
 			get { lock (m_lock) { return m_players.Values.OrderBy(p => p.Id).ToArray(); } }
 		}
 
+		/// <summary>
+		/// Test-only: the next answer to a game/ call whose path (after "game/") starts with this text carries
+		/// the envelope type ForcedExitType instead of its own answer (error_code, error_message, retry_time 0,
+		/// version_error_code 1 and version_error_message included); then it is cleared. Null: none.
+		/// </summary>
+		public string ForcedExitPath { get; set; }
+
+		/// <summary>Test-only: the envelope type of the answer that ForcedExitPath forces.</summary>
+		public int ForcedExitType { get; set; }
+
 		public ServerPlayer FindPlayer(long id) {
 			lock (m_lock) {
 				ServerPlayer player;
@@ -243,6 +253,15 @@ namespace GameServer {
 			JsonNode data = Form(body);
 			string session = request.QueryString["sessionId"];
 			lock (m_lock) {
+				string forced = ForcedExitPath;
+				if (forced != null && route.Substring(5).StartsWith(forced, StringComparison.Ordinal)) {
+					ForcedExitPath = null;
+					JsonObject exit = Error(ForcedExitType, ForcedExitType, "forced exit type " + ForcedExitType);
+					exit["retry_time"] = 0;
+					exit["version_error_code"] = 1;
+					exit["version_error_message"] = "forced";
+					return Json(exit);
+				}
 				JsonObject answer = Game(route.Substring(5), data, session);
 				return answer != null ? Json(answer) : Text(404, "not found");
 			}

@@ -22,6 +22,19 @@ namespace UnityEngine {
 			return c;
 		}
 
+		// Straight segments through the given (time, value) points, in time order (views write them `t:v|t:v`).
+		internal static AnimationCurve Through(Vector2[] points) {
+			AnimationCurve c = new AnimationCurve();
+			for (int i = 0; i < points.Length; i++) {
+				float inSlope = i > 0 ? Slope(points[i - 1], points[i]) : 0f;
+				float outSlope = i + 1 < points.Length ? Slope(points[i], points[i + 1]) : 0f;
+				c.m_keys.Add(new Key { time = points[i].x, value = points[i].y, inTangent = inSlope, outTangent = outSlope });
+			}
+			return c;
+		}
+
+		private static float Slope(Vector2 a, Vector2 b) { return b.x != a.x ? (b.y - a.y) / (b.x - a.x) : 0f; }
+
 		public float Evaluate(float time) {
 			if (m_keys.Count == 0) return 0f;
 			if (time <= m_keys[0].time) return m_keys[0].value;

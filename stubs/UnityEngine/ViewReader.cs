@@ -258,6 +258,12 @@ namespace UnityEngine {
 				return new Color32((byte)v[0], (byte)v[1], (byte)v[2], (byte)(text.Split(',').Length >= 4 ? Floats(text, 4)[3] : 255f));
 			}
 			if (type == typeof(Rect)) { float[] v = Floats(text, 4); return new Rect(v[0], v[1], v[2], v[3]); }
+			if (type == typeof(AnimationCurve)) {
+				string[] keys = text.Length == 0 ? new string[0] : text.Split('|');
+				Vector2[] points = new Vector2[keys.Length];
+				for (int i = 0; i < keys.Length; i++) { float[] v = Floats(keys[i].Replace(':', ','), 2); points[i] = new Vector2(v[0], v[1]); }
+				return AnimationCurve.Through(points);
+			}
 			if (type.IsArray) {
 				Type element = type.GetElementType();
 				string[] parts = text.Length == 0 ? new string[0] : text.Split('|');
@@ -283,7 +289,13 @@ namespace UnityEngine {
 					float[] v = Floats(text, 2);
 					return new Texture2D((int)v[0], (int)v[1]);
 				}
-				if (type == typeof(Mesh)) return BoxMesh(Floats(text, 3));
+				if (type == typeof(Mesh)) {
+					// `x,y,z` or `name:x,y,z`: a box of that size, named when a name is given.
+					int colon = text.IndexOf(':');
+					Mesh box = BoxMesh(Floats(text.Substring(colon + 1), 3));
+					if (colon > 0) box.name = text.Substring(0, colon);
+					return box;
+				}
 				Object o = NewAsset(type);
 				if (o != null) o.name = text;
 				return o;

@@ -285,8 +285,8 @@ namespace MelviFen.Unity
 		}
 
 		/// <summary>
-		/// Puts the current animation at a fraction of its length (clamped to 0..1); a pending time
-		/// target is dropped.
+		/// Puts the current animation at a fraction of its length (clamped to 0..1) and holds it
+		/// there; a pending time target is dropped.
 		/// </summary>
 		public void SetAnimationTime(float time)
 		{
@@ -371,6 +371,8 @@ namespace MelviFen.Unity
 			AnimationState state = anim[anim.clip.name];
 			if (state != null)
 			{
+				// Held at that time: the clip does not run on by itself.
+				anim.Stop();
 				state.time = time * anim.clip.length;
 			}
 		}

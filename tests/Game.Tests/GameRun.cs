@@ -1,0 +1,87 @@
+// The shared helper of the job tests: one run of the game through the host's own wiring (stubs/Host
+// UnityPlayer): the server stand-in in-process on a free loopback port, a fresh temporary GAME_HOME, scene 0
+// built with Main, frames ticked until a condition (with a frame cap), GUI buttons pressed and taps made as
+// the host's script commands do, and the server's records (players, action batches) to read back.
+// The engine is static, so the tests of this assembly run one at a time; the game's own static state
+// (singletons, Main's logo flag, the active session) lives on from one run to the next in the process, as it
+// would after an in-process restart.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests {
+	public sealed class GameRun : IDisposable {
+		const int TAIL_LINES = 60;
+
+		readonly TextWriter m_previousOut;
+		readonly LogWatcher m_log;
+		readonly bool m_ownHome;
+
+		public UnityPlayer Player { get; private set; }
+		public GameServer.Server Server { get { return Player.Server; } }
+		public string Home { get; private set; }
+		/// <summary>Every line logged since the start (the game's log and the server's requests).</summary>
+		public List<string> Log { get; private set; }
+
+		/// <param name="home">GAME_HOME to reuse (kept afterwards), or null for a fresh temporary one (deleted afterwards)</param>
+		/// <param name="serverUrl">a server already running, or null to start one in-process</param>
+		public GameRun(string home = null, string serverUrl = null) {
+			m_ownHome = home == null;
+			Home = home ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Home);
+			Log = new List<string>();
+			m_previousOut = Console.Out;
+			m_log = new LogWatcher(TextWriter.Null) { Lines = Log };
+			Console.SetOut(m_log);
+			EngineHost.Reset();
+			Player = new UnityPlayer(serverUrl, Home);
+			Player.Fps = 0;
+			Player.Launch();
+		}
+
+		/// <summary>Ticks until the condition holds, at most maxFrames frames; false when it never did.</summary>
+		public bool RunUntil(Func<bool> condition, int maxFrames) {
+			Player.FrameCap = Player.Frame + maxFrames;
+			try {
+				return Player.RunUntil(condition);
+			} finally {
+				Player.FrameCap = int.MaxValue;
+			}
+		}
+
+		/// <summary>Ticks until a logged line holds text, at most maxFrames frames.</summary>
+		public bool RunUntilLog(string text, int maxFrames) {
+			int from;
+			lock (Log) from = Log.Count;
+			return RunUntil(() => { lock (Log) return Log.Skip(from).Any(l => l.Contains(text)); }, maxFrames);
+		}
+
+		public void Wait(int frames) {
+			RunUntil(() => false, frames);
+		}
+
+		public bool Press(string menu, string buttonName) { return Player.Press(menu, buttonName); }
+		public void Tap(float x, float y) { Player.Tap(new Vector2(x, y)); }
+		public bool Tap(string objectName) { return Player.Tap(objectName); }
+
+		/// <summary>The last lines logged, for an assertion's message.</summary>
+		public string Tail() {
+			lock (Log) return "frame " + Player.Frame + ", last lines:\n" + string.Join("\n", Log.Skip(Math.Max(0, Log.Count - TAIL_LINES)));
+		}
+
+		public void Dispose() {
+			Player.Dispose();
+			EngineHost.Reset();
+			Console.SetOut(m_previousOut);
+			if (m_ownHome) {
+				try { Directory.Delete(Home, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+			}
+		}
+	}
+}
