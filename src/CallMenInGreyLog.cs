@@ -1,6 +1,6 @@
 /// <summary>
-/// Records the men in grey called: the love points and money the player keeps, the price paid and
-/// the kind of call.
+/// Records the men in grey called: the money and love points the player keeps (money first, as in
+/// every log), the price paid and the kind of call.
 /// </summary>
 public class CallMenInGreyLog : ActionLog {
     private int _lovePoints;
@@ -8,7 +8,7 @@ public class CallMenInGreyLog : ActionLog {
     private int _price;
     private int _callType;
 
-    public CallMenInGreyLog(int lovePoints, int money, int price, int callType) {
+    public CallMenInGreyLog(int money, int lovePoints, int price, int callType) {
         _lovePoints = lovePoints;
         _money = money;
         _price = price;

@@ -685,8 +685,11 @@ public partial class Main : MonoBehaviour
 
     public void CallMenInGrey()
     {
-        int coinEarned = m_player.Money;
-        int loveEarned = m_player.LovePoints;
+        // The two sums' names are crossed from here on: loveEarned gathers the coins (the rooms' and
+        // body's coin prices, minus the coin price of the call) and is logged first, as the money is
+        // in every log; coinEarned gathers the love points.
+        int coinEarned = m_player.LovePoints;
+        int loveEarned = m_player.Money;
 
         int nbRoomCoin, nbRoomLove;
         GetRoomPrice(out nbRoomCoin, out nbRoomLove);

@@ -35,12 +35,12 @@ public class MobilePushNotification
 
 	public static bool ScheduleLocalNotification(DateTime _dt, string _strMessage, string _strUserData = null)
 	{
-		return false;
+		return m_instance.ScheduleLocalNotification(_dt, _strMessage, _strUserData);
 	}
 
 	public static bool ScheduleLocalNotification(int _nSeconds, string _strMessage, string _strUserData = null)
 	{
-		return false;
+		return ScheduleLocalNotification(DateTime.Now.AddSeconds(_nSeconds), _strMessage, _strUserData);
 	}
 
 	public static bool CancelLocalNotifications()

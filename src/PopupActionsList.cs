@@ -97,6 +97,7 @@ public class PopupActionsList : PopupBase
 	public void InitPopupActionsList(Transform parent, Element elemToActOn, bool _isActionOnGrab)
 	{
 		name = "popup_actions_list";
+		_typePopup = "popup_actions_list";
 		transform.parent		= parent;
 		transform.localPosition = Vector3.zero ;
 

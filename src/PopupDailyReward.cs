@@ -75,6 +75,7 @@ public class PopupDailyReward : PopupBase
 	public void InitPopupDailyReward(Transform _parent, sDailyRewardConfig _config, CallBackBtnMethod _OnResult, System.Object _cbParam)
 	{
 		name = "popup_daily_reward";
+		_typePopup = "popup_daily_reward";
 
 		transform.parent = _parent;
 		transform.localPosition = Vector3.zero;

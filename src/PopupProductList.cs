@@ -133,6 +133,7 @@ public class PopupProductList : PopupBase {
 	public void InitPopupProductList (Transform parent, Element elemToActOn, bool _isActionOnGrab, ActivityModel _activity)
 	{
 		name = "popup_actions_list";
+		_typePopup = "popup_product_list";
 
 		// initialisation : position
 		this.transform.parent 		 = parent;

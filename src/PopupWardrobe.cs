@@ -172,6 +172,7 @@ public class PopupWardrobe : PopupBase
     _character = Main.Instance.myPerfectMan;
     _giveMode = giveMode;
     name = "popup_wardrobe";
+    _typePopup = "popup_wardrobe";
     transform.parent = parentPopup;
     transform.localPosition = PopupConstants.POPUP_POSITION;
     _mpmModelRotationSpeed = 0;

@@ -28,6 +28,8 @@ public class RoomPicking : IPickingState {
 		set {
 			_editedRoom = value;
 			if (_editedRoom != null) {
+				// The bought room is held in edition, as DragAndDropElement does for the other objects.
+				_editedRoom.setEditionMode(true);
 				Cursor.Instance.SetMoveItemCursor();
 			}
 		}

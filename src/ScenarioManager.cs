@@ -192,7 +192,14 @@ public class ScenarioManager : MonoBehaviour
 			return false;
 		}
 
-		return false;
+		// A unique scenario is picked with the chance given by the launch rules, a classic one otherwise.
+		ScenarioModel.SCENARIO_TYPE scenarioType = (UnityEngine.Random.Range(0, 100) < ScenarioModel.launchRules.chanceForTypeUnique) ? ScenarioModel.SCENARIO_TYPE.UNIQUE : ScenarioModel.SCENARIO_TYPE.CLASSIC;
+		if (StartScenario(scenarioType) < 0) {
+			return false;
+		}
+		// One launch of the player's count is used.
+		AddScenarioCountToLaunch(-1);
+		return true;
 	}
 	
 	private bool StartScenario(Scenario scenario, int popupRuleID)
@@ -202,7 +209,14 @@ public class ScenarioManager : MonoBehaviour
 			return false;
 		}
 
-		return false;
+		m_currentScenario = scenario;
+		m_currentScenario.player = Main.Instance.Player;
+		EnableScenarioMod(true);
+		if (!m_currentScenario.Start()) {
+			StopScenario();
+			return false;
+		}
+		return true;
 	}
 	
 	public void StopScenario()

@@ -152,6 +152,12 @@ public class StandardObjectPicking : IPickingState {
 			return;
 		}
 
+		// At home a tap on a waste cleans it.
+		if (_pickedObject.IsWaste()) {
+			Main.Instance.ClickCleanWaste(_pickedObject);
+			return;
+		}
+
 		if (!Cursor.Instance.IsCircleShow) {
 			AskCircle();
 		} else if (Cursor.Instance.elemSelected == _pickedObject) {

@@ -1,6 +1,7 @@
 // Part of the stand-in for the game's server (see Server.cs): the game's data folder. It serves the static
 // files (data/meta/<path>.xml zipped as one entry, data/views/<path>.view as asset bundles) and reads the
 // few values the server needs from the data: gdModel's start money and love and gauge maxima, and from Items
+// the first face, nose and ears items of a character,
 // the floor and room items of a new home and some furniture for the friends' homes and the gift code.
 // The folder is GAME_DATA, else found by walking up from the current folder / the program's folder to a
 // folder holding data/ (data/meta or data/views preferred). It is looked up again at each use, as the data
@@ -189,6 +190,39 @@ namespace GameServer {
 					furniture.Add(id);
 				}
 			}
+		}
+
+		/// <summary>
+		/// gdModel's gdList "startItems": a new home's furniture, each entry's val an item id at cell (x, y) of
+		/// room 1 (none when absent).
+		/// </summary>
+		public static List<PlacedItem> StartItems() {
+			List<PlacedItem> placed = new List<PlacedItem>();
+			XElement gd = Load("gdModel.xml");
+			XElement list = gd != null ? gd.Elements("gdList").FirstOrDefault(e => (string)e.Attribute("name") == "startItems") : null;
+			if (list != null) {
+				foreach (XElement entry in list.Elements()) {
+					int id = Int(entry, "val", -1);
+					if (id > 0) {
+						placed.Add(new PlacedItem(id, Int(entry, "x", 0), Int(entry, "y", 0)));
+					}
+				}
+			}
+			return placed;
+		}
+
+		/// <summary>From Items: the first face (type 52), nose (53) and ears (54) items, 0 when none.</summary>
+		public static int[] HeadItems() {
+			int[] first = new int[3];
+			XElement items = Load("Items.xml");
+			foreach (XElement item in items != null ? items.Elements() : Enumerable.Empty<XElement>()) {
+				int id = Int(item, "id", -1);
+				int slot = Int(item, "type", -1) - 52;
+				if (id > 0 && slot >= 0 && slot < 3 && first[slot] == 0) {
+					first[slot] = id;
+				}
+			}
+			return first;
 		}
 
 		private static bool FitsIn(XElement item, int size) {

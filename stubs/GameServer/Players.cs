@@ -8,6 +8,9 @@ using System.Text.Json.Nodes;
 namespace GameServer {
 	/// <summary>A player kept by the server. Read it from the server's accessors; the server changes it.</summary>
 	public sealed class ServerPlayer {
+		/// <summary>PMState bit INITIALIZED: the character exists (the game skips the first run).</summary>
+		public const int STATE_INITIALIZED = 1 << 12;
+
 		internal readonly object m_sync;
 		internal readonly List<PendingItem> m_pendingItems = new List<PendingItem>();
 		internal readonly List<long> m_friendIds = new List<long>();
@@ -27,12 +30,19 @@ namespace GameServer {
 		public string FacebookId { get; internal set; }
 		public string GasPlayerUri { get; internal set; }
 		/// <summary>The character's name; empty for a new player (the game's first run creates the character).</summary>
-		public string Name { get; internal set; }
+		public string Name { get; set; }
 		public int Level { get; internal set; }
 		/// <summary>PMState bits of the character (4096 = INITIALIZED; 0 for a new player).</summary>
-		public int StateBits { get; internal set; }
-		public int Money { get; internal set; }
-		public int Love { get; internal set; }
+		public int StateBits { get; set; }
+		public int Money { get; set; }
+		public int Love { get; set; }
+		/// <summary>"general" privilege bits (WSRequestDataPlayer): 1 GD force, 2 QA (debug tools); 0 for a player.</summary>
+		public int Privileges { get; set; }
+		/// <summary>
+		/// Test-only: items sent in the player's home with no place (clothes land in the wardrobe, any other item
+		/// waits for the player to place it); set before the player's data is sent.
+		/// </summary>
+		public List<int> UnplacedItems { get; } = new List<int>();
 		/// <summary>Id of the last action batch received (the game goes on at the next one).</summary>
 		public int LastBatchId { get; internal set; }
 		/// <summary>Unix time of the player's creation or of the last action batch received.</summary>

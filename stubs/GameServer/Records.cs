@@ -72,17 +72,19 @@ namespace GameServer {
 
 		/// <summary>
 		/// "character" (285 bytes). gauges and gaugeMax in record order: happiness, sickness, cleanliness, energy,
-		/// hunger. No face, hair or clothes ids (0: the client takes the first eye, nose and mouth items).
+		/// hunger. headItems: the face (type 52), nose (53) and ears (54) items that the head morph needs (the
+		/// client has no default for face and ears); no hair or clothes ids (0: the client takes the first eye and
+		/// mouth items).
 		/// </summary>
-		public static string Character(string name, int level, int xp, int stateBits, int[] gauges, int[] gaugeMax, long dayStart) {
+		public static string Character(string name, int level, int xp, int stateBits, int[] gauges, int[] gaugeMax, long dayStart, int[] headItems) {
 			RecordWriter w = new RecordWriter();
 			w.S(name, 64);
 			w.C(50).C(0).L(0);                   // shape percent (average), shape type, shape time
 			w.C(0);                              // favourite skill
 			w.C(0).C(0).C(0);                    // skin, hair, eye colours
-			for (int i = 0; i < 8; i++) {
-				w.L(0);                          // face, beard, hair, nose, mouth, ears, eyes, custom face
-			}
+			w.L(headItems[0]).L(0).L(0);         // face (currentHead 52), beard, hair
+			w.L(headItems[1]).L(0);              // nose (53), mouth
+			w.L(headItems[2]).L(0).L(0);         // ears (currentHead 54), eyes, skin head texture
 			w.L(xp).I(level);
 			for (int i = 0; i < 8; i++) {
 				w.L(0);                          // skills
@@ -114,13 +116,13 @@ namespace GameServer {
 		}
 
 		/// <summary>"general" (126 bytes), main player only.</summary>
-		public static string General(int love, int money, int lastBatchId, long lastActionTime) {
+		public static string General(int love, int money, int lastBatchId, long lastActionTime, int privileges) {
 			RecordWriter w = new RecordWriter();
 			w.I(love).L(money).L(lastBatchId).L(lastActionTime);
 			w.L(0).L(0).L(0);                    // game, wear, clean times
 			w.L(0).L(0).L(0);                    // reset timestamp, wear, clean
 			w.L(0).L(0).L(0).L(0);               // logout timestamp, game, wear, clean
-			w.C(0);                              // privileges
+			w.C(privileges);                     // privileges: 1 GD force, 2 QA
 			w.S("Europe/Paris", 64);
 			w.I(0).L(0);                         // friends' clean-waste love and its timestamp
 			w.C(2);                              // fenvidor type: world
@@ -152,7 +154,7 @@ namespace GameServer {
 			RecordWriter w = new RecordWriter().L(ITEM_SIZE).L(positions).L(items.Count + 1).L(positions);
 			w.Raw(new byte[ITEM_SIZE]);
 			foreach (PlacedItem item in items) {
-				w.L(item.ItemId).C(1).C(0).I(item.X).I(item.Y).C(0).I(1);   // id, floor, layer, x, y, orientation, room
+				w.L(item.ItemId).C(item.Location).C(0).I(item.X).I(item.Y).C(0).I(1);   // id, location, layer, x, y, orientation, room
 				w.L(0).C(100);                                               // kit, quality
 				w.L(0).I(0).L(0).I(0);                                       // wear time, gauge, clean time, gauge
 				w.C(0).C(0).C(0).C(0).C(0).C(0);                             // mods, shape direction
@@ -169,9 +171,10 @@ namespace GameServer {
 			RecordWriter w = new RecordWriter();
 			w.L(friend.Id).C(1).L(now).S(friend.Name, 64).I(friend.Level);
 			w.C(0).C(0).C(0);                    // skin, hair, eye colours
-			for (int i = 0; i < 8; i++) {
-				w.L(0);                          // face, beard, hair, nose, mouth, ears, eyes, custom face
-			}
+			int[] headItems = GameData.HeadItems();
+			w.L(headItems[0]).L(0).L(0);         // face (currentHead 52), beard, hair
+			w.L(headItems[1]).L(0);              // nose (53), mouth
+			w.L(headItems[2]).L(0).L(0);         // ears (currentHead 54), eyes, custom face
 			w.L(0).C(0).L(0);                    // last waste added (0: the client adds some on the first visit), remaining, last gift
 			w.S(string.Empty, 64).S(string.Empty, 64);
 			Check(w, FRIEND_SIZE, "friend");
@@ -223,14 +226,20 @@ namespace GameServer {
 
 	/// <summary>An item placed on the floor of a player's room.</summary>
 	internal struct PlacedItem {
+		/// <summary>Location (WSRequestDataPlayer.LocalizationObject): 0 none (the game places it), 1 floor.</summary>
+		public const int NO_PLACE = 0;
+		public const int FLOOR = 1;
+
 		public int ItemId;
 		public int X;
 		public int Y;
+		public int Location;
 
-		public PlacedItem(int itemId, int x, int y) {
+		public PlacedItem(int itemId, int x, int y, int location = FLOOR) {
 			ItemId = itemId;
 			X = x;
 			Y = y;
+			Location = location;
 		}
 	}
 }

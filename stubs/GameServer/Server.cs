@@ -1,16 +1,18 @@
 // Stand-in for the game's server (its game web services and its static resource host), on 127.0.0.1 only.
 // It answers every call the game makes, in the game's formats: JSON answers with the envelope "type" (0 ok,
 // 2 data error with error_code / error_message, 4 not authenticated) and binary records as base64 strings
-// (Records.cs), and it serves data/ under /res/ (GameData.cs). What it keeps lives while it runs:
+// (Records.cs), and it serves data/ under /res/ (GameData.cs; audio/ also at the root, as asked before the
+// configuration answer). What it keeps lives while it runs:
 // - facebook/rest/configuration (any host: the game's WWW sends every host here) points the game at itself;
 // - game/account/mobile/uuid/ gives a new uuid; game/account/authenticate/{mobile,fbmobile,fbcanvas} sign in
 //   one account per uuid / Facebook id (from the Facebook stand-in's token "local-token-<id>") / GAS player
 //   URI and open a session (the "sessionId" that every later game/ call carries);
-// - game/player: the session's player, new (start money and love of gdModel, one room, blank name so the
-//   first run creates the character) until game/resetgdplayer/ drops it; game/player/friend/<id> and
+// - game/player: the session's player, new (start money and love of gdModel, one room with gdModel's
+//   startItems, blank name so the first run creates the character) until game/resetgdplayer/ drops it; game/player/friend/<id> and
 //   game/linkfriend/<facebook id>: the players of the friends named by FB_FRIENDS (default the Facebook
 //   stand-in's "100002:Friend One,100003:Friend Two"), each with a room and some furniture, or any account;
-// - game/player/actions/: batches recorded (ActionBatches), answered {"type":0};
+// - game/player/actions/: batches recorded (ActionBatches), the character's name and state bits kept (so the
+//   next launch loads the character made in the first run), answered {"type":0};
 // - store: game/transaction/products/ (2 packs), purchase/{gplay,ios,gas}/ (only a receipt that billing
 //   marked paid: a store JSON with "purchaseState":0, its orderId and a catalogue productId; anything else
 //   is refused), purchaseretry/ (nothing pending), transactiondetails/<code>;
@@ -91,13 +93,19 @@ namespace GameServer {
 
 		/// <summary>
 		/// Test-only: the next answer to a game/ call whose path (after "game/") starts with this text carries
-		/// the envelope type ForcedExitType instead of its own answer (error_code, error_message, retry_time 0,
+		/// the envelope type ForcedExitType instead of its own answer (error_code, error_message, retry_time 1000,
 		/// version_error_code 1 and version_error_message included); then it is cleared. Null: none.
 		/// </summary>
 		public string ForcedExitPath { get; set; }
 
 		/// <summary>Test-only: the envelope type of the answer that ForcedExitPath forces.</summary>
 		public int ForcedExitType { get; set; }
+
+		/// <summary>
+		/// Test-only: called with each new account as it is made, before its data is sent (e.g. to give it a name
+		/// and STATE_INITIALIZED so the game skips the first run, or other money). Null: none.
+		/// </summary>
+		public Action<ServerPlayer> NewAccountSetup { get; set; }
 
 		public ServerPlayer FindPlayer(long id) {
 			lock (m_lock) {
@@ -240,6 +248,10 @@ namespace GameServer {
 			if (path.StartsWith("res/", StringComparison.Ordinal)) {
 				return Static(path.Substring(4));
 			}
+			if (path.StartsWith("audio/", StringComparison.Ordinal)) {
+				// a sound asked before the configuration answer, from the default resource host (no res/)
+				return Static(path);
+			}
 			string route = path.TrimEnd('/');
 			if (route.EndsWith("facebook/rest/configuration", StringComparison.Ordinal)) {
 				return Json(Configuration());
@@ -257,7 +269,7 @@ namespace GameServer {
 				if (forced != null && route.Substring(5).StartsWith(forced, StringComparison.Ordinal)) {
 					ForcedExitPath = null;
 					JsonObject exit = Error(ForcedExitType, ForcedExitType, "forced exit type " + ForcedExitType);
-					exit["retry_time"] = 0;
+					exit["retry_time"] = 1000;
 					exit["version_error_code"] = 1;
 					exit["version_error_message"] = "forced";
 					return Json(exit);
@@ -384,6 +396,9 @@ namespace GameServer {
 		private ServerPlayer NewAccount() {
 			ServerPlayer player = NewPlayer(m_nextAccountId++, false);
 			m_players[player.Id] = player;
+			if (NewAccountSetup != null) {
+				NewAccountSetup(player);
+			}
 			return player;
 		}
 
@@ -427,7 +442,7 @@ namespace GameServer {
 			}
 			int[] gaugeMax = GameData.GaugeMax();
 			int[] gauges = { gaugeMax[0], 0, gaugeMax[2], gaugeMax[3], gaugeMax[4] };
-			records["character"] = Records.Character(player.Name, player.Level, 0, player.StateBits, gauges, gaugeMax, player.LastActionTime);
+			records["character"] = Records.Character(player.Name, player.Level, 0, player.StateBits, gauges, gaugeMax, player.LastActionTime, GameData.HeadItems());
 			int floorItem, roomItem;
 			List<int> furniture;
 			GameData.Items(out floorItem, out roomItem, out furniture);
@@ -444,6 +459,19 @@ namespace GameServer {
 				records["items_arr"] = items;
 				records["items_arr_fid_list"] = freeIds;
 			}
+			else if (!player.IsFriend) {
+				// an account's home: gdModel's start furniture, and the items it holds with no place
+				List<PlacedItem> placed = GameData.StartItems();
+				foreach (int itemId in player.UnplacedItems) {
+					placed.Add(new PlacedItem(itemId, 0, 0, PlacedItem.NO_PLACE));
+				}
+				if (placed.Count > 0) {
+					string items, freeIds;
+					Records.Items(placed, out items, out freeIds);
+					records["items_arr"] = items;
+					records["items_arr_fid_list"] = freeIds;
+				}
+			}
 			List<ServerPlayer> friends = FriendsOf(player);
 			if (friends.Count > 0) {
 				records["friendlist_list"] = Records.FriendList(friends, now);
@@ -453,7 +481,7 @@ namespace GameServer {
 				}
 			}
 			if (main) {
-				records["general"] = Records.General(player.Love, player.Money, player.LastBatchId, player.LastActionTime);
+				records["general"] = Records.General(player.Love, player.Money, player.LastBatchId, player.LastActionTime, player.Privileges);
 				if (player.m_pendingItems.Count > 0) {
 					records["pendingitem_list"] = Records.PendingItems(player.m_pendingItems);
 				}
@@ -625,6 +653,7 @@ namespace GameServer {
 			fresh.Uuid = player.Uuid;
 			fresh.FacebookId = player.FacebookId;
 			fresh.GasPlayerUri = player.GasPlayerUri;
+			fresh.Privileges = player.Privileges;
 			m_players[player.Id] = fresh;
 			return Ok();
 		}
@@ -649,6 +678,17 @@ namespace GameServer {
 				if (type == 215 || type == 219) {
 					string uuid = Field(action, "uuid");
 					player.m_pendingItems.RemoveAll(item => item.Uuid == uuid);
+				}
+				else if (type == 107) {
+					// actionSetName: the character made in the first run
+					string name = Field(action, "name");
+					if (name.Length > 0) {
+						player.Name = name;
+					}
+				}
+				else if (type == 105) {
+					// actionSetStates: the character's state bits (INITIALIZED once it is made)
+					player.StateBits = Number(action, "bitset", player.StateBits);
 				}
 			}
 			return Ok();

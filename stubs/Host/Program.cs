@@ -8,6 +8,8 @@
 //   tap X Y | tap <object>  a tap on a screen point (pixels, origin bottom-left) or on a named scene object
 //   key <KeyCode>           a key pressed and released
 //   gui <label>             the IMGUI button with this label clicked
+//   field <label>|<text>    text typed into the IMGUI text field drawn after that label
+//   type <text>             text typed into the open on-screen keyboard, then confirmed (done)
 //   add <ComponentClass>    a component added to the scene (a debug tool)
 //   until <text>            tick until a logged line holds text (fails at the frame cap)
 //   frames N                no frame past N in all
@@ -102,6 +104,15 @@ namespace Host {
 				case "gui":
 					player.Gui(rest);
 					return true;
+				case "type":
+					player.Type(rest);
+					return true;
+				case "field": {
+					int bar = rest.IndexOf('|');
+					if (bar < 0) return false;
+					EngineHost.TypeGUI(rest.Substring(0, bar), rest.Substring(bar + 1));
+					return true;
+				}
 				case "add":
 					return player.Add(rest);
 				case "until":

@@ -250,6 +250,12 @@ namespace Host {
 			Tick(1);
 		}
 
+		/// <summary>Types text into the last opened on-screen keyboard and confirms it, as a player would.</summary>
+		public void Type(string text) {
+			EngineHost.TypeKeyboard(text);
+			Tick(1);
+		}
+
 		/// <summary>Adds a component by class name on a new scene object, as the editor's scene holds a debug tool.</summary>
 		public bool Add(string className) {
 			GameObject go = new GameObject(className);

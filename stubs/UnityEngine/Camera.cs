@@ -39,10 +39,13 @@ namespace UnityEngine {
 				Camera[] result = cams.ToArray();
 				float[] keys = new float[result.Length];
 				for (int i = 0; i < keys.Length; i++) keys[i] = result[i].depth;
-				// a stable sort: equal depths keep their order
+				bool[] offscreen = new bool[result.Length];
+				for (int i = 0; i < offscreen.Length; i++) offscreen[i] = result[i].targetTexture != null;
+				// the screen's cameras by depth, then those that render into a texture; a stable sort: equal depths
+				// keep their order
 				int[] order = new int[result.Length];
 				for (int i = 0; i < order.Length; i++) order[i] = i;
-				Array.Sort(order, (a, b) => keys[a] != keys[b] ? keys[a].CompareTo(keys[b]) : a.CompareTo(b));
+				Array.Sort(order, (a, b) => offscreen[a] != offscreen[b] ? offscreen[a].CompareTo(offscreen[b]) : keys[a] != keys[b] ? keys[a].CompareTo(keys[b]) : a.CompareTo(b));
 				Camera[] sorted = new Camera[result.Length];
 				for (int i = 0; i < order.Length; i++) sorted[i] = result[order[i]];
 				return sorted;

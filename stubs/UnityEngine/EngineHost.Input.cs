@@ -49,6 +49,11 @@ namespace UnityEngine {
 		}
 
 		// Clicks the IMGUI button, toggle or toolbar entry with this label in the next frame's OnGUI.
+		// In the next OnGUI, the first text field drawn after the label with this text returns text.
+		public static void TypeGUI(string label, string text) {
+			GUI.s_pendingTyped[label] = text;
+		}
+
 		public static void ClickGUI(string label) {
 			GUI.s_pendingClicks.Add(label);
 		}

@@ -22,6 +22,21 @@ namespace UnityEngine {
 
 		internal static string FocusedControl { get; private set; } = string.Empty;
 
+		// Text the host typed into the field drawn after a label (EngineHost.TypeGUI), and the last label drawn.
+		internal static readonly Dictionary<string, string> s_pendingTyped = new Dictionary<string, string>();
+		internal static readonly Dictionary<string, string> s_typed = new Dictionary<string, string>();
+		internal static string s_lastLabel;
+
+		internal static void DrawLabel(string text) { s_lastLabel = text; }
+
+		// The typed text for the field that follows the last label, once; else the field's value.
+		internal static string TakeTyped(string value) {
+			string typed;
+			if (s_lastLabel == null || !s_typed.TryGetValue(s_lastLabel, out typed)) return value;
+			s_typed.Remove(s_lastLabel);
+			return typed;
+		}
+
 		// True once, for the first control drawn this frame with the label the host clicked.
 		internal static bool TakeClick(string label) {
 			if (label == null) return false;
@@ -38,6 +53,10 @@ namespace UnityEngine {
 			s_clicks.Clear();
 			s_clicks.AddRange(s_pendingClicks);
 			s_pendingClicks.Clear();
+			s_typed.Clear();
+			foreach (KeyValuePair<string, string> t in s_pendingTyped) s_typed[t.Key] = t.Value;
+			s_pendingTyped.Clear();
+			s_lastLabel = null;
 		}
 
 		public static void FocusControl(string name) {
@@ -60,6 +79,7 @@ namespace UnityEngine {
 		}
 
 		public static void Label(Rect position, string text) {
+			DrawLabel(text);
 		}
 
 		public static void DrawTexture(Rect position, Texture image) {

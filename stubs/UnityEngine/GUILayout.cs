@@ -3,6 +3,7 @@
 namespace UnityEngine {
 	public class GUILayout {
 		public static void Label(string text, params GUILayoutOption[] options) {
+			GUI.DrawLabel(text);
 		}
 
 		public static bool Button(string text, params GUILayoutOption[] options) {
@@ -25,11 +26,11 @@ namespace UnityEngine {
 		}
 
 		public static string TextField(string text, params GUILayoutOption[] options) {
-			return text;
+			return GUI.TakeTyped(text);
 		}
 
 		public static string TextArea(string text, params GUILayoutOption[] options) {
-			return text;
+			return GUI.TakeTyped(text);
 		}
 
 		public static void Space(float pixels) {

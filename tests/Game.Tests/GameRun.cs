@@ -3,12 +3,13 @@
 // built with Main, frames ticked until a condition (with a frame cap), GUI buttons pressed and taps made as
 // the host's script commands do, and the server's records (players, action batches) to read back.
 // The engine is static, so the tests of this assembly run one at a time; the game's own static state
-// (singletons, Main's logo flag, the active session) lives on from one run to the next in the process, as it
-// would after an in-process restart.
+// (singletons, Main's logo flag) lives on from one run to the next in the process, as it would after an
+// in-process restart, except the active session and the closing flag, dropped as a new process would.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -40,9 +41,21 @@ namespace Game.Tests {
 			m_log = new LogWatcher(TextWriter.Null) { Lines = Log };
 			Console.SetOut(m_log);
 			EngineHost.Reset();
+			NewProcess();
 			Player = new UnityPlayer(serverUrl, Home);
 			Player.Fps = 0;
 			Player.Launch();
+		}
+
+		// A launch is a new process: the game's static session state of an earlier run in this process is
+		// dropped (no active session, not closing), so the start goes by the saved PlayerPrefs as at a launch.
+		// (MobileSession is internal to the game: its singleton is made anew by reflection, as its static
+		// initialiser does at a launch.)
+		static void NewProcess() {
+			global::Main.isApplicationClosing = false;
+			Type session = typeof(global::Main).Assembly.GetType("MobileSession", true);
+			FieldInfo instance = session.GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic);
+			instance.SetValue(null, Activator.CreateInstance(session, true));
 		}
 
 		/// <summary>Ticks until the condition holds, at most maxFrames frames; false when it never did.</summary>
@@ -69,6 +82,8 @@ namespace Game.Tests {
 		public bool Press(string menu, string buttonName) { return Player.Press(menu, buttonName); }
 		public void Tap(float x, float y) { Player.Tap(new Vector2(x, y)); }
 		public bool Tap(string objectName) { return Player.Tap(objectName); }
+		/// <summary>Types text into the open on-screen keyboard and confirms it (as the host's 'type').</summary>
+		public void Type(string text) { Player.Type(text); }
 
 		/// <summary>The last lines logged, for an assertion's message.</summary>
 		public string Tail() {
