@@ -144,7 +144,8 @@ public class Character3D : MonoBehaviour
 	/// </summary>
 	static private Light[] GetLights()
 	{
-		if (m_allLights == null)
+		// A scene reload (ResynchGame) destroys the cached lights with the scene: they are looked up again.
+		if (m_allLights == null || System.Array.Exists(m_allLights, light => light == null))
 		{
 			GameObject gameScene = GameObject.FindGameObjectWithTag("CharacterModelsScene");
 			if (gameScene != null)

@@ -581,11 +581,14 @@ public class ElementModel
 		return GDModel.instance.GetFunItemUseLimit(level);
 	}
 
-	/// <summary>Action of an activity using the element (UseElement in the popups).</summary>
+	/// <summary>
+	/// The Use / Place button of the item and container popups (their result PUT_IN_SCENE): the element
+	/// goes into the room (Main.CreateOnScene: held for the player to place, queued while a popup is open;
+	/// placing it takes it out of the cave, Main.AddElement).
+	/// </summary>
 	public void UseElement()
 	{
-		Use();
-		OnChange();
+		Main.Instance.CreateOnScene(this);
 	}
 	#endregion
 

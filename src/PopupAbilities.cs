@@ -177,6 +177,8 @@ public class PopupAbilities : PopupBase
 		// pm
 		InitMpmView();
 		InitSkillAnims();
+		// achievements
+		InitAchievements();
 		
 		ShowState(SKILLS);
 	}

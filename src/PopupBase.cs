@@ -116,6 +116,11 @@ public abstract class PopupBase : GUIElemBase
 	public override void OnDestroy()
 	{
 		base.OnDestroy();
+		// The scenario launchers count the popups of their menu closed without being validated.
+		if (ScenarioManager.instance != null)
+		{
+			ScenarioManager.instance.OnPopupDestroy(guiType, m_isValidateOnClose);
+		}
 		// A popup destroyed while its view loads must not be waited for, nor be reported as failed.
 		m_isClosing = true;
 		m_bPopupAssetReady = true;
@@ -512,6 +517,15 @@ public abstract class PopupBase : GUIElemBase
 	{
 		m_shareOG = null;
 		m_shareMod = ShareMode.NONE;
+		// The view's share buttons go to OnBtnShare (a popup's own InitShare may bind them again).
+		foreach (UMovieClipBase clip in guiMovieClip.FindAllByTag(BTN_SHARE))
+		{
+			GUIButton button = clip.GetComponent<GUIButton>();
+			if (button != null)
+			{
+				button.SetCallBack(guiType, OnBtnShare, OnCheckShare, null, null, null, null);
+			}
+		}
 	}
 
 	/// <summary>

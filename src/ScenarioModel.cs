@@ -120,6 +120,9 @@ public class ScenarioModel
     {
         if (ScenarioModelList != null)
         {
+            // The data is kept from an earlier load, but the manager of this scene still needs its
+            // launchers (a reloaded level has a new one).
+            ScenarioManager.instance.Init();
             yield break;
         }
 

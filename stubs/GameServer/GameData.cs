@@ -1,7 +1,7 @@
 // Part of the stand-in for the game's server (see Server.cs): the game's data folder. It serves the static
 // files (data/meta/<path>.xml zipped as one entry, data/views/<path>.view as asset bundles) and reads the
 // few values the server needs from the data: gdModel's start money and love and gauge maxima, and from Items
-// the first face, nose and ears items of a character,
+// the first face items of a character (eyes, face, nose, ears, mouth),
 // the floor and room items of a new home and some furniture for the friends' homes and the gift code.
 // The folder is GAME_DATA, else found by walking up from the current folder / the program's folder to a
 // folder holding data/ (data/meta or data/views preferred). It is looked up again at each use, as the data
@@ -211,14 +211,15 @@ namespace GameServer {
 			return placed;
 		}
 
-		/// <summary>From Items: the first face (type 52), nose (53) and ears (54) items, 0 when none.</summary>
-		public static int[] HeadItems() {
-			int[] first = new int[3];
+		/// <summary>From Items: the first eyes (type 51), face (52), nose (53), ears (54) and mouth (55) items, in
+		/// that order, 0 when none.</summary>
+		public static int[] FaceItems() {
+			int[] first = new int[5];
 			XElement items = Load("Items.xml");
 			foreach (XElement item in items != null ? items.Elements() : Enumerable.Empty<XElement>()) {
 				int id = Int(item, "id", -1);
-				int slot = Int(item, "type", -1) - 52;
-				if (id > 0 && slot >= 0 && slot < 3 && first[slot] == 0) {
+				int slot = Int(item, "type", -1) - 51;
+				if (id > 0 && slot >= 0 && slot < 5 && first[slot] == 0) {
 					first[slot] = id;
 				}
 			}

@@ -16,6 +16,10 @@ namespace GameServer {
 		internal readonly List<long> m_friendIds = new List<long>();
 		internal readonly HashSet<string> m_usedCodes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 		internal readonly HashSet<string> m_takenBonuses = new HashSet<string>();
+		/// <summary>Cashed out by the men in grey (actionType 1001): no character until the next first run names one.</summary>
+		internal bool m_cashedOut;
+		/// <summary>The appearance the game sent (actions initPhysicalAttr / setPhysicAttr): WSConst.AppearanceChange to value.</summary>
+		internal readonly Dictionary<int, int> m_appearance = new Dictionary<int, int>();
 
 		internal ServerPlayer(object sync, long id, bool isFriend) {
 			m_sync = sync;
@@ -43,10 +47,21 @@ namespace GameServer {
 		/// waits for the player to place it); set before the player's data is sent.
 		/// </summary>
 		public List<int> UnplacedItems { get; } = new List<int>();
+		/// <summary>The last daily reward taken (actionType 216): when (unix seconds, 0 for never) and its day in the cycle.</summary>
+		public long DailyRewardTime { get; internal set; }
+		public int DailyRewardDays { get; internal set; }
+		/// <summary>A disaster running (actionType 1200 received, 1201 not yet): its type and source element id.</summary>
+		public bool DisasterInMotion { get; internal set; }
+		public int DisasterType { get; internal set; }
+		public int DisasterSourceId { get; internal set; }
 		/// <summary>Id of the last action batch received (the game goes on at the next one).</summary>
 		public int LastBatchId { get; internal set; }
-		/// <summary>Unix time of the player's creation or of the last action batch received.</summary>
-		public long LastActionTime { get; internal set; }
+		/// <summary>Unix time of the player's creation or of the last action batch received (a test may set it
+		/// in the past: the next launch catches up the time away).</summary>
+		public long LastActionTime { get; set; }
+		/// <summary>Test-only: the character's gauges as sent (HAPPINESS, ENERGY, HUNGER, SICKNESS, CLEANNESS);
+		/// null for the defaults (gdModel's maxima, energy 0).</summary>
+		public int[] Gauges { get; set; }
 
 		public IReadOnlyList<PendingItem> PendingItems {
 			get { lock (m_sync) { return m_pendingItems.ToArray(); } }

@@ -72,19 +72,20 @@ namespace GameServer {
 
 		/// <summary>
 		/// "character" (285 bytes). gauges and gaugeMax in record order: happiness, sickness, cleanliness, energy,
-		/// hunger. headItems: the face (type 52), nose (53) and ears (54) items that the head morph needs (the
-		/// client has no default for face and ears); no hair or clothes ids (0: the client takes the first eye and
-		/// mouth items).
+		/// hunger. look: the appearance by WSConst.AppearanceChange (0 skin, 1 eye, 2 hair colours, 3 eyes, 4 hair,
+		/// 5 face, 6 beard, 7 nose, 8 mouth, 9 ears, 10 skin head); a new character has the first eyes, face,
+		/// nose, ears and mouth items (the head morph needs a face, nose and ears: the client has no default for
+		/// face and ears) and 0 elsewhere. No clothes ids.
 		/// </summary>
-		public static string Character(string name, int level, int xp, int stateBits, int[] gauges, int[] gaugeMax, long dayStart, int[] headItems) {
+		public static string Character(string name, int level, int xp, int stateBits, int[] gauges, int[] gaugeMax, long dayStart, int[] look) {
 			RecordWriter w = new RecordWriter();
 			w.S(name, 64);
 			w.C(50).C(0).L(0);                   // shape percent (average), shape type, shape time
 			w.C(0);                              // favourite skill
-			w.C(0).C(0).C(0);                    // skin, hair, eye colours
-			w.L(headItems[0]).L(0).L(0);         // face (currentHead 52), beard, hair
-			w.L(headItems[1]).L(0);              // nose (53), mouth
-			w.L(headItems[2]).L(0).L(0);         // ears (currentHead 54), eyes, skin head texture
+			w.C(look[0]).C(look[2]).C(look[1]);  // skin, hair, eye colours
+			w.L(look[5]).L(look[6]).L(look[4]);  // face (currentHead 52), beard, hair
+			w.L(look[7]).L(look[8]);             // nose (53), mouth
+			w.L(look[9]).L(look[3]).L(look[10]); // ears (currentHead 54), eyes, skin head texture
 			w.L(xp).I(level);
 			for (int i = 0; i < 8; i++) {
 				w.L(0);                          // skills
@@ -171,10 +172,10 @@ namespace GameServer {
 			RecordWriter w = new RecordWriter();
 			w.L(friend.Id).C(1).L(now).S(friend.Name, 64).I(friend.Level);
 			w.C(0).C(0).C(0);                    // skin, hair, eye colours
-			int[] headItems = GameData.HeadItems();
-			w.L(headItems[0]).L(0).L(0);         // face (currentHead 52), beard, hair
-			w.L(headItems[1]).L(0);              // nose (53), mouth
-			w.L(headItems[2]).L(0).L(0);         // ears (currentHead 54), eyes, custom face
+			int[] face = GameData.FaceItems();
+			w.L(face[1]).L(0).L(0);              // face (currentHead 52), beard, hair
+			w.L(face[2]).L(face[4]);             // nose (53), mouth
+			w.L(face[3]).L(face[0]).L(0);        // ears (currentHead 54), eyes, custom face
 			w.L(0).C(0).L(0);                    // last waste added (0: the client adds some on the first visit), remaining, last gift
 			w.S(string.Empty, 64).S(string.Empty, 64);
 			Check(w, FRIEND_SIZE, "friend");
@@ -196,6 +197,11 @@ namespace GameServer {
 				w.I((int)friend.Id).C(1).S(friend.FacebookId, 20);
 			}
 			return w.ToBase64();
+		}
+
+		/// <summary>"disaster": (C in motion, L time, C type, I source element id, I disaster id = its type).</summary>
+		public static string Disaster(int type, int sourceId, long time) {
+			return new RecordWriter().C(1).L(time).C(type).I(sourceId).I(type).ToBase64();
 		}
 
 		/// <summary>Pending items list: (I item id, S36 uuid, C origin type, S64 origin data).</summary>

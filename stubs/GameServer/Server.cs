@@ -11,8 +11,9 @@
 //   startItems, blank name so the first run creates the character) until game/resetgdplayer/ drops it; game/player/friend/<id> and
 //   game/linkfriend/<facebook id>: the players of the friends named by FB_FRIENDS (default the Facebook
 //   stand-in's "100002:Friend One,100003:Friend Two"), each with a room and some furniture, or any account;
-// - game/player/actions/: batches recorded (ActionBatches), the character's name and state bits kept (so the
-//   next launch loads the character made in the first run), answered {"type":0};
+// - game/player/actions/: batches recorded (ActionBatches), the character's name, state bits and appearance
+//   kept (so the next launch loads the character made in the first run), a men-in-grey cash-out (wallet,
+//   state MEN_IN_GREY only: the next start is a first run), answered {"type":0};
 // - store: game/transaction/products/ (2 packs), purchase/{gplay,ios,gas}/ (only a receipt that billing
 //   marked paid: a store JSON with "purchaseState":0, its orderId and a catalogue productId; anything else
 //   is refused), purchaseretry/ (nothing pending), transactiondetails/<code>;
@@ -36,6 +37,8 @@ namespace GameServer {
 	public sealed class Server : IDisposable {
 		private const int FIRST_FRIEND_ID = 101;
 		private const int FIRST_ACCOUNT_ID = 1001;
+		// PMState bit MEN_IN_GREY
+		private const int STATE_MEN_IN_GREY = 1 << 13;
 		private const string DEFAULT_FRIENDS = "100002:Friend One,100003:Friend Two";
 		private const string FACEBOOK_TOKEN_PREFIX = "local-token-";
 		private const int ERROR_PLAYER_NOT_FOUND = 100001;
@@ -433,6 +436,23 @@ namespace GameServer {
 			return friends;
 		}
 
+		/// <summary>A character's appearance (Records.Character): a new one's first face items, then what the game sent.</summary>
+		private static int[] Look(ServerPlayer player) {
+			int[] face = GameData.FaceItems();
+			int[] look = new int[11];
+			look[3] = face[0];
+			look[5] = face[1];
+			look[7] = face[2];
+			look[9] = face[3];
+			look[8] = face[4];
+			foreach (KeyValuePair<int, int> change in player.m_appearance) {
+				if (change.Key >= 0 && change.Key < look.Length) {
+					look[change.Key] = change.Value;
+				}
+			}
+			return look;
+		}
+
 		/// <summary>The game/player document (WSRequestDataPlayer): every one of the 27 keys, "" when absent.</summary>
 		private JsonObject PlayerDocument(ServerPlayer player, bool main) {
 			long now = Now();
@@ -441,8 +461,8 @@ namespace GameServer {
 				records[key] = string.Empty;
 			}
 			int[] gaugeMax = GameData.GaugeMax();
-			int[] gauges = { gaugeMax[0], 0, gaugeMax[2], gaugeMax[3], gaugeMax[4] };
-			records["character"] = Records.Character(player.Name, player.Level, 0, player.StateBits, gauges, gaugeMax, player.LastActionTime, GameData.HeadItems());
+			int[] gauges = player.Gauges ?? new int[] { gaugeMax[0], 0, gaugeMax[2], gaugeMax[3], gaugeMax[4] };
+			records["character"] = Records.Character(player.Name, player.Level, 0, player.StateBits, gauges, gaugeMax, player.LastActionTime, Look(player));
 			int floorItem, roomItem;
 			List<int> furniture;
 			GameData.Items(out floorItem, out roomItem, out furniture);
@@ -470,6 +490,8 @@ namespace GameServer {
 					Records.Items(placed, out items, out freeIds);
 					records["items_arr"] = items;
 					records["items_arr_fid_list"] = freeIds;
+					// no container slots: the client puts the clothes (always stocked) in the wardrobe
+					records["stoslots_mlist"] = RecordWriter.List(0).ToBase64();
 				}
 			}
 			List<ServerPlayer> friends = FriendsOf(player);
@@ -484,6 +506,12 @@ namespace GameServer {
 				records["general"] = Records.General(player.Love, player.Money, player.LastBatchId, player.LastActionTime, player.Privileges);
 				if (player.m_pendingItems.Count > 0) {
 					records["pendingitem_list"] = Records.PendingItems(player.m_pendingItems);
+				}
+				if (player.DailyRewardTime > 0) {
+					records["dailyrewards"] = new RecordWriter().L(player.DailyRewardTime).C(player.DailyRewardDays).ToBase64();
+				}
+				if (player.DisasterInMotion) {
+					records["disaster"] = Records.Disaster(player.DisasterType, player.DisasterSourceId, player.LastActionTime);
 				}
 			}
 			JsonObject document = Ok();
@@ -660,7 +688,8 @@ namespace GameServer {
 
 		/// <summary>
 		/// Records the batch; the batch id is what general gives back (the game goes on at the next one). A
-		/// pending item used or deleted (actionType 215 / 219 with its uuid) leaves the mailbox.
+		/// pending item used or deleted (actionType 215 / 219 with its uuid) leaves the mailbox; a disaster
+		/// started (1200) is kept until its end (1201).
 		/// </summary>
 		private JsonObject Actions(ServerPlayer player, JsonNode data) {
 			if (data == null) {
@@ -684,11 +713,41 @@ namespace GameServer {
 					string name = Field(action, "name");
 					if (name.Length > 0) {
 						player.Name = name;
+						player.m_cashedOut = false;
 					}
+				}
+				else if (type == 1001) {
+					// actionCallMenInGrey: the player cashed out (the wallet the game counted) and starts over: the next
+					// start runs the first run again (no name, MEN_IN_GREY only, INITIALIZED cleared) in a default home
+					player.Money = Number(action, "money", player.Money);
+					player.Love = Number(action, "love", player.Love);
+					player.StateBits = STATE_MEN_IN_GREY;
+					player.Name = string.Empty;
+					player.m_appearance.Clear();
+					player.m_cashedOut = true;
+				}
+				else if (type == 1200 || type == 1201) {
+					// actionDisasterStart / actionDisasterStop: the disaster running, sent back in "disaster"
+					player.DisasterInMotion = type == 1200;
+					player.DisasterType = Number(action, "type", 0);
+					player.DisasterSourceId = Number(action, "sourceId", 0);
+				}
+				else if (type == 216) {
+					// actionAddDailyReward: the day's reward taken, sent back in "dailyrewards"
+					player.DailyRewardTime = Now();
+					player.DailyRewardDays = Number(action, "days", 0);
 				}
 				else if (type == 105) {
 					// actionSetStates: the character's state bits (INITIALIZED once it is made)
-					player.StateBits = Number(action, "bitset", player.StateBits);
+					int bits = Number(action, "bitset", player.StateBits);
+					player.StateBits = player.m_cashedOut ? bits & ~ServerPlayer.STATE_INITIALIZED : bits;
+				}
+				else if (type == 111 || type == 104) {
+					// actionInitPhysicalAttr / actionSetPhysicAttr: the appearance chosen
+					JsonArray changes = action["changes"] as JsonArray;
+					foreach (JsonNode change in changes ?? new JsonArray()) {
+						player.m_appearance[Number(change, "type", -1)] = Number(change, "value", 0);
+					}
 				}
 			}
 			return Ok();
@@ -817,7 +876,8 @@ namespace GameServer {
 						["4"] = new JsonObject { ["productId"] = pack.ProductId }
 					}
 				};
-				list.Add(new JsonObject { ["0"] = product });
+				// Each entry is the product itself: the game's list reader hands it over as the element's "0".
+				list.Add(product);
 			}
 			JsonObject answer = Ok();
 			answer["productList"] = list;

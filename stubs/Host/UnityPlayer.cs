@@ -148,10 +148,11 @@ namespace Host {
 
 		// ------------------------------------------------------------------------------------- input
 
-		/// <summary>A finger (the mouse) on a screen point: it rests there a frame, goes down, then up.</summary>
+		/// <summary>A finger (the mouse) on a screen point: it rests there a few frames (the cursor, then the ray
+		/// cast from it, then the picking that reads the ray follow it a frame apart), goes down, then up.</summary>
 		public void Tap(Vector2 screen) {
 			EngineHost.SetMouse(screen, false);
-			Tick(1);
+			Tick(3);
 			EngineHost.TapMouse(screen);
 			Tick(2);
 		}
@@ -178,8 +179,9 @@ namespace Host {
 		}
 
 		/// <summary>Presses a GUI button by menu (a GUIManager.GUI_ELEM_TYPE name, or an open popup's type) and
-		/// buttonName, as a tap on it would: a tap on its collider when that is what the GUI picking finds
-		/// under the point; otherwise (no collider, covered) the calls GUIPicking makes on a tapped button.</summary>
+		/// buttonName, as a tap on it would: a tap on its collider when that is on screen and what the GUI picking
+		/// finds under the point; otherwise (no collider, off screen, covered) the calls GUIPicking makes on a
+		/// tapped button.</summary>
 		public bool Press(string menu, string buttonName) {
 			GUIButton button = FindButton(menu, buttonName);
 			if (button == null) {
@@ -194,13 +196,14 @@ namespace Host {
 			if (camera != null && collider != null) {
 				Vector3 screen = camera.WorldToScreenPoint(collider.bounds.center);
 				RaycastHit hit;
-				if (Physics.Raycast(camera.ScreenPointToRay(screen), out hit, 110000f, GUI_PICK_LAYERS) && hit.collider.transform.parent == button.transform) {
+				bool onScreen = screen.x > 0f && screen.y > 0f && screen.x < Screen.width && screen.y < Screen.height;
+				if (onScreen && Physics.Raycast(camera.ScreenPointToRay(screen), out hit, 110000f, GUI_PICK_LAYERS) && hit.collider.transform.parent == button.transform) {
 					Debug.Log("[host] press " + menu + " " + buttonName + ": tap at " + (int)screen.x + "," + (int)screen.y);
 					Tap(new Vector2(screen.x, screen.y));
 					return true;
 				}
 			}
-			Debug.Log("[host] press " + menu + " " + buttonName + ": " + (collider == null ? "no collider" : "not under the pointer") + ", dispatched as GUIPicking does");
+			Debug.Log("[host] press " + menu + " " + buttonName + ": " + (collider == null ? "no collider" : "off screen or not under the pointer") + ", dispatched as GUIPicking does");
 			button.RollOver();
 			button.On();
 			button.MouseDown();

@@ -20,7 +20,7 @@ namespace UnityEngine {
 
 		public static int targetFrameRate { get; set; } = -1;
 
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		public static SystemLanguage systemLanguage { get { return EngineSettings.Language; } }
 
 		public static void LoadLevel(int index) {
 			EngineHost.RequestLoadLevel(index, false);

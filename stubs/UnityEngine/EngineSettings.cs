@@ -1,7 +1,8 @@
 // Part of the stand-in for the Unity engine: the settings it reads from the environment:
 // GAME_HOME (PlayerPrefs, Application paths; default ./run/home), GAME_DATA (the data/ folder; default:
 // found upwards from the current or the program's folder as the folder holding views/), GAME_SERVER (the
-// base URL that WWW sends http(s) requests to).
+// base URL that WWW sends http(s) requests to), GAME_LANGUAGE (the device's language: a SystemLanguage name
+// such as French; default English).
 using System;
 using System.IO;
 
@@ -33,6 +34,14 @@ namespace UnityEngine {
 
 		internal static string Server {
 			get { return Environment.GetEnvironmentVariable("GAME_SERVER"); }
+		}
+
+		internal static SystemLanguage Language {
+			get {
+				SystemLanguage language;
+				string setting = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
+				return !string.IsNullOrEmpty(setting) && Enum.TryParse(setting, true, out language) ? language : SystemLanguage.English;
+			}
 		}
 	}
 }

@@ -1,0 +1,383 @@
+// [L7] Disasters (J39) and [L10] app info and logout, options and sound, the action log, server errors,
+// notifications and analytics (J51-J56), each from the start through the game's own code: a player made by
+// the server stand-in (initialised, GD-force so the AIViewer debug panel opens with its key), the home
+// loaded, the popups of the arrival closed, then the job run by its buttons, keys and taps.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests {
+	public class DisasterAndAppTests {
+		const int ACTION_DISASTER_START = (int)WSConst.ActionType.TYPE_DISASTER_START;
+		const int ACTION_DISASTER_STOP = (int)WSConst.ActionType.TYPE_DISASTER_STOP;
+
+		/// <summary>Boots to the loaded home of an initialised GD-force player with this money, the arrival popups closed.</summary>
+		static GameRun BootHome(int money = -1, bool gdForce = true) {
+			GameRun run = new GameRun();
+			run.Server.NewAccountSetup = p => Prepare(p, money, gdForce);
+			PlayAsGuest(run);
+			return run;
+		}
+
+		static void PlayAsGuest(GameRun run) {
+			Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_playconnect", 900), run.Tail());
+			Assert.True(run.Press("POPUP_MOBILE_PLAY_CONNECT", "btn_jouer"), run.Tail());
+			WaitHome(run);
+		}
+
+		static void Prepare(GameServer.ServerPlayer p, int money, bool gdForce) {
+			p.Name = "Tester";
+			p.StateBits = 4096;
+			p.Privileges = gdForce ? 1 : 0;
+			if (money >= 0) p.Money = money;
+		}
+
+		static void WaitHome(GameRun run) {
+			Assert.True(run.RunUntil(() => Main.Instance != null && Main.Instance.IsGameInitialized && Main.Instance.myPerfectMan != null && !Main.Instance.IsGameLoading(), 6000), run.Tail());
+			DismissPopups(run);
+		}
+
+		/// <summary>Closes the popups the home opens on arrival (welcome back, daily reward, like us) until none opens for 120 frames.</summary>
+		static void DismissPopups(GameRun run) {
+			int quiet = 0;
+			for (int frames = 0; frames < 3000 && quiet < 120; frames += 10) {
+				run.Wait(10);
+				string top = PopupManager.instance.CurrentPopupType;
+				if (top == string.Empty) { quiet += 10; continue; }
+				quiet = 0;
+				if (!run.Press(top, "btn_close")) run.Press(top, "btn_ok");
+			}
+			Assert.Equal(string.Empty, PopupManager.instance.CurrentPopupType);
+		}
+
+		/// <summary>Starts a disaster with the AIViewer debug panel's button (key P opens it for a GD-force player).</summary>
+		static void StartWithDebugPanel(GameRun run, string label) {
+			if (Main.Instance.myPerfectMan.GetComponent<AIViewer>() == null) {
+				run.Player.Key(KeyCode.P);
+				run.Wait(2);
+			}
+			Assert.NotNull(Main.Instance.myPerfectMan.GetComponent<AIViewer>());
+			run.Player.Gui(label);
+			// postponed while the character is busy, then the intro animation, then the popup
+			Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_disaster", 4000), run.Tail());
+		}
+
+		static List<JsonObject> Actions(GameRun run, int actionType) {
+			return run.Server.ActionBatches.SelectMany(b => b.Actions).Where(a => (int)a["actionType"] == actionType).ToList();
+		}
+
+		static bool AiDisabled { get { return Main.Instance.Player.GetState(PMState.TYPE.IADISABLE); } }
+
+		// J39 Fix: the fire stops the AI and logs its start; the player chooses Fix and cuts the flames down by
+		// tapping them; when none is left the fire ends by itself (END_TYPE.SELF with the XP gain) and the AI
+		// comes back.
+		[Fact]
+		public void FireIsFixedByTappingItsObjects() {
+			using (GameRun run = BootHome()) {
+				StartWithDebugPanel(run, "Fire");
+				Disaster fire = DisasterManager.instance.currentDisaster;
+				Assert.Equal(DisasterModel.DISASTER_TYPE.FIRE, fire.model.disasterType);
+				Assert.Equal(Disaster.DISASTER_STATE.START, fire.state);
+				Assert.True(AiDisabled);
+				Assert.True(fire.disasterObjectCount > 0);
+
+				Assert.True(run.Press("popup_disaster", "btn_fix"));
+				Assert.Equal(Disaster.DISASTER_STATE.PLAY, fire.state);
+				Assert.Equal(string.Empty, PopupManager.instance.CurrentPopupType);
+
+				int xp = Main.Instance.Player.xp;
+				bool cut = false;
+				for (int i = 0; i < 60 && DisasterManager.instance.currentDisaster != null; i++) {
+					foreach (DisasterObject flame in Object.FindObjectsOfType(typeof(DisasterObject))) {
+						Collider collider = flame.GetComponentInChildren<Collider>();
+						if (collider == null || flame.disaster == null) continue;
+						float before = flame.disasterSize;
+						Vector3 screen = Camera.main.WorldToScreenPoint(collider.bounds.center);
+						run.Tap(screen.x, screen.y);
+						// a press takes the model's onPressedReduction off (the growth of 3 frames is far less)
+						if (flame.disasterSize <= before - fire.model.m_sizeEvoOnCutDown + 1f) cut = true;
+					}
+					run.Wait(20);
+				}
+				Assert.True(cut, "no tap cut a flame down\n" + run.Tail());
+				Assert.Null(DisasterManager.instance.currentDisaster);
+				Assert.False(AiDisabled);
+				Assert.True(Main.Instance.Player.xp > xp);
+
+				Assert.True(run.RunUntil(() => Actions(run, ACTION_DISASTER_STOP).Count > 0, 1500), run.Tail());
+				JsonObject end = Actions(run, ACTION_DISASTER_STOP)[0];
+				Assert.Equal((int)EndDisasterLog.END_TYPE.SELF, (int)end["endType"]);
+				Assert.Equal((int)fire.model.disasterID, (int)end["type"]);
+				JsonObject start = Actions(run, ACTION_DISASTER_START).Single();
+				Assert.Equal((long)end["sourceId"], (long)start["sourceId"]);
+			}
+		}
+
+		// J39 Rescue: cockroaches rescued for their price end at once (END_TYPE.RESCUE); then a flood whose
+		// rescue the player can no longer pay gives popup_no_money and goes on.
+		[Fact]
+		public void RescuePaysTheRescuerOrAsksForMoney() {
+			using (GameRun run = BootHome(150)) {
+				StartWithDebugPanel(run, "Cockroachs");
+				Disaster roaches = DisasterManager.instance.currentDisaster;
+				Assert.Equal(DisasterModel.DISASTER_TYPE.ROACHS, roaches.model.disasterType);
+				int price = roaches.model.m_rescuePrice;
+				// 150 and the arrival's rewards: enough for the roaches, then too little for the flood
+				int money = Main.Instance.Player.Money;
+				Assert.InRange(money, price, price + 149);
+
+				Assert.True(run.Press("popup_disaster", "btn_rescue"));
+				Assert.Equal(money - price, Main.Instance.Player.Money);
+				Assert.NotEqual("popup_disaster", PopupManager.instance.CurrentPopupType);
+				Assert.True(run.RunUntil(() => DisasterManager.instance.currentDisaster == null, 1500), run.Tail());
+				Assert.False(AiDisabled);
+				Assert.True(run.RunUntil(() => Actions(run, ACTION_DISASTER_STOP).Count > 0, 1500), run.Tail());
+				Assert.Equal((int)EndDisasterLog.END_TYPE.RESCUE, (int)Actions(run, ACTION_DISASTER_STOP)[0]["endType"]);
+
+				StartWithDebugPanel(run, "Water");
+				Disaster flood = DisasterManager.instance.currentDisaster;
+				Assert.Equal(DisasterModel.DISASTER_TYPE.FLOOD, flood.model.disasterType);
+				Assert.True(flood.model.m_rescuePrice > Main.Instance.Player.Money);
+				Assert.True(run.Press("popup_disaster", "btn_rescue"));
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_no_money", 300), run.Tail());
+				Assert.Equal(money - price, Main.Instance.Player.Money);
+				Assert.Same(flood, DisasterManager.instance.currentDisaster);
+				Assert.Equal(Disaster.DISASTER_STATE.START, flood.state);
+				Assert.True(AiDisabled);
+			}
+		}
+
+		// J51 (+ J55, J56 at the arrival): the header's info button opens popup_app_info, whose Legal, Privacy
+		// and Contact buttons open their pages and whose Logout ends the session and restarts the game at the
+		// connect menu. On the way in, the analytics calls reached their stand-ins and the local notifications
+		// were cancelled, then the player's return and the next daily reward scheduled.
+		[Fact]
+		public void AppInfoOpensPagesAndLogoutRestartsAtTheConnectMenu() {
+			using (GameRun run = BootHome()) {
+				List<string> log;
+				lock (run.Log) log = run.Log.ToList();
+				int cleared = log.FindIndex(l => l.StartsWith("Pushwoosh (stand-in): cleared"));
+				int returnScheduled = log.FindIndex(l => l.StartsWith("Pushwoosh (stand-in): local notification") && l.Contains("userData=\"RETURN\""));
+				Assert.True(cleared >= 0 && returnScheduled > cleared, "notifications: cleared at " + cleared + ", return at " + returnScheduled);
+				Assert.Contains(PushNotificationsAndroid.scheduledLocalNotifications, n => n.userData == "RETURN" && n.seconds > 4 * 24 * 3600 && n.message.Length > 0);
+				Assert.Contains(PushNotificationsAndroid.scheduledLocalNotifications, n => n.userData == "DAILY_REWARD" && n.message.Length > 0);
+				Assert.Contains(log, l => l.StartsWith("HoneyTracks (stand-in) [") && l.Contains("] Login"));
+				Assert.Contains(log, l => l.Contains("HoneyTracks (stand-in)") && l.Contains("Loading Screen Finish"));
+
+				Assert.True(run.Press("HEADER_HUD", HUDHeader.BTN_APP_INFO), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_app_info", 300), run.Tail());
+				Assert.True(run.Press("popup_app_info", "btn_legal"));
+				Assert.True(run.Press("popup_app_info", "btn_confidentiality"));
+				Assert.True(run.Press("popup_app_info", "btn_contact_us"));
+				lock (run.Log) log = run.Log.ToList();
+				Assert.Contains(log, l => l.StartsWith("[Application.OpenURL] ") && l.Contains("/terms-of-service/?fenvidor=") && l.Contains("&lang=en"));
+				Assert.Contains(log, l => l.StartsWith("[Application.OpenURL] ") && l.Contains("/privacy-policy/?fenvidor="));
+				Assert.Contains(log, l => l.StartsWith("[Application.OpenURL] https://support."));
+				Assert.Equal("popup_app_info", PopupManager.instance.CurrentPopupType);
+
+				Assert.True(run.Press("popup_app_info", "btn_logout"));
+				Assert.True(run.RunUntil(() => PopupManager.instance != null && PopupManager.instance.CurrentPopupType == "popup_playconnect", 3000), run.Tail());
+				Assert.Equal(string.Empty, PlayerPrefs.GetString("MobileSession"));
+			}
+		}
+
+		// J52: the device's language (French here) sets the game's language and texts; the header's options
+		// button opens its drop-down (OptionsBehaviour, made by HUDHeader.InitOptions): zoom in changes the
+		// camera's zoom, sound mutes effects and music together, music only the music, fullscreen switches the
+		// screen mode and hides the drop-down; the music plays through the SoundManager from the load.
+		[Fact]
+		public void LanguageAndOptionsZoomMuteAndFullscreen() {
+			Environment.SetEnvironmentVariable("GAME_LANGUAGE", "French");
+			try {
+				using (GameRun run = BootHome()) {
+					Assert.Equal(Const.LANGUAGE.FR, Const.CURRENT_LANG);
+					Assert.Equal("Acheter", MelviFen.Unity.UTextManager.GetText("txt_btn_buy"));
+					SoundManager sound = SoundManager.Instance;
+					Assert.NotNull(sound.audioMusic.clip);
+					OptionsBehaviour options = Object.FindObjectOfType(typeof(OptionsBehaviour)) as OptionsBehaviour;
+					Assert.NotNull(options);
+					MelviFen.Unity.UMovieClip roll = GUIManager.Instance.GetButton(GUIManager.GUI_ELEM_TYPE.OPTION_HUD, "btn_zoomin")[0].transform.parent.parent.GetComponent<MelviFen.Unity.UMovieClip>();
+					Assert.False(roll.Visible);
+
+					Assert.True(run.Press("OPTION_HUD", "btn_options"));
+					Assert.True(roll.Visible);
+					Assert.Equal("rollover", roll.CurrentStateName);
+
+					float zoom = Camera.main.orthographicSize;
+					Assert.True(run.Press("OPTION_HUD", "btn_zoomin"));
+					run.Wait(30);
+					Assert.NotEqual(zoom, Camera.main.orthographicSize);
+
+					Assert.False(sound.muteSfx);
+					Assert.True(run.Press("OPTION_HUD", "btn_sound"));
+					Assert.True(sound.muteSfx && sound.muteMusic);
+					Assert.True(run.Press("OPTION_HUD", "btn_music"));
+					Assert.True(sound.muteSfx && !sound.muteMusic);
+					Assert.True(run.Press("OPTION_HUD", "btn_sound"));
+					Assert.False(sound.muteSfx || sound.muteMusic);
+
+					bool fullScreen = Screen.fullScreen;
+					Assert.True(run.Press("OPTION_HUD", "btn_fullscreen"));
+					Assert.NotEqual(fullScreen, Screen.fullScreen);
+					Assert.Equal("rollout", roll.CurrentStateName);
+					run.Wait(120);
+					Assert.False(roll.Visible);
+					// and back (the screen mode outlives the run)
+					Assert.True(run.Press("OPTION_HUD", "btn_options"));
+					Assert.True(run.Press("OPTION_HUD", "btn_fullscreen"));
+					Assert.Equal(fullScreen, Screen.fullScreen);
+				}
+			} finally {
+				Environment.SetEnvironmentVariable("GAME_LANGUAGE", null);
+			}
+		}
+
+		/// <summary>The next action batch the game posts is answered with this exit type.</summary>
+		static void ForceNextBatchAnswer(GameRun run, WSManager.TypeRequest exit) {
+			run.Server.ForcedExitType = (int)exit;
+			run.Server.ForcedExitPath = "player/actions";
+			Assert.True(run.RunUntil(() => run.Server.ForcedExitPath == null, 3000), "no batch posted\n" + run.Tail());
+			run.Wait(5);
+		}
+
+		static int PlayerLoads(GameRun run) {
+			lock (run.Log) return run.Log.Count(l => l.StartsWith("GET /game/player?"));
+		}
+
+		// J54: each exit type of the server's answer gets WSManager's handling: retry posts the batch again,
+		// a full queue shows popup_wait and posts again, a refused sign-in popup_ok whose OK resyncs, a data
+		// error popup_restart (error id user.batch) whose restart resyncs (a resync reloads the scene and loads
+		// the player again), a version error popup_error whose button resyncs, maintenance popup_service_error.
+		[Fact]
+		public void ServerExitTypesGetTheirHandling() {
+			using (GameRun run = BootHome(gdForce: false)) {
+				int batches = run.Server.ActionBatches.Count;
+				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_RETRY);
+				Assert.Equal(string.Empty, PopupManager.instance.CurrentPopupType);
+				Assert.True(run.RunUntil(() => run.Server.ActionBatches.Count > batches, 600), "the batch was not posted again\n" + run.Tail());
+
+				batches = run.Server.ActionBatches.Count;
+				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_QUEUE_SOFTFULL);
+				Assert.Equal("popup_wait", PopupManager.instance.CurrentPopupType);
+				Assert.True(run.RunUntil(() => run.Server.ActionBatches.Count > batches, 600), "the batch was not posted again\n" + run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == string.Empty, 600), run.Tail());
+
+				int loads = PlayerLoads(run);
+				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_NOT_AUTHENTICATED);
+				Assert.Equal("popup_ok", PopupManager.instance.CurrentPopupType);
+				Assert.True(run.Press("popup_ok", "btn_ok"));
+				WaitHome(run);
+				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
+
+				loads = PlayerLoads(run);
+				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_ERROR);
+				Assert.Equal("popup_restart", PopupManager.instance.CurrentPopupType);
+				PopupRestart restart = Object.FindObjectOfType(typeof(PopupRestart)) as PopupRestart;
+				Assert.Contains(restart.GetComponentsInChildren<MelviFen.Unity.UMovieClipText>(true), t => t.text == "Err: " + Main.Instance.AuthenticatedUserId + ".-1");
+				Assert.True(run.Press("popup_restart", "btn_restart"));
+				WaitHome(run);
+				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
+
+				// a version error other than an upgrade: popup_error (drawn with IMGUI) whose button resyncs
+				loads = PlayerLoads(run);
+				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_VERSION_ERROR);
+				Assert.Equal("popup_error", PopupManager.instance.CurrentPopupType);
+				run.Player.Gui(MelviFen.Unity.UTextManager.GetText("txt_txt_btn_resynch"));
+				WaitHome(run);
+				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
+
+				// maintenance leaves the batch unanswered: last
+				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_MAINTENANCE);
+				Assert.Equal("popup_service_error", PopupManager.instance.CurrentPopupType);
+				Assert.True(run.Press("popup_service_error", "btn_close"));
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == string.Empty, 300), run.Tail());
+			}
+		}
+
+		/// <summary>The batch ids kept in the local storage under this PlayerPrefs key ("id json|id json...").</summary>
+		static List<int> KeptBatches(string key) {
+			List<int> ids = new List<int>();
+			foreach (string entry in PlayerPrefs.GetString(key).Split('|')) {
+				int space = entry.Trim().IndexOf(' ');
+				int id;
+				if (space > 0 && int.TryParse(entry.Trim().Substring(0, space), out id)) ids.Add(id);
+			}
+			return ids;
+		}
+
+		// J53: the changes go to game/player/actions/ in batches; a batch the program could not send (the server
+		// down) is kept in the local storage, and the next start sends it.
+		[Fact]
+		public void UnsentBatchesAreKeptAndSentAtTheNextStart() {
+			string home = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			using (GameServer.Server server = new GameServer.Server()) {
+				server.NewAccountSetup = p => Prepare(p, -1, true);
+				server.Start();
+				int port = server.Port;
+				try {
+					string key;
+					int keptBatch;
+					using (GameRun run = new GameRun(home, server.BaseUrl)) {
+						PlayAsGuest(run);
+						Assert.True(run.RunUntil(() => server.ActionBatches.Count > 0, 3000), run.Tail());
+						key = "ActionSaved_" + Main.Instance.AuthenticatedUserId;
+						server.Stop();
+						Func<int> unsent = () => KeptBatches(key).Where(id => !server.ActionBatches.Any(b => b.BatchId == id)).DefaultIfEmpty(-1).First();
+						Assert.True(run.RunUntil(() => unsent() >= 0, 3000), "nothing kept\n" + run.Tail());
+						keptBatch = unsent();
+					}
+					server.Start(port);
+					using (GameRun run = new GameRun(home, server.BaseUrl)) {
+						// the saved guest session signs in again by itself
+						WaitHome(run);
+						Assert.True(run.RunUntil(() => server.ActionBatches.Any(b => b.BatchId == keptBatch), 1500), "the kept batch was not sent\n" + run.Tail());
+						Assert.True(run.RunUntil(() => !KeptBatches(key).Contains(keptBatch), 300), run.Tail());
+					}
+				} finally {
+					try { Directory.Delete(home, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+				}
+			}
+		}
+
+		// J39 after a stop: a fire still running when the program stops is known to the server (its start
+		// log); at the next start the reconnection settles it: the elements around its source take the
+		// damage, the end is logged as END_TYPE.RECO and the AI runs again.
+		[Fact]
+		public void DisasterRunningAtStopIsSettledAtTheNextStart() {
+			string home = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			using (GameServer.Server server = new GameServer.Server()) {
+				server.NewAccountSetup = p => Prepare(p, -1, true);
+				server.Start();
+				try {
+					long sourceId;
+					using (GameRun run = new GameRun(home, server.BaseUrl)) {
+						PlayAsGuest(run);
+						StartWithDebugPanel(run, "Fire");
+						Assert.True(run.RunUntil(() => server.ActionBatches.SelectMany(b => b.Actions).Any(a => (int)a["actionType"] == ACTION_DISASTER_START), 1500), run.Tail());
+						sourceId = DisasterManager.instance.currentDisaster.elemSource.ElemModel.id;
+					}
+					GameServer.ServerPlayer player = server.Players.Single(p => !p.IsFriend);
+					Assert.True(player.DisasterInMotion);
+					using (GameRun run = new GameRun(home, server.BaseUrl)) {
+						WaitHome(run);
+						Assert.True(run.RunUntil(() => server.ActionBatches.SelectMany(b => b.Actions).Any(a => (int)a["actionType"] == ACTION_DISASTER_STOP), 1500), run.Tail());
+						JsonObject end = server.ActionBatches.SelectMany(b => b.Actions).Single(a => (int)a["actionType"] == ACTION_DISASTER_STOP);
+						Assert.Equal((int)EndDisasterLog.END_TYPE.RECO, (int)end["endType"]);
+						Assert.Equal(sourceId, (long)end["sourceId"]);
+						Assert.NotEmpty(end["items"].AsArray());
+						Assert.Null(DisasterManager.instance.currentDisaster);
+						Assert.False(AiDisabled);
+						Assert.False(player.DisasterInMotion);
+					}
+				} finally {
+					try { Directory.Delete(home, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+				}
+			}
+		}
+	}
+}

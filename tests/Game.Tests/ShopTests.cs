@@ -1,0 +1,408 @@
+// [L4] Shops (J20-J27): from the start, with a player whose character exists (the first run skipped), the HUD
+// mall button, the shops it opens, buying, selling, the men in grey and building, through the game's own code.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests {
+	public class ShopTests {
+		/// <summary>Boots to the loaded room of an existing character with the given money and love.</summary>
+		static GameRun Boot(int money = 5000, int love = 20, GameServer.Server server = null, string home = null) {
+			GameRun run = new GameRun(home, server == null ? null : server.BaseUrl);
+			(server ?? run.Server).NewAccountSetup = p => {
+				p.Name = "Shopper";
+				p.StateBits = GameServer.ServerPlayer.STATE_INITIALIZED;
+				p.Money = money;
+				p.Love = love;
+			};
+			Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_playconnect" || MallButton() != null, 900), run.Tail());
+			if (MallButton() == null) Assert.True(run.Press("POPUP_MOBILE_PLAY_CONNECT", "btn_jouer"), run.Tail());
+			Assert.True(run.RunUntil(() => Main.Instance != null && Main.Instance.Player != null && Main.Instance.myPerfectMan != null
+				&& MallButton() != null, 4000), run.Tail());
+			// The start's own popups (welcome back...) come and are let go.
+			run.Wait(200);
+			CloseStartPopups(run);
+			return run;
+		}
+
+		static GUIButton MallButton() {
+			return Button(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, "btn_mall");
+		}
+
+		static GUIButton Button(GUIManager.GUI_ELEM_TYPE menu, string name) {
+			if (GUIManager.Instance == null) return null;
+			var list = GUIManager.Instance.GetButton(menu, name);
+			return list == null ? null : list.LastOrDefault(b => b != null && b.gameObject.activeInHierarchy);
+		}
+
+		static void CloseStartPopups(GameRun run) {
+			for (int i = 0; i < 10 && PopupManager.instance.IsPopupShown; i++) {
+				PopupManager.instance.CloseCurrentPopup();
+				run.Wait(10);
+			}
+		}
+
+		static bool IsOpen(string popup) {
+			return PopupManager.instance.CurrentPopupType == popup && PopupManager.instance.currentPopup.isInitialized();
+		}
+
+		/// <summary>The HUD mall button: the circle shop, once it has slid in.</summary>
+		static bool OpenCircleShop(GameRun run) {
+			for (int i = 0; i < 3; i++) {
+				if (!run.Press("FOOTER_HUD", "btn_mall")) return false;
+				if (run.RunUntil(() => IsOpen("popup_circle_shop"), 100)) {
+					run.Wait(120);
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>The HUD mall button, then a shop of the circle shop.</summary>
+		static bool OpenFromMall(GameRun run, string shopButton, string popup) {
+			if (!OpenCircleShop(run)) return false;
+			if (!run.Press("POPUP_CIRCLE_SHOP", shopButton)) return false;
+			return run.RunUntil(() => IsOpen(popup), 300);
+		}
+
+		/// <summary>Actions of this type the server received so far.</summary>
+		static int Sent(GameRun run, WSConst.ActionType type) {
+			return Sent(run.Server, type);
+		}
+
+		static int Sent(GameServer.Server server, WSConst.ActionType type) {
+			return server.ActionBatches.SelectMany(b => b.Actions)
+				.Count(a => a["actionType"] != null && (int)a["actionType"] == (int)type);
+		}
+
+		/// <summary>Taps the item button (built as the list scrolls) of the current shop popup that shows this item.</summary>
+		static bool TapItem(GameRun run, uint itemId) {
+			PopupBase popup = PopupManager.instance.currentPopup;
+			GUIButton button = null;
+			run.RunUntil(() => (button = popup == null ? null : popup.GetComponentsInChildren<GUIButton>()
+				.FirstOrDefault(b => b.GetParam() is ItemModel && ((ItemModel)b.GetParam()).id == itemId)) != null, 30);
+			return button != null && run.Press(popup.TypePopup, button.buttonName);
+		}
+
+		/// <summary>The finger goes over the room, tapping, until the held preview is put down where it may stand
+		/// and the purchase confirmation shows.</summary>
+		static bool DropInRoom(GameRun run) {
+			for (int y = 300; y >= 40; y -= 20) {
+				for (int x = 480; x >= 80; x -= 40) {
+					foreach (int px in new[] { x, 960 - x }) {
+						run.Tap(px, y);
+						if (Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null) return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		static int Placed(uint itemId) {
+			return Main.Instance.listRooms.Sum(r => r.listElements.Count(e => e != null && e.itemModel.id == itemId));
+		}
+
+		/// <summary>From the mall, a furniture of the living room's first tab dropped in the room: the confirmation
+		/// ring shows.</summary>
+		static void DragFromShop(GameRun run, uint itemId) {
+			Assert.True(OpenFromMall(run, "btn_furnitures", "popup_furnitures_shop"), run.Tail());
+			Assert.True(TapItem(run, itemId), run.Tail());
+			Assert.False(PopupManager.instance.IsPopupShown, run.Tail());
+			Assert.True(DropInRoom(run), run.Tail());
+		}
+
+		// J20: the mall opens the circle shop, each entry its shop; GoToShopItem opens the shop of an item on it.
+		[Fact]
+		public void MallOpensEachShop() {
+			using (GameRun run = Boot()) {
+				foreach (var shop in new[] { new[] { "btn_furnitures", "popup_furnitures_shop" }, new[] { "btn_feeding", "popup_feeding" },
+					new[] { "btn_clothes", "popup_buy_wardrobe" }, new[] { "btn_hairstyle", "popup_buy_hair" },
+					new[] { "btn_surgery", "popup_buy_surgery" }, new[] { "btn_build", "popup_build_shop" } }) {
+					Assert.True(OpenFromMall(run, shop[0], shop[1]), shop[1] + " " + run.Tail());
+					Assert.True(run.Press(shop[1], "btn_close"), run.Tail());
+					Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 100), run.Tail());
+				}
+				// The footer of a shop links to the others.
+				Assert.True(OpenFromMall(run, "btn_feeding", "popup_feeding"), run.Tail());
+				Assert.True(run.Press("popup_feeding", "btn_clothes"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_buy_wardrobe"), 300), run.Tail());
+				Assert.Equal(1, PopupManager.instance.PopupRoot.GetComponentsInChildren<PopupBase>().Count(p => !p.isClosing()));
+				Assert.True(run.Press("popup_buy_wardrobe", "btn_close"), run.Tail());
+				Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 100), run.Tail());
+
+				foreach (var item in new[] { new object[] { 150u, "popup_furnitures_shop" }, new object[] { 808u, "popup_feeding" },
+					new object[] { 785u, "popup_buy_wardrobe" }, new object[] { 386u, "popup_build_shop" } }) {
+					Main.Instance.GoToShopItem(ItemModel.GetItemModel((uint)item[0]));
+					Assert.True(run.RunUntil(() => IsOpen((string)item[1]), 300), item[1] + " " + run.Tail());
+					run.Wait(2);
+					PopupBase popup = PopupManager.instance.currentPopup;
+					Assert.Contains(popup.GetComponentsInChildren<GUIButton>(), b => b.GetParam() is ItemModel && ((ItemModel)b.GetParam()).id == (uint)item[0]);
+					PopupManager.instance.CloseCurrentPopup();
+					run.Wait(5);
+				}
+			}
+		}
+
+		// J21: a sofa (450) bought with 1000 and put in the room; the same refused at the confirmation; a TV (600) with
+		// the 550 left: no money, nothing bought.
+		[Fact]
+		public void BuyFurniture() {
+			using (GameRun run = Boot(1000)) {
+				int sofas = Placed(160), tvs = Placed(150);
+				DragFromShop(run, 160);
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_BUYITEM) > 0 && Sent(run, WSConst.ActionType.TYPE_PUTONFLOOR) > 0, 3000), run.Tail());
+				Assert.Equal(550, Main.Instance.Player.Money);
+				Assert.Equal(sofas + 1, Placed(160));
+
+				DragFromShop(run, 160);
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_refuse"), run.Tail());
+				run.Wait(5);
+				Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType(typeof(Element)).Cast<Element>(), e => e.ElemModel != null && e.ElemModel.yetToBuy);
+				Assert.Equal(550, Main.Instance.Player.Money);
+				Assert.Equal(sofas + 1, Placed(160));
+
+				Assert.True(OpenFromMall(run, "btn_furnitures", "popup_furnitures_shop"), run.Tail());
+				Assert.True(run.Press("popup_furnitures_shop", "btn_livingroom_hightech"), run.Tail());
+				run.Wait(2);
+				Assert.True(TapItem(run, 150), run.Tail());
+				Assert.True(DropInRoom(run), run.Tail());
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_no_money"), 300), run.Tail());
+				Assert.Equal(550, Main.Instance.Player.Money);
+				Assert.Equal(tvs, Placed(150));
+				Assert.Equal(1, Sent(run, WSConst.ActionType.TYPE_BUYITEM));
+			}
+		}
+
+		// J22: a pizza (not stockable) is eaten at once; a burger (stockable) goes to the fridge.
+		[Fact]
+		public void BuyFood() {
+			using (GameRun run = Boot(1000)) {
+				int inFridge = Main.Instance.Player.FridgeElemModelList.Count;
+				Assert.True(OpenFromMall(run, "btn_feeding", "popup_feeding"), run.Tail());
+				Assert.True(TapItem(run, 201), run.Tail());
+				Assert.True(run.Press("popup_feeding", "btn_buy"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_BUYITEM) > 0 && Sent(run, WSConst.ActionType.TYPE_EATFOOD) > 0, 3000), run.Tail());
+				Assert.Equal(1000 - 35, Main.Instance.Player.Money);
+				Assert.Equal(inFridge, Main.Instance.Player.FridgeElemModelList.Count);
+				Assert.False(PopupManager.instance.IsPopupShown, run.Tail());
+
+				Assert.True(OpenFromMall(run, "btn_feeding", "popup_feeding"), run.Tail());
+				Assert.True(TapItem(run, 200), run.Tail());
+				Assert.True(run.Press("popup_feeding", "btn_buy"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_BUYITEM) > 1, 3000), run.Tail());
+				Assert.Equal(1000 - 35 - 20, Main.Instance.Player.Money);
+				Assert.Equal(inFridge + 1, Main.Instance.Player.FridgeElemModelList.Count);
+				Assert.Contains(Main.Instance.Player.FridgeElemModelList, e => e.itemModel.id == 200);
+				Assert.Equal(1, Sent(run, WSConst.ActionType.TYPE_EATFOOD));
+			}
+		}
+
+		// J23: a T-shirt tried on and bought: it is in the wardrobe, the clothes are logged.
+		[Fact]
+		public void BuyClothes() {
+			using (GameRun run = Boot(1000)) {
+				Assert.True(OpenFromMall(run, "btn_clothes", "popup_buy_wardrobe"), run.Tail());
+				Assert.True(TapItem(run, 227), run.Tail());
+				Assert.True(run.Press("popup_buy_wardrobe", "btn_buy"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
+				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_SETCLOTHES) > 0 && Sent(run, WSConst.ActionType.TYPE_BUYITEM) > 0, 3000), run.Tail());
+				Assert.Equal(1000 - 120, Main.Instance.Player.Money);
+				Assert.Contains(Main.Instance.Player.ElemsWardrobe, e => e.itemModel.id == 227);
+			}
+		}
+
+		// J24: a new hair style and a new hair colour at the salon, a new face at the surgeon, applied and paid.
+		[Fact]
+		public void BuyAppearance() {
+			using (GameRun run = Boot(1000)) {
+				Assert.True(OpenFromMall(run, "btn_hairstyle", "popup_buy_hair"), run.Tail());
+				Assert.True(TapItem(run, 651), run.Tail());
+				Assert.True(run.Press("popup_buy_hair", "btn_buy"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
+				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_SETPHYSICATTR) > 0, 3000), run.Tail());
+				Assert.Equal(1000 - 150, Main.Instance.Player.Money);
+				Assert.Equal(651u, Main.Instance.Player.currentHairs);
+				run.Wait(5);
+				CloseStartPopups(run);
+
+				// A colour alone is asked with popup_gen and costs the fixed price of a hair colour.
+				int colour = Main.Instance.Player.currentHairsColors;
+				Assert.True(OpenFromMall(run, "btn_hairstyle", "popup_buy_hair"), run.Tail());
+				Assert.True(run.Press("popup_buy_hair", "btn_color"), run.Tail());
+				Assert.True(run.Press("popup_buy_hair", "btn_buy"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_gen"), 300), run.Tail());
+				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_SETPHYSICATTR) > 1, 3000), run.Tail());
+				Assert.Equal(1000 - 150 - GDModel.instance.priceColorHair, Main.Instance.Player.Money);
+				Assert.NotEqual(colour, Main.Instance.Player.currentHairsColors);
+				run.Wait(5);
+				CloseStartPopups(run);
+
+				Assert.True(OpenFromMall(run, "btn_surgery", "popup_buy_surgery"), run.Tail());
+				Assert.True(TapItem(run, 601), run.Tail());
+				Assert.True(run.Press("popup_buy_surgery", "btn_buy"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
+				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_SETPHYSICATTR) > 2, 3000), run.Tail());
+				Assert.Equal(1000 - 150 - GDModel.instance.priceColorHair - 100, Main.Instance.Player.Money);
+			}
+		}
+
+		// The shops refuse what the money does not cover: the food, clothes and hair salon show popup_no_money and
+		// nothing is bought or changed.
+		[Fact]
+		public void NotEnoughMoney() {
+			using (GameRun run = Boot(30)) {
+				uint hair = Main.Instance.Player.currentHairs;
+				Assert.True(OpenFromMall(run, "btn_feeding", "popup_feeding"), run.Tail());
+				Assert.True(TapItem(run, 201), run.Tail());
+				Assert.True(run.Press("popup_feeding", "btn_buy"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_no_money"), 300), run.Tail());
+				CloseStartPopups(run);
+
+				Assert.True(OpenFromMall(run, "btn_clothes", "popup_buy_wardrobe"), run.Tail());
+				Assert.True(TapItem(run, 227), run.Tail());
+				Assert.True(run.Press("popup_buy_wardrobe", "btn_buy"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_no_money"), 300), run.Tail());
+				CloseStartPopups(run);
+
+				Assert.True(OpenFromMall(run, "btn_hairstyle", "popup_buy_hair"), run.Tail());
+				Assert.True(TapItem(run, 651), run.Tail());
+				Assert.True(run.Press("popup_buy_hair", "btn_buy"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
+				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_no_money"), 300), run.Tail());
+				CloseStartPopups(run);
+
+				run.Wait(300);
+				Assert.Equal(30, Main.Instance.Player.Money);
+				Assert.Equal(hair, Main.Instance.Player.currentHairs);
+				Assert.Equal(0, Sent(run, WSConst.ActionType.TYPE_BUYITEM));
+				Assert.Equal(0, Sent(run, WSConst.ActionType.TYPE_SETPHYSICATTR));
+				Assert.DoesNotContain(Main.Instance.Player.ElemsWardrobe, e => e.itemModel.id == 227);
+			}
+		}
+
+		// J25: the sofa bought is sold from its ring: its sell price comes back, the sale is logged.
+		[Fact]
+		public void SellPlacedObject() {
+			using (GameRun run = Boot(1000)) {
+				DragFromShop(run, 160);
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
+				Assert.True(run.RunUntil(() => Placed(160) > 0 && Main.Instance.Player.Money == 550, 300), run.Tail());
+				Element sofa = Main.Instance.listRooms.SelectMany(r => r.listElements).First(e => e != null && e.itemModel.id == 160);
+				// The character goes to try the new sofa first; the ring opens on it once it is free.
+				for (int i = 0; i < 20 && Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6") == null; i++) {
+					Assert.True(run.Tap(sofa.name), run.Tail());
+					run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6") != null, 60);
+				}
+				Assert.NotNull(Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6"));
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_6"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
+				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_SELLITEM) > 0, 3000), run.Tail());
+				Assert.True(run.RunUntil(() => Main.Instance.Player.Money == 550 + 225, 600), run.Tail());
+				Assert.Equal(0, Placed(160));
+			}
+		}
+
+		// J26: the men in grey: confirmed, the call is logged at once with the money and love kept (the rooms, the
+		// items and the body valued, the price of the call paid in coins), and the next start runs the tutorial with
+		// the mission after the men in grey.
+		[Fact]
+		public void MenInGrey() {
+			string home = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shop-test-" + Guid.NewGuid().ToString("N"));
+			using (GameServer.Server server = new GameServer.Server(TextWriter.Null)) {
+				server.Start();
+				try {
+					using (GameRun run = Boot(1000, 20, server, home)) {
+						Assert.True(OpenCircleShop(run), run.Tail());
+						Assert.True(run.Press("POPUP_CIRCLE_SHOP", "btn_meningrey"), run.Tail());
+						Assert.True(run.RunUntil(() => IsOpen("popup_gen"), 300), run.Tail());
+						int roomCoins, roomLove, bodyCoins, bodyLove;
+						Main.Instance.GetRoomPrice(out roomCoins, out roomLove);
+						Main.Instance.GetPlayerPrice(out bodyCoins, out bodyLove);
+						Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
+						Assert.True(run.RunUntil(() => Sent(server, WSConst.ActionType.TYPE_CALLMENINGREY) > 0, 300), run.Tail());
+						var call = server.ActionBatches.SelectMany(b => b.Actions).First(a => (int)a["actionType"] == (int)WSConst.ActionType.TYPE_CALLMENINGREY);
+						Assert.Equal(Math.Max(0, 1000 + roomCoins + bodyCoins - GDModel.instance.priceMenInGrey), (int)call["money"]);
+						Assert.Equal(20 + roomLove + bodyLove, (int)call["love"]);
+						Assert.True(Main.Instance.Player.GetState(PMState.TYPE.MEN_IN_GREY));
+						run.Wait(60);
+					}
+					using (GameRun run = new GameRun(home, server.BaseUrl)) {
+						// The first run again: a new look, a name, then the tutorial.
+						Assert.True(run.RunUntil(() => PopupManager.instance.PopupRoot.GetComponentsInChildren<PopupBase>().Any(p => p.TypePopup == "popup_apearence" && p.isInitialized()), 3000), run.Tail());
+						run.Wait(300);
+						// The daily reward may come over it.
+						for (int i = 0; i < 5 && PopupManager.instance.CurrentPopupType != "popup_apearence"; i++) {
+							PopupManager.instance.CloseCurrentPopup();
+							run.Wait(10);
+						}
+						Assert.True(run.Press("popup_apearence", "btn_random"), run.Tail());
+						run.Wait(60);
+						Assert.True(run.Press("popup_apearence", "btn_accept"), run.Tail());
+						Assert.True(run.RunUntil(() => IsOpen("popup_name"), 300), run.Tail());
+						run.Wait(400);
+						run.Type("Grey");
+						run.Wait(10);
+						Assert.True(run.Press("popup_name", "btn_accept"), run.Tail());
+						// The data's mission after the men in grey is the tutorial's first one; it leads to the next.
+						Assert.True(run.RunUntil(() => Main.Instance.IsTutorial() && MissionsManager.Instance.GetCurrentMissionsList().Count > 0, 600), run.Tail());
+						Assert.True(Main.Instance.IsMenInGrey());
+					}
+				} finally {
+					try { System.IO.Directory.Delete(home, true); } catch (System.IO.IOException) { }
+				}
+			}
+		}
+
+		// J27: at the works shop, a tiled floor put on the room's floor and paid; a small room bought and put next to
+		// the first one: it is built (BuyRoomLog) and under construction.
+		[Fact]
+		public void BuildFloorAndRoom() {
+			using (GameRun run = Boot(1000)) {
+				Assert.True(OpenFromMall(run, "btn_build", "popup_build_shop"), run.Tail());
+				Assert.True(run.Press("popup_build_shop", "btn_build_floor"), run.Tail());
+				Assert.True(TapItem(run, 386), run.Tail());
+				Assert.False(PopupManager.instance.IsPopupShown, run.Tail());
+				run.Tap(480, 200);
+				Assert.True(run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 100), run.Tail());
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_BUYFLOORCUSTOM) > 0, 3000), run.Tail());
+				Assert.Equal(1000 - 150, Main.Instance.Player.Money);
+
+				int rooms = Main.Instance.listRooms.Count;
+				// The finger takes the room beside the first one (its quarters 2..13) and lets it go there.
+				bool placed = false;
+				foreach (Vector2 beside in new[] { new Vector2(14, 2), new Vector2(2, 14), new Vector2(14, 6), new Vector2(6, 14) }) {
+					Assert.True(OpenFromMall(run, "btn_build", "popup_build_shop"), run.Tail());
+					Assert.True(run.Press("popup_build_shop", "btn_build_room"), run.Tail());
+					Assert.True(TapItem(run, 501), run.Tail());
+					Assert.False(PopupManager.instance.IsPopupShown, run.Tail());
+					run.Wait(30);
+					Vector3 screen = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(beside));
+					UnityEngine.EngineHost.SetMouse(new Vector2(screen.x, screen.y), false);
+					run.Wait(5);
+					run.Tap(screen.x, screen.y);
+					if (placed = run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 30)) break;
+				}
+				Assert.True(placed, "grid " + Main.Instance.SizeX + " " + run.Tail());
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_BUYROOM) > 0, 3000), run.Tail());
+				Assert.Equal(1000 - 150 - 500, Main.Instance.Player.Money);
+				Assert.Equal(rooms + 1, Main.Instance.listRooms.Count);
+				Room built = Main.Instance.listRooms.Last();
+				Assert.Equal(501u, built.RoomModel.id);
+				Assert.Equal(Room.RoomStatus.BUILDING, built.Status);
+				Assert.True(built.TimeLeft > 0);
+			}
+		}
+	}
+}

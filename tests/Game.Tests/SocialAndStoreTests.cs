@@ -1,0 +1,461 @@
+// [L8] Friends and social (J40-J46) and [L9] store and currency (J47-J50): from the start, with a player whose
+// character exists (the first run skipped), through the game's own code: the friends popup and profile, a
+// visit, the mailbox and its gifts, gifts and invites through the Facebook stand-in, the guest account link,
+// sharing; the credit packs, a purchase refused by billing (and one a test marks paid), a pending purchase
+// finished at the next start, promo codes.
+using System;
+using System.Linq;
+using MelviFen.InApp;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests {
+	public class SocialAndStoreTests {
+		/// <summary>Boots to the loaded room of an existing character (guest, or signed in with Facebook).</summary>
+		static GameRun Boot(bool facebook = false, int money = 5000, int love = 20, string home = null, string serverUrl = null, string stopAt = null) {
+			GameRun run = new GameRun(home, serverUrl);
+			if (serverUrl == null) {
+				run.Server.NewAccountSetup = p => {
+					p.Name = "Social";
+					p.StateBits = GameServer.ServerPlayer.STATE_INITIALIZED;
+					p.Money = money;
+					p.Love = love;
+				};
+			}
+			Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_playconnect" || HudButton("btn_friends") != null, 900), run.Tail());
+			if (HudButton("btn_friends") == null) {
+				Assert.True(run.Press("POPUP_MOBILE_PLAY_CONNECT", facebook ? "btn_connect" : "btn_jouer"), run.Tail());
+			}
+			Assert.True(run.RunUntil(() => HudButton("btn_friends") != null, 5000), run.Tail());
+			Assert.True(PassStartPopups(run, stopAt), run.Tail());
+			return run;
+		}
+
+		/// <summary>
+		/// Answers the popups of the session start (welcome back, daily reward, like, new mail) with their own
+		/// buttons until the game state is reached; false when it never is. With stopAt, returns true as
+		/// soon as that popup is open instead.
+		/// </summary>
+		static bool PassStartPopups(GameRun run, string stopAt) {
+			for (int i = 0; i < 40; i++) {
+				run.RunUntil(() => (PopupManager.instance.currentPopup != null && PopupManager.instance.currentPopup.isInitialized())
+					|| InGame(), 600);
+				PopupBase popup = PopupManager.instance.currentPopup;
+				if (popup == null || !popup.isInitialized()) {
+					if (InGame()) break;
+					continue;
+				}
+				string type = popup.TypePopup;
+				if (type == stopAt) return true;
+				if (InGame()) break;
+				string button = type == "popup_welcome_back" ? "btn_play" : type == "popup_daily_reward" ? "btn_ok"
+					: type == "popup_like" ? "btn_close" : "btn_ok";
+				if (!run.Press(type, button)) PopupManager.instance.CloseCurrentPopup();
+				run.Wait(10);
+			}
+			run.Wait(30);
+			CloseStartPopups(run);
+			return InGame() && stopAt == null;
+		}
+
+		/// <summary>The session start is over: the flow is in its game state.</summary>
+		static bool InGame() {
+			object state = typeof(Main).GetField("m_gameCurState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Main.Instance);
+			return (state as string) == Main.FLOW_STATE_GAME;
+		}
+
+
+		static GUIButton Button(GUIManager.GUI_ELEM_TYPE menu, string name) {
+			if (GUIManager.Instance == null) return null;
+			var list = GUIManager.Instance.GetButton(menu, name);
+			return list == null ? null : list.LastOrDefault(b => b != null && b.gameObject.activeInHierarchy);
+		}
+
+		static GUIButton HudButton(string name) {
+			return Button(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, name);
+		}
+
+		static void CloseStartPopups(GameRun run) {
+			for (int i = 0; i < 10 && PopupManager.instance.IsPopupShown; i++) {
+				PopupManager.instance.CloseCurrentPopup();
+				run.Wait(10);
+			}
+		}
+
+		static bool IsOpen(string popup) {
+			return PopupManager.instance.CurrentPopupType == popup && PopupManager.instance.currentPopup.isInitialized();
+		}
+
+		static bool WaitOpen(GameRun run, string popup, int frames = 300) {
+			return run.RunUntil(() => IsOpen(popup), frames);
+		}
+
+		/// <summary>Actions of this type the server received so far.</summary>
+		static int Sent(GameRun run, WSConst.ActionType type) {
+			return Sent(run.Server, type);
+		}
+
+		static int Sent(GameServer.Server server, WSConst.ActionType type) {
+			return server.ActionBatches.SelectMany(b => b.Actions)
+				.Count(a => a["actionType"] != null && (int)a["actionType"] == (int)type);
+		}
+
+
+		/// <summary>Types a text into the on-screen keyboard the current popup's entry opened, and confirms it.</summary>
+		static bool TypeText(GameRun run, string text) {
+			// The entry opens the keyboard once it has had the focus a little while with nothing typed.
+			if (!run.RunUntil(() => (Time.time > 0 && PopupManager.instance.currentPopup.GetComponent<InputField>() != null && KeyboardOpen()), 600)) return false;
+			EngineHost.TypeKeyboard(text);
+			run.Wait(5);
+			return true;
+		}
+
+		static bool KeyboardOpen() {
+			object keyboard = typeof(TouchScreenKeyboard).GetField("s_last", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			return keyboard != null && ((TouchScreenKeyboard)keyboard).active && !((TouchScreenKeyboard)keyboard).done;
+		}
+
+		/// <summary>Ticks until some line logged since the start holds text.</summary>
+		static bool Logged(GameRun run, string text, int frames) {
+			return run.RunUntil(() => { lock (run.Log) return run.Log.Any(l => l.Contains(text)); }, frames);
+		}
+
+		static string MailCounter() {
+			return Button(GUIManager.GUI_ELEM_TYPE.HEADER_HUD, "btn_mailbox").GetComponentsInChildren<MelviFen.Unity.UMovieClipText>(true).First().text;
+		}
+
+		static GUIButton[] MailRows() {
+			return PopupManager.instance.currentPopup.guiMovieClip.GetLayer("layer_next_messages").GetComponentsInChildren<GUIButton>()
+				.Where(b => b.buttonName == "btn_mailbox_message").ToArray();
+		}
+
+		static GameServer.ServerPlayer ServerPlayer(GameRun run) {
+			return run.Server.FindPlayer(Main.Instance.Player.id);
+		}
+
+		/// <summary>The texts shown under the clips of the current popup with this tag.</summary>
+		static string[] Texts(string tag) {
+			PopupBase popup = PopupManager.instance.currentPopup;
+			return popup.guiMovieClip.FindAllByTag(tag)
+				.SelectMany(c => c.GetComponentsInChildren<MelviFen.Unity.UMovieClipText>(true))
+				.Select(t => t.text).ToArray();
+		}
+
+		// ------------------------------------------------------------------------------------------ store
+
+		/// <summary>J49 + J47: the catalogue from the start, popup_credits lists the packs with their store
+		/// prices; a purchase billing refuses shows the failure and credits nothing.</summary>
+		[Fact]
+		public void CreditPacksListedAndUnpaidPurchaseRefused() {
+			using (GameRun run = Boot()) {
+				Assert.Contains(run.Log, l => l.Contains("/game/transaction/products"));
+				Assert.True(Main.Instance.Player.GetCurrencyData().isAllDataReceived(), run.Tail());
+
+				Assert.True(run.Press("HEADER_HUD", "btn_more_money"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_credits"), run.Tail());
+				Assert.True(run.RunUntil(() => Texts("txt_credits_price1").Contains("0.99 €"), 300), run.Tail());
+
+				int money = Main.Instance.Player.Money;
+				Assert.True(run.Press("POPUP_BUY_CREDITS", "btn_buy"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_ok"), run.Tail());
+				Assert.Contains(run.Log, l => l.Contains("payment of credits_pack_1 refused"));
+				run.Wait(60);
+				Assert.Equal(money, Main.Instance.Player.Money);
+				Assert.DoesNotContain(run.Log, l => l.Contains("/game/transaction/purchase/gplay"));
+			}
+		}
+
+		/// <summary>J47: a purchase the test marks paid runs the whole pipeline: the server records it, the store
+		/// consumes it, popup_earn_currency shows the coins and its OK credits them (UseTransactionLog).</summary>
+		[Fact]
+		public void PaidPurchaseCreditsTheCoins() {
+			using (GameRun run = Boot()) {
+				int money = Main.Instance.Player.Money;
+				int serverMoney = ServerPlayer(run).Money;
+				Assert.True(run.Press("HEADER_HUD", "btn_more_money"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_credits"), run.Tail());
+				Assert.True(run.RunUntil(() => Texts("txt_credits_price1").Contains("0.99 €"), 300), run.Tail());
+				InAppPurchase.SetPaidForTest("credits_pack_1");
+				Assert.True(run.Press("POPUP_BUY_CREDITS", "btn_buy"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_earn_currency", 600), run.Tail());
+				Assert.Contains(run.Log, l => l.Contains("POST /game/transaction/purchase/gplay"));
+				Assert.Contains(run.Log, l => l.Contains("/game/transaction/transactiondetails/"));
+				Assert.Contains(run.Log, l => l.Contains("consumed GPA.local."));
+				Assert.True(run.Press("POPUP_ITEM_CREATED", "btn_ok"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_TRANSACTION_CONSUME) > 0, 600), run.Tail());
+				Assert.Equal(money + 1000, Main.Instance.Player.Money);
+				Assert.Equal(serverMoney + 1000, ServerPlayer(run).Money);
+			}
+		}
+
+		/// <summary>J48: a paid purchase interrupted before the server heard of it (server down) stays pending in
+		/// the store; the next start's CheckPurchases step finishes it and the coins are credited.</summary>
+		[Fact]
+		public void PendingPurchaseFinishedAtNextStart() {
+			string home = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			using (GameServer.Server server = new GameServer.Server()) {
+				server.NewAccountSetup = p => { p.Name = "Social"; p.StateBits = GameServer.ServerPlayer.STATE_INITIALIZED; p.Money = 5000; p.Love = 20; };
+				server.Start();
+				int port = server.Port;
+				long playerId;
+				using (GameRun run = Boot(home: home, serverUrl: server.BaseUrl)) {
+					playerId = Main.Instance.Player.id;
+					Assert.True(run.Press("HEADER_HUD", "btn_more_money"), run.Tail());
+					Assert.True(WaitOpen(run, "popup_credits"), run.Tail());
+					Assert.True(run.RunUntil(() => Texts("txt_credits_price1").Contains("0.99 €"), 300), run.Tail());
+					server.Stop();
+					InAppPurchase.SetPaidForTest("credits_pack_1");
+					Assert.True(run.Press("POPUP_BUY_CREDITS", "btn_buy"), run.Tail());
+					run.Wait(120);
+					Assert.Contains(run.Log, l => l.Contains("PAID (test)"));
+					Assert.DoesNotContain(run.Log, l => l.Contains("consumed GPA.local."));
+				}
+				int serverMoney = server.FindPlayer(playerId).Money;
+				server.Start(port);
+				using (GameRun run = Boot(home: home, serverUrl: server.BaseUrl, stopAt: "popup_earn_currency")) {
+					Assert.Contains(run.Log, l => l.Contains("consumed GPA.local."));
+					Assert.True(run.Press("POPUP_ITEM_CREATED", "btn_ok"), run.Tail());
+					Assert.True(run.RunUntil(() => Sent(server, WSConst.ActionType.TYPE_TRANSACTION_CONSUME) > 0, 600), run.Tail());
+					Assert.Equal(serverMoney + 1000, server.FindPlayer(playerId).Money);
+				}
+			}
+			try { System.IO.Directory.Delete(home, true); } catch (System.IO.IOException) { }
+		}
+
+		// ------------------------------------------------------------------------------------------ mail
+
+		/// <summary>J50: the mailbox's promo button; an unknown code shows its error and adds nothing, a known
+		/// one closes the popup and its items fill the mailbox and the HUD counter.</summary>
+		[Fact]
+		public void PromoCodeFillsTheMailbox() {
+			using (GameRun run = Boot()) {
+				Assert.Equal("0", MailCounter());
+				Assert.True(run.Press("HEADER_HUD", "btn_mailbox"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_mail_box"), run.Tail());
+				Assert.Empty(MailRows());
+				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_promocode"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_promo_code"), run.Tail());
+
+				Assert.True(TypeText(run, "nope1"), run.Tail());
+				Assert.True(Logged(run, "/game/consumecode/NOPE1", 300), run.Tail());
+				run.Wait(20);
+				Assert.True(IsOpen("popup_promo_code"), run.Tail());
+				Assert.Contains(MelviFen.Unity.UTextManager.GetText("txt_promocode_error_code_not_found"), Texts("mc_txt_promocode_error"));
+				Assert.Empty(ServerPlayer(run).PendingItems);
+
+				Assert.True(TypeText(run, "GIFT"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_mail_box"), run.Tail());
+				run.Wait(10);
+				Assert.Equal(2, MailRows().Length);
+				Assert.Equal(2, ServerPlayer(run).PendingItems.Count);
+				Assert.True(run.RunUntil(() => MailCounter() == "2", 60), run.Tail());
+			}
+		}
+
+		/// <summary>J42: gifts in the pending items show in the mailbox; a checked one is deleted
+		/// (TYPE_DELETEPENDINGITEM); opening the other gives popup_item_gift, whose use button places it
+		/// (TYPE_USEPENDINGITEM) and closes the mailbox; the server's list and the HUD counter follow.</summary>
+		[Fact]
+		public void MailboxGiftsAreUsedOrDeleted() {
+			using (GameRun run = Boot()) {
+				Assert.True(run.Press("HEADER_HUD", "btn_mailbox"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_mail_box"), run.Tail());
+				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_promocode"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_promo_code"), run.Tail());
+				Assert.True(TypeText(run, "GIFT"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_mail_box"), run.Tail());
+				run.Wait(10);
+				Assert.Equal(2, MailRows().Length);
+
+				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_checkbox"), run.Tail());
+				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_delete"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_DELETEPENDINGITEM) == 1, 300), run.Tail());
+				Assert.Single(MailRows());
+				Assert.Single(ServerPlayer(run).PendingItems);
+				Assert.True(run.RunUntil(() => MailCounter() == "1", 60), run.Tail());
+
+				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_mailbox_message"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_item_gift"), run.Tail());
+				Assert.True(run.Press("POPUP_ITEM_CREATED", "btn_use"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_USEPENDINGITEM) == 1, 300), run.Tail());
+				Assert.Empty(ServerPlayer(run).PendingItems);
+				// Placing it closes the mailbox: the item is in the player's hand.
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType != "popup_mail_box" && !PopupManager.instance.IsPopupShown, 120), run.Tail());
+				Assert.True(run.RunUntil(() => MailCounter() == "0", 60), run.Tail());
+			}
+		}
+
+		// ------------------------------------------------------------------------------------------ social
+
+		/// <summary>J45: as a guest, the HUD gift button asks to link the account; confirming signs in with
+		/// Facebook and migrates the account: the session becomes a Facebook one and the server's account
+		/// carries the Facebook id.</summary>
+		[Fact]
+		public void GuestLinksTheAccountToFacebook() {
+			using (GameRun run = Boot()) {
+				Assert.Equal("uuid", PlayerPrefs.GetString("MobileSession"));
+				Assert.True(run.Press("FOOTER_BUDDY", "btn_more_gift"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_gen"), run.Tail());
+				Assert.DoesNotContain(run.Log, l => l.Contains("/game/account/mobile/facebook/migrate"));
+				Assert.True(run.Press("POPUP_GEN", "btn_yes"), run.Tail());
+				Assert.True(Logged(run, "/game/account/mobile/facebook/migrate", 300), run.Tail());
+				Assert.True(run.RunUntil(() => PlayerPrefs.GetString("MobileSession") == "fb", 300), run.Tail());
+				Assert.Equal("100001", ServerPlayer(run).FacebookId);
+			}
+		}
+
+		/// <summary>J40: signed in with Facebook, the HUD friends button opens the friends popup with a button a
+		/// friend who plays; a friend's Profile opens popup_profile, which asks the server for the friend's data.</summary>
+		[Fact]
+		public void FriendsPopupAndProfile() {
+			using (GameRun run = Boot(facebook: true)) {
+				Assert.True(run.Press("FOOTER_HUD", "btn_friends"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_mobile_buddies_state"), run.Tail());
+				run.Wait(60);
+				ButtonFriendBehaviour[] friends = PopupManager.instance.currentPopup.GetComponentsInChildren<ButtonFriendBehaviour>()
+					.Where(b => b.GetButtonType() == ButtonFriendBehaviour.TYPE.FRIEND && b.GetFriendPlayerModel() != null).ToArray();
+				Assert.Equal(2, friends.Length);
+				Assert.Contains(friends, b => b.GetFriendPlayerModel().id == 101);
+
+				Assert.True(run.Press("FOOTER_BUDDY", "btn_buddy1"), run.Tail());
+				Assert.True(run.Press("FOOTER_BUDDY", "btn_profile"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_profile"), run.Tail());
+				Assert.True(Logged(run, "/game/player/friend/", 300), run.Tail());
+			}
+		}
+
+		/// <summary>J43: signed in with Facebook, a friend's Gift button (friends popup) sends a free gift: a
+		/// Facebook request, which the server turns into the friend's pending item (game/facebook/validaterequests).</summary>
+		[Fact]
+		public void FreeGiftSentToAFriend() {
+			using (GameRun run = Boot(facebook: true)) {
+				int before = run.Server.FindPlayer(101).PendingItems.Count + run.Server.FindPlayer(102).PendingItems.Count;
+				Assert.True(run.Press("FOOTER_HUD", "btn_friends"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_mobile_buddies_state"), run.Tail());
+				run.Wait(60);
+				Assert.True(run.Press("FOOTER_BUDDY", "btn_buddy1"), run.Tail());
+				Assert.True(run.Press("FOOTER_BUDDY", "btn_gift"), run.Tail());
+				Assert.True(Logged(run, "/game/facebook/validaterequests", 600), run.Tail());
+				Assert.True(run.RunUntil(() => run.Server.FindPlayer(101).PendingItems.Count + run.Server.FindPlayer(102).PendingItems.Count == before + 1, 300), run.Tail());
+			}
+		}
+
+		/// <summary>J41: a friend's Visit loads the friend's home (TYPE_ENTERFRIENDAPARTMENT) with the friend's
+		/// wastes spawned; the HUD home button brings the player back home (TYPE_LEAVEFRIENDAPARTMENT).</summary>
+		[Fact]
+		public void VisitAFriendAndGoHome() {
+			using (GameRun run = Boot(facebook: true)) {
+				PlayerModel me = Main.Instance.Player;
+				Assert.True(run.Press("FOOTER_HUD", "btn_friends"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_mobile_buddies_state"), run.Tail());
+				run.Wait(60);
+				Assert.True(run.Press("FOOTER_BUDDY", "btn_buddy1"), run.Tail());
+				Assert.True(run.Press("FOOTER_BUDDY", "btn_visit"), run.Tail());
+				Assert.True(run.RunUntil(() => Main.Instance.IsFriendPlace && Sent(run, WSConst.ActionType.TYPE_ENTERFRIENDAPARTMENT) == 1, 1200), run.Tail());
+				Assert.True(run.RunUntil(() => FriendWastes().Length > 0, 600), run.Tail());
+				Assert.Same(Main.Instance.Player, me);
+				Assert.NotSame(me, Main.Instance.GetScenePlayer());
+				Assert.True(run.Press("FOOTER_HUD", "btn_home"), run.Tail());
+				Assert.True(run.RunUntil(() => !Main.Instance.IsFriendPlace && Sent(run, WSConst.ActionType.TYPE_LEAVEFRIENDAPARTMENT) == 1, 1200), run.Tail());
+				Assert.Same(me, Main.Instance.GetScenePlayer());
+			}
+		}
+
+		static Element[] FriendWastes() {
+			return Main.Instance.FindElementListByItemType(Utils.GetEnumValuesList<ItemModel.ItemTypeFriendWastes>()).Where(e => e != null && !e.isBeingDestroyed).ToArray();
+		}
+
+		/// <summary>J46: at the session start a player who has not liked the page gets popup_like; its like button
+		/// opens the page (logged) and the session start goes on (the catalogue step).</summary>
+		[Fact]
+		public void LikePopupOpensThePage() {
+			using (GameRun run = Boot(stopAt: "popup_like")) {
+				Assert.DoesNotContain(run.Log, l => l.Contains("/game/transaction/products"));
+				Assert.True(run.Press("POPUP_LIKE", "btn_like_us"), run.Tail());
+				Assert.True(Logged(run, "social.example/pages/game-page", 60), run.Tail());
+				Assert.True(Logged(run, "/game/transaction/products", 300), run.Tail());
+			}
+		}
+
+		/// <summary>J46: signed in with Facebook, a furniture bought from the shop (the buy ring's accept) posts its
+		/// Open Graph "buy" story through the Facebook stand-in.</summary>
+		[Fact]
+		public void PurchasePostsItsOpenGraphStory() {
+			using (GameRun run = Boot(facebook: true)) {
+				Assert.True(run.Press("FOOTER_HUD", "btn_mall"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_circle_shop"), run.Tail());
+				run.Wait(120);
+				Assert.True(run.Press("POPUP_CIRCLE_SHOP", "btn_furnitures"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_furnitures_shop"), run.Tail());
+				PopupBase shop = PopupManager.instance.currentPopup;
+				GUIButton item = null;
+				Assert.True(run.RunUntil(() => (item = shop.GetComponentsInChildren<GUIButton>()
+					.FirstOrDefault(b => b.GetParam() is ItemModel && ((ItemModel)b.GetParam()).id == 160)) != null, 30), run.Tail());
+				Assert.True(run.Press(shop.TypePopup, item.buttonName), run.Tail());
+				Assert.True(DropInRoom(run), run.Tail());
+				int from = run.Log.Count;
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
+				Assert.True(run.RunUntil(() => run.Log.Skip(from).Any(l => l.StartsWith("FB (stand-in)") && l.Contains("POST") && l.Contains(":buy")), 300), run.Tail());
+			}
+		}
+
+		/// <summary>The finger goes over the room, tapping, until the held furniture is put down where it may stand
+		/// and the buy ring shows.</summary>
+		static bool DropInRoom(GameRun run) {
+			for (int y = 300; y >= 40; y -= 20) {
+				for (int x = 480; x >= 80; x -= 40) {
+					foreach (int px in new[] { x, 960 - x }) {
+						run.Tap(px, y);
+						if (Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null) return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		/// <summary>J43: signed in with Facebook, the HUD gift button opens the friend picker; picking a friend and
+		/// sending makes a Facebook request that the server turns into the friend's pending item.</summary>
+		[Fact]
+		public void HudGiftThroughTheFriendPicker() {
+			using (GameRun run = Boot(facebook: true)) {
+				int before = run.Server.FindPlayer(101).PendingItems.Count + run.Server.FindPlayer(102).PendingItems.Count;
+				Assert.True(run.Press("FOOTER_BUDDY", "btn_more_gift"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_get_friend_list"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().Any(b => b.buttonName == "btn_0"), 300), run.Tail());
+				Assert.True(run.Press("POPUP_SELECT_FRIEND", "btn_0"), run.Tail());
+				Assert.True(run.Press("POPUP_SELECT_FRIEND", "btn_gift"), run.Tail());
+				Assert.True(Logged(run, "/game/facebook/validaterequests", 600), run.Tail());
+				Assert.True(run.RunUntil(() => run.Server.FindPlayer(101).PendingItems.Count + run.Server.FindPlayer(102).PendingItems.Count == before + 1, 300), run.Tail());
+			}
+		}
+
+		/// <summary>J46: signed in with Facebook, a haircut bought in the hair salon offers popup_share_screen_shot when
+		/// the salon closes; its share button sends the before / after picture through the Facebook stand-in.</summary>
+		[Fact]
+		public void HaircutScreenshotShared() {
+			using (GameRun run = Boot(facebook: true)) {
+				Assert.True(run.Press("FOOTER_HUD", "btn_mall"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_circle_shop"), run.Tail());
+				run.Wait(120);
+				Assert.True(run.Press("POPUP_CIRCLE_SHOP", "btn_hairstyle"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_buy_hair"), run.Tail());
+				PopupBase salon = PopupManager.instance.currentPopup;
+				GUIButton hair = null;
+				Assert.True(run.RunUntil(() => (hair = salon.GetComponentsInChildren<GUIButton>()
+					.FirstOrDefault(b => b.GetParam() is ItemModel && ((ItemModel)b.GetParam()).id == 651)) != null, 30), run.Tail());
+				Assert.True(run.Press("popup_buy_hair", hair.buttonName), run.Tail());
+				Assert.True(run.Press("popup_buy_hair", "btn_buy"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_confirm_buy_sell"), run.Tail());
+				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_SETPHYSICATTR) > 0, 3000), run.Tail());
+				Assert.True(WaitOpen(run, "popup_buy_hair"), "popup " + PopupManager.instance.CurrentPopupType + " " + run.Tail());
+				Assert.True(run.Press("popup_buy_hair", "btn_close"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_share_screen_shot"), "popup " + PopupManager.instance.CurrentPopupType + " " + run.Tail());
+				run.Wait(30);
+				int from = run.Log.Count;
+				Assert.True(run.Press("popup_share_screen_shot", "btn_share"), run.Tail());
+				Assert.True(run.RunUntil(() => run.Log.Skip(from).Any(l => l.StartsWith("FB (stand-in)") && l.Contains("me/photos")), 300), run.Tail());
+			}
+		}
+	}
+}
