@@ -134,17 +134,34 @@ namespace Game.Tests {
 			p.LastActionTime = DateTimeOffset.UtcNow.Add(-away).ToUnixTimeSeconds();
 		}
 
-		// A tap on a loaded (pickable) element, the one nearest to the middle of the screen of those clear of the
-		// character (a tap on the character picks the character); skip gives how many to pass over.
-		static void TapNearestToCentre(GameRun run, Element[] elements, int skip) {
+		// The waste nearest to the middle of the screen that a tap there picks: on screen, under no HUD button, no
+		// popping gain and not the character, and the nearest object along the pointer's ray (as the game picks).
+		static Element TappableWaste() {
 			Vector2 middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
-			Vector3 character = Camera.main.WorldToScreenPoint(Main.Instance.myPerfectMan.transform.position);
-			var screens = elements.Select(e => e.GetComponentInChildren<Collider>()).Where(c => c != null)
-				.Select(c => Camera.main.WorldToScreenPoint(c.bounds.center))
-				.Where(p => Vector2.Distance(new Vector2(p.x, p.y), new Vector2(character.x, character.y)) > 80f)
-				.OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), middle)).ToList();
-			Assert.True(screens.Count > skip, "no waste to tap");
-			run.Tap(screens[skip].x, screens[skip].y);
+			return Wastes().Where(e => {
+				Vector3 p = WasteScreenPoint(e);
+				if (p.z <= 0f || p.x < 1f || p.y < 1f || p.x > Screen.width - 1f || p.y > Screen.height - 1f) return false;
+				RaycastHit hit;
+				Camera gui = GUIManager.Instance.GUICamera;
+				if (gui != null && Physics.Raycast(gui.ScreenPointToRay(p), out hit, float.PositiveInfinity, (1 << 11) | (1 << 18))) return false;
+				Ray ray = Camera.main.ScreenPointToRay(p);
+				if (Physics.Raycast(ray, out hit, 110000f, 1 << 16)) return false;
+				// the character's render plane is hit; the figure itself only where its own camera's ray meets it
+				if (Physics.Raycast(ray, out hit, 110000f, 1 << 13)) {
+					Character character = hit.collider.transform.parent == null ? null : hit.collider.transform.parent.GetComponent<Character>();
+					RaycastHit figure;
+					if (character == null || Physics.Raycast(character.CameraGame.ViewportPointToRay(hit.textureCoord), out figure, 10.0f, 1 << 15)) return false;
+				}
+				RaycastHit[] hits = Physics.RaycastAll(ray, 110000f, 1 << 9).Where(h => h.collider.GetComponent<Rooter>() != null && h.collider.GetComponent<Rooter>().rootElement != null).ToArray();
+				// in front of it, only floor furniture that the game passes over when the pointed tile is out of its foot
+				return hits.Any(h => h.collider.GetComponent<Rooter>().rootElement == e)
+					&& hits.OrderBy(h => h.distance).TakeWhile(h => h.collider.GetComponent<Rooter>().rootElement != e).All(h => !(h.collider.GetComponent<Rooter>().rootElement is WallObject) && !h.collider.GetComponent<Rooter>().rootElement.IsWaste());
+			}).OrderBy(e => Vector2.Distance(new Vector2(WasteScreenPoint(e).x, WasteScreenPoint(e).y), middle)).FirstOrDefault();
+		}
+
+		static Vector3 WasteScreenPoint(Element waste) {
+			Collider c = waste.GetComponentInChildren<Collider>();
+			return c == null ? new Vector3(0f, 0f, -1f) : Camera.main.WorldToScreenPoint(c.bounds.center);
 		}
 
 		static Element[] Wastes() {
@@ -159,11 +176,15 @@ namespace Game.Tests {
 				Assert.True(Main.Instance.Player.GameTime >= 10 * 3600 * GDModel.instance.gameTimeFactorLogOut, "game time " + Main.Instance.Player.GameTime);
 				Assert.True(Wastes().Length > GDModel.instance.cleanButton_WasteCountMin, "wastes " + Wastes().Length + ", " + run.Tail());
 				// a tap on a waste cleans it
-				int count = Wastes().Length;
+				// (the character walks and may stand in front of a waste: the tap goes to one the pointer reaches now,
+				// and it is that waste that must go)
 				bool cleaned = false;
-				for (int attempt = 0; attempt < 3 && !cleaned; attempt++) {
-					TapNearestToCentre(run, Wastes(), attempt);
-					cleaned = run.RunUntil(() => Wastes().Length == count - 1, 30);
+				for (int attempt = 0; attempt < 8 && !cleaned; attempt++) {
+					Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown && TappableWaste() != null, 300), "no waste to tap at " + string.Join(";", Wastes().Select(e => WasteScreenPoint(e))) + ", popup " + PopupManager.instance.CurrentPopupType + ", " + run.Tail());
+					Element waste = TappableWaste();
+					Vector3 at = WasteScreenPoint(waste);
+					run.Tap(at.x, at.y);
+					cleaned = run.RunUntil(() => waste == null || waste.isBeingDestroyed || !Wastes().Contains(waste), 30);
 				}
 				Assert.True(cleaned, "wastes " + Wastes().Length + ", " + run.Tail());
 				Assert.True(HasActionSoon(run, WSConst.ActionType.TYPE_CLEANWASTE), run.Tail());

@@ -49,6 +49,11 @@ namespace Game.Tests {
 			Assert.True(inGame, "popup " + PopupManager.instance.CurrentPopupType + ", " + run.Tail());
 		}
 
+		// The player starts with the game's AI held off (its IADISABLE state bit): the character stays where it is.
+		static void AiOff(ServerPlayer p) {
+			p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE;
+		}
+
 		// A finger on a room object: it rests over it (the pointer reaches the picking a few frames late),
 		// then taps it where its collider shows through the game camera.
 		static void TapObject(GameRun run, string name, bool nearTop = false) {
@@ -93,9 +98,10 @@ namespace Game.Tests {
 		}
 
 		// J16: a tap on the placed wardrobe opens the action ring with its possibilities; "open" opens popup_wardrobe.
+		// (The AI is off so the wandering character cannot end up in front of the tapped object.)
 		[Fact]
 		public void TapOnPlacedObjectOpensActionRing() {
-			using (GameRun run = BootIntoGame()) {
+			using (GameRun run = BootIntoGame(AiOff)) {
 				TapObject(run, "item_wardrobe_001");
 				OpenRing(run);
 				Assert.Same(GameObject.Find("item_wardrobe_001").GetComponent<Element>(), Cursor.Instance.elemSelected);
@@ -109,7 +115,7 @@ namespace Game.Tests {
 		// goes back; dropping it on a free place puts it there (PutOnFloorLog reaches the server).
 		[Fact]
 		public void MoveItemPutsObjectOnFreePlaceOnly() {
-			using (GameRun run = BootIntoGame()) {
+			using (GameRun run = BootIntoGame(AiOff)) {
 				Element wardrobe = GameObject.Find("item_wardrobe_001").GetComponent<Element>();
 				Vector2 start = wardrobe.ElemModel.position;
 				TapObject(run, "item_wardrobe_001");
@@ -271,7 +277,7 @@ namespace Game.Tests {
 		// out of the fridge, pays its price and reaches the server.
 		[Fact]
 		public void FridgeSellsStoredFood() {
-			using (GameRun run = BootIntoGame(p => p.UnplacedItems.Add(200), "popup_item_created")) {
+			using (GameRun run = BootIntoGame(p => { AiOff(p); p.UnplacedItems.Add(200); }, "popup_item_created")) {
 				PlayerModel player = Main.Instance.Player;
 				Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
 				ElementModel burger = player.FridgeElemModelList.Single();
