@@ -1413,6 +1413,7 @@ public class AIController : MonoBehaviour
             else if (!m_perfectMan.aiController.isAbortEnabled)
             {
                 m_nextPlayerCommand = null; //target is busy or can't be abort, make anyway a nice feedback otherwise no signal that the target is unreachable (don't open interactions menu)
+                PlayNo(true);
             }
         }
         // Any command not applied at once is dropped rather than kept for later.

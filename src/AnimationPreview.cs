@@ -674,6 +674,43 @@ public class AnimationPreview : MonoBehaviour
 	// Make the contents of the window for animations
 	protected void ViewAnimPreview(int windowID)
 	{
+		GUILayout.Label(_mode_animPM ? "PM" : "Item " + reftxt + " " + _selectObjectOrient);
+		if (_mode_animPM)
+		{
+			// The test item that Return creates; the PM sequences then play with it as their object.
+			GUILayout.BeginHorizontal();
+			AddLabel("Item to create (Return) : ");
+			sIdItemToCreate = GUILayout.TextField(sIdItemToCreate);
+			GUILayout.EndHorizontal();
+		}
+
+		if (currentAnimationModel == null || currentAnimationModel.ListStep.Count == 0)
+		{
+			GUILayout.Label((currentAnimationModel == null) ? "Loading..." : "No animation");
+			return;
+		}
+
+		// The combo lists the sorted steps; GetIndex goes back to the ListStep index.
+		currentAnimationId = sAnimTag.GetIndex(comboBoxControl.Show());
+		AnimationModel.AnimSequence anim = currentAnimationModel.ListStep[currentAnimationId];
+
+		GUILayout.Space(COMBOBOX_HEIGHT);
+		GUILayout.BeginHorizontal();
+		AddLabel("Tag " + anim.tagID + " : " + AnimTagModel.GetAnimTagName(anim.tagID));
+		if (GUILayout.Button("Tag") && GUIAnimTagEdition.instance == null)
+		{
+			// The tag window lists the tags no step uses yet; the one picked goes to this sequence
+			// (CallBackAnimTagSelected).
+			m_currentSequence = anim;
+			GUIAnimTagEdition tagEdition = gameObject.AddComponent<GUIAnimTagEdition>();
+			tagEdition.SetSelectionMod(anim.name, m_takenTagList);
+		}
+		GUILayout.EndHorizontal();
+
+		if (GUILayout.Button("Play"))
+		{
+			LaunchAnimSequence(anim);
+		}
 	}
 
 	void Save(bool modeAnimPm)

@@ -73,5 +73,36 @@ public class GUIAnimTagEdition : MonoBehaviour
 
     protected void ViewTitle(int windowID)
     {
+        GUILayout.BeginHorizontal();
+        GUILayout.Label("Filter : ");
+        m_Filter = GUILayout.TextField(m_Filter);
+        if (GUILayout.Button("Close"))
+        {
+            Destroy(this);
+        }
+        GUILayout.EndHorizontal();
+        GUILayout.Label(LABEL_SETTINGS_SEPARATION);
+
+        // The tags not excluded (in use) whose name holds the filter; picking one gives it to the
+        // preview's sequence and closes the window.
+        m_ScrollView = GUILayout.BeginScrollView(m_ScrollView);
+        foreach (AnimTagModel animTag in m_animTagList)
+        {
+            if (animTag == null || (m_EcludedTagList != null && m_EcludedTagList.Contains(animTag.tagID)))
+            {
+                continue;
+            }
+            if (m_Filter.Length > 0 && !animTag.name.Contains(m_Filter))
+            {
+                continue;
+            }
+            if (GUILayout.Button(animTag.tagID + " : " + animTag.name))
+            {
+                AnimationPreview.CallBackAnimTagSelected(animTag.tagID);
+                Destroy(this);
+                break;
+            }
+        }
+        GUILayout.EndScrollView();
     }
 }

@@ -429,9 +429,19 @@ public class HUDHeader : GUIElemBase {
 		UMovieClipBase mcBtnOptions = guiMovieClip.FindByTag(BTN_OPTIONS);
 		UMovieClip mcBtnOptionsRoll = guiMovieClip.FindByTag(BTN_OPTIONS_ROLL) as UMovieClip;
 		if (mcBtnOptions != null && mcBtnOptionsRoll != null && mcBtnOptions.GetComponent<GUIButton>() != null) {
-			m_optionsBehaviour = gameObject.AddComponent<OptionsBehaviour>();
-			m_optionsBehaviour.SetParams(mcBtnOptions.GetComponent<GUIButton>(), mcBtnOptionsRoll);
+			StartCoroutine(CreateOptions(mcBtnOptions.GetComponent<GUIButton>(), mcBtnOptionsRoll));
 		}
+	}
+
+	// The HUD is made before the character, and OptionsBehaviour keeps the character (recentre goes to it)
+	// at its Start: it is added once the character exists.
+	private IEnumerator CreateOptions(GUIButton _btnOptions, UMovieClip _roll) {
+		while (Main.Instance == null || Main.Instance.myPerfectMan == null) {
+			yield return null;
+		}
+		m_optionsBehaviour = gameObject.AddComponent<OptionsBehaviour>();
+		m_optionsBehaviour.SetParams(_btnOptions, _roll);
+		m_optionsBehaviour.UpdateFullScreen();
 	}
 
 	protected void InitMissions()

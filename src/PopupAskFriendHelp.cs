@@ -68,8 +68,6 @@ public class PopupAskFriendHelp : PopupBase {
 	// Called by load parent when all assets have been sucessfully loaded
 	protected override void InitPopup()
 	{
-		InitButtons();
-
 		// Friends with id 0 are excluded. The rest must be full friends, or Facebook players who
 		// have the app.
 		m_possibleFriendToSelect = m_playerInfo.listFriend.FindAll((PlayerModel playerTest)=>{
@@ -77,6 +75,9 @@ public class PopupAskFriendHelp : PopupBase {
 		                                       				               &&(playerTest.isFullFriend
 		                                       				               || (playerTest.possessApp && playerTest.plateformType == PlayerModel.PlateformFromType.FACEBOOK));
 		                                       								});
+
+		// After the list: setting the page buttons' params runs OnLockNavigate, which reads it.
+		InitButtons();
 
 		ShowFriendList();
 		UpdateCount();

@@ -721,6 +721,7 @@ public class PopupCaveFridge : PopupBase {
 				btn.gameObject.name = "btn_item_" + (i + 1);
 				btn.SetCallBack(guiType, OnBtnItem, OnCheckItem, null, null, null);
 				btn.Param(elemToShow[i]);
+				btn.Visible = true; // the prototype is hidden: its clone is shown, as in DisplayItemFridge
 				// Layer 18 is also passed to the preview factory, so buttons and previews render
 				// together. The popup root uses layer 11.
 				Utils.SetLayerRecursively(btn.gameObject, 18);

@@ -14,6 +14,7 @@ public class PopupFullAuthentification : PopupBase {
         transform.parent = parent;
         transform.localPosition = PopupConstants.POPUP_POSITION;
         name = "popup_full_authentification";
+        _typePopup = "popup_full_authentification";
         // The embedded folder is tried first, with the remote asset as fallback.
         LoadPopupAsset("popup_event_embedded/", "INTERFACE_POPUP_EVENT_mc_full_authentification", LoadMode.EmbeddedThenRemote);
     }

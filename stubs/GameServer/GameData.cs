@@ -192,6 +192,17 @@ namespace GameServer {
 			}
 		}
 
+		/// <summary>From Items: a room item's construction (its room element's buildduration in minutes, priceToFinish,
+		/// buildmaxfriends; 0 when absent).</summary>
+		public static void RoomBuild(int itemId, out int minutes, out int priceToFinish, out int maxHelpers) {
+			XElement items = Load("Items.xml");
+			XElement item = items != null ? items.Elements().FirstOrDefault(e => Int(e, "id", -1) == itemId) : null;
+			XElement room = item != null ? item.Element("room") : null;
+			minutes = Int(room, "buildduration", 0);
+			priceToFinish = Int(room, "priceToFinish", 0);
+			maxHelpers = Int(room, "buildmaxfriends", 0);
+		}
+
 		/// <summary>
 		/// gdModel's gdList "startItems": a new home's furniture, each entry's val an item id at cell (x, y) of
 		/// room 1 (none when absent).

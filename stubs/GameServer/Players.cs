@@ -20,6 +20,8 @@ namespace GameServer {
 		internal bool m_cashedOut;
 		/// <summary>The appearance the game sent (actions initPhysicalAttr / setPhysicAttr): WSConst.AppearanceChange to value.</summary>
 		internal readonly Dictionary<int, int> m_appearance = new Dictionary<int, int>();
+		/// <summary>The rooms the game bought (actionType 300), beside the first one, each with its construction.</summary>
+		internal readonly List<KeptRoom> m_rooms = new List<KeptRoom>();
 
 		internal ServerPlayer(object sync, long id, bool isFriend) {
 			m_sync = sync;
@@ -47,6 +49,11 @@ namespace GameServer {
 		/// waits for the player to place it); set before the player's data is sent.
 		/// </summary>
 		public List<int> UnplacedItems { get; } = new List<int>();
+		/// <summary>
+		/// Test-only: items (by item id) of the home's start furniture sent as still in their cardboard box
+		/// ("box_list": the player unpacks them with a tap); set before the player's data is sent.
+		/// </summary>
+		public List<int> BoxedItems { get; } = new List<int>();
 		/// <summary>The last daily reward taken (actionType 216): when (unix seconds, 0 for never) and its day in the cycle.</summary>
 		public long DailyRewardTime { get; internal set; }
 		public int DailyRewardDays { get; internal set; }
@@ -59,8 +66,8 @@ namespace GameServer {
 		/// <summary>Unix time of the player's creation or of the last action batch received (a test may set it
 		/// in the past: the next launch catches up the time away).</summary>
 		public long LastActionTime { get; set; }
-		/// <summary>Test-only: the character's gauges as sent (HAPPINESS, ENERGY, HUNGER, SICKNESS, CLEANNESS);
-		/// null for the defaults (gdModel's maxima, energy 0).</summary>
+		/// <summary>Test-only: the character's gauges as sent, in the record's order (HAPPINESS, SICKNESS, CLEANNESS,
+		/// ENERGY, HUNGER); null for the defaults (gdModel's maxima, sickness 0).</summary>
 		public int[] Gauges { get; set; }
 
 		public IReadOnlyList<PendingItem> PendingItems {
@@ -75,6 +82,18 @@ namespace GameServer {
 		public override string ToString() {
 			return "player " + Id + (IsFriend ? " (friend " + Name + ")" : string.Empty);
 		}
+	}
+
+	/// <summary>A room bought (actionBuyRoom): where, its item and size (in quarters), and its construction, from the
+	/// room item of Items (buildduration in minutes, priceToFinish, buildmaxfriends), started when the purchase came.</summary>
+	internal sealed class KeptRoom {
+		public int Id;
+		public int ItemId;
+		public int X, Y, SizeX, SizeY;
+		public long BuildStart;
+		public int BuildMinutes, PriceToFinish, MaxHelpers;
+		/// <summary>The construction is over (actionFinishRoom received).</summary>
+		public bool Built;
 	}
 
 	/// <summary>An item waiting in a player's mailbox (gift, promo code, Open Graph bonus).</summary>

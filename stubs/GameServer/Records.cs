@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace GameServer {
@@ -135,14 +136,34 @@ namespace GameServer {
 		/// "mapinfo_0_mlist": the map record and one room, id 1, at (2,2), 12x12 (positions and sizes sent
 		/// halved), default walls, the given room and floor items.
 		/// </summary>
-		public static string Map(int roomItemId, int floorItemId) {
-			byte[] map = new RecordWriter().C(0).C(0).C(0).C(0).I(2).ToArray();
+		public static string Map(int roomItemId, int floorItemId, IList<KeptRoom> bought = null) {
+			bought = bought ?? new List<KeptRoom>();
+			byte[] map = new RecordWriter().C(0).C(0).C(0).C(0).I(bought.Select(b => b.Id).DefaultIfEmpty(1).Max() + 1).ToArray();
 			RecordWriter room = new RecordWriter();
 			room.I(1).L(roomItemId);
 			room.C(1).C(1).C(6).C(6).C(0);       // posX/2, posY/2, sizeX/2, sizeY/2, state
 			room.L(0).L(0).L(0).L(0);            // walls: default wallpaper
 			room.L(floorItemId).I(0);            // floor, one quarter wall
-			return RecordWriter.List(2).Element(map).Element(room.ToArray()).ToBase64();
+			RecordWriter list = RecordWriter.List(2 + bought.Count).Element(map).Element(room.ToArray());
+			foreach (KeptRoom kept in bought) {
+				RecordWriter other = new RecordWriter();
+				other.I(kept.Id).L(kept.ItemId);
+				other.C(kept.X / 2).C(kept.Y / 2).C(kept.SizeX / 2).C(kept.SizeY / 2).C(0);
+				other.L(0).L(0).L(0).L(0);
+				other.L(floorItemId).I(0);
+				list.Element(other.ToArray());
+			}
+			return list.ToBase64();
+		}
+
+		/// <summary>"map_pendingrooms_mlist": the rooms under construction: id, start, duration (minutes), price to
+		/// finish, helpers (none), most helpers, one helper slot.</summary>
+		public static string Constructions(IList<KeptRoom> building) {
+			RecordWriter list = RecordWriter.List(building.Count);
+			foreach (KeptRoom kept in building) {
+				list.Element(new RecordWriter().I(kept.Id).L(kept.BuildStart).I(kept.BuildMinutes).L(kept.PriceToFinish).C(0).C(kept.MaxHelpers).I(0).ToArray());
+			}
+			return list.ToBase64();
 		}
 
 		/// <summary>

@@ -8,11 +8,12 @@
 //   one account per uuid / Facebook id (from the Facebook stand-in's token "local-token-<id>") / GAS player
 //   URI and open a session (the "sessionId" that every later game/ call carries);
 // - game/player: the session's player, new (start money and love of gdModel, one room with gdModel's
-//   startItems, blank name so the first run creates the character) until game/resetgdplayer/ drops it; game/player/friend/<id> and
+//   startItems, blank name so the first run creates the character, the privilege bits of GAME_PRIVILEGES) until game/resetgdplayer/ drops it; game/player/friend/<id> and
 //   game/linkfriend/<facebook id>: the players of the friends named by FB_FRIENDS (default the Facebook
 //   stand-in's "100002:Friend One,100003:Friend Two"), each with a room and some furniture, or any account;
 // - game/player/actions/: batches recorded (ActionBatches), the character's name, state bits and appearance
-//   kept (so the next launch loads the character made in the first run), a men-in-grey cash-out (wallet,
+//   kept (so the next launch loads the character made in the first run), the rooms bought and their
+//   construction kept (sent back in the map and the pending rooms until actionFinishRoom), a men-in-grey cash-out (wallet,
 //   state MEN_IN_GREY only: the next start is a first run), answered {"type":0};
 // - store: game/transaction/products/ (2 packs), purchase/{gplay,ios,gas}/ (only a receipt that billing
 //   marked paid: a store JSON with "purchaseState":0, its orderId and a catalogue productId; anything else
@@ -97,18 +98,32 @@ namespace GameServer {
 		/// <summary>
 		/// Test-only: the next answer to a game/ call whose path (after "game/") starts with this text carries
 		/// the envelope type ForcedExitType instead of its own answer (error_code, error_message, retry_time 1000,
-		/// version_error_code 1 and version_error_message included); then it is cleared. Null: none.
+		/// version_error_code ForcedVersionErrorCode and version_error_message included); then it is cleared. Null: none.
 		/// </summary>
 		public string ForcedExitPath { get; set; }
 
 		/// <summary>Test-only: the envelope type of the answer that ForcedExitPath forces.</summary>
 		public int ForcedExitType { get; set; }
 
+		/// <summary>Test-only: when above 0, the answer that ForcedExitPath forces is this HTTP status (a transport
+		/// error) instead of an envelope.</summary>
+		public int ForcedHttpStatus { get; set; }
+
+		/// <summary>Test-only: the version_error_code of the answer that ForcedExitPath forces (1: no version; 3: an
+		/// upgrade is needed).</summary>
+		public int ForcedVersionErrorCode { get; set; } = 1;
+
 		/// <summary>
 		/// Test-only: called with each new account as it is made, before its data is sent (e.g. to give it a name
 		/// and STATE_INITIALIZED so the game skips the first run, or other money). Null: none.
 		/// </summary>
 		public Action<ServerPlayer> NewAccountSetup { get; set; }
+
+		/// <summary>
+		/// Test-only: how far the server's clock runs ahead of the real one, as a later launch would find it (hours
+		/// on: the game's time, a construction, the time away all go by it). Zero by default.
+		/// </summary>
+		public TimeSpan ClockAhead { get; set; }
 
 		public ServerPlayer FindPlayer(long id) {
 			lock (m_lock) {
@@ -121,6 +136,13 @@ namespace GameServer {
 		public ServerPlayer FindPlayerByFacebookId(string facebookId) {
 			lock (m_lock) {
 				return ByFacebookId(facebookId, true);
+			}
+		}
+
+		/// <summary>Test-only: forgets a player, as if its account were deleted; later calls naming it are answered as for an unknown id.</summary>
+		public void RemovePlayer(long id) {
+			lock (m_lock) {
+				m_players.Remove(id);
 			}
 		}
 
@@ -270,10 +292,15 @@ namespace GameServer {
 			lock (m_lock) {
 				string forced = ForcedExitPath;
 				if (forced != null && route.Substring(5).StartsWith(forced, StringComparison.Ordinal)) {
+					int status = ForcedHttpStatus;
+					int versionErrorCode = ForcedVersionErrorCode;
 					ForcedExitPath = null;
+					if (status > 0) {
+						return Text(status, "forced status " + status);
+					}
 					JsonObject exit = Error(ForcedExitType, ForcedExitType, "forced exit type " + ForcedExitType);
 					exit["retry_time"] = 1000;
-					exit["version_error_code"] = 1;
+					exit["version_error_code"] = versionErrorCode;
 					exit["version_error_message"] = "forced";
 					return Json(exit);
 				}
@@ -332,8 +359,8 @@ namespace GameServer {
 
 		// ---------------------------------------------------------------------------------------- JSON
 
-		private static long Now() {
-			return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		private long Now() {
+			return DateTimeOffset.UtcNow.Add(ClockAhead).ToUnixTimeSeconds();
 		}
 
 		private static JsonObject Ok() {
@@ -399,6 +426,12 @@ namespace GameServer {
 		private ServerPlayer NewAccount() {
 			ServerPlayer player = NewPlayer(m_nextAccountId++, false);
 			m_players[player.Id] = player;
+			// GAME_PRIVILEGES: the "general" privilege bits granted to new accounts (1 GD force, 2 QA), as the
+			// real server grants them to its staff's accounts; default 0, a plain player.
+			int privileges;
+			if (int.TryParse(Environment.GetEnvironmentVariable("GAME_PRIVILEGES"), NumberStyles.Integer, CultureInfo.InvariantCulture, out privileges)) {
+				player.Privileges = privileges;
+			}
 			if (NewAccountSetup != null) {
 				NewAccountSetup(player);
 			}
@@ -466,7 +499,10 @@ namespace GameServer {
 			int floorItem, roomItem;
 			List<int> furniture;
 			GameData.Items(out floorItem, out roomItem, out furniture);
-			records["mapinfo_0_mlist"] = Records.Map(roomItem, floorItem);
+			records["mapinfo_0_mlist"] = Records.Map(roomItem, floorItem, player.IsFriend ? null : player.m_rooms);
+			if (!player.IsFriend && player.m_rooms.Any(r => !r.Built)) {
+				records["map_pendingrooms_mlist"] = Records.Constructions(player.m_rooms.Where(r => !r.Built).ToList());
+			}
 			if (player.IsFriend && furniture.Count > 0) {
 				// a friend's home: some furniture in room 1 (cells 2..13), away from its middle where the character stands
 				int[,] places = { { 3, 3 }, { 9, 3 }, { 3, 9 } };
@@ -492,6 +528,16 @@ namespace GameServer {
 					records["items_arr_fid_list"] = freeIds;
 					// no container slots: the client puts the clothes (always stocked) in the wardrobe
 					records["stoslots_mlist"] = RecordWriter.List(0).ToBase64();
+					// the boxed ones: their instance ids (an item's position in items_arr, the first being 1)
+					List<int> boxed = new List<int>();
+					for (int i = 0; i < placed.Count; i++) {
+						if (placed[i].Location != PlacedItem.NO_PLACE && player.BoxedItems.Contains(placed[i].ItemId)) boxed.Add(i + 1);
+					}
+					if (boxed.Count > 0) {
+						RecordWriter box = RecordWriter.List(boxed.Count);
+						foreach (int id in boxed) box.I(id);
+						records["box_list"] = box.ToBase64();
+					}
 				}
 			}
 			List<ServerPlayer> friends = FriendsOf(player);
@@ -724,7 +770,25 @@ namespace GameServer {
 					player.StateBits = STATE_MEN_IN_GREY;
 					player.Name = string.Empty;
 					player.m_appearance.Clear();
+					player.m_rooms.Clear();
 					player.m_cashedOut = true;
+				}
+				else if (type == 300) {
+					// actionBuyRoom: the room kept for the next launches, its construction started now
+					KeptRoom room = new KeptRoom {
+						Id = Number(action, "roomid", 0), ItemId = Number(action, "metaid", 0),
+						X = Number(action, "qx", 0), Y = Number(action, "qy", 0),
+						SizeX = Number(action, "sizeX", 0), SizeY = Number(action, "sizeY", 0), BuildStart = Now()
+					};
+					GameData.RoomBuild(room.ItemId, out room.BuildMinutes, out room.PriceToFinish, out room.MaxHelpers);
+					player.m_rooms.Add(room);
+				}
+				else if (type == 1500) {
+					// actionFinishRoom: its construction is over
+					int roomId = Number(action, "roomid", -1);
+					foreach (KeptRoom room in player.m_rooms.Where(r => r.Id == roomId)) {
+						room.Built = true;
+					}
 				}
 				else if (type == 1200 || type == 1201) {
 					// actionDisasterStart / actionDisasterStop: the disaster running, sent back in "disaster"

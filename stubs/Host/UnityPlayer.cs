@@ -93,8 +93,9 @@ namespace Host {
 			sound.AddComponent<AudioSource>();
 			sound.AddComponent<SoundManager>();
 
-			// the game camera: orthographic, looking down +z at the ground plane (z = 0)
-			Camera mainCamera = NewCamera("Main Camera", "MainCamera", 0f, new Vector3(0f, 0f, -10000f), 20000f);
+			// the game camera: orthographic, looking down +z at the ground plane (z = 0), behind the gain pops that
+			// the game puts at z = -50000 in front of the room (PopObject.RENDER_QUEUE_SCENE)
+			Camera mainCamera = NewCamera("Main Camera", "MainCamera", 0f, new Vector3(0f, 0f, -60000f), 120000f);
 			mainCamera.gameObject.AddComponent<CameraBehaviour>();
 			mainCamera.gameObject.AddComponent<PickingContext>();
 			mainCamera.gameObject.AddComponent<RayCastManager>();

@@ -1,7 +1,8 @@
 // [L2] Character life (J07-J15), from the start: a returning player (named, INITIALIZED, so no first run,
 // with gdModel's start furniture) signs in as a guest, the session-opening popups are closed, and the
-// character lives: the AI's behaviours and activities, a wish, gains, the offline catch-up (time, wastes,
-// the reset after days away, the day count), cleaning wastes, the doctor.
+// character lives: the AI's behaviours and activities, boredom and a wish, gains (tapped or at their end),
+// the offline catch-up (time, wastes, states kept or reset after days away, the day count), cleaning wastes,
+// the doctor. (J15's popup_energy has no opener in the code: Character.ManageEnergyCost is called by nothing.)
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -96,7 +97,7 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void GainsPopOverTheCharacterAndAreCreditedAtTheirEnd() {
+		public void GainsPopOverTheCharacterAndAreCreditedWhenTappedOrAtTheirEnd() {
 			// the session's opening gift (the daily reward's coins) is a gain
 			using (GameRun run = BootIntoGame(p => p.Money = 1000)) {
 				Assert.True(run.RunUntil(() => PopObjects().Length == 0, 1500), run.Tail());
@@ -106,7 +107,51 @@ namespace Game.Tests {
 				Assert.True(gain > 0, "money " + Main.Instance.Player.Money);
 				Assert.Equal(1000, MoneyWhilePopping);
 				Assert.Equal(Main.Instance.Player.Money, Main.Instance.Player.VisualMoney);
+
+				// the XP of an activity pops over the character: a tap on it sends it to the HUD before its wait is
+				// over, and the HUD counts it when it gets there
+				double poppedAt;
+				PopObject pop = TapAGainAsItPops(run, "layer_xp", out poppedAt);
+				int xp = Main.Instance.Player.VisualXP;
+				Assert.True(pop == null || pop.MoveInterface, "the tapped gain stays, " + run.Tail());
+				Assert.True(Main.Instance.ActualTime - poppedAt < pop.TimeBeforeGo - 0.1, "left after " + (Main.Instance.ActualTime - poppedAt) + " s");
+				Assert.True(run.RunUntil(() => pop == null, 120), run.Tail());
+				Assert.True(Main.Instance.Player.VisualXP > xp, "xp shown " + Main.Instance.Player.VisualXP + " from " + xp);
 			}
+		}
+
+		// Waits for a gain of this kind (its pop's layer) to pop where the camera sees it, and taps it at the top of
+		// its first bounce (where it hardly moves while the finger comes down). The pops already there when it starts
+		// looking are not taken: they may be past their first bounce. Returns the pop and the game time it popped at.
+		static PopObject TapAGainAsItPops(GameRun run, string layer, out double poppedAt) {
+			PopObject pop = null;
+			double started = 0;
+			System.Collections.Generic.HashSet<PopObject> seen = new System.Collections.Generic.HashSet<PopObject>(PopObjects());
+			System.Collections.Generic.List<PopObject> fresh = new System.Collections.Generic.List<PopObject>();
+			float lastY = float.MinValue;
+			Assert.True(run.RunUntil(() => {
+				fresh.AddRange(PopObjects().Where(o => seen.Add(o) && o.GetComponentsInChildren<Transform>().Any(t => t.name == layer)));
+				if (pop == null) {
+					pop = fresh.FirstOrDefault(o => o != null && o.Started && !o.MoveInterface);
+					fresh.Clear();
+					lastY = float.MinValue;
+					started = Main.Instance.ActualTime;
+				}
+				if (pop == null) return false;
+				Vector3 q = Camera.main.WorldToScreenPoint(pop.transform.position);
+				if (q.x < 40f || q.x > Screen.width - 40f || q.y < 40f || q.y > Screen.height - 40f) {
+					pop = null;
+					return false;
+				}
+				float y = q.y;
+				bool apex = y <= lastY;
+				lastY = y;
+				return apex;
+			}, 6000), "no " + layer + " gain popped in view, " + run.Tail());
+			poppedAt = started;
+			Vector3 at = Camera.main.WorldToScreenPoint(pop.transform.position);
+			run.Tap(at.x, at.y);
+			return pop;
 		}
 
 		static PopObject[] PopObjects() {
@@ -114,10 +159,13 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void MoodDropBringsAWishThatLeadsToTheShop() {
-			// happiness just over the orange limit: the next drop makes the character wish for an item
+		public void MoodDropBringsBoredomAndAWishThatLeadsToTheShop() {
+			// happiness just over the orange limit: the next drop makes the character bored and wish for an item
 			using (GameRun run = BootIntoGame(p => p.Gauges = new[] { 41, 20, 100, 0, 100 })) {
+				Assert.False(Main.Instance.Player.GetState(PMState.TYPE.BORED));
 				Assert.True(run.RunUntil(() => WishButton() != null, 4000), "happiness " + Main.Instance.Player.GetGauge(GDConst.GAUGES.HAPPINESS) + ", " + run.Tail());
+				Assert.Equal(GDConst.HAPPINESS_STATE.ORANGE, Main.Instance.Player.GetHappinessState());
+				Assert.True(run.RunUntil(() => Main.Instance.Player.GetState(PMState.TYPE.BORED), 1500), "not bored, " + run.Tail());
 				// the item is not in the fridge: a tap on the bubble opens a shop on it
 				Assert.True(run.Press("FOOTER_HUD", "mc_fx_wishes"), run.Tail());
 				Assert.True(run.RunUntil(() => PopupManager.instance.IsCurrentPopupShop, 300), "popup " + PopupManager.instance.CurrentPopupType + ", " + run.Tail());
@@ -135,12 +183,16 @@ namespace Game.Tests {
 		}
 
 		// The waste nearest to the middle of the screen that a tap there picks: on screen, under no HUD button, no
-		// popping gain and not the character, and the nearest object along the pointer's ray (as the game picks).
+		// popping gain and not the character, and the nearest object along the pointer's ray (as the game picks);
+		// and far enough from the character (its figure and the gains popping over it) for it not to come in front
+		// during the tap.
 		static Element TappableWaste() {
 			Vector2 middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			Vector3 figure = Camera.main.WorldToScreenPoint(Main.Instance.myPerfectMan.worldPosition);
 			return Wastes().Where(e => {
 				Vector3 p = WasteScreenPoint(e);
 				if (p.z <= 0f || p.x < 1f || p.y < 1f || p.x > Screen.width - 1f || p.y > Screen.height - 1f) return false;
+				if (Mathf.Abs(p.x - figure.x) < 150f && p.y > figure.y - 100f && p.y < figure.y + 350f) return false;
 				RaycastHit hit;
 				Camera gui = GUIManager.Instance.GUICamera;
 				if (gui != null && Physics.Raycast(gui.ScreenPointToRay(p), out hit, float.PositiveInfinity, (1 << 11) | (1 << 18))) return false;
@@ -159,6 +211,45 @@ namespace Game.Tests {
 			}).OrderBy(e => Vector2.Distance(new Vector2(WasteScreenPoint(e).x, WasteScreenPoint(e).y), middle)).FirstOrDefault();
 		}
 
+		// A point in the middle band of the screen where a finger touches nothing but the floor (or nothing): no HUD
+		// button, furniture, waste, character or popping gain (a press there would pick it instead of panning).
+		static Vector2 FreeFloorPoint() {
+			Camera gui = GUIManager.Instance.GUICamera;
+			Vector3 figure = Camera.main.WorldToScreenPoint(Main.Instance.myPerfectMan.worldPosition);
+			for (float y = 0.6f; y >= 0.3f; y -= 0.05f) {
+				for (float x = 0.5f; x > 0.1f && x < 0.9f; x = x >= 0.5f ? 1f - x - 0.05f : 1f - x) {
+					Vector2 p = new Vector2(Screen.width * x, Screen.height * y);
+					RaycastHit hit;
+					if (gui != null && Physics.Raycast(gui.ScreenPointToRay(p), out hit, float.PositiveInfinity, (1 << 11) | (1 << 18))) continue;
+					if (Mathf.Abs(p.x - figure.x) < 150f && p.y > figure.y - 100f && p.y < figure.y + 350f) continue;
+					if (!Physics.Raycast(Camera.main.ScreenPointToRay(p), out hit, 110000f, (1 << 9) | (1 << 16))) return p;
+				}
+			}
+			Assert.Fail("no free floor to drag");
+			return Vector2.zero;
+		}
+
+		// A finger drag on the room (as the player pans the camera): it rests, goes down, moves in steps, goes up;
+		// then the camera glides to a stop.
+		static void Drag(GameRun run, Vector2 from, Vector2 to) {
+			EngineHost.SetMouse(from, false);
+			run.Wait(4);
+			EngineHost.SetMouse(from, true);
+			run.Wait(2);
+			for (int i = 1; i <= 10; i++) {
+				EngineHost.SetMouse(from + (to - from) * (i / 10f), true);
+				run.Wait(2);
+			}
+			EngineHost.SetMouse(to, false);
+			Vector3 last = Camera.main.transform.position;
+			int still = 0;
+			Assert.True(run.RunUntil(() => {
+				still = Camera.main.transform.position == last ? still + 1 : 0;
+				last = Camera.main.transform.position;
+				return still > 5;
+			}, 600), "the camera keeps moving");
+		}
+
 		static Vector3 WasteScreenPoint(Element waste) {
 			Collider c = waste.GetComponentInChildren<Collider>();
 			return c == null ? new Vector3(0f, 0f, -1f) : Camera.main.WorldToScreenPoint(c.bounds.center);
@@ -175,18 +266,19 @@ namespace Game.Tests {
 				// the game time caught up with the hours away, and wastes piled up meanwhile
 				Assert.True(Main.Instance.Player.GameTime >= 10 * 3600 * GDModel.instance.gameTimeFactorLogOut, "game time " + Main.Instance.Player.GameTime);
 				Assert.True(Wastes().Length > GDModel.instance.cleanButton_WasteCountMin, "wastes " + Wastes().Length + ", " + run.Tail());
-				// a tap on a waste cleans it
-				// (the character walks and may stand in front of a waste: the tap goes to one the pointer reaches now,
-				// and it is that waste that must go)
-				bool cleaned = false;
-				for (int attempt = 0; attempt < 8 && !cleaned; attempt++) {
-					Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown && TappableWaste() != null, 300), "no waste to tap at " + string.Join(";", Wastes().Select(e => WasteScreenPoint(e))) + ", popup " + PopupManager.instance.CurrentPopupType + ", " + run.Tail());
-					Element waste = TappableWaste();
-					Vector3 at = WasteScreenPoint(waste);
-					run.Tap(at.x, at.y);
-					cleaned = run.RunUntil(() => waste == null || waste.isBeingDestroyed || !Wastes().Contains(waste), 30);
-				}
-				Assert.True(cleaned, "wastes " + Wastes().Length + ", " + run.Tail());
+				// a tap on a waste cleans it: the room lies below the camera's first view, so the player drags it up
+				// into view, then taps a waste that the walking character is not about to stand in front of
+				Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 300), "popup " + PopupManager.instance.CurrentPopupType);
+				Vector3 before = Camera.main.transform.position;
+				Vector2 from = FreeFloorPoint();
+				Drag(run, from, from + new Vector2(0f, Screen.height * 0.2f));
+				Assert.True(Camera.main.transform.position.y < before.y - 100f, "camera not moved down: " + before + " -> " + Camera.main.transform.position);
+				Element waste = null;
+				Assert.True(run.RunUntil(() => PopupManager.instance.IsNoMorePopupToDisplay() && (waste = TappableWaste()) != null, 1500), "no waste to tap at " + string.Join(";", Wastes().Select(e => WasteScreenPoint(e))) + ", popup " + PopupManager.instance.CurrentPopupType + ", " + run.Tail());
+				Vector3 at = WasteScreenPoint(waste);
+				Vector3 camera = Camera.main.transform.position;
+				run.Tap(at.x, at.y);
+				Assert.True(run.RunUntil(() => waste == null || waste.isBeingDestroyed || !Wastes().Contains(waste), 30), "tapped at " + at + " (camera " + camera + ", now " + Camera.main.transform.position + "), now at " + WasteScreenPoint(waste) + ", character at " + Camera.main.WorldToScreenPoint(Main.Instance.myPerfectMan.worldPosition) + ", pops " + string.Join(";", PopObjects().Select(o => Camera.main.WorldToScreenPoint(o.transform.position))) + ", popup " + PopupManager.instance.CurrentPopupType + ", wastes " + Wastes().Length + ", " + run.Tail());
 				Assert.True(HasActionSoon(run, WSConst.ActionType.TYPE_CLEANWASTE), run.Tail());
 				// Clean All takes the rest
 				Assert.True(run.Press("FOOTER_HUD", "btn_clean"), run.Tail());
@@ -204,7 +296,9 @@ namespace Game.Tests {
 
 		[Fact]
 		public void CleanAllWithoutMoneyCleansNothing() {
-			using (GameRun run = BootIntoGame(p => { AwayFor(p, TimeSpan.FromHours(10)); p.Money = 0; })) {
+			// (the character was left hungry: hours away keep its states, unlike the reset after days away)
+			using (GameRun run = BootIntoGame(p => { AwayFor(p, TimeSpan.FromHours(10)); p.Money = 0; p.StateBits |= 1 << (int)PMState.TYPE.HUNGRY; })) {
+				Assert.True(Main.Instance.Player.GetState(PMState.TYPE.HUNGRY));
 				int wastes = Wastes().Length;
 				Assert.True(wastes >= GDModel.instance.cleanButton_WasteCountMin, "wastes " + wastes + ", " + run.Tail());
 				int money = Main.Instance.Player.Money;
@@ -222,9 +316,13 @@ namespace Game.Tests {
 
 		[Fact]
 		public void DaysAwayResetTheHomeAndStartANewDay() {
-			using (GameRun run = BootIntoGame(p => AwayFor(p, TimeSpan.FromDays(8)))) {
+			// the character was left hungry and bored
+			using (GameRun run = BootIntoGame(p => { AwayFor(p, TimeSpan.FromDays(8)); p.StateBits |= (1 << (int)PMState.TYPE.HUNGRY) | (1 << (int)PMState.TYPE.BORED); })) {
 				Assert.True(HasActionSoon(run, WSConst.ActionType.TYPE_RESET), run.Tail());
 				Assert.Empty(Wastes());
+				// the reset clears its states
+				Assert.False(Main.Instance.Player.GetState(PMState.TYPE.HUNGRY));
+				Assert.False(Main.Instance.Player.GetState(PMState.TYPE.BORED));
 				// the day count moved on once
 				Assert.True(run.RunUntil(() => Main.Instance.Player.dayPlay == 2, 60), "day " + Main.Instance.Player.dayPlay);
 				run.Wait(30);

@@ -152,10 +152,10 @@ namespace Game.Tests {
 			}
 		}
 
-		// J51 (+ J55, J56 at the arrival): the header's info button opens popup_app_info, whose Legal, Privacy
-		// and Contact buttons open their pages and whose Logout ends the session and restarts the game at the
-		// connect menu. On the way in, the analytics calls reached their stand-ins and the local notifications
-		// were cancelled, then the player's return and the next daily reward scheduled.
+		// J51 (+ J55, J56 at the arrival, J54's upgrade request): the header's info button opens popup_app_info,
+		// whose Legal, Privacy and Contact buttons open their pages and whose Logout ends the session and
+		// restarts the game at the connect menu. On the way in, the analytics calls reached their stand-ins and
+		// the local notifications were cancelled, then the player's return and the next daily reward scheduled.
 		[Fact]
 		public void AppInfoOpensPagesAndLogoutRestartsAtTheConnectMenu() {
 			using (GameRun run = BootHome()) {
@@ -168,6 +168,16 @@ namespace Game.Tests {
 				Assert.Contains(PushNotificationsAndroid.scheduledLocalNotifications, n => n.userData == "DAILY_REWARD" && n.message.Length > 0);
 				Assert.Contains(log, l => l.StartsWith("HoneyTracks (stand-in) [") && l.Contains("] Login"));
 				Assert.Contains(log, l => l.Contains("HoneyTracks (stand-in)") && l.Contains("Loading Screen Finish"));
+
+				// (J54) the server asks for a newer version: popup_ok, whose OK opens the store's page (the batch
+				// stays unanswered until the logout's restart)
+				run.Server.ForcedVersionErrorCode = (int)WSManager.VersionError.RES_UPGRADE;
+				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_VERSION_ERROR);
+				run.Server.ForcedVersionErrorCode = 1;
+				Assert.Equal("popup_ok", PopupManager.instance.CurrentPopupType);
+				Assert.True(run.Press("popup_ok", "btn_ok"));
+				lock (run.Log) Assert.Contains(run.Log, l => l.StartsWith("[Application.OpenURL] market://details?id="));
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == string.Empty, 300), run.Tail());
 
 				Assert.True(run.Press("HEADER_HUD", HUDHeader.BTN_APP_INFO), run.Tail());
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_app_info", 300), run.Tail());
@@ -189,7 +199,8 @@ namespace Game.Tests {
 		// J52: the device's language (French here) sets the game's language and texts; the header's options
 		// button opens its drop-down (OptionsBehaviour, made by HUDHeader.InitOptions): zoom in changes the
 		// camera's zoom, sound mutes effects and music together, music only the music, fullscreen switches the
-		// screen mode and hides the drop-down; the music plays through the SoundManager from the load.
+		// screen mode and hides the drop-down, recentre brings the camera back over the character; the music
+		// plays through the SoundManager from the load.
 		[Fact]
 		public void LanguageAndOptionsZoomMuteAndFullscreen() {
 			Environment.SetEnvironmentVariable("GAME_LANGUAGE", "French");
@@ -231,6 +242,30 @@ namespace Game.Tests {
 					Assert.True(run.Press("OPTION_HUD", "btn_options"));
 					Assert.True(run.Press("OPTION_HUD", "btn_fullscreen"));
 					Assert.Equal(fullScreen, Screen.fullScreen);
+
+					// recentre: the camera, dragged away from the character, comes back over it
+					Transform camera = Camera.main.transform;
+					Vector2 from = new Vector2(480, 400), to = new Vector2(250, 250);
+					EngineHost.SetMouse(from, false);
+					run.Wait(4);
+					EngineHost.SetMouse(from, true);
+					run.Wait(40);
+					for (int i = 1; i <= 10; i++) {
+						EngineHost.SetMouse(from + (to - from) * (i / 10f), true);
+						run.Wait(2);
+					}
+					EngineHost.SetMouse(to, false);
+					run.Wait(30);
+					Func<float> offCentre = () => {
+						Vector3 centre = Utils.getWorldPositionFromQuarter(Main.Instance.myPerfectMan.position);
+						return new Vector2(camera.position.x - centre.x, camera.position.y - centre.y).magnitude;
+					};
+					float away = offCentre();
+					Assert.True(away > 200f, "camera " + camera.position + " " + away);
+					Assert.True(run.Press("OPTION_HUD", "btn_options"));
+					Assert.True(run.Press("OPTION_HUD", "btn_resolution"));
+					// (within the camera's limits)
+					Assert.True(offCentre() < 30f, "camera " + camera.position + " " + offCentre());
 				}
 			} finally {
 				Environment.SetEnvironmentVariable("GAME_LANGUAGE", null);
@@ -245,17 +280,42 @@ namespace Game.Tests {
 			run.Wait(5);
 		}
 
+		/// <summary>The next action batch the game posts is answered with this HTTP status; the game seconds until
+		/// the server takes a batch again.</summary>
+		static float ForceNextBatchStatus(GameRun run, int status) {
+			int batches = run.Server.ActionBatches.Count;
+			run.Server.ForcedHttpStatus = status;
+			run.Server.ForcedExitPath = "player/actions";
+			Assert.True(run.RunUntil(() => run.Server.ForcedExitPath == null, 3000), "no batch posted\n" + run.Tail());
+			run.Server.ForcedHttpStatus = 0;
+			float from = Time.time;
+			Assert.True(run.RunUntil(() => run.Server.ActionBatches.Count > batches, 900), "the batch was not posted again\n" + run.Tail());
+			return Time.time - from;
+		}
+
 		static int PlayerLoads(GameRun run) {
 			lock (run.Log) return run.Log.Count(l => l.StartsWith("GET /game/player?"));
 		}
 
-		// J54: each exit type of the server's answer gets WSManager's handling: retry posts the batch again,
-		// a full queue shows popup_wait and posts again, a refused sign-in popup_ok whose OK resyncs, a data
-		// error popup_restart (error id user.batch) whose restart resyncs (a resync reloads the scene and loads
-		// the player again), a version error popup_error whose button resyncs, maintenance popup_service_error.
+		// J54: the transport errors and each exit type of the server's answer get WSManager's handling: retry
+		// posts the batch again, a full queue shows popup_wait and posts again, a refused sign-in popup_ok whose
+		// OK resyncs, a data error popup_restart (error id user.batch) whose restart resyncs (a resync reloads
+		// the scene and loads the player again), a version error popup_error whose button resyncs, the IP limit
+		// resyncs at once, a disabled game popup_error with no way on. (Maintenance and a hard-full queue: the
+		// next test.)
 		[Fact]
 		public void ServerExitTypesGetTheirHandling() {
 			using (GameRun run = BootHome(gdForce: false)) {
+				// transport errors first: an HTTP error is posted again after 5 s, a 417 at once, a 401 not at all
+				// (the request fails; the action log keeps the batch first in line for its next send)
+				int from = LogCount(run);
+				Assert.InRange(ForceNextBatchStatus(run, 500), 4.8f, 8f);
+				Assert.False(LoggedSince(run, from, " not sent: "), run.Tail());
+				Assert.InRange(ForceNextBatchStatus(run, 417), 0f, 1f);
+				from = LogCount(run);
+				ForceNextBatchStatus(run, 401);
+				Assert.True(LoggedSince(run, from, " not sent: 401"), run.Tail());
+
 				int batches = run.Server.ActionBatches.Count;
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_RETRY);
 				Assert.Equal(string.Empty, PopupManager.instance.CurrentPopupType);
@@ -291,12 +351,119 @@ namespace Game.Tests {
 				WaitHome(run);
 				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
 
-				// maintenance leaves the batch unanswered: last
+				// the IP limit resyncs at once, with no popup
+				loads = PlayerLoads(run);
+				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_IP_LIMIT);
+				WaitHome(run);
+				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
+				// (J56: each of these starts cancelled the notifications of the one before: one return reminder)
+				Assert.Single(PushNotificationsAndroid.scheduledLocalNotifications, n => n.userData == "RETURN");
+
+				// a disabled game: popup_error (the maintenance text) with no button to go on: last
+				loads = PlayerLoads(run);
+				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_DISABLED);
+				Assert.Equal("popup_error", PopupManager.instance.CurrentPopupType);
+				string resync = MelviFen.Unity.UTextManager.GetText("txt_txt_btn_resynch");
+				from = LogCount(run);
+				run.Player.Gui(resync);
+				Assert.True(run.RunUntil(() => LoggedSince(run, from, "click on \"" + resync + "\": no control with this label was drawn"), 5), run.Tail());
+				run.Wait(60);
+				Assert.Equal("popup_error", PopupManager.instance.CurrentPopupType);
+				Assert.Equal(loads, PlayerLoads(run));
+			}
+		}
+
+		static int LogCount(GameRun run) {
+			lock (run.Log) return run.Log.Count;
+		}
+
+		static bool LoggedSince(GameRun run, int from, string text) {
+			lock (run.Log) return run.Log.Skip(from).Any(l => l.Contains(text));
+		}
+
+		/// <summary>Turns the AI and the random missions off with the GD panels (AIViewer, its Missions window), then
+		/// closes them, so that nothing but time goes on in the home.</summary>
+		static void QuietHome(GameRun run) {
+			run.Player.Key(KeyCode.P);
+			Assert.NotNull(Main.Instance.myPerfectMan.GetComponent<AIViewer>());
+			run.Player.Gui(" IA Active");
+			run.Wait(1);
+			Assert.True(AiDisabled);
+			run.Player.Gui("Missions");
+			run.Wait(1);
+			run.Player.Gui("Random");
+			run.Wait(1);
+			run.Player.Gui("Enable random missions");
+			run.Wait(1);
+			Assert.False(MissionsManager.Instance.IsRandomMissionsEnabled());
+			EngineHost.ClickGUI("X");
+			run.Wait(1);
+			run.Player.Key(KeyCode.P);
+			Assert.Null(Main.Instance.myPerfectMan.GetComponent<AIViewer>());
+			Assert.Null(GUIMissionAdd.instance);
+		}
+
+		/// <summary>The HUD's pause overlay is shown: the header's pause root (its name + "_pause") is active.</summary>
+		static bool PauseShown() {
+			GameObject pause = GameObject.Find("hud_header_root_pause");
+			return pause != null && pause.activeInHierarchy;
+		}
+
+		// J54: a data error for a GD-force player shows popup_error whose button resyncs (popup_restart for
+		// others: the test above); maintenance shows popup_service_error and leaves the batch unanswered (no more
+		// batch goes); then a player who touches nothing for the GD model's timePauseInactiveUser (30 minutes of
+		// game time: the host runs 2 s frames meanwhile; the AI and the random missions, which would open popups
+		// that pause the game, are off) is paused (the HUD's pause overlay) and offered a resync; its OK resyncs,
+		// which signs in again, and a hard-full queue at that sign-in gives popup_full_authentification.
+		[Fact]
+		public void DataErrorMaintenanceThenInactivityPauseAndAResyncThatMeetsAFullServer() {
+			using (GameRun run = BootHome()) {
+				// a data error, for a GD-force player: the raw error in popup_error (drawn with IMGUI), whose button
+				// resyncs
+				int loads = PlayerLoads(run);
+				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_ERROR);
+				Assert.Equal("popup_error", PopupManager.instance.CurrentPopupType);
+				run.Player.Gui(MelviFen.Unity.UTextManager.GetText("txt_txt_btn_resynch"));
+				WaitHome(run);
+				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
+
+				QuietHome(run);
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_MAINTENANCE);
 				Assert.Equal("popup_service_error", PopupManager.instance.CurrentPopupType);
 				Assert.True(run.Press("popup_service_error", "btn_close"));
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == string.Empty, 300), run.Tail());
+				int batches = run.Server.ActionBatches.Count;
+
+				Assert.False(PauseShown());
+				double idleFrom = Main.Instance.ActualTime;
+				float frameStep = EngineHost.FrameStep, fixedStep = Time.fixedDeltaTime;
+				EngineHost.FrameStep = 2f;
+				Time.fixedDeltaTime = 0.2f;
+				try {
+					Assert.True(run.RunUntil(() => Main.Instance.isGamePaused, 1500), run.Tail());
+				} finally {
+					EngineHost.FrameStep = frameStep;
+					Time.fixedDeltaTime = fixedStep;
+				}
+				Assert.InRange(Main.Instance.ActualTime - idleFrom, GDModel.instance.timePauseInactiveUser, GDModel.instance.timePauseInactiveUser + 60);
+				Assert.True(PauseShown(), run.Tail());
+				Assert.Equal("popup_ok", PopupManager.instance.CurrentPopupType);
+				PopupOK offer = Object.FindObjectOfType(typeof(PopupOK)) as PopupOK;
+				Assert.Contains(offer.GetComponentsInChildren<MelviFen.Unity.UMovieClipText>(true), t => t.text == MelviFen.Unity.UTextManager.GetText("txt_inactive_user_resynch"));
+				Assert.Equal(batches, run.Server.ActionBatches.Count);
+
+				int signIns = SignIns(run);
+				run.Server.ForcedExitType = (int)WSManager.TypeRequest.EXIT_DATA_QUEUE_HARDFULL;
+				run.Server.ForcedExitPath = "account/authenticate";
+				Assert.True(run.Press("popup_ok", "btn_ok"));
+				Assert.True(run.RunUntil(() => PopupManager.instance != null && PopupManager.instance.CurrentPopupType == "popup_full_authentification", 3000), run.Tail());
+				Assert.Null(run.Server.ForcedExitPath);
+				Assert.True(SignIns(run) > signIns);
 			}
+		}
+
+		static int SignIns(GameRun run) {
+			lock (run.Log) return run.Log.Count(l => l.StartsWith("POST /game/account/authenticate/"));
 		}
 
 		/// <summary>The batch ids kept in the local storage under this PlayerPrefs key ("id json|id json...").</summary>
@@ -318,7 +485,6 @@ namespace Game.Tests {
 			using (GameServer.Server server = new GameServer.Server()) {
 				server.NewAccountSetup = p => Prepare(p, -1, true);
 				server.Start();
-				int port = server.Port;
 				try {
 					string key;
 					int keptBatch;
@@ -331,7 +497,8 @@ namespace Game.Tests {
 						Assert.True(run.RunUntil(() => unsent() >= 0, 3000), "nothing kept\n" + run.Tail());
 						keptBatch = unsent();
 					}
-					server.Start(port);
+					// (on a new free port: the one given up may have been taken meanwhile)
+					server.Start();
 					using (GameRun run = new GameRun(home, server.BaseUrl)) {
 						// the saved guest session signs in again by itself
 						WaitHome(run);

@@ -97,11 +97,20 @@ namespace Game.Tests {
 			return false;
 		}
 
-		// J16: a tap on the placed wardrobe opens the action ring with its possibilities; "open" opens popup_wardrobe.
+		// J16: a tap on the TV, still in its cardboard box, unpacks it (UnboxItemLog reaches the server) and opens no
+		// ring; a tap on the placed wardrobe opens the action ring with its possibilities; "open" opens popup_wardrobe.
 		// (The AI is off so the wandering character cannot end up in front of the tapped object.)
 		[Fact]
 		public void TapOnPlacedObjectOpensActionRing() {
-			using (GameRun run = BootIntoGame(AiOff)) {
+			using (GameRun run = BootIntoGame(p => { AiOff(p); p.BoxedItems.Add(150); })) {
+				Element tv = Main.Instance.grid.FindElementByItemId(150);
+				Assert.Equal(ElementModel.ElemState.CARDBOARD_BOX, tv.StateElem);
+				TapObject(run, "item_cardboard_box_001");
+				Assert.True(run.RunUntil(() => tv.StateElem == ElementModel.ElemState.NORMAL, 30), run.Tail());
+				run.Wait(10);
+				Assert.False(Cursor.Instance.IsCircleShow);
+				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_SETITEMBOXSTATE, a => (uint)a["instid"] == tv.ElemModel.id), 1200), run.Tail());
+
 				TapObject(run, "item_wardrobe_001");
 				OpenRing(run);
 				Assert.Same(GameObject.Find("item_wardrobe_001").GetComponent<Element>(), Cursor.Instance.elemSelected);
@@ -112,7 +121,7 @@ namespace Game.Tests {
 		}
 
 		// J28: move_item on the ring lifts the wardrobe; dropping it on a taken place (the bed) is refused and it
-		// goes back; dropping it on a free place puts it there (PutOnFloorLog reaches the server).
+		// goes back; dropping it on a free place puts it there (PutOnFloorLog reaches the server); rotate turns it.
 		[Fact]
 		public void MoveItemPutsObjectOnFreePlaceOnly() {
 			using (GameRun run = BootIntoGame(AiOff)) {
@@ -135,7 +144,32 @@ namespace Game.Tests {
 				Vector2 moved = wardrobe.ElemModel.position;
 				Assert.NotEqual(start, moved);
 				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_PUTONFLOOR, a => (uint)a["instid"] == wardrobe.ElemModel.id && (int)a["qx"] == (int)moved.x && (int)a["qy"] == (int)moved.y), 1200), run.Tail());
+
+				// rotate turns it one orientation a press, the ring staying open; closing the ring puts it down turned
+				TapObject(run, "item_wardrobe_001");
+				OpenRing(run);
+				string[] turns = new string[3];
+				turns[0] = wardrobe.Orientation;
+				for (int i = 1; i < turns.Length; i++) {
+					Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_5"), run.Tail());
+					run.Wait(5);
+					turns[i] = wardrobe.Orientation;
+					Assert.NotEqual(turns[i - 1], turns[i]);
+					Assert.True(Cursor.Instance.IsCircleShow);
+				}
+				Assert.True(Array.IndexOf(Const.ORIENTATION_STATES, turns[2]) >= 0, turns[2]);
+				CloseRing(run);
+				Assert.True(run.RunUntil(() => !Cursor.Instance.IsCircleShow, 30), run.Tail());
+				Assert.Equal(turns[2], wardrobe.Orientation);
+				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_PUTONFLOOR, a => (uint)a["instid"] == wardrobe.ElemModel.id && (int)a["orient"] == Array.IndexOf(Const.ORIENTATION_STATES, turns[2])), 1200), run.Tail());
 			}
+		}
+
+		// A tap in the middle of the open ring (its circle) closes it.
+		static void CloseRing(GameRun run) {
+			Collider circle = GameObject.Find("layer_circle").GetComponentInChildren<Collider>();
+			Vector3 screen = GUIManager.Instance.GUICamera.WorldToScreenPoint(circle.bounds.center);
+			run.Tap(screen.x, screen.y);
 		}
 
 		// J29: an item that arrives with no place opens popup_item_outofroom; Place (btn_use) hands it to the
@@ -155,8 +189,9 @@ namespace Game.Tests {
 			}
 		}
 
-		// J18: a tap on a free floor tile makes the character walk there (GotoCommand along the path); the AI is
-		// off (IADISABLE) so nothing else moves the character.
+		// J18: a tap on a free floor tile makes the character walk there (GotoCommand along the path); dragging the
+		// character and dropping it on the bed makes it use the bed (it sleeps there). The AI is off (IADISABLE) so
+		// nothing else moves the character.
 		[Fact]
 		public void TapOnFloorTileWalksCharacterThere() {
 			using (GameRun run = BootIntoGame(p => p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE)) {
@@ -164,7 +199,33 @@ namespace Game.Tests {
 				Assert.NotEqual(new Vector2(8, 2), character.position);
 				DropAtQuarter(run, 8, 2);
 				Assert.True(run.RunUntil(() => character.position == new Vector2(8, 2), 1500), "at " + character.position + ", " + run.Tail());
+
+				Element bed = GameObject.Find("item_bed_001").GetComponent<Element>();
+				DragCharacterTo(run, bed.GetComponentInChildren<Collider>().bounds.center);
+				ActivityController activities = character.activityController;
+				Assert.True(run.RunUntil(() => activities.isActivityRunning && activities.currentActivityId == 3 && activities.currentActivity.elemForInteraction == bed, 600), "activity " + activities.currentActivityId + ", at " + character.position + ", " + run.Tail());
 			}
+		}
+
+		// A finger presses on the character (its picture in the room), holds it until it is grabbed, moves it over
+		// a world point and lets it go there.
+		static void DragCharacterTo(GameRun run, Vector3 world) {
+			run.Wait(30);
+			Collider picture = Main.Instance.myPerfectMan.GetComponentsInChildren<Collider>().First(c => c.gameObject.layer == 13);
+			Vector3 start = Camera.main.WorldToScreenPoint(picture.bounds.center), end = Camera.main.WorldToScreenPoint(world);
+			Vector2 from = new Vector2(start.x, start.y), to = new Vector2(end.x, end.y);
+			EngineHost.SetMouse(from, false);
+			run.Wait(4);
+			EngineHost.SetMouse(from, true);
+			Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 60), "picking " + Main.Instance.pickingContext.currentStateID + ", " + run.Tail());
+			for (int i = 1; i <= 10; i++) {
+				EngineHost.SetMouse(from + (to - from) * (i / 10f), true);
+				run.Wait(3);
+			}
+			run.Wait(10);
+			EngineHost.SetMouse(to, false);
+			run.Wait(2);
+			Assert.False(Main.Instance.pickingContext.IsHoldingObject());
 		}
 
 		// J19: a drag on the room pans the camera; the wheel zooms one step a notch, no further than the limits.
@@ -212,13 +273,16 @@ namespace Game.Tests {
 			run.Tap(screen.x, screen.y);
 		}
 
-		// J31: the wardrobe (a sweater in it) opens from the ring; trying the sweater and Wear dresses the character
-		// through the get-dressed activity, whose consequence reaches the server.
+		// J31: the wardrobe (a T-shirt and a sweater in it) opens from the ring; the T-shirt tried and sold there
+		// leaves the wardrobe, pays its price and reaches the server; trying the sweater and Wear dresses the
+		// character through the get-dressed activity, whose consequence reaches the server.
 		[Fact]
 		public void WardrobeWearDressesCharacter() {
-			using (GameRun run = BootIntoGame(p => { p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE; p.UnplacedItems.Add(227); })) {
+			using (GameRun run = BootIntoGame(p => { p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE; p.UnplacedItems.Add(226); p.UnplacedItems.Add(227); })) {
 				PlayerModel player = Main.Instance.Player;
+				ElementModel tshirt = player.ElemsWardrobe.Find(e => e.itemModel.id == 226);
 				ElementModel sweater = player.ElemsWardrobe.Find(e => e.itemModel.id == 227);
+				Assert.NotNull(tshirt);
 				Assert.NotNull(sweater);
 				Assert.DoesNotContain(sweater.id, player.currentClothesSets.Values);
 				TapObject(run, "item_wardrobe_001");
@@ -226,7 +290,18 @@ namespace Game.Tests {
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_wardrobe" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
 				run.Wait(10);
-				GUIButton item = PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().FirstOrDefault(b => b.GetParam() == sweater);
+				PopupBase wardrobe = PopupManager.instance.currentPopup;
+				int money = player.Money;
+				TapButton(run, wardrobe.GetComponentsInChildren<GUIButton>().First(b => b.GetParam() == tshirt));
+				Assert.True(run.Press("popup_wardrobe", "btn_sell"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_gen" && PopupManager.instance.currentPopup.isInitialized(), 120), run.Tail());
+				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
+				Assert.True(run.RunUntil(() => !player.ElemsWardrobe.Contains(tshirt), 60), run.Tail());
+				Assert.True(run.RunUntil(() => player.Money == money + tshirt.GetSellPrice(), 600), "money " + money + " -> " + player.Money + ", " + run.Tail());
+				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_SELLITEM, a => (uint)a["instid"] == tshirt.id), 1200), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.currentPopup == wardrobe, 120), run.Tail());
+				Assert.DoesNotContain(wardrobe.GetComponentsInChildren<GUIButton>(), b => b.GetParam() == tshirt);
+				GUIButton item = wardrobe.GetComponentsInChildren<GUIButton>().FirstOrDefault(b => b.GetParam() == sweater);
 				Assert.True(item != null, run.Tail());
 				TapButton(run, item);
 				Assert.Contains(sweater.id, Main.Instance.myPerfectMan.TempPlayerInfo.currentClothesSets.Values);
@@ -238,27 +313,94 @@ namespace Game.Tests {
 
 		// J17: the bed's activity chosen on the ring (its only activity, sleep) becomes the character's command: it
 		// goes to the bed and sleeps there. (The bed is tapped near its top: the character stands in front of it.)
+		// A computer desk (it arrives with no place and is put in the room) has two activities: its ring opens
+		// popup_actions_list with both; Draw there, which makes a product, opens popup_product_list with the two
+		// drawings; the chosen one becomes the command: the character draws it at the desk.
 		[Fact]
 		public void RingActivityMakesCharacterUseObject() {
-			using (GameRun run = BootIntoGame(p => p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE)) {
+			using (GameRun run = BootIntoGame(p => { AiOff(p); p.UnplacedItems.Add(163); }, "popup_item_created")) {
+				Assert.True(run.Press("popup_item_created", "btn_use"), run.Tail());
+				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 60), run.Tail());
+				DropAtQuarter(run, 8, 2);
+				Element desk = GameObject.Find("item_desk_001").GetComponent<Element>();
+				Assert.True(run.RunUntil(() => !desk.ElemModel.undefinedLocation && !PopupManager.instance.IsPopupShown, 300), run.Tail());
+
 				Element bed = GameObject.Find("item_bed_001").GetComponent<Element>();
 				TapObject(run, "item_bed_001", true);
 				OpenRing(run);
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
 				ActivityController activities = Main.Instance.myPerfectMan.activityController;
 				Assert.True(run.RunUntil(() => activities.isActivityRunning && activities.currentActivityId == 3 && activities.currentActivity.elemForInteraction == bed, 1500), "activity " + activities.currentActivityId + ", " + run.Tail());
+
+				TapObject(run, "item_desk_001", true);
+				OpenRing(run);
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_actions_list" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
+				Assert.Equal(2, ShownItemButtons());
+				Assert.True(run.Press("popup_actions_list", "btn_item_1"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_product_list" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
+				Assert.Equal(2, ShownItemButtons());
+				Assert.True(run.Press("popup_product_list", "btn_item_2"), run.Tail());
+				Assert.True(run.RunUntil(() => activities.isActivityRunning && activities.currentActivityId == 31 && activities.currentActivity.elemForInteraction == desk, 1500), "activity " + activities.currentActivityId + ", " + run.Tail());
+				Assert.Equal(175u, activities.currentActivity.productID);
+			}
+		}
+
+		// The camera has stopped gliding (to bring the ring on screen): it has not moved for a few frames.
+		static void WaitCameraStill(GameRun run) {
+			Vector3 last = Camera.main.transform.position;
+			int still = 0;
+			Assert.True(run.RunUntil(() => {
+				Vector3 now = Camera.main.transform.position;
+				still = now == last ? still + 1 : 0;
+				last = now;
+				return still >= 3;
+			}, 120), run.Tail());
+		}
+
+		// The item buttons shown in the open list popup.
+		static int ShownItemButtons() {
+			return PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().Count(b => b.buttonName.StartsWith("btn_item_"));
+		}
+
+		// J17, busy: a sick character is first sick on the floor, which can't be interrupted; the TV's activity
+		// chosen on its ring then is not taken: the character shows the "no" bubble and goes on being sick.
+		[Fact]
+		public void BusyCharacterSaysNoToACommand() {
+			using (GameRun run = BootIntoGame(p => { AiOff(p); p.StateBits |= 1 << (int)PMState.TYPE.SICK; })) {
+				Character character = Main.Instance.myPerfectMan;
+				ActivityController activities = character.activityController;
+				Assert.True(run.RunUntil(() => activities.isActivityRunning && !character.aiController.isAbortEnabled, 60), "activity " + activities.currentActivityId + ", " + run.Tail());
+				uint sick = activities.currentActivityId;
+				Vector3 screen = Camera.main.WorldToScreenPoint(GameObject.Find("item_tv_001").GetComponentInChildren<Collider>().bounds.center);
+				EngineHost.SetMouse(new Vector2(screen.x, screen.y), false);
+				run.Wait(4);
+				run.Tap(screen.x, screen.y);
+				Assert.True(run.RunUntil(() => Cursor.Instance.IsCircleShow, 30), run.Tail());
+				WaitCameraStill(run);
+				Assert.False(character.aiController.isAbortEnabled, "no longer busy: the test came too late");
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
+				Assert.True(run.RunUntil(() => character.fx.GetEmoticonPlaying() == CharacterFX.EMOTICON.NO, 10), "emoticon " + character.fx.GetEmoticonPlaying() + ", " + run.Tail());
+				Assert.Equal(sick, activities.currentActivityId);
 			}
 		}
 
 		// J29/J33: food that arrives with no place goes into the fridge from its popup (logged as put in the
-		// stocker); a harmless mistake: once the fridge (10 places) is full, storing one more asks to clean it
+		// stocker), except that with no energy left an energy food is eaten instead of stored (energy up, logged
+		// as eaten); a harmless mistake: once the fridge (10 places) is full, storing one more asks to clean it
 		// (popup_gen) and stores nothing.
 		[Fact]
 		public void FoodIsStoredInFridgeUntilFull() {
-			using (GameRun run = BootIntoGame(p => { for (int i = 0; i < 11; i++) p.UnplacedItems.Add(200); }, "popup_item_created")) {
+			using (GameRun run = BootIntoGame(p => { AiOff(p); p.Gauges = new[] { 100, 0, 100, 0, 100 }; p.UnplacedItems.Add(204); for (int i = 0; i < 11; i++) p.UnplacedItems.Add(200); }, "popup_item_created")) {
 				PlayerModel player = Main.Instance.Player;
 				uint capacity = (Main.Instance.grid.Fridge as ContainerObject).capacity;
 				Assert.Equal(10u, capacity);
+				Assert.Equal(0, player.GetGauge(GDConst.GAUGES.ENERGY));
+				Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
+				Assert.Empty(player.FridgeElemModelList);
+				Assert.True(player.GetGauge(GDConst.GAUGES.ENERGY) > 0, "energy " + player.GetGauge(GDConst.GAUGES.ENERGY));
+				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_EATFOOD), 1200), run.Tail());
+				Assert.False(Logged(run, WSConst.ActionType.TYPE_PUTINSTOCKER));
 				for (int stored = 1; stored <= capacity; stored++) {
 					Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_item_created" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
 					Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
@@ -270,17 +412,56 @@ namespace Game.Tests {
 				Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_gen", 60), run.Tail());
 				Assert.Equal((int)capacity, player.FridgeElemModelList.Count);
+
+				// Confirmed, the fridge opens in cleaning mode (no Use nor Eat there); a burger sold from it makes
+				// room, and closed, the waiting burger goes in.
+				ContainerObject fridge = Main.Instance.grid.Fridge as ContainerObject;
+				Assert.True(run.RunUntil(() => PopupManager.instance.currentPopup.isInitialized(), 60), run.Tail());
+				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_fridge" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
+				Assert.True(fridge.isCleaningMod);
+				run.Wait(10);
+				ElementModel first = player.FridgeElemModelList[0];
+				TapButton(run, ContainerButton(first));
+				run.Press("popup_fridge", "btn_eat");
+				run.Wait(5);
+				Assert.Equal("popup_fridge", PopupManager.instance.CurrentPopupType);
+				Assert.Contains(first, player.FridgeElemModelList);
+				Assert.True(run.Press("popup_fridge", "btn_sell"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_gen" && PopupManager.instance.currentPopup.isInitialized(), 120), run.Tail());
+				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
+				Assert.True(run.RunUntil(() => !player.FridgeElemModelList.Contains(first), 60), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_fridge", 120), run.Tail());
+				Assert.True(run.Press("popup_fridge", "btn_close"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_item_created" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
+				Assert.False(fridge.isCleaningMod);
+				Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
+				Assert.Equal((int)capacity, player.FridgeElemModelList.Count);
+				Assert.DoesNotContain(first, player.FridgeElemModelList);
 			}
 		}
 
-		// J32: the fridge opens from the ring (popup_fridge) with its fast food; selling the burger there takes it
-		// out of the fridge, pays its price and reaches the server.
+		// The open container popup's button of a stored element, if it shows one.
+		static GUIButton ContainerButton(ElementModel stored) {
+			return PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().FirstOrDefault(b => b.GetParam() == stored && b.gameObject.activeInHierarchy);
+		}
+
+		// J32: the fridge opens from the ring (popup_fridge) with its fast food (a burger, a sandwich); selling the
+		// burger there takes it out of the fridge, pays its price and reaches the server; trashing the sandwich (not
+		// sellable) takes it out and pays nothing; the next category shows the light food (the salad), the one
+		// after the energy food (the energy drink), which Eat makes the character eat: hunger goes down (its
+		// gauge up), the drink leaves the fridge and the meal reaches the server.
 		[Fact]
 		public void FridgeSellsStoredFood() {
-			using (GameRun run = BootIntoGame(p => { AiOff(p); p.UnplacedItems.Add(200); }, "popup_item_created")) {
+			using (GameRun run = BootIntoGame(p => { AiOff(p); p.Gauges = new[] { 80, 0, 100, 10, 20 }; foreach (int food in new[] { 200, 206, 202, 204 }) p.UnplacedItems.Add(food); }, "popup_item_created")) {
 				PlayerModel player = Main.Instance.Player;
-				Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
-				ElementModel burger = player.FridgeElemModelList.Single();
+				for (int stored = 1; stored <= 4; stored++) {
+					Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_item_created" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
+					Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
+					Assert.Equal(stored, player.FridgeElemModelList.Count);
+				}
+				Func<uint, ElementModel> stock = id => player.FridgeElemModelList.Single(e => e.itemModel.id == id);
+				ElementModel burger = stock(200), sandwich = stock(206), salad = stock(202), drink = stock(204);
 				run.Wait(30);
 				int money = player.Money;
 				TapObject(run, "item_fridge_001", true);
@@ -294,9 +475,37 @@ namespace Game.Tests {
 				Assert.True(run.Press("popup_fridge", "btn_sell"), run.Tail());
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_gen" && PopupManager.instance.currentPopup.isInitialized(), 120), run.Tail());
 				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
-				Assert.True(run.RunUntil(() => player.FridgeElemModelList.Count == 0, 60), run.Tail());
+				Assert.True(run.RunUntil(() => !player.FridgeElemModelList.Contains(burger), 60), run.Tail());
 				Assert.True(run.RunUntil(() => player.Money == money + burger.GetSellPrice(), 600), "money " + money + " -> " + player.Money + ", " + run.Tail());
-				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_SELLITEM), 1200), run.Tail());
+				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_SELLITEM, a => (uint)a["instid"] == burger.id), 1200), run.Tail());
+
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_fridge" && ContainerButton(sandwich) != null, 120), run.Tail());
+				TapButton(run, ContainerButton(sandwich));
+				Assert.True(run.Press("popup_fridge", "btn_trash"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_gen" && PopupManager.instance.currentPopup.isInitialized(), 120), run.Tail());
+				money = player.Money;
+				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
+				Assert.True(run.RunUntil(() => !player.FridgeElemModelList.Contains(sandwich), 60), run.Tail());
+				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_TRASHITEM, a => (uint)a["instid"] == sandwich.id), 1200), run.Tail());
+				Assert.Equal(money, player.Money);
+
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_fridge", 120), run.Tail());
+				Assert.Null(ContainerButton(salad));
+				Assert.True(run.Press("popup_fridge", "btn_next"), run.Tail());
+				Assert.True(run.RunUntil(() => ContainerButton(salad) != null, 30), run.Tail());
+				Assert.Null(ContainerButton(drink));
+				Assert.True(run.Press("popup_fridge", "btn_next"), run.Tail());
+				Assert.True(run.RunUntil(() => ContainerButton(drink) != null, 30), run.Tail());
+				Assert.Null(ContainerButton(salad));
+
+				int hunger = player.GetGauge(GDConst.GAUGES.HUNGER);
+				TapButton(run, ContainerButton(drink));
+				Assert.True(run.Press("popup_fridge", "btn_eat"), run.Tail());
+				Assert.True(run.RunUntil(() => !player.FridgeElemModelList.Contains(drink), 60), run.Tail());
+				Assert.True(player.GetGauge(GDConst.GAUGES.HUNGER) > hunger, "hunger gauge " + hunger + " -> " + player.GetGauge(GDConst.GAUGES.HUNGER));
+				Assert.Contains(salad, player.FridgeElemModelList);
+				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_EATFOOD, a => (uint)a["instid"] == drink.id), 1200), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType != "popup_fridge", 120), run.Tail());
 			}
 		}
 
@@ -356,7 +565,8 @@ namespace Game.Tests {
 		}
 
 		// J33: with a cellar placed (it arrives with no place and is put in the room), "store" on the ring of the
-		// bed takes the bed out of the room into the cellar, logged as put in the stocker.
+		// bed takes the bed out of the room into the cellar, logged as put in the stocker; J32: the cellar's popup
+		// browses it by category and Use puts it back in the room.
 		[Fact]
 		public void RingStorePutsObjectInCellar() {
 			using (GameRun run = BootIntoGame(p => { p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE; p.UnplacedItems.Add(130); }, "popup_item_created")) {
@@ -374,6 +584,32 @@ namespace Game.Tests {
 				run.Wait(5);
 				Assert.Null(GameObject.Find("item_bed_001"));
 				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_PUTINSTOCKER, a => a["instid"] != null && (uint)a["instid"] == bedModel.id), 1200), run.Tail());
+
+				// J32: the cellar opens from its ring (popup_cave) with the bed; the kitchen category hides it, the
+				// bedroom one shows it; Use takes it out of the cellar into the player's hands, and it is put in the
+				// room again (a free place, away from the character).
+				TapObject(run, "item_cave_001");
+				OpenRing(run);
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_cave" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
+				run.Wait(10);
+				Assert.True(ContainerButton(bedModel) != null, run.Tail());
+				Assert.True(run.Press("popup_cave", "btn_kitchen"), run.Tail());
+				Assert.True(run.RunUntil(() => ContainerButton(bedModel) == null, 30), run.Tail());
+				Assert.True(run.Press("popup_cave", "btn_bedroom"), run.Tail());
+				Assert.True(run.RunUntil(() => ContainerButton(bedModel) != null, 30), run.Tail());
+				TapButton(run, ContainerButton(bedModel));
+				Assert.True(run.Press("popup_cave", "btn_use"), run.Tail());
+				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 120), run.Tail());
+				// (the held bed follows the pointer once it moves over the room)
+				Vector3 near = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(6, 7));
+				EngineHost.SetMouse(new Vector2(near.x, near.y), false);
+				DropAtQuarter(run, 9, 9);
+				Assert.True(!Main.Instance.pickingContext.IsHoldingObject(), "bed at " + bedModel.position + ", " + run.Tail());
+				Assert.Equal(new Vector2(9, 9), bedModel.position);
+				Assert.DoesNotContain(bedModel, Main.Instance.Player.FurnituresCave);
+				Assert.NotNull(GameObject.Find("item_bed_001"));
+				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_PUTONFLOOR, a => (uint)a["instid"] == bedModel.id), 1200), run.Tail());
 			}
 		}
 	}

@@ -3,19 +3,23 @@
 using System;
 using System.IO;
 using System.Linq;
+using MelviFen.Unity;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
 	public class ShopTests {
 		/// <summary>Boots to the loaded room of an existing character with the given money and love.</summary>
-		static GameRun Boot(int money = 5000, int love = 20, GameServer.Server server = null, string home = null) {
+		/// <param name="waitFor">a popup that the start brings after its own (welcome back...), which are then closed by
+		/// their buttons so that the start's flow goes on to it; it is left open</param>
+		static GameRun Boot(int money = 5000, int love = 20, GameServer.Server server = null, string home = null, Action<GameServer.ServerPlayer> setup = null, string waitFor = null) {
 			GameRun run = new GameRun(home, server == null ? null : server.BaseUrl);
 			(server ?? run.Server).NewAccountSetup = p => {
 				p.Name = "Shopper";
 				p.StateBits = GameServer.ServerPlayer.STATE_INITIALIZED;
 				p.Money = money;
 				p.Love = love;
+				if (setup != null) setup(p);
 			};
 			Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_playconnect" || MallButton() != null, 900), run.Tail());
 			if (MallButton() == null) Assert.True(run.Press("POPUP_MOBILE_PLAY_CONNECT", "btn_jouer"), run.Tail());
@@ -23,7 +27,18 @@ namespace Game.Tests {
 				&& MallButton() != null, 4000), run.Tail());
 			// The start's own popups (welcome back...) come and are let go.
 			run.Wait(200);
-			CloseStartPopups(run);
+			if (waitFor == null) {
+				CloseStartPopups(run);
+				return run;
+			}
+			Assert.True(run.RunUntil(() => {
+				PopupBase current = PopupManager.instance.currentPopup;
+				if (current == null || !current.isInitialized() || current.isClosing()) return false;
+				if (current.TypePopup == waitFor) return true;
+				string button = new[] { "btn_play", "btn_ok", "btn_close" }.FirstOrDefault(n => current.GetComponentsInChildren<GUIButton>().Any(b => b.buttonName == n));
+				if (button != null) run.Press(current.TypePopup, button);
+				return false;
+			}, 1500), run.Tail());
 			return run;
 		}
 
@@ -312,6 +327,43 @@ namespace Game.Tests {
 			}
 		}
 
+		// J25: a keepsake with no resale value (Garden gnome, trashable, not sellable) comes with no place; put in the
+		// room, its ring offers trash, not sell: trashed, it is gone, no money comes back, the trash is logged.
+		[Fact]
+		public void TrashPlacedObject() {
+			using (GameRun run = Boot(1000, setup: p => { p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE; p.UnplacedItems.Add(173); }, waitFor: "popup_item_created")) {
+				Assert.True(run.Press("popup_item_created", "btn_use"), run.Tail());
+				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 60), run.Tail());
+				// The pointer rests over a free floor quarter (the held gnome follows it), then taps there.
+				run.Wait(30);
+				Vector3 screen = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(7, 2));
+				UnityEngine.EngineHost.SetMouse(new Vector2(screen.x, screen.y), false);
+				run.Wait(6);
+				run.Tap(screen.x, screen.y);
+				Assert.True(run.RunUntil(() => Placed(173) == 1 && Sent(run, WSConst.ActionType.TYPE_PUTONFLOOR) > 0, 1200), run.Tail());
+				int money = Main.Instance.Player.Money;
+				Element gnome = Main.Instance.listRooms.SelectMany(r => r.listElements).First(e => e != null && e.itemModel.id == 173);
+
+				run.Wait(60);
+				Assert.True(run.Tap(gnome.name), run.Tail());
+				Assert.True(run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6") != null, 60), run.Tail());
+				UMovieClip sellOrTrash = Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6").GetComponent<UMovieClip>();
+				Assert.True(sellOrTrash.GetLayer("layer_trash").Visible);
+				Assert.False(sellOrTrash.GetLayer("layer_sell").Visible);
+				// The camera glides to bring the ring on screen.
+				run.Wait(90);
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_6"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_gen"), 300), run.Tail());
+				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_TRASHITEM) > 0, 3000), run.Tail());
+				Assert.Contains(run.Server.ActionBatches.SelectMany(b => b.Actions), a => (int)a["actionType"] == (int)WSConst.ActionType.TYPE_TRASHITEM && (int)a["metaid"] == 173);
+				Assert.Equal(0, Placed(173));
+				Assert.Equal(0, Sent(run, WSConst.ActionType.TYPE_SELLITEM));
+				run.Wait(120);
+				Assert.Equal(money, Main.Instance.Player.Money);
+			}
+		}
+
 		// J26: the men in grey: confirmed, the call is logged at once with the money and love kept (the rooms, the
 		// items and the body valued, the price of the call paid in coins), and the next start runs the tutorial with
 		// the mission after the men in grey.
@@ -363,11 +415,64 @@ namespace Game.Tests {
 			}
 		}
 
-		// J27: at the works shop, a tiled floor put on the room's floor and paid; a small room bought and put next to
-		// the first one: it is built (BuyRoomLog) and under construction.
+		// J27: at the works shop, a tiled floor put on the room's floor and a striped wallpaper on a wall, each paid; a
+		// small room bought and put next to the first one: it is built (BuyRoomLog) and under construction for its
+		// 600 minutes; launched again ten hours on (the server's clock), the game finds it done and says so.
 		[Fact]
-		public void BuildFloorAndRoom() {
-			using (GameRun run = Boot(1000)) {
+		public void BuildFloorWallpaperAndRoom() {
+			string home = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shop-test-" + Guid.NewGuid().ToString("N"));
+			using (GameServer.Server server = new GameServer.Server(TextWriter.Null)) {
+				server.Start();
+				try {
+					BuildThenLaunchLater(server, home);
+				} finally {
+					try { System.IO.Directory.Delete(home, true); } catch (System.IO.IOException) { }
+				}
+			}
+		}
+
+		static void BuildThenLaunchLater(GameServer.Server server, string home) {
+			uint roomId;
+			using (GameRun run = Boot(1000, 20, server, home)) {
+				// A striped wallpaper held over a wall of the room (high up, over the character's head) and let go there:
+				// asked, accepted, on the wall and paid. Let go where no wall is, the paper goes: it is taken again.
+				WallSection papered = null;
+				foreach (WallSection wall in UnityEngine.Object.FindObjectsOfType(typeof(WallSection)).Cast<WallSection>()) {
+					Collider plane = wall.GetComponentsInChildren<Collider>().FirstOrDefault(c => c.transform.parent == wall.transform && c.gameObject.activeInHierarchy);
+					if (plane == null) continue;
+					// a point of the wall on the screen where nothing stands in front of it, the highest first
+					Vector3 onWall = Vector3.zero;
+					bool seen = false;
+					for (float fy = 0.9f; fy > 0f && !seen; fy -= 0.2f) {
+						for (float fx = 0.1f; fx < 1f && !seen; fx += 0.2f) {
+							Bounds b = plane.bounds;
+							onWall = Camera.main.WorldToScreenPoint(new Vector3(b.min.x + b.size.x * fx, b.min.y + b.size.y * fy, b.center.z));
+							RaycastHit hit;
+							seen = onWall.x > 20 && onWall.y > 20 && onWall.x < Screen.width - 20 && onWall.y < Screen.height - 20
+								&& Physics.Raycast(Camera.main.ScreenPointToRay(onWall), out hit) && hit.collider == plane;
+						}
+					}
+					if (!seen) continue;
+					Assert.True(OpenFromMall(run, "btn_build", "popup_build_shop"), run.Tail());
+					Assert.True(run.Press("popup_build_shop", "btn_build_wallpaper"), run.Tail());
+					Assert.True(TapItem(run, 387), run.Tail());
+					Assert.False(PopupManager.instance.IsPopupShown, run.Tail());
+					run.Wait(30);
+					UnityEngine.EngineHost.SetMouse(new Vector2(onWall.x, onWall.y), false);
+					run.Wait(5);
+					run.Tap(onWall.x, onWall.y);
+					if (run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 30)) {
+						papered = wall;
+						break;
+					}
+				}
+				Assert.True(papered != null, run.Tail());
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(server, WSConst.ActionType.TYPE_BUYWALLCUSTOM) > 0, 3000), run.Tail());
+				Assert.Equal(1000 - 150, Main.Instance.Player.Money);
+				Room paperedRoom = Main.Instance.GetRoom(papered.roomId);
+				Assert.Contains(387u, new[] { paperedRoom.upLeft, paperedRoom.upRight, paperedRoom.downLeft, paperedRoom.downRight });
+
 				Assert.True(OpenFromMall(run, "btn_build", "popup_build_shop"), run.Tail());
 				Assert.True(run.Press("popup_build_shop", "btn_build_floor"), run.Tail());
 				Assert.True(TapItem(run, 386), run.Tail());
@@ -375,8 +480,8 @@ namespace Game.Tests {
 				run.Tap(480, 200);
 				Assert.True(run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 100), run.Tail());
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
-				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_BUYFLOORCUSTOM) > 0, 3000), run.Tail());
-				Assert.Equal(1000 - 150, Main.Instance.Player.Money);
+				Assert.True(run.RunUntil(() => Sent(server, WSConst.ActionType.TYPE_BUYFLOORCUSTOM) > 0, 3000), run.Tail());
+				Assert.Equal(1000 - 150 - 150, Main.Instance.Player.Money);
 
 				int rooms = Main.Instance.listRooms.Count;
 				// The finger takes the room beside the first one (its quarters 2..13) and lets it go there.
@@ -395,13 +500,26 @@ namespace Game.Tests {
 				}
 				Assert.True(placed, "grid " + Main.Instance.SizeX + " " + run.Tail());
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
-				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_BUYROOM) > 0, 3000), run.Tail());
-				Assert.Equal(1000 - 150 - 500, Main.Instance.Player.Money);
+				Assert.True(run.RunUntil(() => Sent(server, WSConst.ActionType.TYPE_BUYROOM) > 0, 3000), run.Tail());
+				Assert.Equal(1000 - 150 - 150 - 500, Main.Instance.Player.Money);
 				Assert.Equal(rooms + 1, Main.Instance.listRooms.Count);
 				Room built = Main.Instance.listRooms.Last();
 				Assert.Equal(501u, built.RoomModel.id);
 				Assert.Equal(Room.RoomStatus.BUILDING, built.Status);
+				Assert.Equal(600 * 60, built.Duration);
 				Assert.True(built.TimeLeft > 0);
+				roomId = built.id;
+				run.Wait(300);
+				Assert.True(Main.Instance.listRooms.Contains(built) && built.Status == Room.RoomStatus.BUILDING, run.Tail());
+			}
+			server.ClockAhead = TimeSpan.FromSeconds(600 * 60 + 60);
+			using (GameRun run = Boot(1000, 20, server, home)) {
+				Assert.True(run.RunUntil(() => Sent(server, WSConst.ActionType.TYPE_FINISH_ROOM) > 0, 600), run.Tail());
+				Room built = Main.Instance.listRooms.FirstOrDefault(r => r.id == roomId);
+				Assert.True(built != null && built.RoomModel.id == 501u, run.Tail());
+				Assert.Equal(Room.RoomStatus.COMPLETE, built.Status);
+				Assert.Contains(server.ActionBatches.SelectMany(b => b.Actions), a => (int)a["actionType"] == (int)WSConst.ActionType.TYPE_FINISH_ROOM
+					&& (uint)a["roomid"] == roomId && !(bool)a["paid"]);
 			}
 		}
 	}

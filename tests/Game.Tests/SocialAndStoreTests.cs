@@ -1,8 +1,9 @@
 // [L8] Friends and social (J40-J46) and [L9] store and currency (J47-J50): from the start, with a player whose
 // character exists (the first run skipped), through the game's own code: the friends popup and profile, a
-// visit, the mailbox and its gifts, gifts and invites through the Facebook stand-in, the guest account link,
-// sharing; the credit packs, a purchase refused by billing (and one a test marks paid), a pending purchase
-// finished at the next start, promo codes.
+// visit (its wastes cleaned, a friend the server no longer knows), the mailbox and its gifts, gifts and invites
+// through the Facebook stand-in, asking friends for help, the guest account link, sharing; the credit packs, a
+// purchase refused by billing (and one a test marks paid), a pending purchase finished at the next start, promo
+// codes.
 using System;
 using System.Linq;
 using MelviFen.InApp;
@@ -185,6 +186,8 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_TRANSACTION_CONSUME) > 0, 600), run.Tail());
 				Assert.Equal(money + 1000, Main.Instance.Player.Money);
 				Assert.Equal(serverMoney + 1000, ServerPlayer(run).Money);
+				// J55: the revenue is tracked through AppsFlyerUtil.trackIAP (its stand-in logs it)
+				Assert.True(run.RunUntil(() => { lock (run.Log) return run.Log.Any(l => l.StartsWith("AppsFlyer (stand-in) event credits_pack_1 = ") && l.EndsWith("(EUR)")); }, 600), run.Tail());
 			}
 		}
 
@@ -341,28 +344,159 @@ namespace Game.Tests {
 		}
 
 		/// <summary>J41: a friend's Visit loads the friend's home (TYPE_ENTERFRIENDAPARTMENT) with the friend's
-		/// wastes spawned; the HUD home button brings the player back home (TYPE_LEAVEFRIENDAPARTMENT).</summary>
+		/// wastes spawned; the player pans the room (a drag) to each waste and taps it: each one cleaned gives its
+		/// coins and a TYPE_CLEANFRIENDWASTE, the last one love and popup_share_visit instead; the HUD home button
+		/// brings the player back home (TYPE_LEAVEFRIENDAPARTMENT). Then a friend whose account the server no
+		/// longer knows: the visit's data error gives popup_restart, whose restart reloads the player at home.</summary>
 		[Fact]
-		public void VisitAFriendAndGoHome() {
+		public void VisitAFriendCleanTheWastesAndGoHome() {
 			using (GameRun run = Boot(facebook: true)) {
 				PlayerModel me = Main.Instance.Player;
-				Assert.True(run.Press("FOOTER_HUD", "btn_friends"), run.Tail());
-				Assert.True(WaitOpen(run, "popup_mobile_buddies_state"), run.Tail());
-				run.Wait(60);
-				Assert.True(run.Press("FOOTER_BUDDY", "btn_buddy1"), run.Tail());
-				Assert.True(run.Press("FOOTER_BUDDY", "btn_visit"), run.Tail());
+				OpenFriendsAndPress(run, "btn_visit");
 				Assert.True(run.RunUntil(() => Main.Instance.IsFriendPlace && Sent(run, WSConst.ActionType.TYPE_ENTERFRIENDAPARTMENT) == 1, 1200), run.Tail());
 				Assert.True(run.RunUntil(() => FriendWastes().Length > 0, 600), run.Tail());
 				Assert.Same(Main.Instance.Player, me);
-				Assert.NotSame(me, Main.Instance.GetScenePlayer());
+				PlayerModel friend = Main.Instance.GetScenePlayer();
+				Assert.NotSame(me, friend);
+
+				Element[] wastes = FriendWastes();
+				Assert.Equal(wastes.Length, friend.remainingFriendWaste);
+				int love = me.LovePoints;
+				for (int i = 0; i < wastes.Length; i++) {
+					int money = me.Money;
+					Vector3 screen;
+					Assert.True(BringIntoView(run, wastes[i], out screen), "waste " + i + " not brought into view\n" + run.Tail());
+					run.Tap(screen.x, screen.y);
+					Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_CLEANFRIENDWASTE) == i + 1, 600), "waste " + i + " at " + screen + "\n" + run.Tail());
+					Assert.Equal(wastes.Length - i - 1, friend.remainingFriendWaste);
+					if (i < wastes.Length - 1) {
+						Assert.True(run.RunUntil(() => me.Money == money + GDModel.instance.friend_cleanGain, 120), run.Tail());
+						Assert.False(IsOpen("popup_share_visit"));
+					}
+				}
+				Assert.True(WaitOpen(run, "popup_share_visit"), run.Tail());
+				Assert.True(run.RunUntil(() => me.LovePoints == love + 1, 120), run.Tail());
+				Assert.Empty(FriendWastes());
+				Assert.True(run.Press("popup_share_visit", "btn_close"), run.Tail());
+				Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 120), run.Tail());
+
 				Assert.True(run.Press("FOOTER_HUD", "btn_home"), run.Tail());
 				Assert.True(run.RunUntil(() => !Main.Instance.IsFriendPlace && Sent(run, WSConst.ActionType.TYPE_LEAVEFRIENDAPARTMENT) == 1, 1200), run.Tail());
 				Assert.Same(me, Main.Instance.GetScenePlayer());
+
+				// the friend's account is gone from the server: the visit is answered as for an unknown player
+				run.Server.RemovePlayer(friend.id);
+				int loads = PlayerLoads(run);
+				OpenFriendsAndPress(run, "btn_visit");
+				Assert.True(Logged(run, "/game/player/friend/" + friend.id, 600), run.Tail());
+				Assert.True(WaitOpen(run, "popup_restart"), run.Tail());
+				Assert.True(run.Press("popup_restart", "btn_restart"), run.Tail());
+				Assert.True(run.RunUntil(() => PlayerLoads(run) > loads && HudButton("btn_friends") != null && Main.Instance.Player != null
+					&& Main.Instance.GetScenePlayer() == Main.Instance.Player, 5000), run.Tail());
+				Assert.False(Main.Instance.IsFriendPlace);
+				Assert.Equal(1, Sent(run, WSConst.ActionType.TYPE_ENTERFRIENDAPARTMENT));
+				Assert.DoesNotContain(Main.Instance.Player.listFriend, f => f.id == friend.id);
 			}
+		}
+
+		/// <summary>Opens the friends popup from the HUD and presses this button of a friend's tooltip.</summary>
+		static void OpenFriendsAndPress(GameRun run, string action) {
+			Assert.True(run.Press("FOOTER_HUD", "btn_friends"), run.Tail());
+			Assert.True(WaitOpen(run, "popup_mobile_buddies_state"), run.Tail());
+			run.Wait(60);
+			Assert.True(run.Press("FOOTER_BUDDY", "btn_buddy1"), run.Tail());
+			Assert.True(run.Press("FOOTER_BUDDY", action), run.Tail());
+		}
+
+		static int PlayerLoads(GameRun run) {
+			lock (run.Log) return run.Log.Count(l => l.StartsWith("GET /game/player?"));
+		}
+
+		/// <summary>
+		/// Pans the room as a player does, dragging a finger over it (from a point away from the wastes), until
+		/// the element shows in the middle of the screen, clear of the HUD; its screen point then. False when it
+		/// never does.
+		/// </summary>
+		static bool BringIntoView(GameRun run, Element element, out Vector3 screen) {
+			Camera camera = Camera.main;
+			Collider collider = element.GetComponentInChildren<Collider>();
+			for (int drag = 0; drag < 12; drag++) {
+				screen = camera.WorldToScreenPoint(collider.bounds.center);
+				if (screen.x > 120 && screen.x < 840 && screen.y > 140 && screen.y < 480) return true;
+				Vector2 move = new Vector2(480 - screen.x, 320 - screen.y);
+				if (move.magnitude > 250) move = move.normalized * 250;
+				Vector2 from = new[] { new Vector2(480, 320), new Vector2(300, 320), new Vector2(660, 320), new Vector2(480, 200) }
+					.Where(p => FriendWastes().All(w => ((Vector2)camera.WorldToScreenPoint(w.GetComponentInChildren<Collider>().bounds.center) - p).magnitude > 80))
+					.DefaultIfEmpty(new Vector2(480, 320)).First();
+				EngineHost.SetMouse(from, false);
+				run.Wait(3);
+				EngineHost.SetMouse(from, true);
+				run.Wait(1);
+				for (int step = 1; step <= 10; step++) {
+					EngineHost.SetMouse(from + move * (step / 10f), true);
+					run.Wait(1);
+				}
+				// the finger rests before it lifts, so the room does not go on sliding
+				run.Wait(3);
+				EngineHost.SetMouse(from + move, false);
+				run.Wait(3);
+			}
+			screen = camera.WorldToScreenPoint(collider.bounds.center);
+			return false;
 		}
 
 		static Element[] FriendWastes() {
 			return Main.Instance.FindElementListByItemType(Utils.GetEnumValuesList<ItemModel.ItemTypeFriendWastes>()).Where(e => e != null && !e.isBeingDestroyed).ToArray();
+		}
+
+		/// <summary>J44: signed in with Facebook, with a Facebook friend who has not installed the game (the stand-in's
+		/// FB_FRIENDS_WITHOUT_APP): the friends popup's invite button opens the friend picker, which offers that
+		/// friend only (not the players); inviting sends the Facebook request and TYPE_INVITATION_SET. Then the Ask
+		/// button of an achievement's item opens popup_ask_friend_help with the playing friends only; accepting
+		/// sends TYPE_MAILSENDREQUEST with that item to each of them.</summary>
+		[Fact]
+		public void InviteAFriendAndAskFriendsForHelp() {
+			Environment.SetEnvironmentVariable("FB_FRIENDS_WITHOUT_APP", "100009:Friend Nine");
+			try {
+				using (GameRun run = Boot(facebook: true)) {
+					Assert.True(run.Press("FOOTER_HUD", "btn_friends"), run.Tail());
+					Assert.True(WaitOpen(run, "popup_mobile_buddies_state"), run.Tail());
+					run.Wait(60);
+					Assert.True(run.Press("FOOTER_BUDDY", "btn_buddy_amis1"), run.Tail());
+					Assert.True(WaitOpen(run, "popup_get_friend_list"), run.Tail());
+					Assert.True(run.RunUntil(() => PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().Any(b => b.buttonName == "btn_0"), 300), run.Tail());
+					Assert.DoesNotContain(PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>(), b => b.buttonName == "btn_1");
+					Assert.True(run.Press("POPUP_SELECT_FRIEND", "btn_0"), run.Tail());
+					Assert.True(run.Press("POPUP_SELECT_FRIEND", "btn_invite_reward"), run.Tail());
+					Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_INVITATION_SET) == 1, 600), run.Tail());
+					Assert.Equal("100009", (string)Actions(run, WSConst.ActionType.TYPE_INVITATION_SET).Single()["friendId"]);
+					Assert.Contains(run.Log, l => l.StartsWith("FB (stand-in)") && l.Contains("100009"));
+					CloseStartPopups(run);
+
+					Assert.True(run.Press("FOOTER_HUD", "pm_avatar"), run.Tail());
+					Assert.True(WaitOpen(run, "popup_abilities"), run.Tail());
+					Assert.True(run.Press("POPUP_ABILITY", "bnt_ask"), run.Tail());
+					Assert.True(WaitOpen(run, "popup_ask_friend_help"), run.Tail());
+					PlayerModel[] offered = PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>()
+						.Select(b => b.GetParam() as PlayerModel).Where(p => p != null).ToArray();
+					Assert.Equal(new uint[] { 101, 102 }, offered.Select(p => p.id).OrderBy(id => id));
+					Assert.True(run.Press("popup_ask_friend_help", PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().First(b => b.GetParam() is PlayerModel).buttonName), run.Tail());
+					Assert.True(run.Press("popup_ask_friend_help", "btn_accept"), run.Tail());
+					Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_MAILSENDREQUEST) == 2, 600), run.Tail());
+					var mails = Actions(run, WSConst.ActionType.TYPE_MAILSENDREQUEST);
+					Assert.Equal(new long[] { 101, 102 }, mails.Select(a => (long)a["friendId"]).OrderBy(id => id));
+					uint[] askable = Main.Instance.Player.listAchievement.Select(a => a.GetObjectif(0))
+						.Select(o => (uint)o.paramValue[o.paramType.IndexOf(MissionsConstants.Type_Param.ID_ITEM_MODEL)]).ToArray();
+					Assert.All(mails, a => Assert.Contains((uint)(long)a["metaid"], askable));
+				}
+			} finally {
+				Environment.SetEnvironmentVariable("FB_FRIENDS_WITHOUT_APP", null);
+			}
+		}
+
+		static System.Text.Json.Nodes.JsonNode[] Actions(GameRun run, WSConst.ActionType type) {
+			return run.Server.ActionBatches.SelectMany(b => b.Actions)
+				.Where(a => a["actionType"] != null && (int)a["actionType"] == (int)type).ToArray();
 		}
 
 		/// <summary>J46: at the session start a player who has not liked the page gets popup_like; its like button

@@ -2,8 +2,9 @@
 // the loaded game; the tools are then joined as the code implies: the debug keys for a player whose server
 // data ("general" privilege bits: 1 GD force, 2 QA) gives the right, their IMGUI panels clicked by label,
 // the in-game tests and the parser view added to the scene as the editor's scene would hold them.
-// J30 (decor editor) has no test: nothing in the program can switch it on (see the L11 report).
+// J30 (decor editor) has no test: nothing in the program can switch it on (see the README).
 using System.Linq;
+using System.Reflection;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -153,9 +154,10 @@ namespace Game.Tests {
 
 		// J58: the AIViewer's Missions button opens GUIMissionAdd; an unknown id offers no Add; a known id is
 		// added (as INTRO, the window closes); listed under Current, its X removes it as a GD command
-		// (GDForceRemoveMissionLog).
+		// (GDForceRemoveMissionLog); a running mission's Success, and a daily one's Fail, force its result
+		// (GDForceMissionResultLog).
 		[Fact]
-		public void MissionDebugAddsAndRemovesAMissionById() {
+		public void MissionDebugAddsForcesAndRemovesMissionsById() {
 			using (GameRun run = BootIntoGame(GD_FORCE)) {
 				run.Player.Key(KeyCode.P);
 				run.Player.Gui("Missions");
@@ -186,14 +188,113 @@ namespace Game.Tests {
 				Assert.DoesNotContain(MissionsManager.Instance.GetCurrentMissionsList(), m => m.modelId == 10);
 				Assert.True(GUIMissionAdd.instance == null, run.Tail());
 				Assert.True(RunUntilSent(run, WSConst.ActionType.TYPE_GD_FORCE_MISSION_ERASE, 3000), run.Tail());
+
+				// a running daily mission (30) gets Fail, any running one (the tutorial's 2) Success: each forces
+				// its result; Fail is not offered for the tutorial's
+				MissionPlayerInfo daily = AddAndRun(run, 30);
+				run.Player.Gui("Missions");
+				run.Wait(1);
+				run.Player.Gui("Fail");
+				run.Wait(1);
+				Assert.Equal(MissionsConstants.MissionStatus.FAIL, daily.Status);
+				MissionPlayerInfo tutorial = AddAndRun(run, 2);
+				run.Player.Gui("Missions");
+				run.Wait(1);
+				int from2 = run.Log.Count;
+				run.Player.Gui("Fail");
+				run.Player.Gui("Success");
+				run.Wait(1);
+				Assert.True(LoggedSince(run, from2, "click on \"Fail\": no control"), run.Tail());
+				Assert.Equal(MissionsConstants.MissionStatus.SUCCESS, tutorial.Status);
+				Assert.True(run.RunUntil(() => ForcedResult(run, 2) != null, 3000), run.Tail());
+				Assert.Equal(5, ForcedResult(run, 30));
+				Assert.Equal((int)MissionsConstants.MissionStatus.SUCCESS, ForcedResult(run, 2));
 			}
 		}
 
+		// Adds the mission through GUIMissionAdd; a mission without medallion or start popup (the tutorial's 2)
+		// runs at once (IN_MOTION); one with a medallion is accepted in the intro popup that its HUD badge opens.
+		static MissionPlayerInfo AddAndRun(GameRun run, int id) {
+			run.Player.Gui("Missions");
+			run.Wait(1);
+			EngineHost.TypeGUI("Mission ID to add : ", id.ToString());
+			run.Wait(1);
+			run.Player.Gui("Add");
+			MissionPlayerInfo mission = MissionsManager.Instance.GetCurrentMissionsList().Single(m => m.modelId == id);
+			if (mission.ShowMedaillon) {
+				// its intro popup opens once the start's popups (welcome back, daily reward, like) are answered, or
+				// from its HUD badge
+				FieldInfo info = typeof(VignetteMission).GetField("m_MissionInfo", BindingFlags.NonPublic | BindingFlags.Instance);
+				bool intro = false;
+				for (int i = 0; i < 1200 && !intro; i++) {
+					PopupBase popup = PopupManager.instance.currentPopup;
+					string type = popup != null && popup.isInitialized() && !popup.isClosing() ? popup.TypePopup : null;
+					if (type == "popup_welcome_back" || type == "popup_daily_reward" || type == "popup_like") {
+						PressDirect(run, type == "popup_welcome_back" ? "btn_play" : type == "popup_like" ? "btn_close" : "btn_ok");
+					}
+					intro = type == "popup_mission";
+					VignetteMission badge = Object.FindObjectsOfType(typeof(VignetteMission)).Cast<VignetteMission>().FirstOrDefault(v => v.Visible && info.GetValue(v) == mission);
+					if (!intro && type == null && badge != null) {
+						badge.RollOver(); badge.On(); badge.MouseDown(); badge.MouseUp(); badge.RollOut();
+					}
+					run.Wait(1);
+				}
+				Assert.True(intro, run.Tail());
+				run.Wait(2);
+				PressDirect(run, "btn_accept");
+			}
+			Assert.True(run.RunUntil(() => mission.Status == MissionsConstants.MissionStatus.IN_MOTION, 600), run.Tail());
+			return mission;
+		}
+
+		// A button of the open popup, pressed as a tap on it would (the popup views have no layout, so their
+		// buttons are dispatched directly).
+		static void PressDirect(GameRun run, string buttonName) {
+			GUIButton button = PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().LastOrDefault(b => b.buttonName == buttonName);
+			Assert.True(button != null, run.Tail());
+			button.RollOver(); button.On(); button.MouseDown(); button.MouseUp(); button.RollOut();
+			run.Wait(1);
+		}
+
+		// The result of the last GDForceMissionResultLog sent for this mission, or null.
+		static int? ForcedResult(GameRun run, int missionId) {
+			var action = run.Server.ActionBatches.SelectMany(b => b.Actions).LastOrDefault(a => a["actionType"] != null
+				&& (int)a["actionType"] == (int)WSConst.ActionType.TYPE_GD_FORCE_MISSION_RESULT && (int)a["id"] == missionId);
+			return action == null ? (int?)null : (int)action["result"];
+		}
+
+		// Clicks the IMGUI button with this label as soon as it is drawn (true), at most maxTries frames.
+		static bool ClickWhenDrawn(GameRun run, string label, int maxTries) {
+			for (int i = 0; i < maxTries; i++) {
+				int from = run.Log.Count;
+				EngineHost.ClickGUI(label);
+				run.Wait(2);
+				if (!LoggedSince(run, from, "click on \"" + label + "\": no control")) {
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// A step of the preview's combo, as it labels it: tag, tag name, step name.
+		static string Step(int tag, string tagName, string step) {
+			return tag.ToString().PadLeft(6) + " : " + tagName + "   ( " + step + " )";
+		}
+
+		static bool CharacterPlays(string clip) {
+			Character pm = Main.Instance.myPerfectMan;
+			return pm.currentAnimState is PreviewAnimState && pm.ModelCharac.animation.IsPlaying(clip);
+		}
+
 		// J59: Q swaps the AIViewer for the AnimationPreview (random missions off while it is open, on again
-		// when it closes); DebugParserView, added to the scene, parses android/Anim_pm every frame as XML and
-		// as zip; the JSON form is not served (404) and its test stays armed, as the code wires no error callback.
+		// when it closes). Its window lists the character's sequences (android/Anim_pm) by tag; the picked one
+		// plays on the character (PREVIEWANIM); its Tag button opens GUIAnimTagEdition, which offers the tags
+		// no sequence uses, gives the picked one to the sequence and closes (the preview relists the steps);
+		// Return places the test item typed in. DebugParserView, added to the scene, parses android/Anim_pm
+		// every frame as XML and as zip; the JSON form is not served (404) and its test stays armed, as the
+		// code wires no error callback.
 		[Fact]
-		public void AnimationPreviewAndParserView() {
+		public void AnimationPreviewPlaysAndRetagsAStepAndParserView() {
 			using (GameRun run = BootIntoGame(GD_FORCE)) {
 				run.Player.Key(KeyCode.P);
 				Assert.True(OnCharacter<AIViewer>() != null, run.Tail());
@@ -201,11 +302,53 @@ namespace Game.Tests {
 				Assert.True(OnCharacter<AIViewer>() == null && OnCharacter<AnimationPreview>() != null, run.Tail());
 				run.Wait(2);
 				Assert.False(MissionsManager.Instance.IsRandomMissionsEnabled());
+
+				// once the sequences are loaded the combo shows the first by tag; its list picks "happy"
+				Assert.True(ClickWhenDrawn(run, Step(0, "stand", "stand"), 600), run.Tail());
+				run.Player.Gui(Step(4, "happy", "happy"));
+				run.Player.Gui("Play");
+				Assert.True(run.RunUntil(() => CharacterPlays("pm_happy_01"), 600), run.Tail());
+
+				// every tag but 40 is in use: the tag window offers only that one
+				int from = run.Log.Count;
+				run.Player.Gui("Tag");
+				run.Wait(1);
+				Assert.True(GUIAnimTagEdition.instance != null, run.Tail());
+				run.Player.Gui("39 : wave");
+				run.Player.Gui("40 : dance");
+				run.Wait(2);
+				Assert.True(GUIAnimTagEdition.instance == null, run.Tail());
+				Assert.True(LoggedSince(run, from, "click on \"39 : wave\": no control"), run.Tail());
+				// relisted by tag, "happy" (now 40) comes last; the combo keeps the 5th place, now "run"
+				run.Player.Gui("Play");
+				Assert.True(run.RunUntil(() => CharacterPlays("pm_run_01"), 600), run.Tail());
+				from = run.Log.Count;
+				run.Player.Gui(Step(5, "run", "run"));
+				run.Player.Gui(Step(40, "dance", "happy"));
+				run.Player.Gui("Play");
+				Assert.False(LoggedSince(run, from, "no control with this label"), run.Tail());
+				Assert.True(run.RunUntil(() => CharacterPlays("pm_happy_01"), 600), run.Tail());
+
+				// Return places the item typed in (a shower, 140) at 5,5
+				int showers = Object.FindObjectsOfType(typeof(Element)).Cast<Element>().Count(e => e.itemModel != null && e.itemModel.id == 140);
+				EngineHost.TypeGUI("Item to create (Return) : ", "140");
+				run.Wait(1);
+				run.Player.Key(KeyCode.Return);
+				run.Wait(1);
+				Assert.Equal(showers + 1, Object.FindObjectsOfType(typeof(Element)).Cast<Element>().Count(e => e.itemModel != null && e.itemModel.id == 140));
+				// the sequences now play with that item as their object
+				from = run.Log.Count;
+				run.Player.Gui(Step(40, "dance", "happy"));
+				run.Player.Gui(Step(5, "run", "run"));
+				run.Player.Gui("Play");
+				Assert.True(run.RunUntil(() => CharacterPlays("pm_run_01"), 600), run.Tail());
+				Assert.False(LoggedSince(run, from, "Exception"), run.Tail());
+
 				run.Player.Key(KeyCode.Q);
 				Assert.True(OnCharacter<AnimationPreview>() == null, run.Tail());
 				Assert.True(MissionsManager.Instance.IsRandomMissionsEnabled());
 
-				int from = run.Log.Count;
+				from = run.Log.Count;
 				Assert.True(run.Player.Add("DebugParserView"));
 				run.Wait(1);
 				// the three Start buttons: XML, JSON, zip

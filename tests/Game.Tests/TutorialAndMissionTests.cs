@@ -354,6 +354,8 @@ namespace Game.Tests {
 			Assert.False(Main.Instance.Player.GetState(PMState.TYPE.TUTORIAL));
 			Assert.False(Main.Instance.Player.GetState(PMState.TYPE.IADISABLE));
 			Assert.True(run.RunUntil(() => HasActions(run, WSConst.ActionType.TYPE_ACTIVITY_CONSEQUENCE_STOPTUTO), 600), run.Tail());
+			// J55: and the tutorial's end is tracked through AppsFlyerUtil (its stand-in logs it)
+			lock (run.Log) Assert.Contains(run.Log, l => l.StartsWith("AppsFlyer (stand-in) event tutorialFinished"));
 			// the flow goes on to the normal game, through the day's reward
 			Assert.True(run.RunUntil(() => Top() == "popup_daily_reward", 300), run.Tail());
 			run.Wait(3);

@@ -9,6 +9,8 @@
 //   FB_USER_NAME  name of the local user (default "Local Player")
 //   FB_FRIENDS    the user's friends, "id:name,id:name" (default "100002:Friend One,100003:Friend Two");
 //                 they all count as app users (the server stand-in knows the same ids)
+//   FB_FRIENDS_WITHOUT_APP  more friends, "id:name,..." (default none), who have not installed the game
+//                 (is_app_user false; the server stand-in has no player for them)
 //   FB_APP_ID     the app id (default "YOUR_FACEBOOK_APP_ID_DEV", the game's own placeholder)
 // The access token is "local-token-<user id>".
 using System;

@@ -30,6 +30,8 @@ namespace Facebook {
 		public static string AppId = DEFAULT_APP_ID;
 		private static string userName = DEFAULT_USER_NAME;
 		private static readonly List<KeyValuePair<string, string>> friends = new List<KeyValuePair<string, string>>();
+		// ids of the friends who have not installed the game (FB_FRIENDS_WITHOUT_APP)
+		private static readonly List<string> withoutApp = new List<string>();
 		private static readonly List<AppRequestRecord> requests = new List<AppRequestRecord>();
 		private static long nextObjectId = 700000000000001L;
 
@@ -38,11 +40,20 @@ namespace Facebook {
 			userName = Setting("FB_USER_NAME", DEFAULT_USER_NAME);
 			AppId = Setting("FB_APP_ID", DEFAULT_APP_ID);
 			friends.Clear();
-			foreach (string entry in Setting("FB_FRIENDS", DEFAULT_FRIENDS).Split(',')) {
+			withoutApp.Clear();
+			ReadFriends(Setting("FB_FRIENDS", DEFAULT_FRIENDS), false);
+			ReadFriends(Setting("FB_FRIENDS_WITHOUT_APP", string.Empty), true);
+		}
+
+		private static void ReadFriends(string setting, bool noApp) {
+			foreach (string entry in setting.Split(',')) {
 				string[] idName = entry.Split(new char[] { ':' }, 2);
 				string id = idName[0].Trim();
 				if (id.Length > 0) {
 					friends.Add(new KeyValuePair<string, string>(id, idName.Length > 1 ? idName[1].Trim() : id));
+					if (noApp) {
+						withoutApp.Add(id);
+					}
 				}
 			}
 		}
@@ -193,18 +204,19 @@ namespace Facebook {
 		}
 
 		/// <summary>
-		/// The two FQL queries the game makes: the friends (uid, name, is_app_user, pic_square; all friends are
-		/// app users) and whether the user likes the page (never).
+		/// The two FQL queries the game makes: the friends (uid, name, is_app_user, pic_square; the friends of
+		/// FB_FRIENDS_WITHOUT_APP are not app users, the others are), all or those with is_app_user = 0 / 1, and
+		/// whether the user likes the page (never).
 		/// </summary>
 		private static string AnswerFql(string fql) {
 			StringBuilder sb = new StringBuilder("{\"data\":[");
 			if (fql.IndexOf("from user", StringComparison.OrdinalIgnoreCase) >= 0 && fql.IndexOf("friend", StringComparison.OrdinalIgnoreCase) >= 0) {
 				Match appUser = Regex.Match(fql, @"is_app_user\s*=\s*([01])");
-				bool wanted = !appUser.Success || appUser.Groups[1].Value == "1";
 				bool first = true;
 				foreach (KeyValuePair<string, string> friend in friends) {
-					if (!wanted) {
-						break;
+					bool isAppUser = !withoutApp.Contains(friend.Key);
+					if (appUser.Success && (appUser.Groups[1].Value == "1") != isAppUser) {
+						continue;
 					}
 					long numericId;
 					string uid = long.TryParse(friend.Key, NumberStyles.None, CultureInfo.InvariantCulture, out numericId) ? friend.Key : Quote(friend.Key);
@@ -212,7 +224,7 @@ namespace Facebook {
 					first = false;
 					sb.Append("{\"uid\":").Append(uid)
 						.Append(",\"name\":").Append(Quote(friend.Value))
-						.Append(",\"is_app_user\":true")
+						.Append(",\"is_app_user\":").Append(isAppUser ? "true" : "false")
 						.Append(",\"pic_square\":").Append(Quote(GRAPH_URL + friend.Key + "/picture?type=square"))
 						.Append("}");
 				}
