@@ -152,6 +152,8 @@ public partial class Main : MonoBehaviour
             m_player.FurnituresCave.Remove(_element.ElemModel);
             _element.ElemModel.SetStocked(false, false);
         }
+        // the same for a food taken out of the fridge (its popup's Use/Eat) and put in the room
+        m_player.RemoveItemFromFridge(_element.ElemModel);
 
         m_gridGame.AddElement(_element);
     }

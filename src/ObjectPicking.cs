@@ -4,7 +4,7 @@ using UnityEngine;
 /// What the picking states of the placed objects share (StandardObjectPicking for the floor objects,
 /// WallObjectPicking for the wall objects; T is the kind of object they hold): hovering highlights
 /// the object; a tap opens its action ring through the Cursor, unpacks a cardboard box, or cleans a
-/// waste at a friend's. In edition mode the held object (editedObject, set by
+/// waste. In edition mode the held object (editedObject, set by
 /// PickingContext.DragAndDropElement) follows the pointer, or goes onto the support that
 /// SupportUnder finds, and is dropped on release: an owned object is put down (or back), a bought
 /// one asks for the purchase confirmation.
@@ -60,13 +60,6 @@ public abstract class ObjectPicking<T> : IPickingState where T : EditableObject 
 	/// </summary>
 	protected virtual StandardObject SupportUnder(Element hovered, RaycastHit hit) {
 		return null;
-	}
-
-	/// <summary>
-	/// A tap at home on an object out of its box, before the ring: true when it was handled.
-	/// </summary>
-	protected virtual bool TapAtHome(Element picked) {
-		return false;
 	}
 
 	public void OnEnter() {
@@ -161,7 +154,9 @@ public abstract class ObjectPicking<T> : IPickingState where T : EditableObject 
 			return;
 		}
 
-		if (TapAtHome(_pickedObject)) {
+		// At home a tap on a waste (on the floor or on a wall) cleans it.
+		if (_pickedObject.IsWaste()) {
+			Main.Instance.ClickCleanWaste(_pickedObject);
 			return;
 		}
 

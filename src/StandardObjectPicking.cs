@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Picking state for the objects of the scene (floor objects and, out of decor mode, the other
 /// editable objects): hovering highlights the object; a tap opens its action ring through the
-/// Cursor, unpacks a cardboard box, or cleans a waste at a friend's. In edition mode the held
+/// Cursor, unpacks a cardboard box, or cleans a waste. In edition mode the held
 /// object (editedObject, set by PickingContext.DragAndDropElement) follows the pointer, goes onto
 /// a supporting object under the pointer, and is dropped on release: an owned object is put down
 /// (or back), a bought one asks for the purchase confirmation.
@@ -19,16 +19,5 @@ public class StandardObjectPicking : ObjectPicking<StandardObject> {
 			return support;
 		}
 		return null;
-	}
-
-	/// <summary>
-	/// At home a tap on a waste cleans it.
-	/// </summary>
-	protected override bool TapAtHome(Element picked) {
-		if (picked.IsWaste()) {
-			Main.Instance.ClickCleanWaste(picked);
-			return true;
-		}
-		return false;
 	}
 }

@@ -2,7 +2,8 @@
 // with gdModel's start furniture) signs in as a guest, the session-opening popups are closed, and the
 // character lives: the AI's behaviours and activities, boredom and a wish, gains (tapped or at their end),
 // the offline catch-up (time, wastes, states kept or reset after days away, the day count), cleaning wastes,
-// the doctor. (J15's popup_energy has no opener in the code: Character.ManageEnergyCost is called by nothing.)
+// the doctor, energy running out (popup_no_energy, the special food) and a love cake's in-love state. (J15's
+// popup_energy has no opener in the code: Character.ManageEnergyCost is called by nothing.)
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -172,6 +173,61 @@ namespace Game.Tests {
 			}
 		}
 
+		[Fact]
+		public void EmptyEnergyLeadsToSpecialFoodWhereALoveCakeMakesTheCharacterFallInLove() {
+			// one energy point left: the next activity that spends energy (a shower) empties the gauge
+			using (GameRun run = BootIntoGame(p => { p.Gauges = new[] { 100, 0, 100, 1, 100 }; p.Love = 20; })) {
+				Assert.True(run.RunUntil(() => Main.Instance.Player.GetGauge(GDConst.GAUGES.ENERGY) == 0, 6000), run.Tail());
+				int emptiedAt = run.Player.Frame;
+				// the game asks for energy 3 s later: feed the character or ask friends
+				Assert.True(run.RunUntil(() => IsOpen("popup_no_energy"), 600), run.Tail());
+				Assert.True(run.Player.Frame - emptiedAt >= 80, "opened after " + (run.Player.Frame - emptiedAt) + " frames");
+				Assert.True(run.Press("POPUP_NO_ENERGY", "btn_ask"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_feeding"), 300), run.Tail());
+				AssertSpecialFoodShown(run);
+
+				// the love cake bought there is eaten at once: the character falls in love, its mood is full and the
+				// HUD's mood gauge shows it
+				int love = Main.Instance.Player.LovePoints;
+				GUIButton cake = ShownFood().FirstOrDefault(b => ((ItemModel)b.GetParam()).id == 205);
+				Assert.NotNull(cake);
+				Assert.True(run.Press("popup_feeding", cake.buttonName), run.Tail());
+				Assert.True(run.Press("popup_feeding", "btn_buy"), run.Tail());
+				Assert.True(run.RunUntil(() => Main.Instance.Player.GetState(PMState.TYPE.IN_LOVE), 300), run.Tail());
+				Assert.Equal(love - 2, Main.Instance.Player.LovePoints);
+				Assert.Equal((int)Main.Instance.Player.GetGaugeMax(GDConst.GAUGES.HAPPINESS), Main.Instance.Player.GetGauge(GDConst.GAUGES.HAPPINESS));
+				Assert.True(run.RunUntil(() => MoodClips().Any(c => c.CurrentState == (int)HappinessGauge.MOOD_STATE.INLOVE), 300), run.Tail());
+				Assert.True(HasActionSoon(run, WSConst.ActionType.TYPE_EATFOOD), run.Tail());
+
+				// the HUD energy gauge's button and the footer's booster open the special food too
+				foreach (string[] button in new[] { new[] { "HEADER_HUD", "btn_more_energy" }, new[] { "FOOTER_BUDDY", "btn_booster" } }) {
+					Assert.True(run.RunUntil(() => { CloseStartPopups(run); return !PopupManager.instance.IsPopupShown; }, 300), "popup " + PopupManager.instance.CurrentPopupType);
+					Assert.True(run.Press(button[0], button[1]), run.Tail());
+					Assert.True(run.RunUntil(() => IsOpen("popup_feeding"), 300), button[1] + ", " + run.Tail());
+					AssertSpecialFoodShown(run);
+					Assert.True(run.Press("popup_feeding", "btn_close"), run.Tail());
+				}
+			}
+		}
+
+		// The food shown in the open feeding popup.
+		static GUIButton[] ShownFood() {
+			return PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().Where(b => b.GetParam() is ItemModel).ToArray();
+		}
+
+		static void AssertSpecialFoodShown(GameRun run) {
+			GUIButton[] food = null;
+			Assert.True(run.RunUntil(() => (food = ShownFood()).Length > 0, 30), run.Tail());
+			Assert.All(food, b => Assert.Equal(PopupConstants.TypeFood.Special, ((ItemModel)b.GetParam()).GetFoodType()));
+			Assert.Contains(food, b => ((ItemModel)b.GetParam()).id == 205);
+		}
+
+		// The HUD's mood gauges (one a level range).
+		static MelviFen.Unity.UMovieClip[] MoodClips() {
+			return UnityEngine.Object.FindObjectsOfType(typeof(MelviFen.Unity.UMovieClip)).Cast<MelviFen.Unity.UMovieClip>()
+				.Where(c => c.transform.parent != null && c.transform.parent.name.StartsWith("element_mood")).ToArray();
+		}
+
 		static GUIButton WishButton() {
 			var list = GUIManager.Instance.GetButton(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, "mc_fx_wishes");
 			return list == null ? null : list.LastOrDefault(b => b != null && b.gameObject.activeInHierarchy);
@@ -232,15 +288,7 @@ namespace Game.Tests {
 		// A finger drag on the room (as the player pans the camera): it rests, goes down, moves in steps, goes up;
 		// then the camera glides to a stop.
 		static void Drag(GameRun run, Vector2 from, Vector2 to) {
-			EngineHost.SetMouse(from, false);
-			run.Wait(4);
-			EngineHost.SetMouse(from, true);
-			run.Wait(2);
-			for (int i = 1; i <= 10; i++) {
-				EngineHost.SetMouse(from + (to - from) * (i / 10f), true);
-				run.Wait(2);
-			}
-			EngineHost.SetMouse(to, false);
+			run.Drag(from, to, 2);
 			Vector3 last = Camera.main.transform.position;
 			int still = 0;
 			Assert.True(run.RunUntil(() => {

@@ -246,15 +246,7 @@ namespace Game.Tests {
 					// recentre: the camera, dragged away from the character, comes back over it
 					Transform camera = Camera.main.transform;
 					Vector2 from = new Vector2(480, 400), to = new Vector2(250, 250);
-					EngineHost.SetMouse(from, false);
-					run.Wait(4);
-					EngineHost.SetMouse(from, true);
-					run.Wait(40);
-					for (int i = 1; i <= 10; i++) {
-						EngineHost.SetMouse(from + (to - from) * (i / 10f), true);
-						run.Wait(2);
-					}
-					EngineHost.SetMouse(to, false);
+					run.Drag(from, to, 40);
 					run.Wait(30);
 					Func<float> offCentre = () => {
 						Vector3 centre = Utils.getWorldPositionFromQuarter(Main.Instance.myPerfectMan.position);

@@ -82,6 +82,20 @@ namespace Game.Tests {
 		public bool Press(string menu, string buttonName) { return Player.Press(menu, buttonName); }
 		public void Tap(float x, float y) { Player.Tap(new Vector2(x, y)); }
 		public bool Tap(string objectName) { return Player.Tap(objectName); }
+		/// <summary>A finger drag on the screen: it rests at from, goes down and holds holdFrames frames, moves to
+		/// to in ten steps of two frames, and lifts there.</summary>
+		public void Drag(Vector2 from, Vector2 to, int holdFrames) {
+			EngineHost.SetMouse(from, false);
+			Wait(4);
+			EngineHost.SetMouse(from, true);
+			Wait(holdFrames);
+			for (int i = 1; i <= 10; i++) {
+				EngineHost.SetMouse(from + (to - from) * (i / 10f), true);
+				Wait(2);
+			}
+			EngineHost.SetMouse(to, false);
+		}
+
 		/// <summary>Types text into the open on-screen keyboard and confirms it (as the host's 'type').</summary>
 		public void Type(string text) { Player.Type(text); }
 

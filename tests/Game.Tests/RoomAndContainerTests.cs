@@ -236,15 +236,7 @@ namespace Game.Tests {
 				Camera camera = Camera.main;
 				Vector3 before = camera.transform.position;
 				Vector2 from = new Vector2(480, 400), to = new Vector2(300, 300);
-				EngineHost.SetMouse(from, false);
-				run.Wait(4);
-				EngineHost.SetMouse(from, true);
-				run.Wait(40);
-				for (int i = 1; i <= 10; i++) {
-					EngineHost.SetMouse(from + (to - from) * (i / 10f), true);
-					run.Wait(2);
-				}
-				EngineHost.SetMouse(to, false);
+				run.Drag(from, to, 40);
 				run.Wait(30);
 				Assert.True(Vector3.Distance(before, camera.transform.position) > 50f, "camera " + before + " -> " + camera.transform.position);
 
@@ -566,14 +558,26 @@ namespace Game.Tests {
 
 		// J33: with a cellar placed (it arrives with no place and is put in the room), "store" on the ring of the
 		// bed takes the bed out of the room into the cellar, logged as put in the stocker; J32: the cellar's popup
-		// browses it by category and Use puts it back in the room.
+		// browses it by category and Use puts it back in the room. With a table placed too (it arrives with no place),
+		// a burger from the fridge is set on the table and "fridge" on its ring puts it back into the fridge.
 		[Fact]
 		public void RingStorePutsObjectInCellar() {
-			using (GameRun run = BootIntoGame(p => { p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE; p.UnplacedItems.Add(130); }, "popup_item_created")) {
+			using (GameRun run = BootIntoGame(p => { p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE; p.UnplacedItems.Add(130); p.UnplacedItems.Add(162); p.UnplacedItems.Add(200); }, "popup_item_created")) {
+				// the cellar's and a table's popups: Place; the burger's: into the fridge; then each placed in the room
 				Assert.True(run.Press("popup_item_created", "btn_use"), run.Tail());
-				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 60), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_item_created" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
+				Assert.True(run.Press("popup_item_created", "btn_use"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_item_created" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
+				Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
+				ElementModel burger = Main.Instance.Player.FridgeElemModelList.Single(e => e.itemModel.id == 200);
+				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 300), run.Tail());
 				DropAtQuarter(run, 8, 2);
 				Assert.True(run.RunUntil(() => Main.Instance.grid.Cave != null, 60), run.Tail());
+				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 300), run.Tail());
+				DropAtQuarter(run, 5, 7);
+				StandardObject table = GameObject.Find("item_table_001").GetComponent<StandardObject>();
+				Assert.True(run.RunUntil(() => !table.ElemModel.undefinedLocation && !PopupManager.instance.IsPopupShown, 300), run.Tail());
+				Assert.True(table.CanSupport);
 				Element bed = GameObject.Find("item_bed_001").GetComponent<Element>();
 				ElementModel bedModel = bed.ElemModel;
 				Assert.Contains("store", bed.GetPossibilities());
@@ -610,6 +614,36 @@ namespace Game.Tests {
 				Assert.DoesNotContain(bedModel, Main.Instance.Player.FurnituresCave);
 				Assert.NotNull(GameObject.Find("item_bed_001"));
 				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_PUTONFLOOR, a => (uint)a["instid"] == bedModel.id), 1200), run.Tail());
+
+				// J33, food: the burger taken out of the fridge (Eat on a food that gives no energy puts it in the
+				// player's hands) is set on the table (logged as put on the support); "fridge" on its ring puts it
+				// back into the fridge, logged as put in the stocker.
+				TapObject(run, "item_fridge_001", true);
+				OpenRing(run);
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
+				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_fridge" && PopupManager.instance.currentPopup.isInitialized(), 300), run.Tail());
+				run.Wait(10);
+				Assert.True(ContainerButton(burger) != null, run.Tail());
+				TapButton(run, ContainerButton(burger));
+				Assert.True(run.Press("popup_fridge", "btn_eat"), run.Tail());
+				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 120), run.Tail());
+				// (the held burger follows the pointer once it moves over the room)
+				Vector3 over = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(7, 9));
+				EngineHost.SetMouse(new Vector2(over.x, over.y), false);
+				DropAtQuarter(run, 5, 7);
+				Assert.True(!Main.Instance.pickingContext.IsHoldingObject(), "burger at " + burger.position + ", " + run.Tail());
+				Assert.Same(table, burger.objectThisIsOn);
+				Assert.DoesNotContain(burger, Main.Instance.Player.FridgeElemModelList);
+				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_PUTONSUPPORT, a => (uint)a["instid"] == burger.id && (uint)a["support_id"] == table.ElemModel.id), 1200), run.Tail());
+				Func<int> burgerStocked = () => run.Server.ActionBatches.SelectMany(b => b.Actions).Count(a => a["actionType"] != null && (int)a["actionType"] == (int)WSConst.ActionType.TYPE_PUTINSTOCKER && (uint)a["instid"] == burger.id && (uint)a["stocker_id"] == Main.Instance.grid.Fridge.id);
+				int stocked = burgerStocked();
+				TapObject(run, "item_food_burger_001");
+				OpenRing(run);
+				Assert.Same(burger.element, Cursor.Instance.elemSelected);
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_9"), run.Tail());
+				Assert.True(run.RunUntil(() => Main.Instance.Player.FridgeElemModelList.Contains(burger) && GameObject.Find("item_food_burger_001") == null, 60), run.Tail());
+				Assert.Empty(table.ElemModel.listObjectOnThisObject);
+				Assert.True(run.RunUntil(() => burgerStocked() > stocked, 1200), run.Tail());
 			}
 		}
 	}

@@ -365,7 +365,7 @@ namespace Game.Tests {
 				for (int i = 0; i < wastes.Length; i++) {
 					int money = me.Money;
 					Vector3 screen;
-					Assert.True(BringIntoView(run, wastes[i], out screen), "waste " + i + " not brought into view\n" + run.Tail());
+					Assert.True(BringIntoView(run, FriendWastes()[0], out screen), "waste " + i + " not brought into view\n" + run.Tail());
 					run.Tap(screen.x, screen.y);
 					Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_CLEANFRIENDWASTE) == i + 1, 600), "waste " + i + " at " + screen + "\n" + run.Tail());
 					Assert.Equal(wastes.Length - i - 1, friend.remainingFriendWaste);
@@ -426,7 +426,7 @@ namespace Game.Tests {
 				Vector2 move = new Vector2(480 - screen.x, 320 - screen.y);
 				if (move.magnitude > 250) move = move.normalized * 250;
 				Vector2 from = new[] { new Vector2(480, 320), new Vector2(300, 320), new Vector2(660, 320), new Vector2(480, 200) }
-					.Where(p => FriendWastes().All(w => ((Vector2)camera.WorldToScreenPoint(w.GetComponentInChildren<Collider>().bounds.center) - p).magnitude > 80))
+					.Where(p => FriendWastes().All(w => w.GetComponentInChildren<Collider>() == null || ((Vector2)camera.WorldToScreenPoint(w.GetComponentInChildren<Collider>().bounds.center) - p).magnitude > 80))
 					.DefaultIfEmpty(new Vector2(480, 320)).First();
 				EngineHost.SetMouse(from, false);
 				run.Wait(3);
