@@ -267,24 +267,6 @@ namespace Game.Tests {
 			}).OrderBy(e => Vector2.Distance(new Vector2(WasteScreenPoint(e).x, WasteScreenPoint(e).y), middle)).FirstOrDefault();
 		}
 
-		// A point in the middle band of the screen where a finger touches nothing but the floor (or nothing): no HUD
-		// button, furniture, waste, character or popping gain (a press there would pick it instead of panning).
-		static Vector2 FreeFloorPoint() {
-			Camera gui = GUIManager.Instance.GUICamera;
-			Vector3 figure = Camera.main.WorldToScreenPoint(Main.Instance.myPerfectMan.worldPosition);
-			for (float y = 0.6f; y >= 0.3f; y -= 0.05f) {
-				for (float x = 0.5f; x > 0.1f && x < 0.9f; x = x >= 0.5f ? 1f - x - 0.05f : 1f - x) {
-					Vector2 p = new Vector2(Screen.width * x, Screen.height * y);
-					RaycastHit hit;
-					if (gui != null && Physics.Raycast(gui.ScreenPointToRay(p), out hit, float.PositiveInfinity, (1 << 11) | (1 << 18))) continue;
-					if (Mathf.Abs(p.x - figure.x) < 150f && p.y > figure.y - 100f && p.y < figure.y + 350f) continue;
-					if (!Physics.Raycast(Camera.main.ScreenPointToRay(p), out hit, 110000f, (1 << 9) | (1 << 16))) return p;
-				}
-			}
-			Assert.Fail("no free floor to drag");
-			return Vector2.zero;
-		}
-
 		// A finger drag on the room (as the player pans the camera): it rests, goes down, moves in steps, goes up;
 		// then the camera glides to a stop.
 		static void Drag(GameRun run, Vector2 from, Vector2 to) {
@@ -318,7 +300,7 @@ namespace Game.Tests {
 				// into view, then taps a waste that the walking character is not about to stand in front of
 				Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 300), "popup " + PopupManager.instance.CurrentPopupType);
 				Vector3 before = Camera.main.transform.position;
-				Vector2 from = FreeFloorPoint();
+				Vector2 from = GameRun.FreeFloorPoint();
 				Drag(run, from, from + new Vector2(0f, Screen.height * 0.2f));
 				Assert.True(Camera.main.transform.position.y < before.y - 100f, "camera not moved down: " + before + " -> " + Camera.main.transform.position);
 				Element waste = null;

@@ -245,8 +245,8 @@ namespace Game.Tests {
 
 					// recentre: the camera, dragged away from the character, comes back over it
 					Transform camera = Camera.main.transform;
-					Vector2 from = new Vector2(480, 400), to = new Vector2(250, 250);
-					run.Drag(from, to, 40);
+					Vector2 from = GameRun.FreeFloorPoint();
+					run.Drag(from, from + new Vector2(from.x > Screen.width / 2f ? -300f : 300f, 0f), 40);
 					run.Wait(30);
 					Func<float> offCentre = () => {
 						Vector3 centre = Utils.getWorldPositionFromQuarter(Main.Instance.myPerfectMan.position);

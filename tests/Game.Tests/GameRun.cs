@@ -96,6 +96,24 @@ namespace Game.Tests {
 			EngineHost.SetMouse(to, false);
 		}
 
+		// A point in the middle band of the screen where a finger touches nothing but the floor (or nothing): no HUD
+		// button, furniture, waste, character or popping gain (a press there would pick it instead of panning).
+		public static Vector2 FreeFloorPoint() {
+			Camera gui = GUIManager.Instance.GUICamera;
+			Vector3 figure = Camera.main.WorldToScreenPoint(Main.Instance.myPerfectMan.worldPosition);
+			for (float y = 0.6f; y >= 0.3f; y -= 0.05f) {
+				for (float x = 0.5f; x > 0.1f && x < 0.9f; x = x >= 0.5f ? 1f - x - 0.05f : 1f - x) {
+					Vector2 p = new Vector2(Screen.width * x, Screen.height * y);
+					RaycastHit hit;
+					if (gui != null && Physics.Raycast(gui.ScreenPointToRay(p), out hit, float.PositiveInfinity, (1 << 11) | (1 << 18))) continue;
+					if (Mathf.Abs(p.x - figure.x) < 150f && p.y > figure.y - 100f && p.y < figure.y + 350f) continue;
+					if (!Physics.Raycast(Camera.main.ScreenPointToRay(p), out hit, 110000f, (1 << 9) | (1 << 16))) return p;
+				}
+			}
+			Assert.Fail("no free floor to drag");
+			return Vector2.zero;
+		}
+
 		/// <summary>Types text into the open on-screen keyboard and confirms it (as the host's 'type').</summary>
 		public void Type(string text) { Player.Type(text); }
 
