@@ -419,12 +419,20 @@ namespace Game.Tests {
 		/// </summary>
 		static bool BringIntoView(GameRun run, Element element, out Vector3 screen) {
 			Camera camera = Camera.main;
-			Collider collider = element.GetComponentInChildren<Collider>();
+			// an object off the camera has no graphic, nor shape, until it comes into view (EditableObject.LoadOrUnloadAsset)
+			Func<Collider> shape = () => element.GetComponentInChildren<Collider>();
+			Func<Vector3> at = () => camera.WorldToScreenPoint(shape() != null ? shape().bounds.center : element.worldPosition);
+			Func<Vector3, bool> inView = p => p.x > 120 && p.x < 840 && p.y > 140 && p.y < 480;
+			// the camera first goes over it (as the game's own GoToImmediately does), then the finger pans the rest
+			camera.GetComponent<CameraBehaviour>().GoToImmediately(element.worldPosition.x, element.worldPosition.y);
+			run.Wait(2);
 			for (int drag = 0; drag < 12; drag++) {
-				screen = camera.WorldToScreenPoint(collider.bounds.center);
-				if (screen.x > 120 && screen.x < 840 && screen.y > 140 && screen.y < 480) return true;
+				screen = at();
+				if (inView(screen) && run.RunUntil(() => shape() != null, 600) && inView(screen = at())) return true;
 				Vector2 move = new Vector2(480 - screen.x, 320 - screen.y);
 				if (move.magnitude > 250) move = move.normalized * 250;
+				// in view with no shape yet: a small pan has the room look again at what it shows
+				if (move.magnitude < 60) move = new Vector2(screen.x > 480 ? -60 : 60, 0);
 				Vector2 from = new[] { new Vector2(480, 320), new Vector2(300, 320), new Vector2(660, 320), new Vector2(480, 200) }
 					.Where(p => FriendWastes().All(w => w.GetComponentInChildren<Collider>() == null || ((Vector2)camera.WorldToScreenPoint(w.GetComponentInChildren<Collider>().bounds.center) - p).magnitude > 80))
 					.DefaultIfEmpty(new Vector2(480, 320)).First();
@@ -441,7 +449,7 @@ namespace Game.Tests {
 				EngineHost.SetMouse(from + move, false);
 				run.Wait(3);
 			}
-			screen = camera.WorldToScreenPoint(collider.bounds.center);
+			screen = at();
 			return false;
 		}
 
