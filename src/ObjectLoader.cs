@@ -9,7 +9,8 @@ using UnityEngine;
 /// again once through ObjectFactory.Retry. Given an asset that is already at hand (scene assets) it
 /// just hands that one over. Callbacks come from a coroutine, never from inside SetParams.
 /// When the callbacks have run the loader is stopped (IsStoped) and its WwwRes handed back to
-/// ObjectFactory (SaveBundle); the component itself stays until its owner destroys it.
+/// ObjectFactory (SaveBundle); a stopped loader then removes its component, as its owners take an
+/// attached loader for a load in progress (Element.IsLoadingView).
 /// Results by type: string -> Text (unzipped when the file is a zip archive) and Bytes; Texture /
 /// Texture2D -> texture, TextureNonReadable and asset; GameObject, AudioClip or any other type ->
 /// asset, the asset bundle's main asset, with bundle.
@@ -112,6 +113,7 @@ public class ObjectLoader : MonoBehaviour
 		m_isStoped = true;
 		StopAllCoroutines();
 		Release();
+		Destroy(this);
 	}
 
 	public void Abort()
@@ -251,6 +253,7 @@ public class ObjectLoader : MonoBehaviour
 			}
 		}
 		Release();
+		Destroy(this);
 	}
 
 	// Hands the WwwRes back to ObjectFactory, once.

@@ -63,6 +63,7 @@ namespace GameServer {
 		};
 
 		private readonly object m_lock = new object();
+		private int m_serving;
 		private readonly TextWriter m_log;
 		private readonly Dictionary<long, ServerPlayer> m_players = new Dictionary<long, ServerPlayer>();
 		private readonly Dictionary<string, long> m_sessions = new Dictionary<string, long>();
@@ -197,6 +198,8 @@ namespace GameServer {
 				m_thread.Join(5000);
 			}
 			m_thread = null;
+			// the requests taken before the stop are done with (what they sent is kept) before it returns
+			SpinWait.SpinUntil(() => Volatile.Read(ref m_serving) == 0, 5000);
 		}
 
 		public void Dispose() {
@@ -221,7 +224,10 @@ namespace GameServer {
 				catch (Exception) {
 					break;
 				}
-				ThreadPool.QueueUserWorkItem(_ => Serve(context));
+				Interlocked.Increment(ref m_serving);
+				ThreadPool.QueueUserWorkItem(_ => {
+					try { Serve(context); } finally { Interlocked.Decrement(ref m_serving); }
+				});
 			}
 		}
 

@@ -27,8 +27,7 @@ namespace Game.Tests {
 				p.StateBits = ServerPlayer.STATE_INITIALIZED;
 				if (setup != null) setup(p);
 			};
-			Assert.True(run.RunUntil(() => PopupManager.instance != null && PopupManager.instance.CurrentPopupType == "popup_playconnect", 900), run.Tail());
-			Assert.True(run.Press("POPUP_MOBILE_PLAY_CONNECT", "btn_jouer"), run.Tail());
+			run.PressPlay();
 			int quiet = 0;
 			bool inGame = run.RunUntil(() => {
 				if (Main.Instance == null) return false;
@@ -53,11 +52,7 @@ namespace Game.Tests {
 		}
 
 		static bool HasAction(Server server, WSConst.ActionType type) {
-			return Actions(server, type).Any();
-		}
-
-		static System.Collections.Generic.IEnumerable<JsonObject> Actions(Server server, WSConst.ActionType type) {
-			return server.ActionBatches.SelectMany(b => b.Actions).Where(a => a["actionType"] != null && (int)a["actionType"] == (int)type);
+			return GameRun.Actions(server, type).Any();
 		}
 
 		[Fact]
@@ -65,8 +60,8 @@ namespace Game.Tests {
 			using (GameRun run = BootIntoGame()) {
 				// with no input the AI picks behaviours and runs their activities to their end
 				Assert.True(run.RunUntil(() => HasAction(run.Server, WSConst.ActionType.TYPE_STOPACTIVITY), 3000), run.Tail());
-				JsonObject stop = Actions(run.Server, WSConst.ActionType.TYPE_STOPACTIVITY).First();
-				Assert.Contains(Actions(run.Server, WSConst.ActionType.TYPE_STARTACTIVITY), a => (int)a["activityId"] == (int)stop["activityId"]);
+				JsonObject stop = GameRun.Actions(run.Server, WSConst.ActionType.TYPE_STOPACTIVITY).First();
+				Assert.Contains(GameRun.Actions(run.Server, WSConst.ActionType.TYPE_STARTACTIVITY), a => (int)a["activityId"] == (int)stop["activityId"]);
 			}
 		}
 

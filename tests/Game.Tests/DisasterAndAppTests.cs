@@ -17,16 +17,20 @@ namespace Game.Tests {
 		const int ACTION_DISASTER_STOP = (int)WSConst.ActionType.TYPE_DISASTER_STOP;
 
 		/// <summary>Boots to the loaded home of an initialised GD-force player with this money, the arrival popups closed.</summary>
-		static GameRun BootHome(int money = -1, bool gdForce = true) {
+		/// <param name="aiOff">the player starts with the game's AI held off (its IADISABLE state bit): the character
+		/// stays where it is and no disaster comes by chance</param>
+		static GameRun BootHome(int money = -1, bool gdForce = true, bool aiOff = false) {
 			GameRun run = new GameRun();
-			run.Server.NewAccountSetup = p => Prepare(p, money, gdForce);
+			run.Server.NewAccountSetup = p => {
+				Prepare(p, money, gdForce);
+				if (aiOff) p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE;
+			};
 			PlayAsGuest(run);
 			return run;
 		}
 
 		static void PlayAsGuest(GameRun run) {
-			Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_playconnect", 900), run.Tail());
-			Assert.True(run.Press("POPUP_MOBILE_PLAY_CONNECT", "btn_jouer"), run.Tail());
+			run.PressPlay();
 			WaitHome(run);
 		}
 
@@ -205,7 +209,7 @@ namespace Game.Tests {
 		public void LanguageAndOptionsZoomMuteAndFullscreen() {
 			Environment.SetEnvironmentVariable("GAME_LANGUAGE", "French");
 			try {
-				using (GameRun run = BootHome()) {
+				using (GameRun run = BootHome(aiOff: true)) {
 					Assert.Equal(Const.LANGUAGE.FR, Const.CURRENT_LANG);
 					Assert.Equal("Acheter", MelviFen.Unity.UTextManager.GetText("txt_btn_buy"));
 					SoundManager sound = SoundManager.Instance;

@@ -82,6 +82,12 @@ namespace Game.Tests {
 		public bool Press(string menu, string buttonName) { return Player.Press(menu, buttonName); }
 		public void Tap(float x, float y) { Player.Tap(new Vector2(x, y)); }
 		public bool Tap(string objectName) { return Player.Tap(objectName); }
+		/// <summary>Once popup_playconnect shows, signs in with this of its buttons (Play, as a guest, by default).</summary>
+		public void PressPlay(string button = "btn_jouer") {
+			Assert.True(RunUntil(() => PopupManager.instance != null && PopupManager.instance.CurrentPopupType == "popup_playconnect", 900), Tail());
+			Assert.True(Press("POPUP_MOBILE_PLAY_CONNECT", button), Tail());
+		}
+
 		/// <summary>A finger drag on the screen: it rests at from, goes down and holds holdFrames frames, moves to
 		/// to in ten steps of two frames, and lifts there.</summary>
 		public void Drag(Vector2 from, Vector2 to, int holdFrames) {
@@ -112,6 +118,11 @@ namespace Game.Tests {
 			}
 			Assert.Fail("no free floor to drag");
 			return Vector2.zero;
+		}
+
+		/// <summary>The actions of this type that the server has received so far, in order.</summary>
+		public static System.Text.Json.Nodes.JsonObject[] Actions(GameServer.Server server, WSConst.ActionType type) {
+			return server.ActionBatches.SelectMany(b => b.Actions).Where(a => a["actionType"] != null && (int)a["actionType"] == (int)type).ToArray();
 		}
 
 		/// <summary>Types text into the open on-screen keyboard and confirms it (as the host's 'type').</summary>

@@ -29,8 +29,7 @@ namespace Game.Tests {
 				p.StateBits = ServerPlayer.STATE_INITIALIZED;
 				if (setup != null) setup(p);
 			};
-			Assert.True(run.RunUntil(() => PopupManager.instance != null && PopupManager.instance.CurrentPopupType == "popup_playconnect", 900), run.Tail());
-			Assert.True(run.Press("POPUP_MOBILE_PLAY_CONNECT", "btn_jouer"), run.Tail());
+			run.PressPlay();
 			int quiet = 0;
 			bool inGame = run.RunUntil(() => {
 				if (Main.Instance == null) return false;
@@ -88,13 +87,7 @@ namespace Game.Tests {
 
 		// Whether the server received an action of this type (WSConst.ActionType) matching the test.
 		static bool Logged(GameRun run, WSConst.ActionType type, Func<System.Text.Json.Nodes.JsonObject, bool> match = null) {
-			foreach (ActionBatch batch in run.Server.ActionBatches) {
-				foreach (System.Text.Json.Nodes.JsonObject action in batch.Actions) {
-					System.Text.Json.Nodes.JsonNode t = action["actionType"];
-					if (t != null && (int)t == (int)type && (match == null || match(action))) return true;
-				}
-			}
-			return false;
+			return GameRun.Actions(run.Server, type).Any(action => match == null || match(action));
 		}
 
 		// J16: a tap on the TV, still in its cardboard box, unpacks it (UnboxItemLog reaches the server) and opens no
@@ -552,7 +545,7 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => Main.Instance.grid.Fridge != null && Main.Instance.grid.Fridge.itemModel.id == 121, 120), "fridge " + (Main.Instance.grid.Fridge == null ? "none" : Main.Instance.grid.Fridge.itemModel.id.ToString()) + ", popup " + PopupManager.instance.CurrentPopupType + ", " + run.Tail());
 				Assert.Null(GameObject.Find("item_fridge_001"));
 				Assert.True(Main.Instance.Player.Money >= money, "money " + money + " -> " + Main.Instance.Player.Money);
-				Assert.Equal(1, run.Server.ActionBatches.SelectMany(b => b.Actions).Count(a => a["actionType"] != null && (int)a["actionType"] == (int)WSConst.ActionType.TYPE_UPGRADEITEM));
+				Assert.Single(GameRun.Actions(run.Server, WSConst.ActionType.TYPE_UPGRADEITEM));
 			}
 		}
 
@@ -635,7 +628,7 @@ namespace Game.Tests {
 				Assert.Same(table, burger.objectThisIsOn);
 				Assert.DoesNotContain(burger, Main.Instance.Player.FridgeElemModelList);
 				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_PUTONSUPPORT, a => (uint)a["instid"] == burger.id && (uint)a["support_id"] == table.ElemModel.id), 1200), run.Tail());
-				Func<int> burgerStocked = () => run.Server.ActionBatches.SelectMany(b => b.Actions).Count(a => a["actionType"] != null && (int)a["actionType"] == (int)WSConst.ActionType.TYPE_PUTINSTOCKER && (uint)a["instid"] == burger.id && (uint)a["stocker_id"] == Main.Instance.grid.Fridge.id);
+				Func<int> burgerStocked = () => GameRun.Actions(run.Server, WSConst.ActionType.TYPE_PUTINSTOCKER).Count(a => (uint)a["instid"] == burger.id && (uint)a["stocker_id"] == Main.Instance.grid.Fridge.id);
 				int stocked = burgerStocked();
 				TapObject(run, "item_food_burger_001");
 				OpenRing(run);

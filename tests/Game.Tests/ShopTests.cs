@@ -88,8 +88,7 @@ namespace Game.Tests {
 		}
 
 		static int Sent(GameServer.Server server, WSConst.ActionType type) {
-			return server.ActionBatches.SelectMany(b => b.Actions)
-				.Count(a => a["actionType"] != null && (int)a["actionType"] == (int)type);
+			return GameRun.Actions(server, type).Length;
 		}
 
 		/// <summary>Taps the item button (built as the list scrolls) of the current shop popup that shows this item.</summary>

@@ -97,8 +97,7 @@ namespace Game.Tests {
 		}
 
 		static int Sent(GameServer.Server server, WSConst.ActionType type) {
-			return server.ActionBatches.SelectMany(b => b.Actions)
-				.Count(a => a["actionType"] != null && (int)a["actionType"] == (int)type);
+			return GameRun.Actions(server, type).Length;
 		}
 
 
@@ -477,7 +476,7 @@ namespace Game.Tests {
 					Assert.True(run.Press("POPUP_SELECT_FRIEND", "btn_0"), run.Tail());
 					Assert.True(run.Press("POPUP_SELECT_FRIEND", "btn_invite_reward"), run.Tail());
 					Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_INVITATION_SET) == 1, 600), run.Tail());
-					Assert.Equal("100009", (string)Actions(run, WSConst.ActionType.TYPE_INVITATION_SET).Single()["friendId"]);
+					Assert.Equal("100009", (string)GameRun.Actions(run.Server, WSConst.ActionType.TYPE_INVITATION_SET).Single()["friendId"]);
 					Assert.Contains(run.Log, l => l.StartsWith("FB (stand-in)") && l.Contains("100009"));
 					CloseStartPopups(run);
 
@@ -491,7 +490,7 @@ namespace Game.Tests {
 					Assert.True(run.Press("popup_ask_friend_help", PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().First(b => b.GetParam() is PlayerModel).buttonName), run.Tail());
 					Assert.True(run.Press("popup_ask_friend_help", "btn_accept"), run.Tail());
 					Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_MAILSENDREQUEST) == 2, 600), run.Tail());
-					var mails = Actions(run, WSConst.ActionType.TYPE_MAILSENDREQUEST);
+					var mails = GameRun.Actions(run.Server, WSConst.ActionType.TYPE_MAILSENDREQUEST);
 					Assert.Equal(new long[] { 101, 102 }, mails.Select(a => (long)a["friendId"]).OrderBy(id => id));
 					uint[] askable = Main.Instance.Player.listAchievement.Select(a => a.GetObjectif(0))
 						.Select(o => (uint)o.paramValue[o.paramType.IndexOf(MissionsConstants.Type_Param.ID_ITEM_MODEL)]).ToArray();
@@ -500,11 +499,6 @@ namespace Game.Tests {
 			} finally {
 				Environment.SetEnvironmentVariable("FB_FRIENDS_WITHOUT_APP", null);
 			}
-		}
-
-		static System.Text.Json.Nodes.JsonNode[] Actions(GameRun run, WSConst.ActionType type) {
-			return run.Server.ActionBatches.SelectMany(b => b.Actions)
-				.Where(a => a["actionType"] != null && (int)a["actionType"] == (int)type).ToArray();
 		}
 
 		/// <summary>J46: at the session start a player who has not liked the page gets popup_like; its like button

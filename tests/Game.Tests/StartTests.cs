@@ -24,7 +24,7 @@ namespace Game.Tests {
 		}
 
 		static bool HasAction(GameServer.Server server, WSConst.ActionType type, string key, int value) {
-			return server.ActionBatches.Any(b => b.Actions.Any(a => a["actionType"] != null && (int)a["actionType"] == (int)type && a[key] != null && (int)a[key] == value));
+			return GameRun.Actions(server, type).Any(a => a[key] != null && (int)a[key] == value);
 		}
 
 		// The character's appearance as the game holds it.

@@ -24,15 +24,14 @@ namespace Game.Tests {
 				p.StateBits = ServerPlayer.STATE_INITIALIZED;
 				p.Privileges = privileges;
 			};
-			Assert.True(run.RunUntil(() => PopupManager.instance != null && PopupManager.instance.CurrentPopupType == "popup_playconnect", 900), run.Tail());
-			Assert.True(run.Press("POPUP_MOBILE_PLAY_CONNECT", "btn_jouer"), run.Tail());
+			run.PressPlay();
 			Assert.True(run.RunUntil(() => Main.Instance != null && Main.Instance.IsGameInitialized, BOOT_FRAMES), run.Tail());
 			return run;
 		}
 
 		// The actions of this type that the game has sent to the server so far.
 		static int Sent(GameRun run, WSConst.ActionType type) {
-			return run.Server.ActionBatches.SelectMany(b => b.Actions).Count(a => a["actionType"] != null && (int)a["actionType"] == (int)type);
+			return GameRun.Actions(run.Server, type).Length;
 		}
 
 		static bool RunUntilSent(GameRun run, WSConst.ActionType type, int maxFrames) {
@@ -41,7 +40,7 @@ namespace Game.Tests {
 
 		// The last action of this type sent carries this value.
 		static void AssertLastSentValue(GameRun run, WSConst.ActionType type, int value) {
-			var action = run.Server.ActionBatches.SelectMany(b => b.Actions).Last(a => a["actionType"] != null && (int)a["actionType"] == (int)type);
+			var action = GameRun.Actions(run.Server, type).Last();
 			Assert.Equal(value, (int)action["value"]);
 		}
 
@@ -258,8 +257,7 @@ namespace Game.Tests {
 
 		// The result of the last GDForceMissionResultLog sent for this mission, or null.
 		static int? ForcedResult(GameRun run, int missionId) {
-			var action = run.Server.ActionBatches.SelectMany(b => b.Actions).LastOrDefault(a => a["actionType"] != null
-				&& (int)a["actionType"] == (int)WSConst.ActionType.TYPE_GD_FORCE_MISSION_RESULT && (int)a["id"] == missionId);
+			var action = GameRun.Actions(run.Server, WSConst.ActionType.TYPE_GD_FORCE_MISSION_RESULT).LastOrDefault(a => (int)a["id"] == missionId);
 			return action == null ? (int?)null : (int)action["result"];
 		}
 

@@ -9,12 +9,6 @@ using Xunit;
 
 namespace Game.Tests {
 	public class TutorialAndMissionTests {
-		// From the start to the first tutorial popup, as a new guest.
-		static void StartNewGuest(GameRun run) {
-			Assert.True(run.RunUntil(() => PopupManager.instance != null && PopupManager.instance.CurrentPopupType == "popup_playconnect", 900), run.Tail());
-			Assert.True(run.Press("POPUP_MOBILE_PLAY_CONNECT", "btn_jouer"), run.Tail());
-		}
-
 		// PopupNewSkill names itself after its asset.
 		const string SKILL_POPUP = "INTERFACE_POPUP_EVENT_mc_new_skill";
 
@@ -230,7 +224,7 @@ namespace Game.Tests {
 				try {
 					// first start today: the reward of day 1 of the cycle, logged, and tomorrow's reminder
 					using (GameRun run = new GameRun(home, server.BaseUrl)) {
-						StartNewGuest(run);
+						run.PressPlay();
 						Assert.True(run.RunUntil(() => {
 							if (Top() == "popup_welcome_back") run.Press(Top(), "btn_play");
 							return Top() == "popup_daily_reward";
@@ -284,7 +278,7 @@ namespace Game.Tests {
 		// The first run from the start as a new guest: the tutorial's story popups, the character's look and
 		// name, the shop button of its last mission, then the normal game.
 		static void PlayTutorial(GameRun run) {
-			StartNewGuest(run);
+			run.PressPlay();
 			Assert.True(run.RunUntil(() => Top() == "popup_dialog", 3000), run.Tail());
 			// the game's intro plays meanwhile: the camera is locked and the keyhole follows the character
 			Assert.True(Main.Instance.isCameraInputLocked);
