@@ -170,8 +170,9 @@ namespace Game.Tests {
 
 		[Fact]
 		public void EmptyEnergyLeadsToSpecialFoodWhereALoveCakeMakesTheCharacterFallInLove() {
-			// one energy point left: the next activity that spends energy (a shower) empties the gauge
-			using (GameRun run = BootIntoGame(p => { p.Gauges = new[] { 100, 0, 100, 1, 100 }; p.Love = 20; })) {
+			// one energy point left and a low cleanness: the shower the character then takes (an activity that spends
+			// energy) empties the gauge
+			using (GameRun run = BootIntoGame(p => { p.Gauges = new[] { 100, 0, 10, 1, 100 }; p.Love = 20; })) {
 				Assert.True(run.RunUntil(() => Main.Instance.Player.GetGauge(GDConst.GAUGES.ENERGY) == 0, 6000), run.Tail());
 				int emptiedAt = run.Player.Frame;
 				// the game asks for energy 3 s later: feed the character or ask friends
