@@ -139,21 +139,21 @@ namespace GameServer {
 		public static string Map(int roomItemId, int floorItemId, IList<KeptRoom> bought = null) {
 			bought = bought ?? new List<KeptRoom>();
 			byte[] map = new RecordWriter().C(0).C(0).C(0).C(0).I(bought.Select(b => b.Id).DefaultIfEmpty(1).Max() + 1).ToArray();
-			RecordWriter room = new RecordWriter();
-			room.I(1).L(roomItemId);
-			room.C(1).C(1).C(6).C(6).C(0);       // posX/2, posY/2, sizeX/2, sizeY/2, state
-			room.L(0).L(0).L(0).L(0);            // walls: default wallpaper
-			room.L(floorItemId).I(0);            // floor, one quarter wall
-			RecordWriter list = RecordWriter.List(2 + bought.Count).Element(map).Element(room.ToArray());
+			RecordWriter list = RecordWriter.List(2 + bought.Count).Element(map).Element(Room(1, roomItemId, 2, 2, 12, 12, floorItemId));
 			foreach (KeptRoom kept in bought) {
-				RecordWriter other = new RecordWriter();
-				other.I(kept.Id).L(kept.ItemId);
-				other.C(kept.X / 2).C(kept.Y / 2).C(kept.SizeX / 2).C(kept.SizeY / 2).C(0);
-				other.L(0).L(0).L(0).L(0);
-				other.L(floorItemId).I(0);
-				list.Element(other.ToArray());
+				list.Element(Room(kept.Id, kept.ItemId, kept.X, kept.Y, kept.SizeX, kept.SizeY, floorItemId));
 			}
 			return list.ToBase64();
+		}
+
+		// One room of the map record (positions and sizes in quarters).
+		private static byte[] Room(int id, int itemId, int x, int y, int sizeX, int sizeY, int floorItemId) {
+			RecordWriter room = new RecordWriter();
+			room.I(id).L(itemId);
+			room.C(x / 2).C(y / 2).C(sizeX / 2).C(sizeY / 2).C(0);   // posX/2, posY/2, sizeX/2, sizeY/2, state
+			room.L(0).L(0).L(0).L(0);            // walls: default wallpaper
+			room.L(floorItemId).I(0);            // floor, one quarter wall
+			return room.ToArray();
 		}
 
 		/// <summary>"map_pendingrooms_mlist": the rooms under construction: id, start, duration (minutes), price to

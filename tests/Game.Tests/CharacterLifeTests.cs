@@ -240,14 +240,11 @@ namespace Game.Tests {
 		// during the tap.
 		static Element TappableWaste() {
 			Vector2 middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
-			Vector3 figure = Camera.main.WorldToScreenPoint(Main.Instance.myPerfectMan.worldPosition);
 			return Wastes().Where(e => {
 				Vector3 p = WasteScreenPoint(e);
 				if (p.z <= 0f || p.x < 1f || p.y < 1f || p.x > Screen.width - 1f || p.y > Screen.height - 1f) return false;
-				if (Mathf.Abs(p.x - figure.x) < 150f && p.y > figure.y - 100f && p.y < figure.y + 350f) return false;
+				if (GameRun.NearTheCharacter(p) || GameRun.UnderTheHud(p)) return false;
 				RaycastHit hit;
-				Camera gui = GUIManager.Instance.GUICamera;
-				if (gui != null && Physics.Raycast(gui.ScreenPointToRay(p), out hit, float.PositiveInfinity, (1 << 11) | (1 << 18))) return false;
 				Ray ray = Camera.main.ScreenPointToRay(p);
 				if (Physics.Raycast(ray, out hit, 110000f, 1 << 16)) return false;
 				// the character's render plane is hit; the figure itself only where its own camera's ray meets it

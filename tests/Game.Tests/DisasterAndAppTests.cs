@@ -289,10 +289,6 @@ namespace Game.Tests {
 			return Time.time - from;
 		}
 
-		static int PlayerLoads(GameRun run) {
-			lock (run.Log) return run.Log.Count(l => l.StartsWith("GET /game/player?"));
-		}
-
 		// J54: the transport errors and each exit type of the server's answer get WSManager's handling: retry
 		// posts the batch again, a full queue shows popup_wait and posts again, a refused sign-in popup_ok whose
 		// OK resyncs, a data error popup_restart (error id user.batch) whose restart resyncs (a resync reloads
@@ -306,11 +302,11 @@ namespace Game.Tests {
 				// (the request fails; the action log keeps the batch first in line for its next send)
 				int from = LogCount(run);
 				Assert.InRange(ForceNextBatchStatus(run, 500), 4.8f, 8f);
-				Assert.False(LoggedSince(run, from, " not sent: "), run.Tail());
+				Assert.False(run.LoggedSince(from, " not sent: "), run.Tail());
 				Assert.InRange(ForceNextBatchStatus(run, 417), 0f, 1f);
 				from = LogCount(run);
 				ForceNextBatchStatus(run, 401);
-				Assert.True(LoggedSince(run, from, " not sent: 401"), run.Tail());
+				Assert.True(run.LoggedSince(from, " not sent: 401"), run.Tail());
 
 				int batches = run.Server.ActionBatches.Count;
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_RETRY);
@@ -323,58 +319,54 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => run.Server.ActionBatches.Count > batches, 600), "the batch was not posted again\n" + run.Tail());
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == string.Empty, 600), run.Tail());
 
-				int loads = PlayerLoads(run);
+				int loads = run.PlayerLoads();
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_NOT_AUTHENTICATED);
 				Assert.Equal("popup_ok", PopupManager.instance.CurrentPopupType);
 				Assert.True(run.Press("popup_ok", "btn_ok"));
 				WaitHome(run);
-				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
+				Assert.True(run.PlayerLoads() > loads, "the player was not loaded again\n" + run.Tail());
 
-				loads = PlayerLoads(run);
+				loads = run.PlayerLoads();
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_ERROR);
 				Assert.Equal("popup_restart", PopupManager.instance.CurrentPopupType);
 				PopupRestart restart = Object.FindObjectOfType(typeof(PopupRestart)) as PopupRestart;
 				Assert.Contains(restart.GetComponentsInChildren<MelviFen.Unity.UMovieClipText>(true), t => t.text == "Err: " + Main.Instance.AuthenticatedUserId + ".-1");
 				Assert.True(run.Press("popup_restart", "btn_restart"));
 				WaitHome(run);
-				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
+				Assert.True(run.PlayerLoads() > loads, "the player was not loaded again\n" + run.Tail());
 
 				// a version error other than an upgrade: popup_error (drawn with IMGUI) whose button resyncs
-				loads = PlayerLoads(run);
+				loads = run.PlayerLoads();
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_VERSION_ERROR);
 				Assert.Equal("popup_error", PopupManager.instance.CurrentPopupType);
 				run.Player.Gui(MelviFen.Unity.UTextManager.GetText("txt_txt_btn_resynch"));
 				WaitHome(run);
-				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
+				Assert.True(run.PlayerLoads() > loads, "the player was not loaded again\n" + run.Tail());
 
 				// the IP limit resyncs at once, with no popup
-				loads = PlayerLoads(run);
+				loads = run.PlayerLoads();
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_IP_LIMIT);
 				WaitHome(run);
-				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
+				Assert.True(run.PlayerLoads() > loads, "the player was not loaded again\n" + run.Tail());
 				// (J56: each of these starts cancelled the notifications of the one before: one return reminder)
 				Assert.Single(PushNotificationsAndroid.scheduledLocalNotifications, n => n.userData == "RETURN");
 
 				// a disabled game: popup_error (the maintenance text) with no button to go on: last
-				loads = PlayerLoads(run);
+				loads = run.PlayerLoads();
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_DISABLED);
 				Assert.Equal("popup_error", PopupManager.instance.CurrentPopupType);
 				string resync = MelviFen.Unity.UTextManager.GetText("txt_txt_btn_resynch");
 				from = LogCount(run);
 				run.Player.Gui(resync);
-				Assert.True(run.RunUntil(() => LoggedSince(run, from, "click on \"" + resync + "\": no control with this label was drawn"), 5), run.Tail());
+				Assert.True(run.RunUntil(() => run.LoggedSince(from, "click on \"" + resync + "\": no control with this label was drawn"), 5), run.Tail());
 				run.Wait(60);
 				Assert.Equal("popup_error", PopupManager.instance.CurrentPopupType);
-				Assert.Equal(loads, PlayerLoads(run));
+				Assert.Equal(loads, run.PlayerLoads());
 			}
 		}
 
 		static int LogCount(GameRun run) {
 			lock (run.Log) return run.Log.Count;
-		}
-
-		static bool LoggedSince(GameRun run, int from, string text) {
-			lock (run.Log) return run.Log.Skip(from).Any(l => l.Contains(text));
 		}
 
 		/// <summary>Turns the AI and the random missions off with the GD panels (AIViewer, its Missions window), then
@@ -416,12 +408,12 @@ namespace Game.Tests {
 			using (GameRun run = BootHome()) {
 				// a data error, for a GD-force player: the raw error in popup_error (drawn with IMGUI), whose button
 				// resyncs
-				int loads = PlayerLoads(run);
+				int loads = run.PlayerLoads();
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_ERROR);
 				Assert.Equal("popup_error", PopupManager.instance.CurrentPopupType);
 				run.Player.Gui(MelviFen.Unity.UTextManager.GetText("txt_txt_btn_resynch"));
 				WaitHome(run);
-				Assert.True(PlayerLoads(run) > loads, "the player was not loaded again\n" + run.Tail());
+				Assert.True(run.PlayerLoads() > loads, "the player was not loaded again\n" + run.Tail());
 
 				QuietHome(run);
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_MAINTENANCE);

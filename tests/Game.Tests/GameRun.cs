@@ -105,19 +105,39 @@ namespace Game.Tests {
 		// A point in the middle band of the screen where a finger touches nothing but the floor (or nothing): no HUD
 		// button, furniture, waste, character or popping gain (a press there would pick it instead of panning).
 		public static Vector2 FreeFloorPoint() {
-			Camera gui = GUIManager.Instance.GUICamera;
-			Vector3 figure = Camera.main.WorldToScreenPoint(Main.Instance.myPerfectMan.worldPosition);
 			for (float y = 0.6f; y >= 0.3f; y -= 0.05f) {
 				for (float x = 0.5f; x > 0.1f && x < 0.9f; x = x >= 0.5f ? 1f - x - 0.05f : 1f - x) {
 					Vector2 p = new Vector2(Screen.width * x, Screen.height * y);
 					RaycastHit hit;
-					if (gui != null && Physics.Raycast(gui.ScreenPointToRay(p), out hit, float.PositiveInfinity, (1 << 11) | (1 << 18))) continue;
-					if (Mathf.Abs(p.x - figure.x) < 150f && p.y > figure.y - 100f && p.y < figure.y + 350f) continue;
+					if (UnderTheHud(p) || NearTheCharacter(p)) continue;
 					if (!Physics.Raycast(Camera.main.ScreenPointToRay(p), out hit, 110000f, (1 << 9) | (1 << 16))) return p;
 				}
 			}
 			Assert.Fail("no free floor to drag");
 			return Vector2.zero;
+		}
+
+		/// <summary>A HUD button or popup (GUI layers 11 and 18) lies under this screen point.</summary>
+		public static bool UnderTheHud(Vector2 p) {
+			Camera gui = GUIManager.Instance.GUICamera;
+			RaycastHit hit;
+			return gui != null && Physics.Raycast(gui.ScreenPointToRay(p), out hit, float.PositiveInfinity, (1 << 11) | (1 << 18));
+		}
+
+		/// <summary>This screen point is on the character's figure or where its gains pop over it.</summary>
+		public static bool NearTheCharacter(Vector2 p) {
+			Vector3 figure = Camera.main.WorldToScreenPoint(Main.Instance.myPerfectMan.worldPosition);
+			return Mathf.Abs(p.x - figure.x) < 150f && p.y > figure.y - 100f && p.y < figure.y + 350f;
+		}
+
+		/// <summary>Whether a line logged from this index on holds the text.</summary>
+		public bool LoggedSince(int from, string text) {
+			lock (Log) return Log.Skip(from).Any(l => l.Contains(text));
+		}
+
+		/// <summary>How many times the game has loaded its player (GET game/player) so far.</summary>
+		public int PlayerLoads() {
+			lock (Log) return Log.Count(l => l.StartsWith("GET /game/player?"));
 		}
 
 		/// <summary>The actions of this type that the server has received so far, in order.</summary>

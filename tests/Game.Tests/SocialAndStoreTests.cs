@@ -385,12 +385,12 @@ namespace Game.Tests {
 
 				// the friend's account is gone from the server: the visit is answered as for an unknown player
 				run.Server.RemovePlayer(friend.id);
-				int loads = PlayerLoads(run);
+				int loads = run.PlayerLoads();
 				OpenFriendsAndPress(run, "btn_visit");
 				Assert.True(Logged(run, "/game/player/friend/" + friend.id, 600), run.Tail());
 				Assert.True(WaitOpen(run, "popup_restart"), run.Tail());
 				Assert.True(run.Press("popup_restart", "btn_restart"), run.Tail());
-				Assert.True(run.RunUntil(() => PlayerLoads(run) > loads && HudButton("btn_friends") != null && Main.Instance.Player != null
+				Assert.True(run.RunUntil(() => run.PlayerLoads() > loads && HudButton("btn_friends") != null && Main.Instance.Player != null
 					&& Main.Instance.GetScenePlayer() == Main.Instance.Player, 5000), run.Tail());
 				Assert.False(Main.Instance.IsFriendPlace);
 				Assert.Equal(1, Sent(run, WSConst.ActionType.TYPE_ENTERFRIENDAPARTMENT));
@@ -405,10 +405,6 @@ namespace Game.Tests {
 			run.Wait(60);
 			Assert.True(run.Press("FOOTER_BUDDY", "btn_buddy1"), run.Tail());
 			Assert.True(run.Press("FOOTER_BUDDY", action), run.Tail());
-		}
-
-		static int PlayerLoads(GameRun run) {
-			lock (run.Log) return run.Log.Count(l => l.StartsWith("GET /game/player?"));
 		}
 
 		/// <summary>
@@ -430,22 +426,10 @@ namespace Game.Tests {
 				if (inView(screen) && run.RunUntil(() => shape() != null, 600) && inView(screen = at())) return true;
 				Vector2 move = new Vector2(480 - screen.x, 320 - screen.y);
 				if (move.magnitude > 250) move = move.normalized * 250;
-				// in view with no shape yet: a small pan has the room look again at what it shows
-				if (move.magnitude < 60) move = new Vector2(screen.x > 480 ? -60 : 60, 0);
 				Vector2 from = new[] { new Vector2(480, 320), new Vector2(300, 320), new Vector2(660, 320), new Vector2(480, 200) }
 					.Where(p => FriendWastes().All(w => w.GetComponentInChildren<Collider>() == null || ((Vector2)camera.WorldToScreenPoint(w.GetComponentInChildren<Collider>().bounds.center) - p).magnitude > 80))
 					.DefaultIfEmpty(new Vector2(480, 320)).First();
-				EngineHost.SetMouse(from, false);
-				run.Wait(3);
-				EngineHost.SetMouse(from, true);
-				run.Wait(1);
-				for (int step = 1; step <= 10; step++) {
-					EngineHost.SetMouse(from + move * (step / 10f), true);
-					run.Wait(1);
-				}
-				// the finger rests before it lifts, so the room does not go on sliding
-				run.Wait(3);
-				EngineHost.SetMouse(from + move, false);
+				run.Drag(from, from + move, 1);
 				run.Wait(3);
 			}
 			screen = at();

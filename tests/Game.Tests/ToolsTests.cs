@@ -49,10 +49,6 @@ namespace Game.Tests {
 		}
 
 		// Lines logged since index from that hold text.
-		static bool LoggedSince(GameRun run, int from, string text) {
-			lock (run.Log) return run.Log.Skip(from).Any(l => l.Contains(text));
-		}
-
 		// J57: P opens the AIViewer; its buttons force the day and a state, start each disaster, clean all,
 		// force credits and love (GDForce*Log sent), and reset the player (game/resetgdplayer/, then the game
 		// resyncs on a fresh player of the same account).
@@ -113,10 +109,10 @@ namespace Game.Tests {
 				int from = run.Log.Count;
 				run.Player.Gui("Confirm Reset");
 				Assert.Equal("popup_service_error", PopupManager.instance.CurrentPopupType);
-				Assert.True(run.RunUntil(() => LoggedSince(run, from, "[host] level 0 reloaded"), 600), run.Tail());
-				Assert.True(LoggedSince(run, from, "/game/resetgdplayer/"), run.Tail());
+				Assert.True(run.RunUntil(() => run.LoggedSince(from, "[host] level 0 reloaded"), 600), run.Tail());
+				Assert.True(run.LoggedSince(from, "/game/resetgdplayer/"), run.Tail());
 				// a fresh player of the same account, still GD: the game loads it (its first run: no name yet)
-				Assert.True(run.RunUntil(() => LoggedSince(run, from, "GET /game/player?"), 1500), run.Tail());
+				Assert.True(run.RunUntil(() => run.LoggedSince(from, "GET /game/player?"), 1500), run.Tail());
 				ServerPlayer fresh = run.Server.FindPlayer(playerId);
 				Assert.Equal(string.Empty, fresh.Name);
 				Assert.Equal(GD_FORCE, fresh.Privileges);
@@ -167,7 +163,7 @@ namespace Game.Tests {
 				run.Wait(1);
 				run.Player.Gui("Add");
 				run.Wait(1);
-				Assert.True(LoggedSince(run, from, "click on \"Add\": no control with this label was drawn"), run.Tail());
+				Assert.True(run.LoggedSince(from, "click on \"Add\": no control with this label was drawn"), run.Tail());
 
 				EngineHost.TypeGUI("Mission ID to add : ", "10");
 				run.Wait(1);
@@ -203,7 +199,7 @@ namespace Game.Tests {
 				run.Player.Gui("Fail");
 				run.Player.Gui("Success");
 				run.Wait(1);
-				Assert.True(LoggedSince(run, from2, "click on \"Fail\": no control"), run.Tail());
+				Assert.True(run.LoggedSince(from2, "click on \"Fail\": no control"), run.Tail());
 				Assert.Equal(MissionsConstants.MissionStatus.SUCCESS, tutorial.Status);
 				Assert.True(run.RunUntil(() => ForcedResult(run, 2) != null, 3000), run.Tail());
 				Assert.Equal(5, ForcedResult(run, 30));
@@ -267,7 +263,7 @@ namespace Game.Tests {
 				int from = run.Log.Count;
 				EngineHost.ClickGUI(label);
 				run.Wait(2);
-				if (!LoggedSince(run, from, "click on \"" + label + "\": no control")) {
+				if (!run.LoggedSince(from, "click on \"" + label + "\": no control")) {
 					return true;
 				}
 			}
@@ -316,7 +312,7 @@ namespace Game.Tests {
 				run.Player.Gui("40 : dance");
 				run.Wait(2);
 				Assert.True(GUIAnimTagEdition.instance == null, run.Tail());
-				Assert.True(LoggedSince(run, from, "click on \"39 : wave\": no control"), run.Tail());
+				Assert.True(run.LoggedSince(from, "click on \"39 : wave\": no control"), run.Tail());
 				// relisted by tag, "happy" (now 40) comes last; the combo keeps the 5th place, now "run"
 				run.Player.Gui("Play");
 				Assert.True(run.RunUntil(() => CharacterPlays("pm_run_01"), 600), run.Tail());
@@ -324,7 +320,7 @@ namespace Game.Tests {
 				run.Player.Gui(Step(5, "run", "run"));
 				run.Player.Gui(Step(40, "dance", "happy"));
 				run.Player.Gui("Play");
-				Assert.False(LoggedSince(run, from, "no control with this label"), run.Tail());
+				Assert.False(run.LoggedSince(from, "no control with this label"), run.Tail());
 				Assert.True(run.RunUntil(() => CharacterPlays("pm_happy_01"), 600), run.Tail());
 
 				// Return places the item typed in (a shower, 140) at 5,5
@@ -340,7 +336,7 @@ namespace Game.Tests {
 				run.Player.Gui(Step(5, "run", "run"));
 				run.Player.Gui("Play");
 				Assert.True(run.RunUntil(() => CharacterPlays("pm_run_01"), 600), run.Tail());
-				Assert.False(LoggedSince(run, from, "Exception"), run.Tail());
+				Assert.False(run.LoggedSince(from, "Exception"), run.Tail());
 
 				run.Player.Key(KeyCode.Q);
 				Assert.True(OnCharacter<AnimationPreview>() == null, run.Tail());
@@ -353,15 +349,15 @@ namespace Game.Tests {
 				EngineHost.ClickGUI("Start");
 				EngineHost.ClickGUI("Start");
 				EngineHost.ClickGUI("Start");
-				Assert.True(run.RunUntil(() => LoggedSince(run, from, "Anim_pm_JSON.json -> 404"), 600), run.Tail());
+				Assert.True(run.RunUntil(() => run.LoggedSince(from, "Anim_pm_JSON.json -> 404"), 600), run.Tail());
 				run.Wait(30);
 				// all three run (their buttons read Stop) and the parsing of every frame throws nothing
 				EngineHost.ClickGUI("Stop");
 				EngineHost.ClickGUI("Stop");
 				EngineHost.ClickGUI("Stop");
 				run.Wait(2);
-				Assert.False(LoggedSince(run, from, "no control with this label"), run.Tail());
-				Assert.False(LoggedSince(run, from, "Exception"), run.Tail());
+				Assert.False(run.LoggedSince(from, "no control with this label"), run.Tail());
+				Assert.False(run.LoggedSince(from, "Exception"), run.Tail());
 				run.Player.Gui("Quit");
 				run.Wait(1);
 				Assert.True(DebugParserView.instance == null, run.Tail());
