@@ -4,7 +4,8 @@
 // the host's script commands do, and the server's records (players, action batches) to read back.
 // The engine is static, so the tests of this assembly run one at a time; the game's own static state
 // (singletons, Main's logo flag) lives on from one run to the next in the process, as it would after an
-// in-process restart, except the active session and the closing flag, dropped as a new process would.
+// in-process restart, except the active session, the closing flag and the action batches held in memory,
+// dropped as a new process would.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,14 +49,18 @@ namespace Game.Tests {
 		}
 
 		// A launch is a new process: the game's static session state of an earlier run in this process is
-		// dropped (no active session, not closing), so the start goes by the saved PlayerPrefs as at a launch.
-		// (MobileSession is internal to the game: its singleton is made anew by reflection, as its static
-		// initialiser does at a launch.)
+		// dropped (no active session, not closing, no action batches held in memory), so the start goes by the
+		// saved PlayerPrefs as at a launch. (The batches' store would otherwise keep the batches of an earlier
+		// run's player of the same id, from another GAME_HOME, and save them here.) MobileSession and
+		// ActionLogLocalStorage are internal to the game: their singletons are made anew by reflection, as their
+		// static initialisers do at a launch.
 		static void NewProcess() {
 			global::Main.isApplicationClosing = false;
-			Type session = typeof(global::Main).Assembly.GetType("MobileSession", true);
-			FieldInfo instance = session.GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic);
-			instance.SetValue(null, Activator.CreateInstance(session, true));
+			foreach (string singleton in new[] { "MobileSession", "ActionLogLocalStorage" }) {
+				Type type = typeof(global::Main).Assembly.GetType(singleton, true);
+				FieldInfo instance = type.GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic);
+				instance.SetValue(null, Activator.CreateInstance(type, true));
+			}
 		}
 
 		/// <summary>Ticks until the condition holds, at most maxFrames frames; false when it never did.</summary>
