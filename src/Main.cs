@@ -559,7 +559,7 @@ public partial class Main : MonoBehaviour {
 		this.SetScenePlayer(this.m_player);
 		this.m_requestData = new WSRequestDataPlayer(this.m_player, "game/player", WSRequestDataPlayer.DataType.LOAD_MAIN_PLAYER, new Main.CallBackSceneLoadingEnd(this.OnPlayerLoaded), null);
 		// demarre la seance d'association d'un uniqueid et de l'object c# qui va avec
-		JSCommunication.Instance.onAuthenticationReady(this.m_player.uniqueIdPlayer, "en_US");
+		JSCommunication.Instance.onAuthenticationReady(this.m_player.uniqueIdPlayer, LocaleHelper.GetLocale());
 		MobilePushNotification.ScheduleLocalPlayerReturn();
 	}
 	/// <summary>

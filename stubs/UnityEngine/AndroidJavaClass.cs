@@ -9,6 +9,7 @@ namespace UnityEngine {
 		}
 
 		public T CallStatic<T>(string methodName, params object[] args) {
+			if (m_className == "java.util.Locale" && methodName == "getDefault") return (T)(object)new AndroidJavaObject(m_className, false);
 			return Default<T>(m_className + "." + methodName + "()");
 		}
 	}

@@ -1,6 +1,8 @@
 // Part of the stand-in for the Unity engine: a Java object (no Java here: calls are logged and answer
-// a default; a call answering a Java object answers an empty holder, so chained calls go on).
+// a default; a call answering a Java object answers an empty holder, so chained calls go on), but for the
+// device's default java.util.Locale, whose language and country follow GAME_LANGUAGE (EngineSettings.Locale).
 using System;
+using System.Globalization;
 
 namespace UnityEngine {
 	public class AndroidJavaObject : IDisposable {
@@ -18,6 +20,8 @@ namespace UnityEngine {
 		}
 
 		public T Call<T>(string methodName, params object[] args) {
+			if (m_className == "java.util.Locale" && methodName == "getLanguage") return (T)(object)EngineSettings.Locale.TwoLetterISOLanguageName;
+			if (m_className == "java.util.Locale" && methodName == "getCountry") return (T)(object)new RegionInfo(EngineSettings.Locale.Name).TwoLetterISORegionName;
 			return Default<T>(m_className + "." + methodName + "()");
 		}
 

@@ -2,8 +2,9 @@
 // GAME_HOME (PlayerPrefs, Application paths; default ./run/home), GAME_DATA (the data/ folder; default:
 // found upwards from the current or the program's folder as the folder holding views/), GAME_SERVER (the
 // base URL that WWW sends http(s) requests to), GAME_LANGUAGE (the device's language: a SystemLanguage name
-// such as French; default English).
+// such as French; default English) and the device's locale that follows from it.
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine {
@@ -41,6 +42,17 @@ namespace UnityEngine {
 				SystemLanguage language;
 				string setting = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
 				return !string.IsNullOrEmpty(setting) && Enum.TryParse(setting, true, out language) ? language : SystemLanguage.English;
+			}
+		}
+
+		// The locale of a device in that language: its language's usual country (French: fr-FR, English:
+		// en-US); en-US for a name that is no language's.
+		internal static CultureInfo Locale {
+			get {
+				foreach (CultureInfo culture in CultureInfo.GetCultures(CultureTypes.NeutralCultures)) {
+					if (culture.EnglishName == Language.ToString()) return CultureInfo.CreateSpecificCulture(culture.Name);
+				}
+				return CultureInfo.CreateSpecificCulture("en-US");
 			}
 		}
 	}

@@ -200,7 +200,8 @@ namespace Game.Tests {
 			}
 		}
 
-		// J52: the device's language (French here) sets the game's language and texts; the header's options
+		// J52: the device's language (French here) sets the game's language and texts, and its locale (fr_FR)
+		// reaches the web bridge, the analytics and the return notification's text; the header's options
 		// button opens its drop-down (OptionsBehaviour, made by HUDHeader.InitOptions): zoom in changes the
 		// camera's zoom, sound mutes effects and music together, music only the music, fullscreen switches the
 		// screen mode and hides the drop-down, recentre brings the camera back over the character; the music
@@ -212,6 +213,12 @@ namespace Game.Tests {
 				using (GameRun run = BootHome(aiOff: true)) {
 					Assert.Equal(Const.LANGUAGE.FR, Const.CURRENT_LANG);
 					Assert.Equal("Acheter", MelviFen.Unity.UTextManager.GetText("txt_btn_buy"));
+					List<string> log;
+					lock (run.Log) log = run.Log.ToList();
+					Assert.Contains("ComputeLocale strLocale: fr_FR", log);
+					Assert.Contains(log, l => l.StartsWith("[Application.ExternalCall] MPM.GameBridge.onAuthenticationReady(") && l.Contains("\"language\":\"fr_FR\""));
+					Assert.Contains(log, l => l.StartsWith("HoneyTracks (stand-in) [") && l.Contains("] Create: language=fr_FR "));
+					Assert.Contains(PushNotificationsAndroid.scheduledLocalNotifications, n => n.userData == "RETURN" && (n.message.StartsWith("Ton homme ") || n.message.StartsWith("Ça fait longtemps")));
 					SoundManager sound = SoundManager.Instance;
 					Assert.NotNull(sound.audioMusic.clip);
 					OptionsBehaviour options = Object.FindObjectOfType(typeof(OptionsBehaviour)) as OptionsBehaviour;

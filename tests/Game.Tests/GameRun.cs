@@ -49,13 +49,15 @@ namespace Game.Tests {
 		}
 
 		// A launch is a new process: the game's static session state of an earlier run in this process is
-		// dropped (no active session, not closing, no action batches held in memory), so the start goes by the
-		// saved PlayerPrefs as at a launch. (The batches' store would otherwise keep the batches of an earlier
-		// run's player of the same id, from another GAME_HOME, and save them here.) MobileSession and
-		// ActionLogLocalStorage are internal to the game: their singletons are made anew by reflection, as their
-		// static initialisers do at a launch.
+		// dropped (no active session, not closing, no action batches held in memory, no device locale read, no
+		// analytics tracker), so the start goes by the saved PlayerPrefs and the device's settings as at a
+		// launch. (The batches' store would otherwise keep the batches of an earlier run's player of the same
+		// id, from another GAME_HOME, and save them here.) MobileSession and ActionLogLocalStorage are internal
+		// to the game: their singletons are made anew by reflection, as their static initialisers do at a launch.
 		static void NewProcess() {
 			global::Main.isApplicationClosing = false;
+			typeof(LocaleHelper).GetField("m_isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			typeof(HoneyTracksUtil).GetField("m_ht", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			foreach (string singleton in new[] { "MobileSession", "ActionLogLocalStorage" }) {
 				Type type = typeof(global::Main).Assembly.GetType(singleton, true);
 				FieldInfo instance = type.GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic);
