@@ -582,6 +582,10 @@ public class HUDHeader : GUIElemBase {
 	}
 
 	protected void InitAchievement() {
+		// The notification is hidden until NotifyAchievement shows it.
+		m_achievementNotification = guiMovieClip.FindByTag(ACHIEVEMENT_NOTIFICATION) as UMovieClip;
+		m_achievementNotification.Visible = false;
+		m_previewList = new List<ObjectPreview>(NB_ACHIEVEMENTS_ITEM_MAX);
 	}
 
 	public void NotifyAchievement(MissionPlayerInfo _achievement)
@@ -589,6 +593,7 @@ public class HUDHeader : GUIElemBase {
 		// The notification clip must hold holders tagged achievement_item_1 to achievement_item_4.
 		// m_achievementNotification and m_previewList are used here without a null check.
 		UMovieClip[] listObjActive = new UMovieClip[NB_ACHIEVEMENTS_ITEM_MAX];
+		m_achievementNotification.Visible = true;
 		
 		for (int  i = 0; i < NB_ACHIEVEMENTS_ITEM_MAX; i++)
 			listObjActive[i] = m_achievementNotification.FindByTag(ITEM_ACHIEVEMENT_HOLDER + (i+1).ToString()) as UMovieClip;
