@@ -137,6 +137,36 @@ namespace Game.Tests {
 			return Mathf.Abs(p.x - figure.x) < 150f && p.y > figure.y - 100f && p.y < figure.y + 350f;
 		}
 
+		/// <summary>The active button of this name in a menu (the last one registered), or null.</summary>
+		public static GUIButton Button(GUIManager.GUI_ELEM_TYPE menu, string name) {
+			if (GUIManager.Instance == null) return null;
+			var list = GUIManager.Instance.GetButton(menu, name);
+			return list == null ? null : list.LastOrDefault(b => b != null && b.gameObject.activeInHierarchy);
+		}
+
+		/// <summary>Taps the item button (built as the list scrolls) of the current shop popup that shows this item.</summary>
+		public bool TapItem(uint itemId) {
+			PopupBase popup = PopupManager.instance.currentPopup;
+			GUIButton button = null;
+			RunUntil(() => (button = popup == null ? null : popup.GetComponentsInChildren<GUIButton>()
+				.FirstOrDefault(b => b.GetParam() is ItemModel && ((ItemModel)b.GetParam()).id == itemId)) != null, 30);
+			return button != null && Press(popup.TypePopup, button.buttonName);
+		}
+
+		/// <summary>The finger goes over the room, tapping, until the held preview is put down where it may stand
+		/// and the purchase confirmation shows.</summary>
+		public bool DropInRoom() {
+			for (int y = 300; y >= 40; y -= 20) {
+				for (int x = 480; x >= 80; x -= 40) {
+					foreach (int px in new[] { x, 960 - x }) {
+						Tap(px, y);
+						if (Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null) return true;
+					}
+				}
+			}
+			return false;
+		}
+
 		/// <summary>Whether a line logged from this index on holds the text.</summary>
 		public bool LoggedSince(int from, string text) {
 			lock (Log) return Log.Skip(from).Any(l => l.Contains(text));

@@ -43,13 +43,7 @@ namespace Game.Tests {
 		}
 
 		static GUIButton MallButton() {
-			return Button(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, "btn_mall");
-		}
-
-		static GUIButton Button(GUIManager.GUI_ELEM_TYPE menu, string name) {
-			if (GUIManager.Instance == null) return null;
-			var list = GUIManager.Instance.GetButton(menu, name);
-			return list == null ? null : list.LastOrDefault(b => b != null && b.gameObject.activeInHierarchy);
+			return GameRun.Button(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, "btn_mall");
 		}
 
 		static void CloseStartPopups(GameRun run) {
@@ -91,29 +85,6 @@ namespace Game.Tests {
 			return GameRun.Actions(server, type).Length;
 		}
 
-		/// <summary>Taps the item button (built as the list scrolls) of the current shop popup that shows this item.</summary>
-		static bool TapItem(GameRun run, uint itemId) {
-			PopupBase popup = PopupManager.instance.currentPopup;
-			GUIButton button = null;
-			run.RunUntil(() => (button = popup == null ? null : popup.GetComponentsInChildren<GUIButton>()
-				.FirstOrDefault(b => b.GetParam() is ItemModel && ((ItemModel)b.GetParam()).id == itemId)) != null, 30);
-			return button != null && run.Press(popup.TypePopup, button.buttonName);
-		}
-
-		/// <summary>The finger goes over the room, tapping, until the held preview is put down where it may stand
-		/// and the purchase confirmation shows.</summary>
-		static bool DropInRoom(GameRun run) {
-			for (int y = 300; y >= 40; y -= 20) {
-				for (int x = 480; x >= 80; x -= 40) {
-					foreach (int px in new[] { x, 960 - x }) {
-						run.Tap(px, y);
-						if (Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null) return true;
-					}
-				}
-			}
-			return false;
-		}
-
 		static int Placed(uint itemId) {
 			return Main.Instance.listRooms.Sum(r => r.listElements.Count(e => e != null && e.itemModel.id == itemId));
 		}
@@ -122,9 +93,9 @@ namespace Game.Tests {
 		/// ring shows.</summary>
 		static void DragFromShop(GameRun run, uint itemId) {
 			Assert.True(OpenFromMall(run, "btn_furnitures", "popup_furnitures_shop"), run.Tail());
-			Assert.True(TapItem(run, itemId), run.Tail());
+			Assert.True(run.TapItem(itemId), run.Tail());
 			Assert.False(PopupManager.instance.IsPopupShown, run.Tail());
-			Assert.True(DropInRoom(run), run.Tail());
+			Assert.True(run.DropInRoom(), run.Tail());
 		}
 
 		// J20: the mall opens the circle shop, each entry its shop; GoToShopItem opens the shop of an item on it.
@@ -181,8 +152,8 @@ namespace Game.Tests {
 				Assert.True(OpenFromMall(run, "btn_furnitures", "popup_furnitures_shop"), run.Tail());
 				Assert.True(run.Press("popup_furnitures_shop", "btn_livingroom_hightech"), run.Tail());
 				run.Wait(2);
-				Assert.True(TapItem(run, 150), run.Tail());
-				Assert.True(DropInRoom(run), run.Tail());
+				Assert.True(run.TapItem(150), run.Tail());
+				Assert.True(run.DropInRoom(), run.Tail());
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_no_money"), 300), run.Tail());
 				Assert.Equal(550, Main.Instance.Player.Money);
@@ -197,7 +168,7 @@ namespace Game.Tests {
 			using (GameRun run = Boot(1000)) {
 				int inFridge = Main.Instance.Player.FridgeElemModelList.Count;
 				Assert.True(OpenFromMall(run, "btn_feeding", "popup_feeding"), run.Tail());
-				Assert.True(TapItem(run, 201), run.Tail());
+				Assert.True(run.TapItem(201), run.Tail());
 				Assert.True(run.Press("popup_feeding", "btn_buy"), run.Tail());
 				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_BUYITEM) > 0 && Sent(run, WSConst.ActionType.TYPE_EATFOOD) > 0, 3000), run.Tail());
 				Assert.Equal(1000 - 35, Main.Instance.Player.Money);
@@ -205,7 +176,7 @@ namespace Game.Tests {
 				Assert.False(PopupManager.instance.IsPopupShown, run.Tail());
 
 				Assert.True(OpenFromMall(run, "btn_feeding", "popup_feeding"), run.Tail());
-				Assert.True(TapItem(run, 200), run.Tail());
+				Assert.True(run.TapItem(200), run.Tail());
 				Assert.True(run.Press("popup_feeding", "btn_buy"), run.Tail());
 				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_BUYITEM) > 1, 3000), run.Tail());
 				Assert.Equal(1000 - 35 - 20, Main.Instance.Player.Money);
@@ -220,7 +191,7 @@ namespace Game.Tests {
 		public void BuyClothes() {
 			using (GameRun run = Boot(1000)) {
 				Assert.True(OpenFromMall(run, "btn_clothes", "popup_buy_wardrobe"), run.Tail());
-				Assert.True(TapItem(run, 227), run.Tail());
+				Assert.True(run.TapItem(227), run.Tail());
 				Assert.True(run.Press("popup_buy_wardrobe", "btn_buy"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
 				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
@@ -235,7 +206,7 @@ namespace Game.Tests {
 		public void BuyAppearance() {
 			using (GameRun run = Boot(1000)) {
 				Assert.True(OpenFromMall(run, "btn_hairstyle", "popup_buy_hair"), run.Tail());
-				Assert.True(TapItem(run, 651), run.Tail());
+				Assert.True(run.TapItem(651), run.Tail());
 				Assert.True(run.Press("popup_buy_hair", "btn_buy"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
 				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
@@ -259,7 +230,7 @@ namespace Game.Tests {
 				CloseStartPopups(run);
 
 				Assert.True(OpenFromMall(run, "btn_surgery", "popup_buy_surgery"), run.Tail());
-				Assert.True(TapItem(run, 601), run.Tail());
+				Assert.True(run.TapItem(601), run.Tail());
 				Assert.True(run.Press("popup_buy_surgery", "btn_buy"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
 				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
@@ -275,19 +246,19 @@ namespace Game.Tests {
 			using (GameRun run = Boot(30)) {
 				uint hair = Main.Instance.Player.currentHairs;
 				Assert.True(OpenFromMall(run, "btn_feeding", "popup_feeding"), run.Tail());
-				Assert.True(TapItem(run, 201), run.Tail());
+				Assert.True(run.TapItem(201), run.Tail());
 				Assert.True(run.Press("popup_feeding", "btn_buy"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_no_money"), 300), run.Tail());
 				CloseStartPopups(run);
 
 				Assert.True(OpenFromMall(run, "btn_clothes", "popup_buy_wardrobe"), run.Tail());
-				Assert.True(TapItem(run, 227), run.Tail());
+				Assert.True(run.TapItem(227), run.Tail());
 				Assert.True(run.Press("popup_buy_wardrobe", "btn_buy"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_no_money"), 300), run.Tail());
 				CloseStartPopups(run);
 
 				Assert.True(OpenFromMall(run, "btn_hairstyle", "popup_buy_hair"), run.Tail());
-				Assert.True(TapItem(run, 651), run.Tail());
+				Assert.True(run.TapItem(651), run.Tail());
 				Assert.True(run.Press("popup_buy_hair", "btn_buy"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
 				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
@@ -312,11 +283,11 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => Placed(160) > 0 && Main.Instance.Player.Money == 550, 300), run.Tail());
 				Element sofa = Main.Instance.listRooms.SelectMany(r => r.listElements).First(e => e != null && e.itemModel.id == 160);
 				// The character goes to try the new sofa first; the ring opens on it once it is free.
-				for (int i = 0; i < 20 && Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6") == null; i++) {
+				for (int i = 0; i < 20 && GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6") == null; i++) {
 					Assert.True(run.Tap(sofa.name), run.Tail());
-					run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6") != null, 60);
+					run.RunUntil(() => GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6") != null, 60);
 				}
-				Assert.NotNull(Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6"));
+				Assert.NotNull(GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6"));
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_6"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
 				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
@@ -345,8 +316,8 @@ namespace Game.Tests {
 
 				run.Wait(60);
 				Assert.True(run.Tap(gnome.name), run.Tail());
-				Assert.True(run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6") != null, 60), run.Tail());
-				UMovieClip sellOrTrash = Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6").GetComponent<UMovieClip>();
+				Assert.True(run.RunUntil(() => GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6") != null, 60), run.Tail());
+				UMovieClip sellOrTrash = GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6").GetComponent<UMovieClip>();
 				Assert.True(sellOrTrash.GetLayer("layer_trash").Visible);
 				Assert.False(sellOrTrash.GetLayer("layer_sell").Visible);
 				// The camera glides to bring the ring on screen.
@@ -454,13 +425,13 @@ namespace Game.Tests {
 					if (!seen) continue;
 					Assert.True(OpenFromMall(run, "btn_build", "popup_build_shop"), run.Tail());
 					Assert.True(run.Press("popup_build_shop", "btn_build_wallpaper"), run.Tail());
-					Assert.True(TapItem(run, 387), run.Tail());
+					Assert.True(run.TapItem(387), run.Tail());
 					Assert.False(PopupManager.instance.IsPopupShown, run.Tail());
 					run.Wait(30);
 					UnityEngine.EngineHost.SetMouse(new Vector2(onWall.x, onWall.y), false);
 					run.Wait(5);
 					run.Tap(onWall.x, onWall.y);
-					if (run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 30)) {
+					if (run.RunUntil(() => GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 30)) {
 						papered = wall;
 						break;
 					}
@@ -474,10 +445,10 @@ namespace Game.Tests {
 
 				Assert.True(OpenFromMall(run, "btn_build", "popup_build_shop"), run.Tail());
 				Assert.True(run.Press("popup_build_shop", "btn_build_floor"), run.Tail());
-				Assert.True(TapItem(run, 386), run.Tail());
+				Assert.True(run.TapItem(386), run.Tail());
 				Assert.False(PopupManager.instance.IsPopupShown, run.Tail());
 				run.Tap(480, 200);
-				Assert.True(run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 100), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 100), run.Tail());
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
 				Assert.True(run.RunUntil(() => Sent(server, WSConst.ActionType.TYPE_BUYFLOORCUSTOM) > 0, 3000), run.Tail());
 				Assert.Equal(1000 - 150 - 150, Main.Instance.Player.Money);
@@ -488,14 +459,14 @@ namespace Game.Tests {
 				foreach (Vector2 beside in new[] { new Vector2(14, 2), new Vector2(2, 14), new Vector2(14, 6), new Vector2(6, 14) }) {
 					Assert.True(OpenFromMall(run, "btn_build", "popup_build_shop"), run.Tail());
 					Assert.True(run.Press("popup_build_shop", "btn_build_room"), run.Tail());
-					Assert.True(TapItem(run, 501), run.Tail());
+					Assert.True(run.TapItem(501), run.Tail());
 					Assert.False(PopupManager.instance.IsPopupShown, run.Tail());
 					run.Wait(30);
 					Vector3 screen = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(beside));
 					UnityEngine.EngineHost.SetMouse(new Vector2(screen.x, screen.y), false);
 					run.Wait(5);
 					run.Tap(screen.x, screen.y);
-					if (placed = run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 30)) break;
+					if (placed = run.RunUntil(() => GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 30)) break;
 				}
 				Assert.True(placed, "grid " + Main.Instance.SizeX + " " + run.Tail());
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());

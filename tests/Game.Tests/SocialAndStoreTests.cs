@@ -66,14 +66,8 @@ namespace Game.Tests {
 		}
 
 
-		static GUIButton Button(GUIManager.GUI_ELEM_TYPE menu, string name) {
-			if (GUIManager.Instance == null) return null;
-			var list = GUIManager.Instance.GetButton(menu, name);
-			return list == null ? null : list.LastOrDefault(b => b != null && b.gameObject.activeInHierarchy);
-		}
-
 		static GUIButton HudButton(string name) {
-			return Button(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, name);
+			return GameRun.Button(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, name);
 		}
 
 		static void CloseStartPopups(GameRun run) {
@@ -121,7 +115,7 @@ namespace Game.Tests {
 		}
 
 		static string MailCounter() {
-			return Button(GUIManager.GUI_ELEM_TYPE.HEADER_HUD, "btn_mailbox").GetComponentsInChildren<MelviFen.Unity.UMovieClipText>(true).First().text;
+			return GameRun.Button(GUIManager.GUI_ELEM_TYPE.HEADER_HUD, "btn_mailbox").GetComponentsInChildren<MelviFen.Unity.UMovieClipText>(true).First().text;
 		}
 
 		static GUIButton[] MailRows() {
@@ -507,30 +501,12 @@ namespace Game.Tests {
 				run.Wait(120);
 				Assert.True(run.Press("POPUP_CIRCLE_SHOP", "btn_furnitures"), run.Tail());
 				Assert.True(WaitOpen(run, "popup_furnitures_shop"), run.Tail());
-				PopupBase shop = PopupManager.instance.currentPopup;
-				GUIButton item = null;
-				Assert.True(run.RunUntil(() => (item = shop.GetComponentsInChildren<GUIButton>()
-					.FirstOrDefault(b => b.GetParam() is ItemModel && ((ItemModel)b.GetParam()).id == 160)) != null, 30), run.Tail());
-				Assert.True(run.Press(shop.TypePopup, item.buttonName), run.Tail());
-				Assert.True(DropInRoom(run), run.Tail());
+				Assert.True(run.TapItem(160), run.Tail());
+				Assert.True(run.DropInRoom(), run.Tail());
 				int from = run.Log.Count;
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
 				Assert.True(run.RunUntil(() => run.Log.Skip(from).Any(l => l.StartsWith("FB (stand-in)") && l.Contains("POST") && l.Contains(":buy")), 300), run.Tail());
 			}
-		}
-
-		/// <summary>The finger goes over the room, tapping, until the held furniture is put down where it may stand
-		/// and the buy ring shows.</summary>
-		static bool DropInRoom(GameRun run) {
-			for (int y = 300; y >= 40; y -= 20) {
-				for (int x = 480; x >= 80; x -= 40) {
-					foreach (int px in new[] { x, 960 - x }) {
-						run.Tap(px, y);
-						if (Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null) return true;
-					}
-				}
-			}
-			return false;
 		}
 
 		/// <summary>J43: signed in with Facebook, the HUD gift button opens the friend picker; picking a friend and

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Linq;
 using GameServer;
+using MelviFen.Unity;
 using UnityEngine;
 using Xunit;
 
@@ -178,6 +179,8 @@ namespace Game.Tests {
 		[Fact]
 		public void SkillsPanelBuysAnAchievementItemAndClaimsAReward() {
 			using (GameRun run = new GameRun()) {
+				// money enough for the bed that an achievement asks for
+				run.Server.NewAccountSetup = p => p.Money = 2000;
 				PlayTutorial(run);
 				AnswerMissionIntros(run);
 				Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 600), run.Tail());
@@ -187,13 +190,25 @@ namespace Game.Tests {
 				Assert.Equal(MissionsConstants.MissionStatus.SUCCESS, cinema.Status);
 				Assert.NotEqual(MissionsConstants.MissionStatus.SUCCESS, dreams.Status);
 
+				// the header's achievement notification is hidden until an achievement moves
+				HUDHeader header = (HUDHeader)UnityEngine.Object.FindObjectOfType(typeof(HUDHeader));
+				UMovieClip notification = (UMovieClip)header.guiMovieClip.FindByTag("mc_achievement_notification");
+				Assert.False(notification.Visible);
+
 				// the footer portrait opens the panel; Buy on an achievement's item opens the shop on it
 				Assert.True(run.Press("FOOTER_HUD", "pm_avatar"), run.Tail());
 				Assert.True(run.RunUntil(() => Top() == "popup_abilities", 120), run.Tail());
 				run.Wait(2);
 				Click(run, LineOf(dreams).GetComponentsInChildren<GUIButton>().First(b => b.buttonName == "bnt_buy"));
 				Assert.True(run.RunUntil(() => Top() != "popup_abilities" && PopupManager.instance.IsCurrentPopupShop, 120), "top " + Top() + "\n" + run.Tail());
-				PopupManager.instance.CloseAllPopup();
+				// the bed bought there and placed meets the achievement: the notification shows its objective done
+				Assert.True(run.TapItem(101), run.Tail());
+				Assert.True(run.DropInRoom(), run.Tail());
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
+				Assert.True(run.RunUntil(() => notification.Visible, 600), run.Tail());
+				Assert.Equal(MissionsConstants.MissionStatus.SUCCESS, dreams.Status);
+				Assert.Equal("done", ((UMovieClip)notification.FindByTag("achievement_item_1")).CurrentStateName);
+				Assert.False(notification.FindByTag("achievement_item_2").Visible);
 
 				// the reward of the finished achievement is claimed from its line
 				Assert.True(run.Press("FOOTER_HUD", "pm_avatar"), run.Tail());
