@@ -301,7 +301,8 @@ namespace Game.Tests {
 		}
 
 		/// <summary>J40: signed in with Facebook, the HUD friends button opens the friends popup with a button a
-		/// friend who plays; a friend's Profile opens popup_profile, which asks the server for the friend's data.</summary>
+		/// friend who plays; a friend's Profile opens popup_profile, which asks the server for the friend's data and
+		/// draws the friend, dirty (the dirty hair and beard models), with no exception.</summary>
 		[Fact]
 		public void FriendsPopupAndProfile() {
 			using (GameRun run = Boot(facebook: true)) {
@@ -314,9 +315,13 @@ namespace Game.Tests {
 				Assert.Contains(friends, b => b.GetFriendPlayerModel().id == 101);
 
 				Assert.True(run.Press("FOOTER_BUDDY", "btn_buddy1"), run.Tail());
+				int from = run.Log.Count;
 				Assert.True(run.Press("FOOTER_BUDDY", "btn_profile"), run.Tail());
 				Assert.True(WaitOpen(run, "popup_profile"), run.Tail());
 				Assert.True(Logged(run, "/game/player/friend/", 300), run.Tail());
+				Assert.True(Logged(run, "perso_01_mpm_beard_dirty", 300), run.Tail());
+				run.Wait(60);
+				Assert.False(run.LoggedSince(from, "Exception"), run.Tail());
 			}
 		}
 
