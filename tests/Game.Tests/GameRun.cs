@@ -182,6 +182,30 @@ namespace Game.Tests {
 			return server.ActionBatches.SelectMany(b => b.Actions).Where(a => a["actionType"] != null && (int)a["actionType"] == (int)type).ToArray();
 		}
 
+		/// <summary>The popup of this type is the current one, its view loaded.</summary>
+		public static bool IsOpen(string popup) {
+			return PopupManager.instance.CurrentPopupType == popup && PopupManager.instance.currentPopup.isInitialized();
+		}
+
+		/// <summary>The HUD mall button: the circle shop, once it has slid in.</summary>
+		public static bool OpenCircleShop(GameRun run) {
+			for (int i = 0; i < 3; i++) {
+				if (!run.Press("FOOTER_HUD", "btn_mall")) return false;
+				if (run.RunUntil(() => IsOpen("popup_circle_shop"), 100)) {
+					run.Wait(120);
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>The HUD mall button, then a shop of the circle shop.</summary>
+		public static bool OpenFromMall(GameRun run, string shopButton, string popup) {
+			if (!OpenCircleShop(run)) return false;
+			if (!run.Press("POPUP_CIRCLE_SHOP", shopButton)) return false;
+			return run.RunUntil(() => IsOpen(popup), 300);
+		}
+
 		/// <summary>Types text into the open on-screen keyboard and confirms it (as the host's 'type').</summary>
 		public void Type(string text) { Player.Type(text); }
 

@@ -310,26 +310,29 @@ namespace Game.Tests {
 			}
 		}
 
-		// J17: the bed's activity chosen on the ring (its only activity, sleep) becomes the character's command: it
-		// goes to the bed and sleeps there. (The bed is tapped near its top: the character stands in front of it.)
-		// A computer desk (it arrives with no place and is put in the room) has two activities: its ring opens
-		// popup_actions_list with both; Draw there, which makes a product, opens popup_product_list with the two
-		// drawings; the chosen one becomes the command: the character draws it at the desk.
+		// J17: the TV's activity chosen on the ring (its only activity, watch TV) becomes the character's command: it
+		// goes to the TV and watches it, and the TV plays its screen_on state (Anim_150).
+		// A computer desk (bought in the furniture shop, living room desks, and put in the room) has two activities:
+		// its ring opens popup_actions_list with both; Draw there, which makes a product, opens popup_product_list
+		// with the two drawings; the chosen one becomes the command: the character draws it at the desk.
 		[Fact]
 		public void RingActivityMakesCharacterUseObject() {
-			using (GameRun run = BootIntoGame(p => { AiOff(p); p.UnplacedItems.Add(163); }, "popup_item_created")) {
-				Assert.True(run.Press("popup_item_created", "btn_use"), run.Tail());
-				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 60), run.Tail());
+			using (GameRun run = BootIntoGame(AiOff)) {
+				Assert.True(GameRun.OpenFromMall(run, "btn_furnitures", "popup_furnitures_shop"), run.Tail());
+				Assert.True(run.Press("popup_furnitures_shop", "btn_livingroom_desk"), run.Tail());
+				Assert.True(run.TapItem(163), run.Tail());
 				DropAtQuarter(run, 8, 2);
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
 				Element desk = GameObject.Find("item_desk_001").GetComponent<Element>();
-				Assert.True(run.RunUntil(() => !desk.ElemModel.undefinedLocation && !PopupManager.instance.IsPopupShown, 300), run.Tail());
+				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_BUYITEM, a => (uint)a["metaid"] == 163), 1200), run.Tail());
 
-				Element bed = GameObject.Find("item_bed_001").GetComponent<Element>();
-				TapObject(run, "item_bed_001", true);
+				EditableObject tv = GameObject.Find("item_tv_001").GetComponent<EditableObject>();
+				TapObject(run, "item_tv_001");
 				OpenRing(run);
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
 				ActivityController activities = Main.Instance.myPerfectMan.activityController;
-				Assert.True(run.RunUntil(() => activities.isActivityRunning && activities.currentActivityId == 3 && activities.currentActivity.elemForInteraction == bed, 1500), "activity " + activities.currentActivityId + ", " + run.Tail());
+				Assert.True(run.RunUntil(() => activities.isActivityRunning && activities.currentActivityId == 40 && activities.currentActivity.elemForInteraction == tv, 1500), "activity " + activities.currentActivityId + ", " + run.Tail());
+				Assert.True(run.RunUntil(() => tv.InnerStateName == "screen_on", 600), run.Tail());
 
 				TapObject(run, "item_desk_001", true);
 				OpenRing(run);

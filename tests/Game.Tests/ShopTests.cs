@@ -6,6 +6,7 @@ using System.Linq;
 using MelviFen.Unity;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests {
 	public class ShopTests {
@@ -51,29 +52,6 @@ namespace Game.Tests {
 				PopupManager.instance.CloseCurrentPopup();
 				run.Wait(10);
 			}
-		}
-
-		static bool IsOpen(string popup) {
-			return PopupManager.instance.CurrentPopupType == popup && PopupManager.instance.currentPopup.isInitialized();
-		}
-
-		/// <summary>The HUD mall button: the circle shop, once it has slid in.</summary>
-		static bool OpenCircleShop(GameRun run) {
-			for (int i = 0; i < 3; i++) {
-				if (!run.Press("FOOTER_HUD", "btn_mall")) return false;
-				if (run.RunUntil(() => IsOpen("popup_circle_shop"), 100)) {
-					run.Wait(120);
-					return true;
-				}
-			}
-			return false;
-		}
-
-		/// <summary>The HUD mall button, then a shop of the circle shop.</summary>
-		static bool OpenFromMall(GameRun run, string shopButton, string popup) {
-			if (!OpenCircleShop(run)) return false;
-			if (!run.Press("POPUP_CIRCLE_SHOP", shopButton)) return false;
-			return run.RunUntil(() => IsOpen(popup), 300);
 		}
 
 		/// <summary>Actions of this type the server received so far.</summary>
