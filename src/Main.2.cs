@@ -751,7 +751,6 @@ public partial class Main : MonoBehaviour
 
     private IEnumerator AnimIntroCoroutine()
     {
-        m_picking.enabled = false;
         FocusTunnel tunnel = (FocusTunnel)Camera.main.gameObject.AddComponent(typeof(FocusTunnel));
         tunnel.InitTunnel();
         tunnel.focusObject = myPerfectMan.gameObject;
