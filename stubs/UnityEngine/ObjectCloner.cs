@@ -1,8 +1,10 @@
 // Part of the stand-in for the Unity engine: Object.Instantiate. A GameObject (or a component's GameObject) is
 // cloned with its children and components into the scene; each component's fields that Unity would keep
-// (value types, strings, object references, arrays and List<T> of those, [Serializable] classes), public or
-// private, are copied, and references to objects inside the cloned tree point to their clones. Other fields
-// (dictionaries, delegates, plain classes, [NonSerialized]) keep what the clone's constructor gave them.
+// (value types, strings, object references, arrays and List<T> of those, [Serializable] classes) are copied,
+// and references to objects inside the cloned tree point to their clones. Of a script's classes (and of its
+// [Serializable] classes) only the serialized fields are kept: public ones and [SerializeField] ones; the
+// engine's own components keep all theirs. Other fields (private or protected without [SerializeField],
+// dictionaries, delegates, plain classes, [NonSerialized]) keep what the clone's constructor gave them.
 // Awake/OnEnable of the clones run once the whole tree is built.
 using System;
 using System.Collections;
@@ -82,7 +84,7 @@ namespace UnityEngine {
 				List<FieldInfo> list = new List<FieldInfo>();
 				for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType) {
 					foreach (FieldInfo f in t.GetFields(Flags)) {
-						if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) continue;
+						if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !Serialized(f)) continue;
 						if (Copyable(f.FieldType, 0)) list.Add(f);
 					}
 				}
@@ -90,6 +92,11 @@ namespace UnityEngine {
 				s_fields[type] = result;
 			}
 			return result;
+		}
+
+		// A script's field is serialized when public or [SerializeField]; the engine's own classes keep every field.
+		static bool Serialized(FieldInfo f) {
+			return f.DeclaringType.Assembly == typeof(Object).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 
 		static void CopyFields(object src, object dst, Func<Object, Object> remap) {
@@ -141,7 +148,7 @@ namespace UnityEngine {
 		static IEnumerable<FieldInfo> SerializableFields(Type type) {
 			for (Type t = type; t != null && t != typeof(object); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(Flags)) {
-					if (!f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized && Copyable(f.FieldType, 1)) yield return f;
+					if (!f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized && Serialized(f) && Copyable(f.FieldType, 1)) yield return f;
 				}
 			}
 		}
