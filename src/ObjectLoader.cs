@@ -7,7 +7,8 @@ using UnityEngine;
 /// download, fills the result for the asked type and calls the success callback, or the error
 /// callback (with error set) when the download or the asset is missing; a failed download is asked
 /// again once through ObjectFactory.Retry. Given an asset that is already at hand (scene assets) it
-/// just hands that one over. Callbacks come from a coroutine, never from inside SetParams.
+/// just hands that one over. Callbacks come from a coroutine, never from inside SetParams; the
+/// coroutine starts at the loader's Start, so a loader on an inactive object loads once it is active.
 /// When the callbacks have run the loader is stopped (IsStoped) and its WwwRes handed back to
 /// ObjectFactory (SaveBundle); a stopped loader then removes its component, as its owners take an
 /// attached loader for a load in progress (Element.IsLoadingView).
@@ -36,6 +37,7 @@ public class ObjectLoader : MonoBehaviour
 	private bool m_isOwnedAsset;
 	private bool m_isStoped;
 	private float m_timeStartLoading;
+	private IEnumerator m_loading;
 
 	#region member access
 	public string nameToLoad { get { return m_name; } }
@@ -88,7 +90,7 @@ public class ObjectLoader : MonoBehaviour
 		{
 			m_url = _path.url;
 		}
-		StartCoroutine(LoadFromRes());
+		m_loading = LoadFromRes();
 	}
 
 	public void SetParams(UnityEngine.Object _asset, string _name, CallBackLoad _onSuccess, params object[] _params)
@@ -98,7 +100,12 @@ public class ObjectLoader : MonoBehaviour
 		m_texture = _asset as Texture2D;
 		m_textureNonReadable = m_texture;
 		m_isOwnedAsset = false;
-		StartCoroutine(DeliverAsset());
+		m_loading = DeliverAsset();
+	}
+
+	private void Start()
+	{
+		StartCoroutine(m_loading);
 	}
 
 	/// <summary>
