@@ -255,7 +255,8 @@ public abstract class PopupBase : GUIElemBase
 	private GameObject InstantiateEmbeddedView(string _folder, string _asset)
 	{
 		GameObject prefab = ResUtils.FindSceneAssetsPrefab(_asset);
-		if (prefab == null)
+		// The resources level is asked only once loaded (popup_loading opens while it loads).
+		if (prefab == null && !Application.isLoadingLevel)
 		{
 			prefab = ResUtils.FindSceneResourcesPrefab(_asset);
 		}

@@ -26,6 +26,9 @@ namespace UnityEngine {
 			EngineHost.RequestLoadLevel(index, false);
 		}
 
+		// a level asked for is still loading (it loads at the end of the frame)
+		public static bool isLoadingLevel { get { return EngineHost.IsLoadingLevel; } }
+
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) {
 			return EngineHost.RequestLoadLevel(levelName, true);
 		}

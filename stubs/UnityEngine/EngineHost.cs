@@ -89,6 +89,8 @@ namespace UnityEngine {
 			return r.operation;
 		}
 
+		internal static bool IsLoadingLevel { get { return s_levelRequests.Count > 0; } }
+
 		static void LoadRequestedLevels() {
 			while (s_levelRequests.Count > 0) {
 				LevelRequest r = s_levelRequests[0];
