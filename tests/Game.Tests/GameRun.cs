@@ -87,6 +87,10 @@ namespace Game.Tests {
 		}
 
 		public bool Press(string menu, string buttonName) { return Player.Press(menu, buttonName); }
+		/// <summary>Every press so far was a tap that landed on its button (none dispatched to the button itself).</summary>
+		public bool EveryPressTapped() {
+			lock (Log) return !Log.Any(l => l.Contains("dispatched as GUIPicking does"));
+		}
 		public void Tap(float x, float y) { Player.Tap(new Vector2(x, y)); }
 		public bool Tap(string objectName) { return Player.Tap(objectName); }
 		/// <summary>Once popup_playconnect shows, signs in with this of its buttons (Play, as a guest, by default).</summary>

@@ -66,10 +66,13 @@ namespace Game.Tests {
 					Assert.True(model != null && model.IsInit, run.Tail());
 					Assert.True(Main.Instance.IsTutorial(), run.Tail());
 
-					// first run: the tutorial starts and its first mission asks for the character: appearance
-					// (Accept needs one change), then the name
-					Assert.True(run.RunUntil(() => PopupOpen("popup_apearence"), 600), run.Tail());
+					// first run: the tutorial starts and its first mission asks for the character (the landlady's
+					// words over it first): appearance (Accept needs one change), then the name
+					Assert.True(run.RunUntil(() => PopupOpen("popup_apearence") && PopupIs("popup_dialog"), 600), run.Tail());
 					Assert.False(Main.Instance.IsFirstRun(), run.Tail());
+					run.Wait(3);
+					Assert.True(run.Press("popup_dialog", "btn_next"), run.Tail());
+					Assert.True(run.RunUntil(() => PopupIs("popup_apearence"), 60), run.Tail());
 					run.Wait(30);
 					Assert.True(run.Press("popup_apearence", "btn_random"), run.Tail());
 					run.Wait(30);
@@ -87,6 +90,7 @@ namespace Game.Tests {
 					Assert.True(Main.Instance.IsTutorial(), run.Tail());
 					look = Look(Main.Instance.Player);
 					NoException(run);
+					Assert.True(run.EveryPressTapped(), run.Tail());
 				}
 
 				// second launch, same home: no playconnect, the saved guest session loads the same player

@@ -299,23 +299,27 @@ namespace Game.Tests {
 			Assert.True(Main.Instance.isCameraInputLocked);
 			Assert.NotNull(Camera.main.GetComponent<garbetixframework.FocusTunnel>());
 			run.Wait(3);
-			Assert.True(PressToClose(run, "popup_dialog", "btn_next"), run.Tail());
+			Assert.True(run.Press("popup_dialog", "btn_next"), run.Tail());
 			Assert.True(run.RunUntil(() => Top() == "popup_apearence", 60), run.Tail());
-			run.Wait(3);
+			run.Wait(60);   // a player looks each sheet over before choosing
 			Character pm = Main.Instance.myPerfectMan;
 			int hairColorBefore = pm.TempPlayerInfo.currentHairsColors;
 			string headBefore = Heads(pm.TempPlayerInfo);
-			// the sheet open first is the faces: the item button of a face not worn yet
-			GUIButton face = PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>()
-				.First(b => b.GetParam() is ItemModel && ((ItemModel)b.GetParam()).itemTypeId == 52 && !pm.TempPlayerInfo.currentHead.ContainsValue(((ItemModel)b.GetParam()).id));
-			Assert.True(run.Press("popup_apearence", face.buttonName), run.Tail());
+			uint eyesBefore = pm.TempPlayerInfo.currentEyes;
+			// the sheet open first is the faces: a face not worn yet, then the eye sheet and other eyes
+			Assert.True(run.Press("popup_apearence", ItemNotWorn(ItemModel.ItemType.MORPH_FACE_TYPE, id => pm.TempPlayerInfo.currentHead.ContainsValue(id))), run.Tail());
+			Assert.True(run.Press("popup_apearence", "btn_eyes"), run.Tail());
+			run.Wait(60);
+			Assert.True(run.Press("popup_apearence", ItemNotWorn(ItemModel.ItemType.EYES_TYPE, id => id == pm.TempPlayerInfo.currentEyes)), run.Tail());
 			// the hair sheet, then its second colour
 			Assert.True(run.Press("popup_apearence", "btn_hair"), run.Tail());
 			Assert.True(run.Press("popup_apearence", "btn_color_02"), run.Tail());
 			string head = Heads(pm.TempPlayerInfo);
+			uint eyes = pm.TempPlayerInfo.currentEyes;
 			int hairColor = pm.TempPlayerInfo.currentHairsColors;
 			Assert.NotEqual(hairColorBefore, hairColor);
 			Assert.NotEqual(headBefore, head);
+			Assert.NotEqual(eyesBefore, eyes);
 			Assert.True(run.Press("popup_apearence", "btn_accept"), run.Tail());
 			Assert.True(run.RunUntil(() => Top() == "popup_name", 60), run.Tail());
 
@@ -323,7 +327,8 @@ namespace Game.Tests {
 			run.Wait(3);
 			Assert.True(run.Press("popup_name", "btn_accept"), run.Tail());
 			Assert.True(run.RunUntil(() => Top() == "popup_ok", 60), run.Tail());
-			Assert.True(PressToClose(run, "popup_ok", "btn_ok"), run.Tail());
+			run.Wait(3);
+			Assert.True(run.Press("popup_ok", "btn_ok"), run.Tail());
 			Assert.True(run.RunUntil(() => Top() == "popup_name", 60), run.Tail());
 			Assert.False(Main.Instance.Player.GetState(PMState.TYPE.INITIALIZED));
 
@@ -337,15 +342,16 @@ namespace Game.Tests {
 			Assert.True(Main.Instance.Player.GetState(PMState.TYPE.INITIALIZED));
 			Assert.Equal(hairColor, Main.Instance.Player.currentHairsColors);
 			Assert.Equal(head, Heads(Main.Instance.Player));
+			Assert.Equal(eyes, Main.Instance.Player.currentEyes);
 			Assert.True(run.RunUntil(() => HasActions(run, WSConst.ActionType.TYPE_LOGIN_FIRST_ACTION, WSConst.ActionType.TYPE_INITPHYSICALATTR, WSConst.ActionType.TYPE_SETNAME, WSConst.ActionType.TYPE_SETCLOTHES), 600), run.Tail());
 
 			// the next tutorial mission: a flyer and the landlady's words, then the arrow on the shop button
 			Assert.True(run.RunUntil(() => Top() == "popup_dialog", 300), run.Tail());
 			run.Wait(3);
-			Assert.True(PressToClose(run, "popup_dialog", "btn_next"), run.Tail());
+			Assert.True(run.Press("popup_dialog", "btn_next"), run.Tail());
 			Assert.True(run.RunUntil(() => Top() == "popup_flyer", 60), run.Tail());
 			run.Wait(3);
-			Assert.True(PressToClose(run, "popup_flyer", "btn_next"), run.Tail());
+			Assert.True(run.Press("popup_flyer", "btn_next"), run.Tail());
 			Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 60), run.Tail());
 			Assert.True(Main.Instance.Player.IsTutorial());
 			// the shop button carries the mission's trigger and its arrow
@@ -354,28 +360,38 @@ namespace Game.Tests {
 			Assert.True(run.Press("FOOTER_HUD", "btn_mall"), run.Tail());
 			// the shop opens; once it is closed the mission's success shows the chalkboard
 			Assert.True(run.RunUntil(() => Top() == "popup_circle_shop", 300), run.Tail());
-			run.Wait(3);
-			Assert.True(PressToClose(run, "popup_circle_shop", "btn_close", false), run.Tail());
-			Assert.True(run.RunUntil(() => Top() == "popup_chalkboard", 300), run.Tail());
-			run.Wait(40);
-			Assert.True(PressToClose(run, "popup_chalkboard", "btn_ok"), run.Tail());
+			run.Wait(40);   // it slides in over half a second
+			Assert.True(run.Press("popup_circle_shop", "btn_close"), run.Tail());
+			Assert.True(run.RunUntil(() => IsOpen("popup_chalkboard"), 300), run.Tail());
 			// StopTutorial: the TUTORIAL and IADISABLE bits are cleared and the server is told
 			Assert.False(Main.Instance.Player.GetState(PMState.TYPE.TUTORIAL));
 			Assert.False(Main.Instance.Player.GetState(PMState.TYPE.IADISABLE));
 			Assert.True(run.RunUntil(() => HasActions(run, WSConst.ActionType.TYPE_ACTIVITY_CONSEQUENCE_STOPTUTO), 600), run.Tail());
 			// J55: and the tutorial's end is tracked through AppsFlyerUtil (its stand-in logs it)
 			lock (run.Log) Assert.Contains(run.Log, l => l.StartsWith("AppsFlyer (stand-in) event tutorialFinished"));
-			// the flow goes on to the normal game, through the day's reward
+			// the flow goes on to the normal game: the day's reward opens over the chalkboard
 			Assert.True(run.RunUntil(() => Top() == "popup_daily_reward", 300), run.Tail());
 			run.Wait(3);
-			Assert.True(PressToClose(run, "popup_daily_reward", "btn_ok"), run.Tail());
+			Assert.True(run.Press("popup_daily_reward", "btn_ok"), run.Tail());
+			Assert.True(run.RunUntil(() => Top() == "popup_chalkboard", 60), run.Tail());
+			run.Wait(40);
+			Assert.True(run.Press("popup_chalkboard", "btn_ok"), run.Tail());
 			Assert.True(run.RunUntil(() => !Main.Instance.IsTutorial() && !Main.Instance.IsFirstRun(), 600), run.Tail());
+			Assert.True(run.EveryPressTapped(), run.Tail());
+		}
+
+		// The item button of the open sheet for an item of this type that the character does not wear yet.
+		static string ItemNotWorn(ItemModel.ItemType type, Func<uint, bool> worn) {
+			return PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().First(b => b.GetParam() is ItemModel
+				&& ((ItemModel)b.GetParam()).itemTypeId == (uint)type && !worn(((ItemModel)b.GetParam()).id)).buttonName;
 		}
 
 		[Fact]
 		public void FirstRunCreatesTheCharacterAndEndsTheTutorial() {
 			using (GameRun run = new GameRun()) {
 				PlayTutorial(run);
+				// nothing on the way logged an error (the face previews load, the resources level is not asked while it loads)
+				lock (run.Log) Assert.DoesNotContain(run.Log, l => l.StartsWith("Error:"));
 				// the intro ends with the character's intro animation: camera free again, keyhole gone
 				Assert.True(run.RunUntil(() => !Main.Instance.isCameraInputLocked && Camera.main.GetComponent<garbetixframework.FocusTunnel>() == null, 1800), run.Tail());
 			}
