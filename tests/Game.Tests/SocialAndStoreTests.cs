@@ -314,6 +314,8 @@ namespace Game.Tests {
 				Assert.Equal(2, friends.Length);
 				Assert.Contains(friends, b => b.GetFriendPlayerModel().id == 101);
 
+				// the friend opened (102) is dirty: its character is drawn with the dirty hair and beard
+				run.Server.FindPlayer(102).Gauges = new[] { 100, 0, 10, 100, 100 };
 				Assert.True(run.Press("FOOTER_BUDDY", "btn_buddy1"), run.Tail());
 				int from = run.Log.Count;
 				Assert.True(run.Press("FOOTER_BUDDY", "btn_profile"), run.Tail());
