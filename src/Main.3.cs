@@ -1186,7 +1186,7 @@ public partial class Main : MonoBehaviour
     }
 
     /// <summary>
-    /// Both branches return false.
+    /// True when the container has no free slot.
     /// </summary>
     public bool IsContainerFull(PlayerModel.CONTAINER_TYPE _containerType)
     {
@@ -1194,7 +1194,7 @@ public partial class Main : MonoBehaviour
         {
             return false; // pas plein
         }
-        return false;
+        return true;
 
     }
 

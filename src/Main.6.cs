@@ -737,8 +737,7 @@ public partial class Main : MonoBehaviour
 		List<PlayerModel> toSend = new List<PlayerModel>();
 		List<uint> notTofacebook = new List<uint>();
 		
-		// The recipients come from the whole friend list, not from _toSendAll.
-		foreach (PlayerModel player in m_player.listFriend)
+		foreach (PlayerModel player in _toSendAll)
 		{
 			if (player.isFullFriend)
 			{

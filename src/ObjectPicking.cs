@@ -220,7 +220,8 @@ public abstract class ObjectPicking<T> : IPickingState where T : EditableObject 
 
 	/// <summary>
 	/// A bought object waits for a free place (or a support) before the purchase is confirmed; an
-	/// owned one is put down where it is, or back where it was when the place is taken.
+	/// owned one is put down where it is, or back where it was when the place is taken (one with no
+	/// earlier place stays held, as a bought one does).
 	/// </summary>
 	void DropEditedObject() {
 		T obj = _editedObject;
@@ -236,8 +237,9 @@ public abstract class ObjectPicking<T> : IPickingState where T : EditableObject 
 		} else {
 			_editedObject = null;
 			_supportHovered = null;
-			if (support == null || !support.PutOn(obj as StandardObject)) {
-				obj.setEditionMode(false);
+			if ((support == null || !support.PutOn(obj as StandardObject)) && !obj.setEditionMode(false)) {
+				_editedObject = obj;
+				return;
 			}
 		}
 		_pressed = false;

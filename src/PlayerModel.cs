@@ -4202,7 +4202,7 @@ public class PlayerModel
 
     public bool HasNewMails()
     {
-        string todaydate = System.DateTime.Today.ToString("yyyyMMdd");
+        string todaydate = System.DateTime.Today.ToString(sPendingItemData.DATE_FORMAT);
         List<MailInfo> _mailList = GetAllMailInfos();
         for (int i = 0; i < _mailList.Count; ++i)
         {

@@ -838,9 +838,9 @@ namespace GameServer {
 
 		/// <summary>
 		/// Codes, each usable once by a player (then -3): GIFT (type 1) puts two furniture items of Items in
-		/// the mailbox, FRIEND (type 0) makes the first known friend a friend, DEPLETED is used up (-2); any
-		/// other code is unknown (-1). The pending items sent are the player's whole list (the game replaces
-		/// its own with it).
+		/// the mailbox (dated today in the game's chunk format, as its invites are), FRIEND (type 0) makes the
+		/// first known friend a friend, DEPLETED is used up (-2); any other code is unknown (-1). The pending
+		/// items sent are the player's whole list (the game replaces its own with it).
 		/// </summary>
 		private JsonObject ConsumeCode(ServerPlayer player, string code) {
 			string key = code.Trim().ToUpperInvariant();
@@ -862,7 +862,7 @@ namespace GameServer {
 				List<int> furniture;
 				GameData.Items(out floorItem, out roomItem, out furniture);
 				foreach (int itemId in furniture.Take(2)) {
-					player.m_pendingItems.Add(new PendingItem(itemId, PendingItem.ORIGIN_PROMOCODE, key));
+					player.m_pendingItems.Add(new PendingItem(itemId, PendingItem.ORIGIN_PROMOCODE, "B" + DateTime.Today.ToString("yyMMdd") + ";C;H0;J0"));
 				}
 				player.m_usedCodes.Add(key);
 				answer["code_type"] = 1;

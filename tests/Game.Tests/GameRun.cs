@@ -4,8 +4,8 @@
 // the host's script commands do, and the server's records (players, action batches) to read back.
 // The engine is static, so the tests of this assembly run one at a time; the game's own static state
 // (singletons, Main's logo flag) lives on from one run to the next in the process, as it would after an
-// in-process restart, except the active session, the closing flag and the action batches held in memory,
-// dropped as a new process would.
+// in-process restart, except the active session, the closing flag, the mailbox-opened flag and the action
+// batches held in memory, dropped as a new process would.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,13 +49,14 @@ namespace Game.Tests {
 		}
 
 		// A launch is a new process: the game's static session state of an earlier run in this process is
-		// dropped (no active session, not closing, no action batches held in memory, no device locale read, no
-		// analytics tracker), so the start goes by the saved PlayerPrefs and the device's settings as at a
-		// launch. (The batches' store would otherwise keep the batches of an earlier run's player of the same
-		// id, from another GAME_HOME, and save them here.) MobileSession and ActionLogLocalStorage are internal
-		// to the game: their singletons are made anew by reflection, as their static initialisers do at a launch.
+		// dropped (no active session, not closing, the mailbox not yet opened, no action batches held in memory, no
+		// device locale read, no analytics tracker), so the start goes by the saved PlayerPrefs and the device's
+		// settings as at a launch. (The batches' store would otherwise keep the batches of an earlier run's player
+		// of the same id, from another GAME_HOME, and save them here.) MobileSession and ActionLogLocalStorage are
+		// internal to the game: their singletons are made anew by reflection, as their static initialisers do at a launch.
 		static void NewProcess() {
 			global::Main.isApplicationClosing = false;
+			global::Main.m_isPopupMailOpened = false;
 			typeof(LocaleHelper).GetField("m_isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			typeof(HoneyTracksUtil).GetField("m_ht", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			foreach (string singleton in new[] { "MobileSession", "ActionLogLocalStorage" }) {
@@ -111,6 +112,16 @@ namespace Game.Tests {
 				Wait(2);
 			}
 			EngineHost.SetMouse(to, false);
+		}
+
+		/// <summary>The pointer rests over a floor quarter (a held object follows it), then taps there.</summary>
+		public void DropAtQuarter(int x, int y) {
+			Wait(60);
+			Vector3 screen = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(x, y));
+			EngineHost.SetMouse(new Vector2(screen.x, screen.y), false);
+			Wait(6);
+			Tap(screen.x, screen.y);
+			Wait(2);
 		}
 
 		// A point in the middle band of the screen where a finger touches nothing but the floor (or nothing): no HUD

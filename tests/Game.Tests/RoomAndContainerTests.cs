@@ -69,16 +69,6 @@ namespace Game.Tests {
 			run.Tap(screen.x, screen.y);
 		}
 
-		// The pointer rests over a floor quarter (the held object follows it), then taps there.
-		static void DropAtQuarter(GameRun run, int x, int y) {
-			run.Wait(60);
-			Vector3 screen = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(x, y));
-			EngineHost.SetMouse(new Vector2(screen.x, screen.y), false);
-			run.Wait(6);
-			run.Tap(screen.x, screen.y);
-			run.Wait(2);
-		}
-
 		// The popup of this type is the current one, its view loaded.
 		static bool PopupReady(string type) {
 			return PopupManager.instance.CurrentPopupType == type && PopupManager.instance.currentPopup.isInitialized();
@@ -90,7 +80,7 @@ namespace Game.Tests {
 			Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 120), run.Tail());
 			Vector3 screen = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(near));
 			EngineHost.SetMouse(new Vector2(screen.x, screen.y), false);
-			DropAtQuarter(run, x, y);
+			run.DropAtQuarter(x, y);
 		}
 
 		// The ring shows, and the camera has glided to bring it on screen.
@@ -139,14 +129,14 @@ namespace Game.Tests {
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_4"), run.Tail());
 				Assert.True(Main.Instance.pickingContext.IsHoldingObject(), run.Tail());
 
-				DropAtQuarter(run, 3, 3);
+				run.DropAtQuarter(3, 3);
 				Assert.False(Main.Instance.pickingContext.IsHoldingObject());
 				Assert.Equal(start, wardrobe.ElemModel.position);
 
 				TapObject(run, "item_wardrobe_001");
 				OpenRing(run);
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_4"), run.Tail());
-				DropAtQuarter(run, 8, 2);
+				run.DropAtQuarter(8, 2);
 				Assert.False(Main.Instance.pickingContext.IsHoldingObject());
 				Vector2 moved = wardrobe.ElemModel.position;
 				Assert.NotEqual(start, moved);
@@ -186,7 +176,7 @@ namespace Game.Tests {
 			using (GameRun run = BootIntoGame(p => p.UnplacedItems.Add(161), "popup_item_created")) {
 				Assert.True(run.Press("popup_item_created", "btn_use"), run.Tail());
 				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 60), run.Tail());
-				DropAtQuarter(run, 7, 2);
+				run.DropAtQuarter(7, 2);
 				Assert.False(Main.Instance.pickingContext.IsHoldingObject());
 				Element chair = GameObject.Find("item_chair_001").GetComponent<Element>();
 				Assert.False(chair.ElemModel.undefinedLocation);
@@ -204,7 +194,7 @@ namespace Game.Tests {
 			using (GameRun run = BootIntoGame(p => p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE)) {
 				Character character = Main.Instance.myPerfectMan;
 				Assert.NotEqual(new Vector2(8, 2), character.position);
-				DropAtQuarter(run, 8, 2);
+				run.DropAtQuarter(8, 2);
 				Assert.True(run.RunUntil(() => character.position == new Vector2(8, 2), 1500), "at " + character.position + ", " + run.Tail());
 
 				Element bed = GameObject.Find("item_bed_001").GetComponent<Element>();
@@ -321,7 +311,7 @@ namespace Game.Tests {
 				Assert.True(GameRun.OpenFromMall(run, "btn_furnitures", "popup_furnitures_shop"), run.Tail());
 				Assert.True(run.Press("popup_furnitures_shop", "btn_livingroom_desk"), run.Tail());
 				Assert.True(run.TapItem(163), run.Tail());
-				DropAtQuarter(run, 8, 2);
+				run.DropAtQuarter(8, 2);
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
 				Element desk = GameObject.Find("item_desk_001").GetComponent<Element>();
 				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_BUYITEM, a => (uint)a["metaid"] == 163), 1200), run.Tail());
@@ -581,10 +571,10 @@ namespace Game.Tests {
 				Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
 				ElementModel burger = Main.Instance.Player.FridgeElemModelList.Single(e => e.itemModel.id == 200);
 				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 300), run.Tail());
-				DropAtQuarter(run, 8, 2);
+				run.DropAtQuarter(8, 2);
 				Assert.True(run.RunUntil(() => Main.Instance.grid.Cave != null, 60), run.Tail());
 				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 300), run.Tail());
-				DropAtQuarter(run, 5, 7);
+				run.DropAtQuarter(5, 7);
 				StandardObject table = GameObject.Find("item_table_001").GetComponent<StandardObject>();
 				Assert.True(run.RunUntil(() => !table.ElemModel.undefinedLocation && !PopupManager.instance.IsPopupShown, 300), run.Tail());
 				Assert.True(table.CanSupport);

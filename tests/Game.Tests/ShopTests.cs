@@ -275,24 +275,29 @@ namespace Game.Tests {
 			}
 		}
 
-		// J25: a keepsake with no resale value (Garden gnome, trashable, not sellable) comes with no place; put in the
-		// room, its ring offers trash, not sell: trashed, it is gone, no money comes back, the trash is logged.
+		// J25: a keepsake with no resale value (Garden gnome, trashable, not sellable) bought at the decoration shop and
+		// put in the room: its ring offers trash, not sell: trashed, it is gone, no money comes back, the trash is logged.
 		[Fact]
 		public void TrashPlacedObject() {
-			using (GameRun run = Boot(1000, setup: p => { p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE; p.UnplacedItems.Add(173); }, waitFor: "popup_item_created")) {
-				Assert.True(run.Press("popup_item_created", "btn_use"), run.Tail());
-				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 60), run.Tail());
-				// The pointer rests over a free floor quarter (the held gnome follows it), then taps there.
-				run.Wait(30);
-				Vector3 screen = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(7, 2));
-				UnityEngine.EngineHost.SetMouse(new Vector2(screen.x, screen.y), false);
-				run.Wait(6);
-				run.Tap(screen.x, screen.y);
+			using (GameRun run = Boot(1000, setup: p => p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE)) {
+				Assert.True(OpenFromMall(run, "btn_furnitures", "popup_furnitures_shop"), run.Tail());
+				// living room, hobby, then decoration
+				Assert.True(run.Press("popup_furnitures_shop", "btn_arrow_next"), run.Tail());
+				Assert.True(run.Press("popup_furnitures_shop", "btn_arrow_next"), run.Tail());
+				Assert.True(run.Press("popup_furnitures_shop", "btn_decoration_various"), run.Tail());
+				run.Wait(2);
+				Assert.True(run.TapItem(173), run.Tail());
+				run.DropAtQuarter(7, 2);
+				Assert.True(run.RunUntil(() => Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 30), run.Tail());
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
 				Assert.True(run.RunUntil(() => Placed(173) == 1 && Sent(run, WSConst.ActionType.TYPE_PUTONFLOOR) > 0, 1200), run.Tail());
 				int money = Main.Instance.Player.Money;
+				Assert.Equal(1000 - 50, money);
 				Element gnome = Main.Instance.listRooms.SelectMany(r => r.listElements).First(e => e != null && e.itemModel.id == 173);
 
-				run.Wait(60);
+				// The character comes to see the new gnome and stands over it: a tap on the floor sends it away.
+				run.DropAtQuarter(5, 7);
+				Assert.True(run.RunUntil(() => Main.Instance.myPerfectMan.position == new Vector2(5, 7), 1500), run.Tail());
 				Assert.True(run.Tap(gnome.name), run.Tail());
 				Assert.True(run.RunUntil(() => GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6") != null, 60), run.Tail());
 				UMovieClip sellOrTrash = GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_6").GetComponent<UMovieClip>();
@@ -365,7 +370,8 @@ namespace Game.Tests {
 
 		// J27: at the works shop, a tiled floor put on the room's floor and a striped wallpaper on a wall, each paid; a
 		// small room bought and put next to the first one: it is built (BuyRoomLog) and under construction for its
-		// 600 minutes; launched again ten hours on (the server's clock), the game finds it done and says so.
+		// 600 minutes, its building site shows with the time left, and a tap on its floor asks friends to help;
+		// launched again ten hours on (the server's clock), the game finds it done and says so.
 		[Fact]
 		public void BuildFloorWallpaperAndRoom() {
 			string home = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shop-test-" + Guid.NewGuid().ToString("N"));
@@ -456,6 +462,27 @@ namespace Game.Tests {
 				Assert.Equal(Room.RoomStatus.BUILDING, built.Status);
 				Assert.Equal(600 * 60, built.Duration);
 				Assert.True(built.TimeLeft > 0);
+				// The building site shows, with the time left over it; a tap on the room's floor asks friends to help. The
+				// room's share popup, and the offer of the scenario that the shop visits started, come first: each is closed;
+				// the room is panned (a finger drag) to bring the floor beside the site to the middle of the screen.
+				Assert.NotNull(GameObject.Find("item_construct_001"));
+				Assert.True(run.RunUntil(() => built.GetComponentInChildren<RoomParameter>() != null, 300), run.Tail());
+				Assert.StartsWith("09h:", built.GetComponentInChildren<RoomParameter>().GetComponent<TextMesh>().text);
+				Vector3 floor = Utils.getWorldPositionFromQuarter(built.position + new Vector2(1, 5));
+				for (int i = 0; i < 20 && !IsOpen("popup_ask_friend_help"); i++) {
+					Vector3 at = Camera.main.WorldToScreenPoint(floor);
+					Vector2 move = new Vector2(Screen.width / 2 - at.x, Screen.height / 2 - at.y);
+					if (PopupManager.instance.IsPopupShown) {
+						if (PopupManager.instance.CurrentPopupType != "popup_ask_friend_help") run.Press(PopupManager.instance.CurrentPopupType, "btn_close");
+					} else if (move.magnitude > 100) {
+						Vector2 from = GameRun.FreeFloorPoint();
+						run.Drag(from, from + move * 0.3f, 1);
+					} else {
+						run.Tap(at.x, at.y);
+					}
+					run.Wait(30);
+				}
+				Assert.True(IsOpen("popup_ask_friend_help"), run.Tail());
 				roomId = built.id;
 				run.Wait(300);
 				Assert.True(Main.Instance.listRooms.Contains(built) && built.Status == Room.RoomStatus.BUILDING, run.Tail());

@@ -189,9 +189,7 @@ namespace Game.Tests {
 		[Fact]
 		public void PendingPurchaseFinishedAtNextStart() {
 			string home = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-			using (GameServer.Server server = new GameServer.Server()) {
-				server.NewAccountSetup = p => { p.Name = "Social"; p.StateBits = GameServer.ServerPlayer.STATE_INITIALIZED; p.Money = 5000; p.Love = 20; };
-				server.Start();
+			using (GameServer.Server server = StartServer()) {
 				int port = server.Port;
 				long playerId;
 				using (GameRun run = Boot(home: home, serverUrl: server.BaseUrl)) {
@@ -216,6 +214,15 @@ namespace Game.Tests {
 				}
 			}
 			try { System.IO.Directory.Delete(home, true); } catch (System.IO.IOException) { }
+		}
+
+		/// <summary>A server stand-in of its own, started, whose new account is the existing character of Boot (for
+		/// a test that launches the game twice).</summary>
+		static GameServer.Server StartServer() {
+			GameServer.Server server = new GameServer.Server();
+			server.NewAccountSetup = p => { p.Name = "Social"; p.StateBits = GameServer.ServerPlayer.STATE_INITIALIZED; p.Money = 5000; p.Love = 20; };
+			server.Start();
+			return server;
 		}
 
 		// ------------------------------------------------------------------------------------------ mail
@@ -250,17 +257,12 @@ namespace Game.Tests {
 
 		/// <summary>J42: gifts in the pending items show in the mailbox; a checked one is deleted
 		/// (TYPE_DELETEPENDINGITEM); opening the other gives popup_item_gift, whose use button places it
-		/// (TYPE_USEPENDINGITEM) and closes the mailbox; the server's list and the HUD counter follow.</summary>
+		/// (TYPE_USEPENDINGITEM) and closes the mailbox; the server's list and the HUD counter follow. J29: sent to
+		/// a cellar with no free slot it stays in the mailbox; held, it is put down on a free place only.</summary>
 		[Fact]
 		public void MailboxGiftsAreUsedOrDeleted() {
 			using (GameRun run = Boot()) {
-				Assert.True(run.Press("HEADER_HUD", "btn_mailbox"), run.Tail());
-				Assert.True(WaitOpen(run, "popup_mail_box"), run.Tail());
-				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_promocode"), run.Tail());
-				Assert.True(WaitOpen(run, "popup_promo_code"), run.Tail());
-				Assert.True(TypeText(run, "GIFT"), run.Tail());
-				Assert.True(WaitOpen(run, "popup_mail_box"), run.Tail());
-				run.Wait(10);
+				GiftCode(run);
 				Assert.Equal(2, MailRows().Length);
 
 				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_checkbox"), run.Tail());
@@ -272,13 +274,51 @@ namespace Game.Tests {
 
 				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_mailbox_message"), run.Tail());
 				Assert.True(WaitOpen(run, "popup_item_gift"), run.Tail());
+				// J29: to the cellar with no free slot (the home has no cellar), it asks to clean up and stays in the mailbox.
+				Assert.True(run.Press("POPUP_ITEM_CREATED", "btn_cave"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_gen"), run.Tail());
+				Assert.True(run.Press("popup_gen", "btn_no"), run.Tail());
+				Assert.True(WaitOpen(run, "popup_item_gift"), run.Tail());
+				Assert.Equal(1, Main.Instance.Player.GetPendingItemCount());
 				Assert.True(run.Press("POPUP_ITEM_CREATED", "btn_use"), run.Tail());
 				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_USEPENDINGITEM) == 1, 300), run.Tail());
 				Assert.Empty(ServerPlayer(run).PendingItems);
 				// Placing it closes the mailbox: the item is in the player's hand.
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType != "popup_mail_box" && !PopupManager.instance.IsPopupShown, 120), run.Tail());
 				Assert.True(run.RunUntil(() => MailCounter() == "0", 60), run.Tail());
+				// J29: let go over a taken place (the bed), it stays in hand; on a free place it is put there.
+				run.DropAtQuarter(3, 3);
+				Assert.True(Main.Instance.pickingContext.IsHoldingObject(), run.Tail());
+				run.DropAtQuarter(8, 2);
+				Assert.False(Main.Instance.pickingContext.IsHoldingObject(), run.Tail());
+				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_PUTONFLOOR) == 1, 1200), run.Tail());
 			}
+		}
+
+		/// <summary>The mailbox opened from the HUD takes the gift code, GIFT, and shows its gifts.</summary>
+		static void GiftCode(GameRun run) {
+			Assert.True(run.Press("HEADER_HUD", "btn_mailbox"), run.Tail());
+			Assert.True(WaitOpen(run, "popup_mail_box"), run.Tail());
+			Assert.True(run.Press("POPUP_MAIL_BOX", "btn_promocode"), run.Tail());
+			Assert.True(WaitOpen(run, "popup_promo_code"), run.Tail());
+			Assert.True(TypeText(run, "GIFT"), run.Tail());
+			Assert.True(WaitOpen(run, "popup_mail_box"), run.Tail());
+			run.Wait(10);
+		}
+
+		/// <summary>J04: gifts received today (the gift code's) bring the "new mail" popup_ok at the next start.</summary>
+		[Fact]
+		public void NewMailPopupAtTheNextStart() {
+			string home = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			using (GameServer.Server server = StartServer()) {
+				using (GameRun run = Boot(home: home, serverUrl: server.BaseUrl)) {
+					GiftCode(run);
+				}
+				using (GameRun run = Boot(home: home, serverUrl: server.BaseUrl, stopAt: "popup_ok")) {
+					Assert.Contains(MelviFen.Unity.UTextManager.GetText("txt_txt_new_mailbox"), Texts("mc_txt_event_talk6"));
+				}
+			}
+			try { System.IO.Directory.Delete(home, true); } catch (System.IO.IOException) { }
 		}
 
 		// ------------------------------------------------------------------------------------------ social
@@ -444,8 +484,8 @@ namespace Game.Tests {
 		/// <summary>J44: signed in with Facebook, with a Facebook friend who has not installed the game (the stand-in's
 		/// FB_FRIENDS_WITHOUT_APP): the friends popup's invite button opens the friend picker, which offers that
 		/// friend only (not the players); inviting sends the Facebook request and TYPE_INVITATION_SET. Then the Ask
-		/// button of an achievement's item opens popup_ask_friend_help with the playing friends only; accepting
-		/// sends TYPE_MAILSENDREQUEST with that item to each of them.</summary>
+		/// button of an achievement's item opens popup_ask_friend_help with the playing friends only; one picked,
+		/// accepting sends TYPE_MAILSENDREQUEST with that item to that friend only.</summary>
 		[Fact]
 		public void InviteAFriendAndAskFriendsForHelp() {
 			Environment.SetEnvironmentVariable("FB_FRIENDS_WITHOUT_APP", "100009:Friend Nine");
@@ -472,11 +512,14 @@ namespace Game.Tests {
 					PlayerModel[] offered = PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>()
 						.Select(b => b.GetParam() as PlayerModel).Where(p => p != null).ToArray();
 					Assert.Equal(new uint[] { 101, 102 }, offered.Select(p => p.id).OrderBy(id => id));
-					Assert.True(run.Press("popup_ask_friend_help", PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().First(b => b.GetParam() is PlayerModel).buttonName), run.Tail());
+					GUIButton picked = PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().First(b => b.GetParam() is PlayerModel);
+					long pickedId = ((PlayerModel)picked.GetParam()).id;
+					Assert.True(run.Press("popup_ask_friend_help", picked.buttonName), run.Tail());
 					Assert.True(run.Press("popup_ask_friend_help", "btn_accept"), run.Tail());
-					Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_MAILSENDREQUEST) == 2, 600), run.Tail());
+					Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_MAILSENDREQUEST) > 0, 600), run.Tail());
+					run.Wait(60);
 					var mails = GameRun.Actions(run.Server, WSConst.ActionType.TYPE_MAILSENDREQUEST);
-					Assert.Equal(new long[] { 101, 102 }, mails.Select(a => (long)a["friendId"]).OrderBy(id => id));
+					Assert.Equal(pickedId, (long)mails.Single()["friendId"]);
 					uint[] askable = Main.Instance.Player.listAchievement.Select(a => a.GetObjectif(0))
 						.Select(o => (uint)o.paramValue[o.paramType.IndexOf(MissionsConstants.Type_Param.ID_ITEM_MODEL)]).ToArray();
 					Assert.All(mails, a => Assert.Contains((uint)(long)a["metaid"], askable));
