@@ -4,10 +4,14 @@
 // Without commands it runs --frames frames (default 600) and exits. Commands, one a line in FILE or one an
 // argument ('#' starts a comment):
 //   wait N                  tick N frames
-//   press <menu> <button>   a GUI button by menu (GUIManager.GUI_ELEM_TYPE name or popup type) and buttonName
+//   press <menu> <button> [N]  a GUI button by menu (GUIManager.GUI_ELEM_TYPE name or popup type) and buttonName:
+//                           the Nth shown button of that name (1-based; without N the last)
 //   tap X Y | tap <object>  a tap on a screen point (pixels, origin bottom-left) or on a named scene object
+//   drag X1 Y1 X2 Y2        a finger down at the first point, moved, lifted at the second
+//   wheel N                 the mouse wheel turned N notches (negative: the other way)
 //   key <KeyCode>           a key pressed and released
-//   gui <label>             the IMGUI button with this label clicked
+//   gui <label> [N]         the Nth IMGUI button (toggle, toolbar entry) drawn with this label clicked (default
+//                           1); the label is taken as written after "gui ", leading spaces included
 //   field <label>|<text>    text typed into the IMGUI text field drawn after that label
 //   type <text>             text typed into the open on-screen keyboard, then confirmed (done)
 //   add <ComponentClass>    a component added to the scene (a debug tool)
@@ -28,6 +32,8 @@ namespace Host {
 		const int DEFAULT_FRAMES = 600;
 		const int DEFAULT_SCRIPT_FRAMES = 18000;
 		const int DEFAULT_FPS = 120;
+		// frames a dragging finger rests down before it moves (past the picking's delay for a camera drag)
+		const int DRAG_HOLD_FRAMES = 10;
 
 		public static int Main(string[] args) {
 			string server = null, home = null, scriptFile = null;
@@ -88,6 +94,8 @@ namespace Host {
 					player.FrameCap = int.Parse(rest, CultureInfo.InvariantCulture);
 					return true;
 				case "press":
+					int n;
+					if (words.Length == 3 && int.TryParse(words[2], NumberStyles.None, CultureInfo.InvariantCulture, out n) && n > 0) return player.Press(words[0], words[1], n);
 					return words.Length == 2 && player.Press(words[0], words[1]);
 				case "tap":
 					float x, y;
@@ -96,14 +104,36 @@ namespace Host {
 						return true;
 					}
 					return player.Tap(rest);
+				case "drag": {
+					float[] p = new float[4];
+					if (words.Length != 4) return false;
+					for (int i = 0; i < 4; i++) {
+						if (!float.TryParse(words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out p[i])) return false;
+					}
+					player.Drag(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]), DRAG_HOLD_FRAMES);
+					return true;
+				}
+				case "wheel":
+					int notches;
+					if (!int.TryParse(rest, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out notches)) return false;
+					player.Wheel(notches);
+					return true;
 				case "key":
 					KeyCode key;
 					if (!Enum.TryParse(rest, true, out key)) return false;
 					player.Key(key);
 					return true;
-				case "gui":
-					player.Gui(rest);
+				case "gui": {
+					// the label as written (leading spaces kept), then an optional N
+					string label = space < 0 ? "" : line.Substring(space + 1);
+					int last = label.LastIndexOf(' '), nth;
+					if (last > 0 && int.TryParse(label.Substring(last + 1), NumberStyles.None, CultureInfo.InvariantCulture, out nth) && nth > 0) {
+						player.Gui(label.Substring(0, last), nth);
+					} else {
+						player.Gui(label);
+					}
 					return true;
+				}
 				case "type":
 					player.Type(rest);
 					return true;

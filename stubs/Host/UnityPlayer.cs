@@ -3,9 +3,12 @@
 // mask cameras, CharacterModelsScene, the SceneAssets and sound objects), builds the additive resources level
 // when the code asks for it, starts the server stand-in (stubs/GameServer) on a free loopback port unless an
 // address is given, points the game's hosts at it (GAME_SERVER) and ticks frames with EngineHost. Input is
-// what a player's finger or keyboard would give: taps go through Input to the game's own picking.
+// what a player's finger or keyboard would give: taps go through Input to the game's own picking. GAME_LOG
+// (the game's Log type bits) shows the game's own log.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
@@ -102,6 +105,13 @@ namespace Host {
 
 			gameScene.AddComponent<JSCommunication>();
 			gameScene.AddComponent<global::Main>();
+			// GAME_LOG: the game's own log (Log.Print and the rest) of these Log.LOGTYPE_* bits is shown, as a
+			// developer's build turns it on after Main's Awake set the defaults (warnings and errors only)
+			int gameLog;
+			if (int.TryParse(Environment.GetEnvironmentVariable("GAME_LOG"), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out gameLog)) {
+				Log.SetLoggingLevel(Log.LOG_INFO | Log.LOG_WARN | Log.LOG_ERROR | Log.LOG_CRITICAL);
+				Log.enableMessageType(gameLog);
+			}
 		}
 
 		static Camera NewCamera(string name, string tag, float depth, Vector3 position, float far) {
@@ -158,6 +168,29 @@ namespace Host {
 			Tick(2);
 		}
 
+		/// <summary>A finger drag on the screen: it rests at from, goes down and holds holdFrames frames, moves to
+		/// to in ten steps of two frames, and lifts there.</summary>
+		public void Drag(Vector2 from, Vector2 to, int holdFrames) {
+			EngineHost.SetMouse(from, false);
+			Tick(4);
+			EngineHost.SetMouse(from, true);
+			Tick(holdFrames);
+			for (int i = 1; i <= 10; i++) {
+				EngineHost.SetMouse(from + (to - from) * (i / 10f), true);
+				Tick(2);
+			}
+			EngineHost.SetMouse(to, false);
+		}
+
+		/// <summary>Turns the mouse wheel n notches (negative: the other way), one notch a frame as Input's
+		/// "Mouse ScrollWheel" gives it, a few frames apart.</summary>
+		public void Wheel(int n) {
+			for (int i = 0; i < Math.Abs(n); i++) {
+				EngineHost.Scroll(Math.Sign(n));
+				Tick(3);
+			}
+		}
+
 		/// <summary>Taps a named scene object where it shows: a GUI object through the GUI camera, any
 		/// other through Camera.main (at its collider's centre when it has one).</summary>
 		public bool Tap(string objectName) {
@@ -180,13 +213,14 @@ namespace Host {
 		}
 
 		/// <summary>Presses a GUI button by menu (a GUIManager.GUI_ELEM_TYPE name, or an open popup's type) and
-		/// buttonName, as a tap on it would: a tap on its collider when that is on screen and what the GUI picking
-		/// finds under the point; otherwise (no collider, off screen, covered) the calls GUIPicking makes on a
-		/// tapped button.</summary>
-		public bool Press(string menu, string buttonName) {
-			GUIButton button = FindButton(menu, buttonName);
+		/// buttonName, the nth shown button of that name (1-based; 0: the last), as a tap on it would: a tap on its
+		/// collider when that is on screen and what the GUI picking finds under the point; otherwise (no collider,
+		/// off screen, covered) the calls GUIPicking makes on a tapped button.</summary>
+		public bool Press(string menu, string buttonName, int n = 0) {
+			List<GUIButton> shown = FindButtons(menu, buttonName);
+			GUIButton button = n <= 0 ? (shown.Count > 0 ? shown[shown.Count - 1] : null) : (n <= shown.Count ? shown[n - 1] : null);
 			if (button == null) {
-				Debug.LogWarning("[host] press: no active button " + buttonName + " in " + menu);
+				Debug.LogWarning("[host] press: no active button " + buttonName + (n > 0 ? " " + n : "") + " in " + menu + " (" + shown.Count + " shown)");
 				return false;
 			}
 			Camera camera = GuiCamera;
@@ -198,7 +232,7 @@ namespace Host {
 				Vector3 screen = camera.WorldToScreenPoint(collider.bounds.center);
 				RaycastHit hit;
 				bool onScreen = screen.x > 0f && screen.y > 0f && screen.x < Screen.width && screen.y < Screen.height;
-				if (onScreen && Physics.Raycast(camera.ScreenPointToRay(screen), out hit, 110000f, GUI_PICK_LAYERS) && hit.collider.transform.parent == button.transform) {
+				if (onScreen && Physics.Raycast(camera.ScreenPointToRay(screen), out hit, 110000f, GUI_PICK_LAYERS) && TappedButton(hit) == button.transform) {
 					Debug.Log("[host] press " + menu + " " + buttonName + ": tap at " + (int)screen.x + "," + (int)screen.y);
 					Tap(new Vector2(screen.x, screen.y));
 					return true;
@@ -214,24 +248,35 @@ namespace Host {
 			return true;
 		}
 
-		static GUIButton FindButton(string menu, string buttonName) {
-			GUIButton found = null;
+		// The button (its object) that a tap reaches where the GUI picking hit this collider: the collider's parent,
+		// or behind a scroll area, which passes a tap on to what lies under it (ScrollTouchArea.HitTestButtonRelease),
+		// the parent of the collider hit from just behind it.
+		static Transform TappedButton(RaycastHit hit) {
+			if (hit.collider.GetComponent<ScrollTouchArea>() == null) return hit.collider.transform.parent;
+			RaycastHit behind;
+			Vector3 from = new Vector3(hit.point.x, hit.point.y, hit.point.z + 0.01f);
+			return Physics.Raycast(from, Vector3.forward, out behind, 110000f, GUI_PICK_LAYERS) ? behind.collider.transform.parent : null;
+		}
+
+		// The shown (active) buttons of that name in the menu, in its order, or in the open popups of that type.
+		static List<GUIButton> FindButtons(string menu, string buttonName) {
+			List<GUIButton> shown = new List<GUIButton>();
 			GUIManager.GUI_ELEM_TYPE type;
 			if (Enum.TryParse(menu, true, out type) && GUIManager.Instance != null) {
-				System.Collections.Generic.List<GUIButton> list = GUIManager.Instance.GetButton(type, buttonName);
+				List<GUIButton> list = GUIManager.Instance.GetButton(type, buttonName);
 				if (list != null) {
-					foreach (GUIButton b in list) if (b != null && b.gameObject.activeInHierarchy) found = b;
+					foreach (GUIButton b in list) if (b != null && b.gameObject.activeInHierarchy) shown.Add(b);
 				}
-				if (found != null) return found;
+				if (shown.Count > 0) return shown;
 			}
 			foreach (Object o in Object.FindObjectsOfType(typeof(PopupBase))) {
 				PopupBase popup = (PopupBase)o;
 				if (popup.TypePopup != menu) continue;
 				foreach (GUIButton b in popup.GetComponentsInChildren<GUIButton>()) {
-					if (b.buttonName == buttonName) found = b;
+					if (b.buttonName == buttonName) shown.Add(b);
 				}
 			}
-			return found;
+			return shown;
 		}
 
 		static Camera GuiCamera {
@@ -248,9 +293,9 @@ namespace Host {
 			Tick(2);
 		}
 
-		/// <summary>Clicks the IMGUI button with this label in the next frame's OnGUI.</summary>
-		public void Gui(string label) {
-			EngineHost.ClickGUI(label);
+		/// <summary>Clicks the nth IMGUI control drawn with this label (1-based) in the next frame's OnGUI.</summary>
+		public void Gui(string label, int n = 1) {
+			EngineHost.ClickGUI(label, n);
 			Tick(1);
 		}
 

@@ -1,5 +1,7 @@
 // Part of the stand-in for the Unity engine: the host's side of input, screen and IMGUI. What the host
 // sets here becomes visible to the game at the start of the next frame (AdvanceInput, called by Tick).
+using System.Collections.Generic;
+
 namespace UnityEngine {
 	public static partial class EngineHost {
 		// Moves the mouse (screen pixels, origin bottom-left as Input.mousePosition) and sets the left button.
@@ -48,14 +50,15 @@ namespace UnityEngine {
 			Input.s_pendingScroll += delta;
 		}
 
-		// Clicks the IMGUI button, toggle or toolbar entry with this label in the next frame's OnGUI.
 		// In the next OnGUI, the first text field drawn after the label with this text returns text.
 		public static void TypeGUI(string label, string text) {
 			GUI.s_pendingTyped[label] = text;
 		}
 
-		public static void ClickGUI(string label) {
-			GUI.s_pendingClicks.Add(label);
+		// Clicks the nth (1-based) IMGUI button, toggle or toolbar entry drawn with this label in the next
+		// frame's OnGUI.
+		public static void ClickGUI(string label, int n = 1) {
+			GUI.s_pendingClicks.Add(new KeyValuePair<string, int>(label, n));
 		}
 
 		// Types into the last opened on-screen keyboard and confirms it (done).

@@ -6,8 +6,11 @@ namespace UnityEngine {
 	public class GUI {
 		public delegate void WindowFunction(int id);
 
-		internal static readonly List<string> s_pendingClicks = new List<string>();
-		internal static readonly List<string> s_clicks = new List<string>();
+		// the clicks the host made: a label and which control drawn with it (1-based); the controls drawn this
+		// frame, counted by label
+		internal static readonly List<KeyValuePair<string, int>> s_pendingClicks = new List<KeyValuePair<string, int>>();
+		internal static readonly List<KeyValuePair<string, int>> s_clicks = new List<KeyValuePair<string, int>>();
+		private static readonly Dictionary<string, int> s_drawn = new Dictionary<string, int>();
 		private static GUISkin s_skin;
 
 		public static Color color { get; set; } = Color.white;
@@ -37,20 +40,26 @@ namespace UnityEngine {
 			return typed;
 		}
 
-		// True once, for the first control drawn this frame with the label the host clicked.
+		// True once, for the control drawn this frame with the label the host clicked, the nth so drawn.
 		internal static bool TakeClick(string label) {
 			if (label == null) return false;
-			int i = s_clicks.IndexOf(label);
+			int drawn;
+			s_drawn.TryGetValue(label, out drawn);
+			s_drawn[label] = ++drawn;
+			int i = s_clicks.IndexOf(new KeyValuePair<string, int>(label, drawn));
 			if (i < 0) return false;
 			s_clicks.RemoveAt(i);
 			return true;
 		}
 
 		internal static void AdvanceFrame() {
-			foreach (string label in s_clicks) {
-				System.Console.WriteLine("[GUI] click on \"" + label + "\": no control with this label was drawn");
+			foreach (KeyValuePair<string, int> click in s_clicks) {
+				int drawn;
+				s_drawn.TryGetValue(click.Key, out drawn);
+				System.Console.WriteLine("[GUI] click on \"" + click.Key + "\"" + (click.Value > 1 ? " " + click.Value + ": only " + drawn + " control(s)" : ": no control") + " with this label was drawn");
 			}
 			s_clicks.Clear();
+			s_drawn.Clear();
 			s_clicks.AddRange(s_pendingClicks);
 			s_pendingClicks.Clear();
 			s_typed.Clear();

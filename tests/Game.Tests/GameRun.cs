@@ -87,7 +87,7 @@ namespace Game.Tests {
 			RunUntil(() => false, frames);
 		}
 
-		public bool Press(string menu, string buttonName) { return Player.Press(menu, buttonName); }
+		public bool Press(string menu, string buttonName, int n = 0) { return Player.Press(menu, buttonName, n); }
 		/// <summary>Every press so far was a tap that landed on its button (none dispatched to the button itself).</summary>
 		public bool EveryPressTapped() {
 			lock (Log) return !Log.Any(l => l.Contains("dispatched as GUIPicking does"));
@@ -100,19 +100,8 @@ namespace Game.Tests {
 			Assert.True(Press("POPUP_MOBILE_PLAY_CONNECT", button), Tail());
 		}
 
-		/// <summary>A finger drag on the screen: it rests at from, goes down and holds holdFrames frames, moves to
-		/// to in ten steps of two frames, and lifts there.</summary>
-		public void Drag(Vector2 from, Vector2 to, int holdFrames) {
-			EngineHost.SetMouse(from, false);
-			Wait(4);
-			EngineHost.SetMouse(from, true);
-			Wait(holdFrames);
-			for (int i = 1; i <= 10; i++) {
-				EngineHost.SetMouse(from + (to - from) * (i / 10f), true);
-				Wait(2);
-			}
-			EngineHost.SetMouse(to, false);
-		}
+		/// <summary>A finger drag on the screen, as the host's 'drag' (holdFrames frames down before it moves).</summary>
+		public void Drag(Vector2 from, Vector2 to, int holdFrames) { Player.Drag(from, to, holdFrames); }
 
 		/// <summary>The pointer rests over a floor quarter (a held object follows it), then taps there.</summary>
 		public void DropAtQuarter(int x, int y) {

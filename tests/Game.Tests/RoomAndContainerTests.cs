@@ -239,20 +239,13 @@ namespace Game.Tests {
 
 				float[] zooms = Const.ZOOM_TAB;
 				Assert.Equal(zooms[1], camera.orthographicSize);
-				Wheel(run, 1f);
+				run.Player.Wheel(1);
 				Assert.Equal(zooms[2], camera.orthographicSize);
-				Wheel(run, 1f);
+				run.Player.Wheel(1);
 				Assert.Equal(zooms[2], camera.orthographicSize);
-				Wheel(run, -1f);
-				Wheel(run, -1f);
-				Wheel(run, -1f);
+				run.Player.Wheel(-3);
 				Assert.Equal(zooms[0], camera.orthographicSize);
 			}
-		}
-
-		static void Wheel(GameRun run, float notch) {
-			EngineHost.Scroll(notch);
-			run.Wait(3);
 		}
 
 		// A tap on a button of an open popup (by its GUIButton), where it shows through the GUI camera.

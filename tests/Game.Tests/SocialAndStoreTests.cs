@@ -341,8 +341,8 @@ namespace Game.Tests {
 		}
 
 		/// <summary>J40: signed in with Facebook, the HUD friends button opens the friends popup with a button a
-		/// friend who plays; a friend's Profile opens popup_profile, which asks the server for the friend's data and
-		/// draws the friend, dirty (the dirty hair and beard models), with no exception.</summary>
+		/// friend who plays; the second friend's Profile opens popup_profile, which asks the server for that friend's
+		/// data and draws the friend, dirty (the dirty hair and beard models), with no exception.</summary>
 		[Fact]
 		public void FriendsPopupAndProfile() {
 			using (GameRun run = Boot(facebook: true)) {
@@ -354,13 +354,13 @@ namespace Game.Tests {
 				Assert.Equal(2, friends.Length);
 				Assert.Contains(friends, b => b.GetFriendPlayerModel().id == 101);
 
-				// the friend opened (102) is dirty: its character is drawn with the dirty hair and beard
-				run.Server.FindPlayer(102).Gauges = new[] { 100, 0, 10, 100, 100 };
-				Assert.True(run.Press("FOOTER_BUDDY", "btn_buddy1"), run.Tail());
+				// the second friend is dirty: its character is drawn with the dirty hair and beard
+				run.Server.FindPlayer(friends[1].GetFriendPlayerModel().id).Gauges = new[] { 100, 0, 10, 100, 100 };
+				Assert.True(run.Press("popup_mobile_buddies_state", "btn_buddy1", 2), run.Tail());
 				int from = run.Log.Count;
-				Assert.True(run.Press("FOOTER_BUDDY", "btn_profile"), run.Tail());
+				Assert.True(run.Press("popup_mobile_buddies_state", "btn_profile"), run.Tail());
 				Assert.True(WaitOpen(run, "popup_profile"), run.Tail());
-				Assert.True(Logged(run, "/game/player/friend/", 300), run.Tail());
+				Assert.True(Logged(run, "/game/player/friend/" + friends[1].GetFriendPlayerModel().id, 300), run.Tail());
 				Assert.True(Logged(run, "perso_01_mpm_beard_dirty", 300), run.Tail());
 				run.Wait(60);
 				Assert.False(run.LoggedSince(from, "Exception"), run.Tail());

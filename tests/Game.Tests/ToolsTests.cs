@@ -81,14 +81,13 @@ namespace Game.Tests {
 				Assert.True(Sent(run, WSConst.ActionType.TYPE_GD_FORCE_GAUGES) > 0, run.Tail());
 
 				// credits and love: typed into the field after the value's label; their Force buttons are the 4th
-				// and 5th "Force" drawn (after day, usury and dirt), so the host's label click presses all five
+				// and 5th "Force" drawn (after day, usury and dirt)
 				PlayerModel player = Main.Instance.Player;
 				EngineHost.TypeGUI(player.Money.ToString(), "4321");
 				EngineHost.TypeGUI(player.LovePoints.ToString(), "77");
 				run.Wait(1);
-				for (int i = 0; i < 5; i++) {
-					EngineHost.ClickGUI("Force");
-				}
+				EngineHost.ClickGUI("Force", 4);
+				EngineHost.ClickGUI("Force", 5);
 				run.Wait(1);
 				Assert.Equal(4321, player.Money);
 				Assert.Equal(77, player.LovePoints);
@@ -177,8 +176,8 @@ namespace Game.Tests {
 				run.Player.Gui("Missions");
 				run.Wait(1);
 				// by label: the first X drawn is the window's close button, the second the first mission row's
-				EngineHost.ClickGUI("X");
-				EngineHost.ClickGUI("X");
+				EngineHost.ClickGUI("X", 1);
+				EngineHost.ClickGUI("X", 2);
 				run.Wait(2);
 				Assert.DoesNotContain(MissionsManager.Instance.GetCurrentMissionsList(), m => m.modelId == 10);
 				Assert.True(GUIMissionAdd.instance == null, run.Tail());
@@ -346,15 +345,15 @@ namespace Game.Tests {
 				Assert.True(run.Player.Add("DebugParserView"));
 				run.Wait(1);
 				// the three Start buttons: XML, JSON, zip
-				EngineHost.ClickGUI("Start");
-				EngineHost.ClickGUI("Start");
-				EngineHost.ClickGUI("Start");
+				EngineHost.ClickGUI("Start", 1);
+				EngineHost.ClickGUI("Start", 2);
+				EngineHost.ClickGUI("Start", 3);
 				Assert.True(run.RunUntil(() => run.LoggedSince(from, "Anim_pm_JSON.json -> 404"), 600), run.Tail());
 				run.Wait(30);
 				// all three run (their buttons read Stop) and the parsing of every frame throws nothing
-				EngineHost.ClickGUI("Stop");
-				EngineHost.ClickGUI("Stop");
-				EngineHost.ClickGUI("Stop");
+				EngineHost.ClickGUI("Stop", 1);
+				EngineHost.ClickGUI("Stop", 2);
+				EngineHost.ClickGUI("Stop", 3);
 				run.Wait(2);
 				Assert.False(run.LoggedSince(from, "no control with this label"), run.Tail());
 				Assert.False(run.LoggedSince(from, "Exception"), run.Tail());
