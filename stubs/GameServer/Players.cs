@@ -54,8 +54,9 @@ namespace GameServer {
 		/// ("box_list": the player unpacks them with a tap); set before the player's data is sent.
 		/// </summary>
 		public List<int> BoxedItems { get; } = new List<int>();
-		/// <summary>The last daily reward taken (actionType 216): when (unix seconds, 0 for never) and its day in the cycle.</summary>
-		public long DailyRewardTime { get; internal set; }
+		/// <summary>The last daily reward taken (actionType 216): when (unix seconds, 0 for never) and its day in the cycle
+		/// (a test sets the time of a player who took today's reward already: the start then offers none).</summary>
+		public long DailyRewardTime { get; set; }
 		public int DailyRewardDays { get; internal set; }
 		/// <summary>A disaster running (actionType 1200 received, 1201 not yet): its type and source element id.</summary>
 		public bool DisasterInMotion { get; internal set; }

@@ -213,9 +213,10 @@ namespace Host {
 		}
 
 		/// <summary>Presses a GUI button by menu (a GUIManager.GUI_ELEM_TYPE name, or an open popup's type) and
-		/// buttonName, the nth shown button of that name (1-based; 0: the last), as a tap on it would: a tap on its
-		/// collider when that is on screen and what the GUI picking finds under the point; otherwise (no collider,
-		/// off screen, covered) the calls GUIPicking makes on a tapped button.</summary>
+		/// buttonName, the nth shown button of that name (1-based; 0: the last), as a player does: a tap on the centre
+		/// of its collider, through Input and the game's picking. Where that tap would not reach the button (no
+		/// collider, off screen, another collider on top, the game's picking off) the press fails, logs what the tap
+		/// would hit and taps nothing.</summary>
 		public bool Press(string menu, string buttonName, int n = 0) {
 			List<GUIButton> shown = FindButtons(menu, buttonName);
 			GUIButton button = n <= 0 ? (shown.Count > 0 ? shown[shown.Count - 1] : null) : (n <= shown.Count ? shown[n - 1] : null);
@@ -228,24 +229,34 @@ namespace Host {
 			foreach (Collider c in button.GetComponentsInChildren<Collider>()) {
 				if (c.transform.parent == button.transform) { collider = c; break; }
 			}
-			if (camera != null && collider != null) {
-				Vector3 screen = camera.WorldToScreenPoint(collider.bounds.center);
-				RaycastHit hit;
-				bool onScreen = screen.x > 0f && screen.y > 0f && screen.x < Screen.width && screen.y < Screen.height;
-				if (onScreen && Physics.Raycast(camera.ScreenPointToRay(screen), out hit, 110000f, GUI_PICK_LAYERS) && TappedButton(hit) == button.transform) {
-					Debug.Log("[host] press " + menu + " " + buttonName + ": tap at " + (int)screen.x + "," + (int)screen.y);
-					Tap(new Vector2(screen.x, screen.y));
-					return true;
-				}
+			string press = "[host] press " + menu + " " + buttonName + (n > 0 ? " " + n : "");
+			if (camera == null || collider == null) {
+				Debug.LogWarning(press + ": failed, the button has no collider to tap");
+				return false;
 			}
-			Debug.Log("[host] press " + menu + " " + buttonName + ": " + (collider == null ? "no collider" : "off screen or not under the pointer") + ", dispatched as GUIPicking does");
-			button.RollOver();
-			button.On();
-			button.MouseDown();
-			button.MouseUp();
-			button.RollOut();
-			Tick(1);
+			Vector3 screen = camera.WorldToScreenPoint(collider.bounds.center);
+			string at = (int)screen.x + "," + (int)screen.y;
+			if (screen.x <= 0f || screen.y <= 0f || screen.x >= Screen.width || screen.y >= Screen.height) {
+				Debug.LogWarning(press + ": failed, off screen at " + at);
+				return false;
+			}
+			RaycastHit hit;
+			bool hitSomething = Physics.Raycast(camera.ScreenPointToRay(screen), out hit, 110000f, GUI_PICK_LAYERS);
+			PickingContext picking = Camera.main != null ? Camera.main.GetComponent<PickingContext>() : null;
+			if (!hitSomething || TappedButton(hit) != button.transform || picking == null || !picking.enabled) {
+				Debug.LogWarning(press + ": failed, a tap at " + at + " hits " + (hitSomething ? Path(hit.collider.transform) : "nothing")
+					+ (picking == null || !picking.enabled ? " and the game's picking is off" : ""));
+				return false;
+			}
+			Debug.Log(press + ": tap at " + at);
+			Tap(new Vector2(screen.x, screen.y));
 			return true;
+		}
+
+		static string Path(Transform t) {
+			string path = t.name;
+			for (Transform p = t.parent; p != null && p.parent != null; p = p.parent) path = p.name + "/" + path;
+			return path;
 		}
 
 		// The button (its object) that a tap reaches where the GUI picking hit this collider: the collider's parent,

@@ -10,6 +10,7 @@ using System.Text.Json.Nodes;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests {
 	public class CharacterLifeTests {
@@ -40,15 +41,9 @@ namespace Game.Tests {
 			return run;
 		}
 
-		// The session-opening popups (welcome back, daily reward, like, new mail) are let go.
+		// The session-opening popups (welcome back, daily reward, like, new mail) are let go, a mission accepted.
 		static void CloseStartPopups(GameRun run) {
-			string popup = PopupManager.instance.CurrentPopupType;
-			if (popup == "popup_welcome_back") run.Press(popup, "btn_play");
-			else if (popup == "popup_daily_reward") run.Press(popup, "btn_ok");
-			else if (popup == "popup_like") run.Press(popup, "btn_close");
-			else if (popup == "popup_ok") run.Press(popup, "btn_ok");
-			else if (PopupManager.instance.currentPopup is PopupDailyReward) run.Press("POPUP_DAILY_REWARD", "btn_ok");
-			else if (popup == "popup_mission") { if (!run.Press(popup, "btn_accept") && !run.Press(popup, "btn_ok")) run.Press(popup, "btn_close"); }
+			if (!(IsOpen("popup_mission") && run.Press("popup_mission", "btn_accept"))) run.LetPopupGo();
 		}
 
 		static bool HasAction(Server server, WSConst.ActionType type) {
@@ -225,8 +220,7 @@ namespace Game.Tests {
 		}
 
 		static GUIButton WishButton() {
-			var list = GUIManager.Instance.GetButton(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, "mc_fx_wishes");
-			return list == null ? null : list.LastOrDefault(b => b != null && b.gameObject.activeInHierarchy);
+			return Button(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, "mc_fx_wishes");
 		}
 
 		// The server keeps the time of the player's last action; a launch that long after catches up.
@@ -264,13 +258,7 @@ namespace Game.Tests {
 		// then the camera glides to a stop.
 		static void Drag(GameRun run, Vector2 from, Vector2 to) {
 			run.Drag(from, to, 2);
-			Vector3 last = Camera.main.transform.position;
-			int still = 0;
-			Assert.True(run.RunUntil(() => {
-				still = Camera.main.transform.position == last ? still + 1 : 0;
-				last = Camera.main.transform.position;
-				return still > 5;
-			}, 600), "the camera keeps moving");
+			Assert.True(run.WaitCameraStill(), "the camera keeps moving");
 		}
 
 		static Vector3 WasteScreenPoint(Element waste) {
@@ -351,10 +339,6 @@ namespace Game.Tests {
 				run.Wait(30);
 				Assert.Equal(2, Main.Instance.Player.dayPlay);
 			}
-		}
-
-		static bool IsOpen(string popup) {
-			return PopupManager.instance.CurrentPopupType == popup && PopupManager.instance.currentPopup.isInitialized();
 		}
 
 		static bool HasActionSoon(GameRun run, WSConst.ActionType type) {

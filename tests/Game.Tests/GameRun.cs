@@ -87,10 +87,29 @@ namespace Game.Tests {
 			RunUntil(() => false, frames);
 		}
 
-		public bool Press(string menu, string buttonName, int n = 0) { return Player.Press(menu, buttonName, n); }
-		/// <summary>Every press so far was a tap that landed on its button (none dispatched to the button itself).</summary>
-		public bool EveryPressTapped() {
-			lock (Log) return !Log.Any(l => l.Contains("dispatched as GUIPicking does"));
+		/// <summary>Presses as the host's press does; where something passing over the button takes the tap (a gain
+		/// flying to the HUD), the press is tried again a few frames later, as a player waits for it to pass.</summary>
+		public bool Press(string menu, string buttonName, int n = 0) {
+			int from;
+			lock (Log) from = Log.Count;
+			for (int i = 0; i < 6; i++) {
+				if (Player.Press(menu, buttonName, n)) return true;
+				if (!LoggedSince(from, ": failed, a tap at ")) return false;
+				Wait(10);
+			}
+			return false;
+		}
+		/// <summary>Presses this button, one of the shown buttons of its name in its menu (a row of a list), as the
+		/// host's press of the Nth of them.</summary>
+		public bool Press(GUIButton button) {
+			int n = (GUIManager.Instance.GetButton(button.menu, button.buttonName) ?? new List<GUIButton>()).Where(b => b != null && b.gameObject.activeInHierarchy).ToList().IndexOf(button) + 1;
+			return n > 0 && Press(button.menu.ToString(), button.buttonName, n);
+		}
+		/// <summary>A tap where a button shows through the GUI camera (one with no name to press it by).</summary>
+		public void Tap(GUIButton button) {
+			Collider collider = button.GetComponentInChildren<Collider>();
+			Vector3 screen = GUIManager.Instance.GUICamera.WorldToScreenPoint(collider != null ? collider.bounds.center : button.transform.position);
+			Tap(screen.x, screen.y);
 		}
 		public void Tap(float x, float y) { Player.Tap(new Vector2(x, y)); }
 		public bool Tap(string objectName) { return Player.Tap(objectName); }
@@ -102,6 +121,18 @@ namespace Game.Tests {
 
 		/// <summary>A finger drag on the screen, as the host's 'drag' (holdFrames frames down before it moves).</summary>
 		public void Drag(Vector2 from, Vector2 to, int holdFrames) { Player.Drag(from, to, holdFrames); }
+
+		/// <summary>Ticks until the camera has stopped gliding (it has not moved for a few frames), at most maxFrames frames.</summary>
+		public bool WaitCameraStill(int maxFrames = 600) {
+			Vector3 last = Camera.main.transform.position;
+			int still = 0;
+			return RunUntil(() => {
+				Vector3 now = Camera.main.transform.position;
+				still = now == last ? still + 1 : 0;
+				last = now;
+				return still > 5;
+			}, maxFrames);
+		}
 
 		/// <summary>The pointer rests over a floor quarter (a held object follows it), then taps there.</summary>
 		public void DropAtQuarter(int x, int y) {
@@ -186,15 +217,49 @@ namespace Game.Tests {
 			return server.ActionBatches.SelectMany(b => b.Actions).Where(a => a["actionType"] != null && (int)a["actionType"] == (int)type).ToArray();
 		}
 
+		/// <summary>How many actions of this type the server has received so far.</summary>
+		public static int Sent(GameServer.Server server, WSConst.ActionType type) { return Actions(server, type).Length; }
+		public static int Sent(GameRun run, WSConst.ActionType type) { return Sent(run.Server, type); }
+
 		/// <summary>The popup of this type is the current one, its view loaded.</summary>
 		public static bool IsOpen(string popup) {
 			return PopupManager.instance.CurrentPopupType == popup && PopupManager.instance.currentPopup.isInitialized();
 		}
 
-		/// <summary>The HUD mall button: the circle shop, once it has slid in.</summary>
+		/// <summary>The current popup, once its view is loaded and while it is not closing, or null.</summary>
+		public static PopupBase ShownPopup() {
+			PopupBase popup = PopupManager.instance.currentPopup;
+			return popup != null && popup.isInitialized() && !popup.isClosing() ? popup : null;
+		}
+
+		/// <summary>Taps the current popup's own button that lets it go (play on, OK, close: the first it shows);
+		/// false when it shows none or the tap would not reach it.</summary>
+		public bool LetPopupGo() {
+			PopupBase popup = ShownPopup();
+			string button = popup == null ? null : new[] { "btn_play", "btn_ok", "btn_close" }.FirstOrDefault(n => popup.GetComponentsInChildren<GUIButton>().Any(b => b.buttonName == n));
+			return button != null && Press(popup.TypePopup, button);
+		}
+
+		/// <summary>Lets each popup go by its own button (LetPopupGo) until none shows; false when one could not be.</summary>
+		public bool ClosePopups() {
+			for (int i = 0; i < 10 && PopupManager.instance.IsPopupShown; i++) {
+				if (!RunUntil(() => ShownPopup() != null || !PopupManager.instance.IsPopupShown, 300)) return false;
+				if (ShownPopup() != null && !LetPopupGo()) return false;
+				Wait(10);
+			}
+			return !PopupManager.instance.IsPopupShown;
+		}
+
+		/// <summary>The session start is over: the game's flow is in its game state.</summary>
+		public static bool InGame() {
+			return (string)typeof(global::Main).GetField("m_gameCurState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(global::Main.Instance) == global::Main.FLOW_STATE_GAME;
+		}
+
+		/// <summary>The HUD mall button, once the popups shown are let go (a scenario's offer may come after shops
+		/// closed unanswered): the circle shop, once it has slid in.</summary>
 		public static bool OpenCircleShop(GameRun run) {
 			for (int i = 0; i < 3; i++) {
-				if (!run.Press("FOOTER_HUD", "btn_mall")) return false;
+				if (!run.ClosePopups() || !run.Press("FOOTER_HUD", "btn_mall")) return false;
 				if (run.RunUntil(() => IsOpen("popup_circle_shop"), 100)) {
 					run.Wait(120);
 					return true;

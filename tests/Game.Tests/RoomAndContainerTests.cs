@@ -33,15 +33,9 @@ namespace Game.Tests {
 			int quiet = 0;
 			bool inGame = run.RunUntil(() => {
 				if (Main.Instance == null) return false;
-				string popup = PopupManager.instance.CurrentPopupType;
-				PopupBase current = PopupManager.instance.currentPopup;
-				if (stopAtPopup != null && popup == stopAtPopup) return current.isInitialized();
-				if (current != null && current.isInitialized() && !current.isClosing()) {
-					// the session-opening popups (welcome back, daily reward, like, mail, missions) closed as a player would
-					foreach (string button in new[] { "btn_play", "btn_ok", "btn_close" }) {
-						if (current.GetComponentsInChildren<GUIButton>().Any(b => b.buttonName == button)) { run.Press(popup, button); break; }
-					}
-				}
+				if (stopAtPopup != null && PopupManager.instance.CurrentPopupType == stopAtPopup) return PopupManager.instance.currentPopup.isInitialized();
+				// the session-opening popups (welcome back, daily reward, like, mail, missions) closed as a player would
+				run.LetPopupGo();
 				quiet = Main.Instance.IsGameInitialized && !PopupManager.instance.IsPopupShown ? quiet + 1 : 0;
 				return quiet > 60;
 			}, BOOT_FRAMES);
@@ -248,13 +242,6 @@ namespace Game.Tests {
 			}
 		}
 
-		// A tap on a button of an open popup (by its GUIButton), where it shows through the GUI camera.
-		static void TapButton(GameRun run, GUIButton button) {
-			Collider collider = button.GetComponentInChildren<Collider>();
-			Vector3 screen = GUIManager.Instance.GUICamera.WorldToScreenPoint(collider != null ? collider.bounds.center : button.transform.position);
-			run.Tap(screen.x, screen.y);
-		}
-
 		// J31: the wardrobe (a T-shirt and a sweater in it) opens from the ring; the T-shirt tried and sold there
 		// leaves the wardrobe, pays its price and reaches the server; trying the sweater and Wear dresses the
 		// character through the get-dressed activity, whose consequence reaches the server.
@@ -274,7 +261,7 @@ namespace Game.Tests {
 				run.Wait(10);
 				PopupBase wardrobe = PopupManager.instance.currentPopup;
 				int money = player.Money;
-				TapButton(run, wardrobe.GetComponentsInChildren<GUIButton>().First(b => b.GetParam() == tshirt));
+				run.Tap(wardrobe.GetComponentsInChildren<GUIButton>().First(b => b.GetParam() == tshirt));
 				Assert.True(run.Press("popup_wardrobe", "btn_sell"), run.Tail());
 				Assert.True(run.RunUntil(() => PopupReady("popup_gen"), 120), run.Tail());
 				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
@@ -285,7 +272,7 @@ namespace Game.Tests {
 				Assert.DoesNotContain(wardrobe.GetComponentsInChildren<GUIButton>(), b => b.GetParam() == tshirt);
 				GUIButton item = wardrobe.GetComponentsInChildren<GUIButton>().FirstOrDefault(b => b.GetParam() == sweater);
 				Assert.True(item != null, run.Tail());
-				TapButton(run, item);
+				run.Tap(item);
 				Assert.Contains(sweater.id, Main.Instance.myPerfectMan.TempPlayerInfo.currentClothesSets.Values);
 				Assert.True(run.Press("popup_wardrobe", "btn_wear"), run.Tail());
 				Assert.True(run.RunUntil(() => player.currentClothesSets.ContainsValue(sweater.id), 1500), run.Tail());
@@ -331,18 +318,6 @@ namespace Game.Tests {
 			}
 		}
 
-		// The camera has stopped gliding (to bring the ring on screen): it has not moved for a few frames.
-		static void WaitCameraStill(GameRun run) {
-			Vector3 last = Camera.main.transform.position;
-			int still = 0;
-			Assert.True(run.RunUntil(() => {
-				Vector3 now = Camera.main.transform.position;
-				still = now == last ? still + 1 : 0;
-				last = now;
-				return still >= 3;
-			}, 120), run.Tail());
-		}
-
 		// The item buttons shown in the open list popup.
 		static int ShownItemButtons() {
 			return PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().Count(b => b.buttonName.StartsWith("btn_item_"));
@@ -362,7 +337,7 @@ namespace Game.Tests {
 				run.Wait(4);
 				run.Tap(screen.x, screen.y);
 				Assert.True(run.RunUntil(() => Cursor.Instance.IsCircleShow, 30), run.Tail());
-				WaitCameraStill(run);
+				Assert.True(run.WaitCameraStill(120), run.Tail());   // it glides to bring the ring on screen
 				Assert.False(character.aiController.isAbortEnabled, "no longer busy: the test came too late");
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
 				Assert.True(run.RunUntil(() => character.fx.GetEmoticonPlaying() == CharacterFX.EMOTICON.NO, 10), "emoticon " + character.fx.GetEmoticonPlaying() + ", " + run.Tail());
@@ -407,7 +382,7 @@ namespace Game.Tests {
 				Assert.True(fridge.isCleaningMod);
 				run.Wait(10);
 				ElementModel first = player.FridgeElemModelList[0];
-				TapButton(run, ContainerButton(first));
+				run.Tap(ContainerButton(first));
 				run.Press("popup_fridge", "btn_eat");
 				run.Wait(5);
 				Assert.Equal("popup_fridge", PopupManager.instance.CurrentPopupType);
@@ -456,7 +431,7 @@ namespace Game.Tests {
 				run.Wait(10);
 				GUIButton item = PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().FirstOrDefault(b => b.GetParam() == burger);
 				Assert.True(item != null, run.Tail());
-				TapButton(run, item);
+				run.Tap(item);
 				Assert.True(run.Press("popup_fridge", "btn_sell"), run.Tail());
 				Assert.True(run.RunUntil(() => PopupReady("popup_gen"), 120), run.Tail());
 				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
@@ -465,7 +440,7 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_SELLITEM, a => (uint)a["instid"] == burger.id), 1200), run.Tail());
 
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_fridge" && ContainerButton(sandwich) != null, 120), run.Tail());
-				TapButton(run, ContainerButton(sandwich));
+				run.Tap(ContainerButton(sandwich));
 				Assert.True(run.Press("popup_fridge", "btn_trash"), run.Tail());
 				Assert.True(run.RunUntil(() => PopupReady("popup_gen"), 120), run.Tail());
 				money = player.Money;
@@ -484,7 +459,7 @@ namespace Game.Tests {
 				Assert.Null(ContainerButton(salad));
 
 				int hunger = player.GetGauge(GDConst.GAUGES.HUNGER);
-				TapButton(run, ContainerButton(drink));
+				run.Tap(ContainerButton(drink));
 				Assert.True(run.Press("popup_fridge", "btn_eat"), run.Tail());
 				Assert.True(run.RunUntil(() => !player.FridgeElemModelList.Contains(drink), 60), run.Tail());
 				Assert.True(player.GetGauge(GDConst.GAUGES.HUNGER) > hunger, "hunger gauge " + hunger + " -> " + player.GetGauge(GDConst.GAUGES.HUNGER));
@@ -595,7 +570,7 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => ContainerButton(bedModel) == null, 30), run.Tail());
 				Assert.True(run.Press("popup_cave", "btn_bedroom"), run.Tail());
 				Assert.True(run.RunUntil(() => ContainerButton(bedModel) != null, 30), run.Tail());
-				TapButton(run, ContainerButton(bedModel));
+				run.Tap(ContainerButton(bedModel));
 				Assert.True(run.Press("popup_cave", "btn_use"), run.Tail());
 				DropHeld(run, new Vector2(6, 7), 9, 9);
 				Assert.True(!Main.Instance.pickingContext.IsHoldingObject(), "bed at " + bedModel.position + ", " + run.Tail());
@@ -613,7 +588,7 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => PopupReady("popup_fridge"), 300), run.Tail());
 				run.Wait(10);
 				Assert.True(ContainerButton(burger) != null, run.Tail());
-				TapButton(run, ContainerButton(burger));
+				run.Tap(ContainerButton(burger));
 				Assert.True(run.Press("popup_fridge", "btn_eat"), run.Tail());
 				DropHeld(run, new Vector2(7, 9), 5, 7);
 				Assert.True(!Main.Instance.pickingContext.IsHoldingObject(), "burger at " + burger.position + ", " + run.Tail());

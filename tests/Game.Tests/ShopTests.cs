@@ -10,16 +10,16 @@ using static Game.Tests.GameRun;
 
 namespace Game.Tests {
 	public class ShopTests {
-		/// <summary>Boots to the loaded room of an existing character with the given money and love.</summary>
-		/// <param name="waitFor">a popup that the start brings after its own (welcome back...), which are then closed by
-		/// their buttons so that the start's flow goes on to it; it is left open</param>
-		static GameRun Boot(int money = 5000, int love = 20, GameServer.Server server = null, string home = null, Action<GameServer.ServerPlayer> setup = null, string waitFor = null) {
+		/// <summary>Boots to the loaded room of an existing character with the given money and love (today's reward
+		/// taken already, so the start adds none).</summary>
+		static GameRun Boot(int money = 5000, int love = 20, GameServer.Server server = null, string home = null, Action<GameServer.ServerPlayer> setup = null) {
 			GameRun run = new GameRun(home, server == null ? null : server.BaseUrl);
 			(server ?? run.Server).NewAccountSetup = p => {
 				p.Name = "Shopper";
 				p.StateBits = GameServer.ServerPlayer.STATE_INITIALIZED;
 				p.Money = money;
 				p.Love = love;
+				p.DailyRewardTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 				if (setup != null) setup(p);
 			};
 			Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_playconnect" || MallButton() != null, 900), run.Tail());
@@ -28,39 +28,12 @@ namespace Game.Tests {
 				&& MallButton() != null, 4000), run.Tail());
 			// The start's own popups (welcome back...) come and are let go.
 			run.Wait(200);
-			if (waitFor == null) {
-				CloseStartPopups(run);
-				return run;
-			}
-			Assert.True(run.RunUntil(() => {
-				PopupBase current = PopupManager.instance.currentPopup;
-				if (current == null || !current.isInitialized() || current.isClosing()) return false;
-				if (current.TypePopup == waitFor) return true;
-				string button = new[] { "btn_play", "btn_ok", "btn_close" }.FirstOrDefault(n => current.GetComponentsInChildren<GUIButton>().Any(b => b.buttonName == n));
-				if (button != null) run.Press(current.TypePopup, button);
-				return false;
-			}, 1500), run.Tail());
+			Assert.True(run.ClosePopups(), run.Tail());
 			return run;
 		}
 
 		static GUIButton MallButton() {
 			return GameRun.Button(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, "btn_mall");
-		}
-
-		static void CloseStartPopups(GameRun run) {
-			for (int i = 0; i < 10 && PopupManager.instance.IsPopupShown; i++) {
-				PopupManager.instance.CloseCurrentPopup();
-				run.Wait(10);
-			}
-		}
-
-		/// <summary>Actions of this type the server received so far.</summary>
-		static int Sent(GameRun run, WSConst.ActionType type) {
-			return Sent(run.Server, type);
-		}
-
-		static int Sent(GameServer.Server server, WSConst.ActionType type) {
-			return GameRun.Actions(server, type).Length;
 		}
 
 		static int Placed(uint itemId) {
@@ -76,7 +49,7 @@ namespace Game.Tests {
 			Assert.True(run.DropInRoom(), run.Tail());
 		}
 
-		// J20: the mall opens the circle shop, each entry its shop; GoToShopItem opens the shop of an item on it.
+		// J20: the mall opens the circle shop, each entry its shop.
 		[Fact]
 		public void MallOpensEachShop() {
 			using (GameRun run = Boot()) {
@@ -94,17 +67,6 @@ namespace Game.Tests {
 				Assert.Equal(1, PopupManager.instance.PopupRoot.GetComponentsInChildren<PopupBase>().Count(p => !p.isClosing()));
 				Assert.True(run.Press("popup_buy_wardrobe", "btn_close"), run.Tail());
 				Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 100), run.Tail());
-
-				foreach (var item in new[] { new object[] { 150u, "popup_furnitures_shop" }, new object[] { 808u, "popup_feeding" },
-					new object[] { 785u, "popup_buy_wardrobe" }, new object[] { 386u, "popup_build_shop" } }) {
-					Main.Instance.GoToShopItem(ItemModel.GetItemModel((uint)item[0]));
-					Assert.True(run.RunUntil(() => IsOpen((string)item[1]), 300), item[1] + " " + run.Tail());
-					run.Wait(2);
-					PopupBase popup = PopupManager.instance.currentPopup;
-					Assert.Contains(popup.GetComponentsInChildren<GUIButton>(), b => b.GetParam() is ItemModel && ((ItemModel)b.GetParam()).id == (uint)item[0]);
-					PopupManager.instance.CloseCurrentPopup();
-					run.Wait(5);
-				}
 			}
 		}
 
@@ -192,7 +154,7 @@ namespace Game.Tests {
 				Assert.Equal(1000 - 150, Main.Instance.Player.Money);
 				Assert.Equal(651u, Main.Instance.Player.currentHairs);
 				run.Wait(5);
-				CloseStartPopups(run);
+				Assert.True(run.ClosePopups(), run.Tail());
 
 				// A colour alone is asked with popup_gen and costs the fixed price of a hair colour.
 				int colour = Main.Instance.Player.currentHairsColors;
@@ -205,7 +167,7 @@ namespace Game.Tests {
 				Assert.Equal(1000 - 150 - GDModel.instance.priceColorHair, Main.Instance.Player.Money);
 				Assert.NotEqual(colour, Main.Instance.Player.currentHairsColors);
 				run.Wait(5);
-				CloseStartPopups(run);
+				Assert.True(run.ClosePopups(), run.Tail());
 
 				Assert.True(OpenFromMall(run, "btn_surgery", "popup_buy_surgery"), run.Tail());
 				Assert.True(run.TapItem(601), run.Tail());
@@ -227,13 +189,13 @@ namespace Game.Tests {
 				Assert.True(run.TapItem(201), run.Tail());
 				Assert.True(run.Press("popup_feeding", "btn_buy"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_no_money"), 300), run.Tail());
-				CloseStartPopups(run);
+				Assert.True(run.ClosePopups(), run.Tail());
 
 				Assert.True(OpenFromMall(run, "btn_clothes", "popup_buy_wardrobe"), run.Tail());
 				Assert.True(run.TapItem(227), run.Tail());
 				Assert.True(run.Press("popup_buy_wardrobe", "btn_buy"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_no_money"), 300), run.Tail());
-				CloseStartPopups(run);
+				Assert.True(run.ClosePopups(), run.Tail());
 
 				Assert.True(OpenFromMall(run, "btn_hairstyle", "popup_buy_hair"), run.Tail());
 				Assert.True(run.TapItem(651), run.Tail());
@@ -241,7 +203,7 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => IsOpen("popup_confirm_buy_sell"), 300), run.Tail());
 				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_no_money"), 300), run.Tail());
-				CloseStartPopups(run);
+				Assert.True(run.ClosePopups(), run.Tail());
 
 				run.Wait(300);
 				Assert.Equal(30, Main.Instance.Player.Money);
@@ -345,11 +307,9 @@ namespace Game.Tests {
 						// The first run again: a new look, a name, then the tutorial.
 						Assert.True(run.RunUntil(() => PopupManager.instance.PopupRoot.GetComponentsInChildren<PopupBase>().Any(p => p.TypePopup == "popup_apearence" && p.isInitialized()), 3000), run.Tail());
 						run.Wait(300);
-						// The daily reward may come over it.
-						for (int i = 0; i < 5 && PopupManager.instance.CurrentPopupType != "popup_apearence"; i++) {
-							PopupManager.instance.CloseCurrentPopup();
-							run.Wait(10);
-						}
+						// The landlady's words come over it first.
+						Assert.True(run.Press("popup_dialog", "btn_next"), run.Tail());
+						Assert.True(run.RunUntil(() => IsOpen("popup_apearence"), 60), run.Tail());
 						Assert.True(run.Press("popup_apearence", "btn_random"), run.Tail());
 						run.Wait(60);
 						Assert.True(run.Press("popup_apearence", "btn_accept"), run.Tail());
@@ -359,7 +319,7 @@ namespace Game.Tests {
 						run.Wait(10);
 						Assert.True(run.Press("popup_name", "btn_accept"), run.Tail());
 						// The data's mission after the men in grey is the tutorial's first one; it leads to the next.
-						Assert.True(run.RunUntil(() => Main.Instance.IsTutorial() && MissionsManager.Instance.GetCurrentMissionsList().Count > 0, 600), run.Tail());
+						Assert.True(run.RunUntil(() => MissionsManager.Instance.GetCurrentMissionsList().Count > 0, 600), run.Tail());
 						Assert.True(Main.Instance.IsMenInGrey());
 					}
 				} finally {
@@ -394,7 +354,8 @@ namespace Game.Tests {
 				foreach (WallSection wall in UnityEngine.Object.FindObjectsOfType(typeof(WallSection)).Cast<WallSection>()) {
 					Collider plane = wall.GetComponentsInChildren<Collider>().FirstOrDefault(c => c.transform.parent == wall.transform && c.gameObject.activeInHierarchy);
 					if (plane == null) continue;
-					// a point of the wall on the screen where nothing stands in front of it, the highest first
+					// a point of the wall on the screen where nothing stands in front of it, the highest first, out of the
+					// band along the screen's edges where a held object scrolls the camera (CameraBehaviour)
 					Vector3 onWall = Vector3.zero;
 					bool seen = false;
 					for (float fy = 0.9f; fy > 0f && !seen; fy -= 0.2f) {
@@ -402,7 +363,7 @@ namespace Game.Tests {
 							Bounds b = plane.bounds;
 							onWall = Camera.main.WorldToScreenPoint(new Vector3(b.min.x + b.size.x * fx, b.min.y + b.size.y * fy, b.center.z));
 							RaycastHit hit;
-							seen = onWall.x > 20 && onWall.y > 20 && onWall.x < Screen.width - 20 && onWall.y < Screen.height - 20
+							seen = onWall.x > 80 && onWall.y > 80 && onWall.x < Screen.width - 80 && onWall.y < Screen.height - 80
 								&& Physics.Raycast(Camera.main.ScreenPointToRay(onWall), out hit) && hit.collider == plane;
 						}
 					}

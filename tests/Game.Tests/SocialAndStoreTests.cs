@@ -9,6 +9,7 @@ using System.Linq;
 using MelviFen.InApp;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests {
 	public class SocialAndStoreTests {
@@ -39,30 +40,15 @@ namespace Game.Tests {
 		/// </summary>
 		static bool PassStartPopups(GameRun run, string stopAt) {
 			for (int i = 0; i < 40; i++) {
-				run.RunUntil(() => (PopupManager.instance.currentPopup != null && PopupManager.instance.currentPopup.isInitialized())
-					|| InGame(), 600);
-				PopupBase popup = PopupManager.instance.currentPopup;
-				if (popup == null || !popup.isInitialized()) {
-					if (InGame()) break;
-					continue;
-				}
-				string type = popup.TypePopup;
-				if (type == stopAt) return true;
+				run.RunUntil(() => ShownPopup() != null || InGame(), 600);
+				PopupBase popup = ShownPopup();
+				if (popup != null && popup.TypePopup == stopAt) return true;
 				if (InGame()) break;
-				string button = type == "popup_welcome_back" ? "btn_play" : type == "popup_daily_reward" ? "btn_ok"
-					: type == "popup_like" ? "btn_close" : "btn_ok";
-				if (!run.Press(type, button)) PopupManager.instance.CloseCurrentPopup();
+				if (popup != null) run.LetPopupGo();
 				run.Wait(10);
 			}
 			run.Wait(30);
-			CloseStartPopups(run);
-			return InGame() && stopAt == null;
-		}
-
-		/// <summary>The session start is over: the flow is in its game state.</summary>
-		static bool InGame() {
-			object state = typeof(Main).GetField("m_gameCurState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Main.Instance);
-			return (state as string) == Main.FLOW_STATE_GAME;
+			return run.ClosePopups() && InGame() && stopAt == null;
 		}
 
 
@@ -70,28 +56,8 @@ namespace Game.Tests {
 			return GameRun.Button(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, name);
 		}
 
-		static void CloseStartPopups(GameRun run) {
-			for (int i = 0; i < 10 && PopupManager.instance.IsPopupShown; i++) {
-				PopupManager.instance.CloseCurrentPopup();
-				run.Wait(10);
-			}
-		}
-
-		static bool IsOpen(string popup) {
-			return PopupManager.instance.CurrentPopupType == popup && PopupManager.instance.currentPopup.isInitialized();
-		}
-
 		static bool WaitOpen(GameRun run, string popup, int frames = 300) {
 			return run.RunUntil(() => IsOpen(popup), frames);
-		}
-
-		/// <summary>Actions of this type the server received so far.</summary>
-		static int Sent(GameRun run, WSConst.ActionType type) {
-			return Sent(run.Server, type);
-		}
-
-		static int Sent(GameServer.Server server, WSConst.ActionType type) {
-			return GameRun.Actions(server, type).Length;
 		}
 
 
@@ -99,7 +65,7 @@ namespace Game.Tests {
 		static bool TypeText(GameRun run, string text) {
 			// The entry opens the keyboard once it has had the focus a little while with nothing typed.
 			if (!run.RunUntil(() => (Time.time > 0 && PopupManager.instance.currentPopup.GetComponent<InputField>() != null && KeyboardOpen()), 600)) return false;
-			EngineHost.TypeKeyboard(text);
+			run.Type(text);
 			run.Wait(5);
 			return true;
 		}
@@ -449,7 +415,7 @@ namespace Game.Tests {
 		}
 
 		/// <summary>
-		/// Pans the room as a player does, dragging a finger over it (from a point away from the wastes), until
+		/// Pans the room as a player does, dragging a finger over it (from a point of the free floor), until
 		/// the element shows in the middle of the screen, clear of the HUD; its screen point then. False when it
 		/// never does.
 		/// </summary>
@@ -459,19 +425,14 @@ namespace Game.Tests {
 			Func<Collider> shape = () => element.GetComponentInChildren<Collider>();
 			Func<Vector3> at = () => camera.WorldToScreenPoint(shape() != null ? shape().bounds.center : element.worldPosition);
 			Func<Vector3, bool> inView = p => p.x > 120 && p.x < 840 && p.y > 140 && p.y < 480;
-			// the camera first goes over it (as the game's own GoToImmediately does), then the finger pans the rest
-			camera.GetComponent<CameraBehaviour>().GoToImmediately(element.worldPosition.x, element.worldPosition.y);
-			run.Wait(2);
 			for (int drag = 0; drag < 12; drag++) {
 				screen = at();
 				if (inView(screen) && run.RunUntil(() => shape() != null, 600) && inView(screen = at())) return true;
 				Vector2 move = new Vector2(480 - screen.x, 320 - screen.y);
-				if (move.magnitude > 250) move = move.normalized * 250;
-				Vector2 from = new[] { new Vector2(480, 320), new Vector2(300, 320), new Vector2(660, 320), new Vector2(480, 200) }
-					.Where(p => FriendWastes().All(w => w.GetComponentInChildren<Collider>() == null || ((Vector2)camera.WorldToScreenPoint(w.GetComponentInChildren<Collider>().bounds.center) - p).magnitude > 80))
-					.DefaultIfEmpty(new Vector2(480, 320)).First();
+				if (move.magnitude > 100) move = move.normalized * 100;
+				Vector2 from = FreeFloorPoint();
 				run.Drag(from, from + move, 1);
-				run.Wait(3);
+				run.WaitCameraStill();
 			}
 			screen = at();
 			return false;
@@ -503,7 +464,7 @@ namespace Game.Tests {
 					Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_INVITATION_SET) == 1, 600), run.Tail());
 					Assert.Equal("100009", (string)GameRun.Actions(run.Server, WSConst.ActionType.TYPE_INVITATION_SET).Single()["friendId"]);
 					Assert.Contains(run.Log, l => l.StartsWith("FB (stand-in)") && l.Contains("100009"));
-					CloseStartPopups(run);
+					Assert.True(run.ClosePopups(), run.Tail());
 
 					Assert.True(run.Press("FOOTER_HUD", "pm_avatar"), run.Tail());
 					Assert.True(WaitOpen(run, "popup_abilities"), run.Tail());
@@ -546,11 +507,7 @@ namespace Game.Tests {
 		[Fact]
 		public void PurchasePostsItsOpenGraphStory() {
 			using (GameRun run = Boot(facebook: true)) {
-				Assert.True(run.Press("FOOTER_HUD", "btn_mall"), run.Tail());
-				Assert.True(WaitOpen(run, "popup_circle_shop"), run.Tail());
-				run.Wait(120);
-				Assert.True(run.Press("POPUP_CIRCLE_SHOP", "btn_furnitures"), run.Tail());
-				Assert.True(WaitOpen(run, "popup_furnitures_shop"), run.Tail());
+				Assert.True(OpenFromMall(run, "btn_furnitures", "popup_furnitures_shop"), run.Tail());
 				Assert.True(run.TapItem(160), run.Tail());
 				Assert.True(run.DropInRoom(), run.Tail());
 				int from = run.Log.Count;
@@ -580,16 +537,8 @@ namespace Game.Tests {
 		[Fact]
 		public void HaircutScreenshotShared() {
 			using (GameRun run = Boot(facebook: true)) {
-				Assert.True(run.Press("FOOTER_HUD", "btn_mall"), run.Tail());
-				Assert.True(WaitOpen(run, "popup_circle_shop"), run.Tail());
-				run.Wait(120);
-				Assert.True(run.Press("POPUP_CIRCLE_SHOP", "btn_hairstyle"), run.Tail());
-				Assert.True(WaitOpen(run, "popup_buy_hair"), run.Tail());
-				PopupBase salon = PopupManager.instance.currentPopup;
-				GUIButton hair = null;
-				Assert.True(run.RunUntil(() => (hair = salon.GetComponentsInChildren<GUIButton>()
-					.FirstOrDefault(b => b.GetParam() is ItemModel && ((ItemModel)b.GetParam()).id == 651)) != null, 30), run.Tail());
-				Assert.True(run.Press("popup_buy_hair", hair.buttonName), run.Tail());
+				Assert.True(OpenFromMall(run, "btn_hairstyle", "popup_buy_hair"), run.Tail());
+				Assert.True(run.TapItem(651), run.Tail());
 				Assert.True(run.Press("popup_buy_hair", "btn_buy"), run.Tail());
 				Assert.True(WaitOpen(run, "popup_confirm_buy_sell"), run.Tail());
 				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());

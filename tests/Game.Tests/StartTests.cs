@@ -90,7 +90,6 @@ namespace Game.Tests {
 					Assert.True(Main.Instance.IsTutorial(), run.Tail());
 					look = Look(Main.Instance.Player);
 					NoException(run);
-					Assert.True(run.EveryPressTapped(), run.Tail());
 				}
 
 				// second launch, same home: no playconnect, the saved guest session loads the same player

@@ -4,10 +4,10 @@
 // the in-game tests and the parser view added to the scene as the editor's scene would hold them.
 // J30 (decor editor) has no test: nothing in the program can switch it on (see the README).
 using System.Linq;
-using System.Reflection;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests {
@@ -27,11 +27,6 @@ namespace Game.Tests {
 			run.PressPlay();
 			Assert.True(run.RunUntil(() => Main.Instance != null && Main.Instance.IsGameInitialized, BOOT_FRAMES), run.Tail());
 			return run;
-		}
-
-		// The actions of this type that the game has sent to the server so far.
-		static int Sent(GameRun run, WSConst.ActionType type) {
-			return GameRun.Actions(run.Server, type).Length;
 		}
 
 		static bool RunUntilSent(GameRun run, WSConst.ActionType type, int maxFrames) {
@@ -217,37 +212,25 @@ namespace Game.Tests {
 			MissionPlayerInfo mission = MissionsManager.Instance.GetCurrentMissionsList().Single(m => m.modelId == id);
 			if (mission.ShowMedaillon) {
 				// its intro popup opens once the start's popups (welcome back, daily reward, like) are answered, or
-				// from its HUD badge
-				FieldInfo info = typeof(VignetteMission).GetField("m_MissionInfo", BindingFlags.NonPublic | BindingFlags.Instance);
+				// from its HUD badge; the AIViewer's window, over the screen's right side where their buttons and the
+				// badges are, is closed meanwhile (P) and opened again after
+				run.Player.Key(KeyCode.P);
 				bool intro = false;
 				for (int i = 0; i < 1200 && !intro; i++) {
-					PopupBase popup = PopupManager.instance.currentPopup;
-					string type = popup != null && popup.isInitialized() && !popup.isClosing() ? popup.TypePopup : null;
-					if (type == "popup_welcome_back" || type == "popup_daily_reward" || type == "popup_like") {
-						PressDirect(run, type == "popup_welcome_back" ? "btn_play" : type == "popup_like" ? "btn_close" : "btn_ok");
-					}
-					intro = type == "popup_mission";
-					VignetteMission badge = Object.FindObjectsOfType(typeof(VignetteMission)).Cast<VignetteMission>().FirstOrDefault(v => v.Visible && info.GetValue(v) == mission);
-					if (!intro && type == null && badge != null) {
-						badge.RollOver(); badge.On(); badge.MouseDown(); badge.MouseUp(); badge.RollOut();
-					}
+					PopupBase popup = GameRun.ShownPopup();
+					intro = popup != null && popup.TypePopup == "popup_mission";
+					if (popup != null && !intro) run.LetPopupGo();
+					VignetteMission badge = Object.FindObjectsOfType(typeof(VignetteMission)).Cast<VignetteMission>().FirstOrDefault(v => v.Visible && v.IdInfo == mission.id);
+					if (!intro && !PopupManager.instance.IsPopupShown && badge != null) run.Tap(badge);
 					run.Wait(1);
 				}
 				Assert.True(intro, run.Tail());
 				run.Wait(2);
-				PressDirect(run, "btn_accept");
+				Assert.True(run.Press("popup_mission", "btn_accept"), run.Tail());
+				run.Player.Key(KeyCode.P);
 			}
 			Assert.True(run.RunUntil(() => mission.Status == MissionsConstants.MissionStatus.IN_MOTION, 600), run.Tail());
 			return mission;
-		}
-
-		// A button of the open popup, pressed as a tap on it would (the popup views have no layout, so their
-		// buttons are dispatched directly).
-		static void PressDirect(GameRun run, string buttonName) {
-			GUIButton button = PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().LastOrDefault(b => b.buttonName == buttonName);
-			Assert.True(button != null, run.Tail());
-			button.RollOver(); button.On(); button.MouseDown(); button.MouseUp(); button.RollOut();
-			run.Wait(1);
 		}
 
 		// The result of the last GDForceMissionResultLog sent for this mission, or null.

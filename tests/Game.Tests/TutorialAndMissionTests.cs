@@ -24,7 +24,7 @@ namespace Game.Tests {
 				run.Wait(2);
 				uint id = MissionOf(PopupManager.instance.currentPopup).model.id;
 				answered.Add(id);
-				Assert.True(PressToClose(run, "popup_mission", id == 41 ? "btn_refuse" : "btn_accept"), run.Tail());
+				Assert.True(run.Press("popup_mission", id == 41 ? "btn_refuse" : "btn_accept"), run.Tail());
 			}
 		}
 
@@ -32,11 +32,11 @@ namespace Game.Tests {
 		static void DoHouseWarming(GameRun run) {
 			Assert.True(run.Press("FOOTER_HUD", "btn_friends"), run.Tail());
 			Assert.True(run.RunUntil(() => {
-				if (Top() == "popup_mobile_buddies_state") PressToClose(run, Top(), "btn_close");
+				if (IsOpen("popup_mobile_buddies_state")) run.Press(Top(), "btn_close");
 				return Top() == "popup_mission";
 			}, 600), run.Tail());
 			Assert.Equal(MissionsConstants.MissionStatus.SUCCESS, Mission(40).Status);
-			Assert.True(PressToClose(run, "popup_mission", "btn_ok"), run.Tail());
+			Assert.True(run.Press("popup_mission", "btn_ok"), run.Tail());
 		}
 
 		static MissionPlayerInfo MissionOf(PopupBase popup) {
@@ -44,14 +44,7 @@ namespace Game.Tests {
 		}
 
 		static VignetteMission VignetteOf(MissionPlayerInfo mission) {
-			return UnityEngine.Object.FindObjectsOfType(typeof(VignetteMission)).Cast<VignetteMission>().FirstOrDefault(v => v.Visible
-				&& typeof(VignetteMission).GetField("m_MissionInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(v) == mission);
-		}
-
-		// A tap on a button that has no name of its own (the HUD's mission badges), as GUIPicking passes it on.
-		static void Click(GameRun run, GUIButton button) {
-			button.RollOver(); button.On(); button.MouseDown(); button.MouseUp(); button.RollOut();
-			run.Wait(1);
+			return UnityEngine.Object.FindObjectsOfType(typeof(VignetteMission)).Cast<VignetteMission>().FirstOrDefault(v => v.Visible && v.IdInfo == mission.id);
 		}
 
 		static MissionPlayerInfo Mission(uint modelId) {
@@ -89,10 +82,11 @@ namespace Game.Tests {
 				// the HUD badge of a running mission opens it with its objective
 				VignetteMission badge = VignetteOf(houseWarming);
 				Assert.NotNull(badge);
-				Click(run, badge);
-				Assert.True(run.RunUntil(() => Top() == "popup_mission", 60), run.Tail());
+				run.Tap(badge);
+				Assert.True(run.RunUntil(() => IsOpen("popup_mission"), 60), run.Tail());
 				Assert.Equal(houseWarming, MissionOf(PopupManager.instance.currentPopup));
-				Assert.True(PressToClose(run, "popup_mission", "btn_close"), run.Tail());
+				run.Wait(2);
+				Assert.True(run.Press("popup_mission", "btn_close"), run.Tail());
 
 				// doing the objective (the friends button) completes it: success popup, reward, logs
 				int money = Main.Instance.Player.Money;
@@ -105,12 +99,12 @@ namespace Game.Tests {
 
 				// the timed mission left alone fails when its time is over (the level reached meanwhile is shown first)
 				Assert.True(run.RunUntil(() => {
-					if (Top() == "popup_level_up" || Top() == SKILL_POPUP) PressToClose(run, Top(), "btn_close");
+					if (IsOpen("popup_level_up") || IsOpen(SKILL_POPUP)) run.Press(Top(), "btn_close");
 					return Top() == "popup_mission";
 				}, 60 * 60), run.Tail());
 				Assert.Equal(tidyUp, MissionOf(PopupManager.instance.currentPopup));
 				Assert.Equal(MissionsConstants.MissionStatus.FAIL, tidyUp.Status);
-				Assert.True(PressToClose(run, "popup_mission", "btn_ok"), run.Tail());
+				Assert.True(run.Press("popup_mission", "btn_ok"), run.Tail());
 				Assert.True(run.RunUntil(() => Mission(42) == null, 60), run.Tail());
 				Assert.True(run.RunUntil(() => HasMissionLog(run, WSConst.ActionType.TYPE_SETMISSIONSTATUS, 42, SetMissionStatusLog.MISSION_STATE.FAIL)
 					&& HasMissionLog(run, WSConst.ActionType.TYPE_ENDMISSION, 42), 600), run.Tail());
@@ -131,13 +125,15 @@ namespace Game.Tests {
 				// the skill points count at once: the new stage's popup
 				Assert.True(run.RunUntil(() => Top() == SKILL_POPUP, 600), run.Tail());
 				Assert.Equal(1, player.getSkillStage(GDConst.SKILLS.ART));
-				Assert.True(PressToClose(run, SKILL_POPUP, "btn_close"), run.Tail());
+				run.Wait(2);
+				Assert.True(run.Press(SKILL_POPUP, "btn_close"), run.Tail());
 				// the XP counts when its gains reach the HUD: one popup a level gained, and higher gauge maxima
 				int expected = Enumerable.Range(0, GDModel.instance.XPTable.Count).Last(l => GDModel.instance.XPTable[l] <= player.xp);
 				Assert.True(expected > level, "xp " + player.xp + " level " + level);
 				for (int shown = level; shown < expected; shown++) {
 					Assert.True(run.RunUntil(() => Top() == "popup_level_up", 600), "level " + player.level + " xp " + player.xp + "\n" + run.Tail());
-					Assert.True(PressToClose(run, "popup_level_up", "btn_close"), run.Tail());
+					run.Wait(2);
+					Assert.True(run.Press("popup_level_up", "btn_close"), run.Tail());
 				}
 				Assert.Equal(expected, player.level);
 				for (int g = 0; g < maxBefore.Length; g++) {
@@ -159,7 +155,8 @@ namespace Game.Tests {
 					Assert.True(run.RunUntil(() => GUIManager.Instance.GetButton(GUIManager.GUI_ELEM_TYPE.FOOTER_HUD, "btn_mall").Any(b => b != null && b.gameObject.activeInHierarchy), 120), run.Tail());
 					Assert.True(run.Press("FOOTER_HUD", "btn_mall"), run.Tail());
 					Assert.True(run.RunUntil(() => Top() == "popup_circle_shop", 120), run.Tail());
-					Assert.True(PressToClose(run, "popup_circle_shop", "btn_close", false), run.Tail());
+					run.Wait(40);   // it slides in over half a second
+					Assert.True(run.Press("popup_circle_shop", "btn_close"), run.Tail());
 				}
 				Assert.True(run.RunUntil(() => ScenarioManager.instance.isScenario, 60), run.Tail());
 				Scenario scenario = ScenarioManager.instance.currentScenario;
@@ -168,7 +165,7 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => Top() == "popup_pm_purchase", 1200), "state " + scenario.state + "\n" + run.Tail());
 				Assert.Equal(Scenario.SCENARIO_STATE.VALIDATION, scenario.state);
 				run.Wait(2);
-				Assert.True(PressToClose(run, "popup_pm_purchase", "btn_bill"), run.Tail());
+				Assert.True(run.Press("popup_pm_purchase", "btn_bill"), run.Tail());
 				// RESULT (accepted) and END: the scenario is over and both logs reach the server
 				Assert.True(run.RunUntil(() => !ScenarioManager.instance.isScenario, 600), "state " + scenario.state + "\n" + run.Tail());
 				Assert.Equal(Scenario.RESULT_TYPE.ACCEPT, scenario.resultType);
@@ -199,7 +196,7 @@ namespace Game.Tests {
 				Assert.True(run.Press("FOOTER_HUD", "pm_avatar"), run.Tail());
 				Assert.True(run.RunUntil(() => Top() == "popup_abilities", 120), run.Tail());
 				run.Wait(2);
-				Click(run, LineOf(dreams).GetComponentsInChildren<GUIButton>().First(b => b.buttonName == "bnt_buy"));
+				Assert.True(run.Press(LineOf(dreams).GetComponentsInChildren<GUIButton>().First(b => b.buttonName == "bnt_buy")), run.Tail());
 				Assert.True(run.RunUntil(() => Top() != "popup_abilities" && PopupManager.instance.IsCurrentPopupShop, 120), "top " + Top() + "\n" + run.Tail());
 				// the bed bought there and placed meets the achievement: the notification shows its objective done
 				Assert.True(run.TapItem(101), run.Tail());
@@ -214,7 +211,7 @@ namespace Game.Tests {
 				Assert.True(run.Press("FOOTER_HUD", "pm_avatar"), run.Tail());
 				Assert.True(run.RunUntil(() => Top() == "popup_abilities", 120), run.Tail());
 				run.Wait(2);
-				Click(run, (GUIButton)typeof(AchivementsView).GetField("m_btnPreview", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(LineOf(cinema)));
+				Assert.True(run.Press(LineOf(cinema).GetComponentsInChildren<GUIButton>().First(b => b.buttonName == "achievement_gain")), run.Tail());
 				Assert.Equal(MissionsConstants.MissionStatus.FINISH, cinema.Status);
 				Assert.True(run.RunUntil(() => !IsOpen("popup_abilities"), 60), run.Tail());
 				Assert.True(run.RunUntil(() => run.Server.ActionBatches.SelectMany(b => b.Actions).Any(a => (int)a["actionType"] == (int)WSConst.ActionType.TYPE_ENDACHIEVEMENT), 600), run.Tail());
@@ -245,7 +242,7 @@ namespace Game.Tests {
 							return Top() == "popup_daily_reward";
 						}, 3000), run.Tail());
 						run.Wait(2);
-						Assert.True(PressToClose(run, "popup_daily_reward", "btn_ok"), run.Tail());
+						Assert.True(run.Press("popup_daily_reward", "btn_ok"), run.Tail());
 						Assert.True(run.RunUntil(() => server.ActionBatches.SelectMany(b => b.Actions).Any(a => (int)a["actionType"] == (int)WSConst.ActionType.TYPE_ADD_DAILY_REWARD), 600), run.Tail());
 						Assert.True(run.RunUntil(() => { lock (run.Log) return run.Log.Any(l => l.Contains("Pushwoosh (stand-in): local notification") && l.Contains("userData=\"DAILY_REWARD\"")); }, 300), run.Tail());
 					}
@@ -256,7 +253,7 @@ namespace Game.Tests {
 							if (Top() == "popup_welcome_back") run.Press(Top(), "btn_play");
 							else if (Top() == "popup_like") run.Press(Top(), "btn_close");
 							Assert.NotEqual("popup_daily_reward", Top());
-							return (string)typeof(Main).GetField("m_gameCurState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Main.Instance) == Main.FLOW_STATE_GAME;
+							return GameRun.InGame();
 						}, 3000), run.Tail());
 						Assert.Equal(1, server.ActionBatches.SelectMany(b => b.Actions).Count(a => (int)a["actionType"] == (int)WSConst.ActionType.TYPE_ADD_DAILY_REWARD));
 					}
@@ -264,20 +261,6 @@ namespace Game.Tests {
 					try { System.IO.Directory.Delete(home, true); } catch (System.IO.IOException) { }
 				}
 			}
-		}
-
-		// Presses a button that closes its popup; when the host's tap does not reach it (the GUI tap pipeline is
-		// still being brought up), the button gets the calls GUIPicking makes on a tapped button, as the host
-		// does for a button it cannot tap.
-		static bool PressToClose(GameRun run, string menu, string name, bool tap = true) {
-			PopupBase popup = PopupManager.instance.currentPopup;
-			if (tap && !run.Press(menu, name)) return false;
-			if (popup == null || popup.isClosing() || !IsOpen(menu)) return true;
-			GUIButton button = popup.GetComponentsInChildren<GUIButton>().LastOrDefault(b => b.buttonName == name);
-			if (button == null) return false;
-			button.RollOver(); button.On(); button.MouseDown(); button.MouseUp(); button.RollOut();
-			run.Wait(1);
-			return true;
 		}
 
 		static bool IsOpen(string type) {
@@ -334,7 +317,7 @@ namespace Game.Tests {
 
 			// the on-screen keyboard opens on the focused name field
 			run.Wait(200);
-			EngineHost.TypeKeyboard("Bob");
+			run.Type("Bob");
 			run.Wait(3);
 			Assert.True(run.Press("popup_name", "btn_accept"), run.Tail());
 			Assert.True(run.RunUntil(() => Top() != "popup_name", 60), run.Tail());
@@ -377,7 +360,6 @@ namespace Game.Tests {
 			run.Wait(40);
 			Assert.True(run.Press("popup_chalkboard", "btn_ok"), run.Tail());
 			Assert.True(run.RunUntil(() => !Main.Instance.IsTutorial() && !Main.Instance.IsFirstRun(), 600), run.Tail());
-			Assert.True(run.EveryPressTapped(), run.Tail());
 		}
 
 		// The item button of the open sheet for an item of this type that the character does not wear yet.
