@@ -181,6 +181,11 @@ namespace Game.Tests {
 				PlayTutorial(run);
 				AnswerMissionIntros(run);
 				Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 600), run.Tail());
+				// the tidy-up mission ends first (its 20 s run out, or the character picked up rubbish), as its end
+				// popup would otherwise come over the skills panel: it is acknowledged
+				Assert.True(run.RunUntil(() => Top() == "popup_mission" && GameRun.ShownPopup() != null, 1500), run.Tail());
+				Assert.True(run.LetPopupGo(), run.Tail());
+				Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 600), run.Tail());
 				// achievement 100 (own a television) is met by the home's television
 				MissionPlayerInfo cinema = Main.Instance.Player.listAchievement.First(a => a.model.id == 100);
 				MissionPlayerInfo dreams = Main.Instance.Player.listAchievement.First(a => a.model.id == 101);
