@@ -63,11 +63,6 @@ namespace Game.Tests {
 			run.Tap(screen.x, screen.y);
 		}
 
-		// The popup of this type is the current one, its view loaded.
-		static bool PopupReady(string type) {
-			return PopupManager.instance.CurrentPopupType == type && PopupManager.instance.currentPopup.isInitialized();
-		}
-
 		// The object taken out of its container is held; it follows the pointer once the pointer moves over the room
 		// (to the quarter near), and is dropped on the quarter (x, y).
 		static void DropHeld(GameRun run, Vector2 near, int x, int y) {
@@ -257,13 +252,13 @@ namespace Game.Tests {
 				TapObject(run, "item_wardrobe_001");
 				OpenRing(run);
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_wardrobe"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_wardrobe"), 300), run.Tail());
 				run.Wait(10);
 				PopupBase wardrobe = PopupManager.instance.currentPopup;
 				int money = player.Money;
 				run.Tap(wardrobe.GetComponentsInChildren<GUIButton>().First(b => b.GetParam() == tshirt));
 				Assert.True(run.Press("popup_wardrobe", "btn_sell"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_gen"), 120), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_gen"), 120), run.Tail());
 				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
 				Assert.True(run.RunUntil(() => !player.ElemsWardrobe.Contains(tshirt), 60), run.Tail());
 				Assert.True(run.RunUntil(() => player.Money == money + tshirt.GetSellPrice(), 600), "money " + money + " -> " + player.Money + ", " + run.Tail());
@@ -307,10 +302,10 @@ namespace Game.Tests {
 				TapObject(run, "item_desk_001", true);
 				OpenRing(run);
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_actions_list"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_actions_list"), 300), run.Tail());
 				Assert.Equal(2, ShownItemButtons());
 				Assert.True(run.Press("popup_actions_list", "btn_item_1"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_product_list"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_product_list"), 300), run.Tail());
 				Assert.Equal(2, ShownItemButtons());
 				Assert.True(run.Press("popup_product_list", "btn_item_2"), run.Tail());
 				Assert.True(run.RunUntil(() => activities.isActivityRunning && activities.currentActivityId == 31 && activities.currentActivity.elemForInteraction == desk, 1500), "activity " + activities.currentActivityId + ", " + run.Tail());
@@ -362,13 +357,13 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_EATFOOD), 1200), run.Tail());
 				Assert.False(Logged(run, WSConst.ActionType.TYPE_PUTINSTOCKER));
 				for (int stored = 1; stored <= capacity; stored++) {
-					Assert.True(run.RunUntil(() => PopupReady("popup_item_created"), 300), run.Tail());
+					Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_item_created"), 300), run.Tail());
 					Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
 					Assert.Equal(stored, player.FridgeElemModelList.Count);
 				}
 				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_PUTINSTOCKER), 1200), run.Tail());
 
-				Assert.True(run.RunUntil(() => PopupReady("popup_item_created"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_item_created"), 300), run.Tail());
 				Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_gen", 60), run.Tail());
 				Assert.Equal((int)capacity, player.FridgeElemModelList.Count);
@@ -378,7 +373,7 @@ namespace Game.Tests {
 				ContainerObject fridge = Main.Instance.grid.Fridge as ContainerObject;
 				Assert.True(run.RunUntil(() => PopupManager.instance.currentPopup.isInitialized(), 60), run.Tail());
 				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_fridge"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_fridge"), 300), run.Tail());
 				Assert.True(fridge.isCleaningMod);
 				run.Wait(10);
 				ElementModel first = player.FridgeElemModelList[0];
@@ -388,12 +383,12 @@ namespace Game.Tests {
 				Assert.Equal("popup_fridge", PopupManager.instance.CurrentPopupType);
 				Assert.Contains(first, player.FridgeElemModelList);
 				Assert.True(run.Press("popup_fridge", "btn_sell"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_gen"), 120), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_gen"), 120), run.Tail());
 				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
 				Assert.True(run.RunUntil(() => !player.FridgeElemModelList.Contains(first), 60), run.Tail());
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_fridge", 120), run.Tail());
 				Assert.True(run.Press("popup_fridge", "btn_close"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_item_created"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_item_created"), 300), run.Tail());
 				Assert.False(fridge.isCleaningMod);
 				Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
 				Assert.Equal((int)capacity, player.FridgeElemModelList.Count);
@@ -416,7 +411,7 @@ namespace Game.Tests {
 			using (GameRun run = BootIntoGame(p => { AiOff(p); p.Gauges = new[] { 80, 0, 100, 10, 20 }; foreach (int food in new[] { 200, 206, 202, 204 }) p.UnplacedItems.Add(food); }, "popup_item_created")) {
 				PlayerModel player = Main.Instance.Player;
 				for (int stored = 1; stored <= 4; stored++) {
-					Assert.True(run.RunUntil(() => PopupReady("popup_item_created"), 300), run.Tail());
+					Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_item_created"), 300), run.Tail());
 					Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
 					Assert.Equal(stored, player.FridgeElemModelList.Count);
 				}
@@ -427,13 +422,13 @@ namespace Game.Tests {
 				TapObject(run, "item_fridge_001", true);
 				OpenRing(run);
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_fridge"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_fridge"), 300), run.Tail());
 				run.Wait(10);
 				GUIButton item = PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().FirstOrDefault(b => b.GetParam() == burger);
 				Assert.True(item != null, run.Tail());
 				run.Tap(item);
 				Assert.True(run.Press("popup_fridge", "btn_sell"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_gen"), 120), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_gen"), 120), run.Tail());
 				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
 				Assert.True(run.RunUntil(() => !player.FridgeElemModelList.Contains(burger), 60), run.Tail());
 				Assert.True(run.RunUntil(() => player.Money == money + burger.GetSellPrice(), 600), "money " + money + " -> " + player.Money + ", " + run.Tail());
@@ -442,7 +437,7 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType == "popup_fridge" && ContainerButton(sandwich) != null, 120), run.Tail());
 				run.Tap(ContainerButton(sandwich));
 				Assert.True(run.Press("popup_fridge", "btn_trash"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_gen"), 120), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_gen"), 120), run.Tail());
 				money = player.Money;
 				Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
 				Assert.True(run.RunUntil(() => !player.FridgeElemModelList.Contains(sandwich), 60), run.Tail());
@@ -515,7 +510,7 @@ namespace Game.Tests {
 				run.Wait(30);
 				int money = Main.Instance.Player.Money;
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_gen"), 120), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_gen"), 120), run.Tail());
 				Assert.True(run.Press("popup_gen", "btn_no"), run.Tail());
 				Assert.True(run.RunUntil(() => Main.Instance.grid.Fridge != null && Main.Instance.grid.Fridge.itemModel.id == 121, 120), "fridge " + (Main.Instance.grid.Fridge == null ? "none" : Main.Instance.grid.Fridge.itemModel.id.ToString()) + ", popup " + PopupManager.instance.CurrentPopupType + ", " + run.Tail());
 				Assert.Null(GameObject.Find("item_fridge_001"));
@@ -533,9 +528,9 @@ namespace Game.Tests {
 			using (GameRun run = BootIntoGame(p => { p.StateBits |= 1 << (int)PMState.TYPE.IADISABLE; p.UnplacedItems.Add(130); p.UnplacedItems.Add(162); p.UnplacedItems.Add(200); }, "popup_item_created")) {
 				// the cellar's and a table's popups: Place; the burger's: into the fridge; then each placed in the room
 				Assert.True(run.Press("popup_item_created", "btn_use"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_item_created"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_item_created"), 300), run.Tail());
 				Assert.True(run.Press("popup_item_created", "btn_use"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_item_created"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_item_created"), 300), run.Tail());
 				Assert.True(run.Press("popup_item_created", "btn_fridge"), run.Tail());
 				ElementModel burger = Main.Instance.Player.FridgeElemModelList.Single(e => e.itemModel.id == 200);
 				Assert.True(run.RunUntil(() => Main.Instance.pickingContext.IsHoldingObject(), 300), run.Tail());
@@ -563,7 +558,7 @@ namespace Game.Tests {
 				TapObject(run, "item_cave_001");
 				OpenRing(run);
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_cave"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_cave"), 300), run.Tail());
 				run.Wait(10);
 				Assert.True(ContainerButton(bedModel) != null, run.Tail());
 				Assert.True(run.Press("popup_cave", "btn_kitchen"), run.Tail());
@@ -585,7 +580,7 @@ namespace Game.Tests {
 				TapObject(run, "item_fridge_001", true);
 				OpenRing(run);
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_1"), run.Tail());
-				Assert.True(run.RunUntil(() => PopupReady("popup_fridge"), 300), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_fridge"), 300), run.Tail());
 				run.Wait(10);
 				Assert.True(ContainerButton(burger) != null, run.Tail());
 				run.Tap(ContainerButton(burger));
