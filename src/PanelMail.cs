@@ -12,6 +12,7 @@ public class PanelMail
 	const string BUTTON_CHECKBOX = "btn_checkbox";
 	const string BUTTON_PANEL = "btn_mailbox_message";
 	const string LAYER_CHECKBOX = "layer_btn_chekbox";
+	const string LAYER_PROTOTYPE = "layer_messages";
 
 	const string TXT_MESSAGE = "mc_txt_mailbox";
 
@@ -125,6 +126,9 @@ public class PanelMail
 	
 	public static void InitBarPrototype(MelviFen.Unity.UMovieClipBase _mc)
 	{       
+		// Into the template's layer, which the popup hides: the prototype neither shows nor takes a tap,
+		// and every row cloned from it is shown or hidden by SetVisible.
+		_mc.transform.parent = m_PopupMailBox.guiMovieClip.GetLayer(LAYER_PROTOTYPE).transform;
 	}
 
     /// <summary>

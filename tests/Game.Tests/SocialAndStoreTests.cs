@@ -221,7 +221,7 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>J42: gifts in the pending items show in the mailbox; a checked one is deleted
+		/// <summary>J42: gifts in the pending items show in the mailbox; the first row, checked by a tap, is deleted
 		/// (TYPE_DELETEPENDINGITEM); opening the other gives popup_item_gift, whose use button places it
 		/// (TYPE_USEPENDINGITEM) and closes the mailbox; the server's list and the HUD counter follow. J29: sent to
 		/// a cellar with no free slot it stays in the mailbox; held, it is put down on a free place only.</summary>
@@ -231,14 +231,16 @@ namespace Game.Tests {
 				GiftCode(run);
 				Assert.Equal(2, MailRows().Length);
 
-				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_checkbox"), run.Tail());
+				// the first row's tick deletes its mail (the first of the server's), the row left opens by a tap
+				GameServer.PendingItem second = ServerPlayer(run).PendingItems[1];
+				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_checkbox", 1), run.Tail());
 				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_delete"), run.Tail());
 				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_DELETEPENDINGITEM) == 1, 300), run.Tail());
 				Assert.Single(MailRows());
-				Assert.Single(ServerPlayer(run).PendingItems);
+				Assert.Same(second, Assert.Single(ServerPlayer(run).PendingItems));
 				Assert.True(run.RunUntil(() => MailCounter() == "1", 60), run.Tail());
 
-				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_mailbox_message"), run.Tail());
+				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_mailbox_message", 1), run.Tail());
 				Assert.True(WaitOpen(run, "popup_item_gift"), run.Tail());
 				// J29: to the cellar with no free slot (the home has no cellar), it asks to clean up and stays in the mailbox.
 				Assert.True(run.Press("POPUP_ITEM_CREATED", "btn_cave"), run.Tail());
@@ -255,7 +257,7 @@ namespace Game.Tests {
 				// J29: let go over a taken place (the bed), it stays in hand; on a free place it is put there.
 				run.DropAtQuarter(3, 3);
 				Assert.True(Main.Instance.pickingContext.IsHoldingObject(), run.Tail());
-				run.DropAtQuarter(8, 2);
+				run.DropAtQuarter(6, 6);
 				Assert.False(Main.Instance.pickingContext.IsHoldingObject(), run.Tail());
 				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_PUTONFLOOR) == 1, 1200), run.Tail());
 			}
