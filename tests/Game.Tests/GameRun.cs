@@ -4,8 +4,8 @@
 // the host's script commands do, and the server's records (players, action batches) to read back.
 // The engine is static, so the tests of this assembly run one at a time; the game's own static state
 // (singletons, Main's logo flag) lives on from one run to the next in the process, as it would after an
-// in-process restart, except the active session, the closing flag, the mailbox-opened flag and the action
-// batches held in memory, dropped as a new process would.
+// in-process restart, except the active session, the closing flag, the mailbox-opened flag, the action
+// batches held in memory and the Facebook stand-in's sign-in, dropped as a new process would.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,7 +50,8 @@ namespace Game.Tests {
 
 		// A launch is a new process: the game's static session state of an earlier run in this process is
 		// dropped (no active session, not closing, the mailbox not yet opened, no action batches held in memory, no
-		// device locale read, no analytics tracker), so the start goes by the saved PlayerPrefs and the device's
+		// device locale read, no analytics tracker, nobody signed in to the Facebook stand-in, whose next sign-in
+		// reads its FB_* settings again), so the start goes by the saved PlayerPrefs and the device's
 		// settings as at a launch. (The batches' store would otherwise keep the batches of an earlier run's player
 		// of the same id, from another GAME_HOME, and save them here.) MobileSession and ActionLogLocalStorage are
 		// internal to the game: their singletons are made anew by reflection, as their static initialisers do at a launch.
@@ -59,6 +60,7 @@ namespace Game.Tests {
 			global::Main.m_isPopupMailOpened = false;
 			typeof(LocaleHelper).GetField("m_isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			typeof(HoneyTracksUtil).GetField("m_ht", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			if (FB.IsLoggedIn) FB.Logout();
 			foreach (string singleton in new[] { "MobileSession", "ActionLogLocalStorage" }) {
 				Type type = typeof(global::Main).Assembly.GetType(singleton, true);
 				FieldInfo instance = type.GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic);

@@ -57,6 +57,10 @@ namespace Game.Tests {
 				&& (status == null || (a["status"] != null && (a["status"].ToString() == ((int)status).ToString() || a["status"].ToString() == status.ToString()))));
 		}
 
+		static int OgWinPosts(GameRun run) {
+			lock (run.Log) return run.Log.Count(l => l.StartsWith("FB (stand-in)") && l.Contains("POST") && l.Contains(":win"));
+		}
+
 		static string Heads(PlayerModel player) {
 			return string.Join(",", player.currentHead.OrderBy(p => p.Key).Select(p => p.Key + ":" + p.Value));
 		}
@@ -114,8 +118,8 @@ namespace Game.Tests {
 		[Fact]
 		public void ExperienceRaisesTheLevelAndASkillStage() {
 			using (GameRun run = new GameRun()) {
-				// the tutorial's end adds the missions 40, 41 and 42 (NewMission consequences)
-				PlayTutorial(run);
+				// the tutorial's end adds the missions 40, 41 and 42 (NewMission consequences); signed in with Facebook
+				PlayTutorial(run, "btn_connect");
 				AnswerMissionIntros(run);
 				PlayerModel player = Main.Instance.Player;
 				int level = player.level;
@@ -133,6 +137,11 @@ namespace Game.Tests {
 				for (int shown = level; shown < expected; shown++) {
 					Assert.True(run.RunUntil(() => Top() == "popup_level_up", 600), "level " + player.level + " xp " + player.xp + "\n" + run.Tail());
 					run.Wait(2);
+					if (shown == level) {
+						// the share button posts the level's Open Graph story
+						Assert.True(run.Press("popup_level_up", "btn_share"), run.Tail());
+						Assert.True(run.RunUntil(() => OgWinPosts(run) == 1, 300), run.Tail());
+					}
 					Assert.True(run.Press("popup_level_up", "btn_close"), run.Tail());
 				}
 				Assert.Equal(expected, player.level);
@@ -140,6 +149,14 @@ namespace Game.Tests {
 					Assert.Equal(maxBefore[g] + (expected - level) * (int)GDModel.instance.gaugesLevelUpMaxUpgrade[g], (int)player.GetGaugeMax((GDConst.GAUGES)g));
 				}
 				Assert.True(run.RunUntil(() => !PopupManager.instance.IsPopupShown, 60), run.Tail());
+				// the next level, once the rest of the XP has counted, closed without the tap posts nothing
+				Assert.True(run.RunUntil(() => {
+					if (Top() == "popup_mission" && GameRun.ShownPopup() != null) run.LetPopupGo();
+					return Top() == "popup_level_up" && GameRun.ShownPopup() != null;
+				}, 3000), run.Tail());
+				Assert.True(run.Press("popup_level_up", "btn_close"), run.Tail());
+				run.Wait(60);
+				Assert.Equal(1, OgWinPosts(run));
 			}
 		}
 
@@ -220,6 +237,22 @@ namespace Game.Tests {
 				Assert.Equal(MissionsConstants.MissionStatus.FINISH, cinema.Status);
 				Assert.True(run.RunUntil(() => !IsOpen("popup_abilities"), 60), run.Tail());
 				Assert.True(run.RunUntil(() => run.Server.ActionBatches.SelectMany(b => b.Actions).Any(a => (int)a["actionType"] == (int)WSConst.ActionType.TYPE_ENDACHIEVEMENT), 600), run.Tail());
+
+				// so is the bed's (a T-shirt, 2 love points, 50 XP), once the sweater that came is put in the wardrobe
+				Assert.True(run.RunUntil(() => IsOpen("popup_item_created") && GameRun.ShownPopup() != null, 600), run.Tail());
+				Assert.True(run.Press("popup_item_created", "btn_dressing"), run.Tail());
+				Assert.True(run.ClosePopups(), run.Tail());
+				int love = Main.Instance.Player.LovePoints, xp = Main.Instance.Player.xp, shirts = Main.Instance.Player.ElemsWardrobe.Count(e => e.itemModel.id == 226);
+				Assert.True(run.Press("FOOTER_HUD", "pm_avatar"), run.Tail());
+				Assert.True(run.RunUntil(() => Top() == "popup_abilities", 120), run.Tail());
+				run.Wait(2);
+				Assert.True(run.Press(LineOf(dreams).GetComponentsInChildren<GUIButton>().First(b => b.buttonName == "achievement_gain")), run.Tail());
+				Assert.Equal(MissionsConstants.MissionStatus.FINISH, dreams.Status);
+				Assert.True(run.RunUntil(() => GameRun.Actions(run.Server, WSConst.ActionType.TYPE_ENDACHIEVEMENT).Any(a => a["id"].ToString() == "101"), 600), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_item_created") && GameRun.ShownPopup() != null, 600), run.Tail());
+				Assert.True(run.Press("popup_item_created", "btn_dressing"), run.Tail());
+				Assert.True(run.RunUntil(() => Main.Instance.Player.LovePoints == love + 2 && Main.Instance.Player.xp == xp + 50, 600), run.Tail());
+				Assert.Equal(shirts + 1, Main.Instance.Player.ElemsWardrobe.Count(e => e.itemModel.id == 226));
 			}
 		}
 
@@ -278,10 +311,10 @@ namespace Game.Tests {
 			return PopupManager.instance.CurrentPopupType;
 		}
 
-		// The first run from the start as a new guest: the tutorial's story popups, the character's look and
-		// name, the shop button of its last mission, then the normal game.
-		static void PlayTutorial(GameRun run) {
-			run.PressPlay();
+		// The first run from the start as a new guest (with btn_connect, a new Facebook player): the tutorial's story
+		// popups, the character's look and name, the shop button of its last mission, then the normal game.
+		static void PlayTutorial(GameRun run, string play = "btn_jouer") {
+			run.PressPlay(play);
 			Assert.True(run.RunUntil(() => Top() == "popup_dialog", 3000), run.Tail());
 			// the game's intro plays meanwhile: the camera is locked and the keyhole follows the character
 			Assert.True(Main.Instance.isCameraInputLocked);
