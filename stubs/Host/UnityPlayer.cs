@@ -215,8 +215,8 @@ namespace Host {
 		/// <summary>Presses a GUI button by menu (a GUIManager.GUI_ELEM_TYPE name, or an open popup's type) and
 		/// buttonName, the nth shown button of that name (1-based; 0: the last), as a player does: a tap on the centre
 		/// of its collider, through Input and the game's picking. Where that tap would not reach the button (no
-		/// collider, off screen, another collider on top, the game's picking off) the press fails, logs what the tap
-		/// would hit and taps nothing.</summary>
+		/// collider, off screen, another collider on top, the game's picking off, a debug window over it) the press
+		/// fails, logs what the tap would hit and taps nothing.</summary>
 		public bool Press(string menu, string buttonName, int n = 0) {
 			List<GUIButton> shown = FindButtons(menu, buttonName);
 			GUIButton button = n <= 0 ? (shown.Count > 0 ? shown[shown.Count - 1] : null) : (n <= shown.Count ? shown[n - 1] : null);
@@ -248,8 +248,17 @@ namespace Host {
 					+ (picking == null || !picking.enabled ? " and the game's picking is off" : ""));
 				return false;
 			}
+			// the pointer rests there as in Tap; where the game then counts it over a debug window (the AIViewer's,
+			// Main.isMouseOverGUI), its picking takes no tap
+			EngineHost.SetMouse(screen, false);
+			Tick(3);
+			if (Main.isMouseOverGUI()) {
+				Debug.LogWarning(press + ": failed, a tap at " + at + " falls on a debug window, where the game's picking takes no tap");
+				return false;
+			}
 			Debug.Log(press + ": tap at " + at);
-			Tap(new Vector2(screen.x, screen.y));
+			EngineHost.TapMouse(screen);
+			Tick(2);
 			return true;
 		}
 

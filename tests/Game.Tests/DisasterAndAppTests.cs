@@ -123,7 +123,8 @@ namespace Game.Tests {
 		}
 
 		// J39 Rescue: cockroaches rescued for their price end at once (END_TYPE.RESCUE); then a flood whose
-		// rescue the player can no longer pay gives popup_no_money and goes on.
+		// rescue the player can no longer pay gives popup_no_money and goes on: once the AIViewer's window (over
+		// the popups' close buttons) is shut, the close lets the disaster popup take taps again (Fix).
 		[Fact]
 		public void RescuePaysTheRescuerOrAsksForMoney() {
 			using (GameRun run = BootHome(150)) {
@@ -153,6 +154,13 @@ namespace Game.Tests {
 				Assert.Same(flood, DisasterManager.instance.currentDisaster);
 				Assert.Equal(Disaster.DISASTER_STATE.START, flood.state);
 				Assert.True(AiDisabled);
+				run.Player.Key(KeyCode.P);
+				run.Wait(2);
+				Assert.Null(Main.Instance.myPerfectMan.GetComponent<AIViewer>());
+				Assert.True(run.Press("popup_no_money", "btn_close"), run.Tail());
+				Assert.True(run.RunUntil(() => GameRun.IsOpen("popup_disaster"), 300), run.Tail());
+				Assert.True(run.Press("popup_disaster", "btn_fix"), run.Tail());
+				Assert.Equal(Disaster.DISASTER_STATE.PLAY, flood.state);
 			}
 		}
 
