@@ -336,6 +336,12 @@ public partial class Main : MonoBehaviour
         return true;
     }
 
+    /// <summary>Ends the purchase in progress as its cancel does (a room let go where it cannot stand).</summary>
+    public void AnnullBuy()
+    {
+        OnAnnullBuy(null);
+    }
+
 
     /// <summary>
     /// Reverts whatever the pending purchase changed in the scene. Afterwards all purchase state is

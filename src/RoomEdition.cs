@@ -101,8 +101,9 @@ public class RoomEdition : EditableObject
 
 			if (!valid)
 			{
-				// No room can be built there: the bought room is dropped.
+				// No room can be built there: the bought room is dropped and the purchase ends as its cancel does.
 				DestroyElement(false);
+				Main.Instance.AnnullBuy();
 				return false;
 			}
 			// The room that the purchase builds once confirmed.

@@ -398,6 +398,26 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => Sent(server, WSConst.ActionType.TYPE_BUYFLOORCUSTOM) > 0, 3000), run.Tail());
 				Assert.Equal(1000 - 150 - 150, Main.Instance.Player.Money);
 
+				// The room let go over the first one (its quarter 8,8) ends the purchase as a cancel does: no ring, nothing
+				// sent, the shop back, and the wheel zooms again from the room-editing zoom.
+				Assert.True(OpenFromMall(run, "btn_build", "popup_build_shop"), run.Tail());
+				Assert.True(run.Press("popup_build_shop", "btn_build_room"), run.Tail());
+				Assert.True(run.TapItem(501), run.Tail());
+				run.Wait(30);
+				Vector3 over = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(new Vector2(8, 8)));
+				UnityEngine.EngineHost.SetMouse(new Vector2(over.x, over.y), false);
+				run.Wait(5);
+				run.Tap(over.x, over.y);
+				Assert.False(run.RunUntil(() => GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 30), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_build_shop"), 300), run.Tail());
+				Assert.True(run.Press("popup_build_shop", "btn_close"), run.Tail());
+				UnityEngine.EngineHost.SetMouse(new Vector2(over.x, over.y), false);
+				run.Player.Wheel(1);
+				Assert.Equal(Const.ZOOM_TAB[2], Camera.main.orthographicSize);
+				run.Player.Wheel(-1);
+				Assert.Equal(Const.ZOOM_TAB[1], Camera.main.orthographicSize);
+				Assert.Equal(0, Sent(server, WSConst.ActionType.TYPE_BUYROOM));
+
 				int rooms = Main.Instance.listRooms.Count;
 				// The finger takes the room beside the first one (its quarters 2..13) and lets it go there.
 				bool placed = false;
@@ -414,6 +434,8 @@ namespace Game.Tests {
 					if (placed = run.RunUntil(() => GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 30)) break;
 				}
 				Assert.True(placed, "grid " + Main.Instance.SizeX + " " + run.Tail());
+				// The offer of the scenario that the shop visits start may come over the ring: it is let go.
+				Assert.True(run.ClosePopups(), run.Tail());
 				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_accept"), run.Tail());
 				Assert.True(run.RunUntil(() => Sent(server, WSConst.ActionType.TYPE_BUYROOM) > 0, 3000), run.Tail());
 				Assert.Equal(1000 - 150 - 150 - 500, Main.Instance.Player.Money);
