@@ -358,8 +358,8 @@ namespace Game.Tests {
 					// band along the screen's edges where a held object scrolls the camera (CameraBehaviour)
 					Vector3 onWall = Vector3.zero;
 					bool seen = false;
-					for (float fy = 0.9f; fy > 0f && !seen; fy -= 0.2f) {
-						for (float fx = 0.1f; fx < 1f && !seen; fx += 0.2f) {
+					for (float fy = 0.95f; fy > 0f && !seen; fy -= 0.1f) {
+						for (float fx = 0.05f; fx < 1f && !seen; fx += 0.1f) {
 							Bounds b = plane.bounds;
 							onWall = Camera.main.WorldToScreenPoint(new Vector3(b.min.x + b.size.x * fx, b.min.y + b.size.y * fy, b.center.z));
 							RaycastHit hit;
@@ -399,11 +399,17 @@ namespace Game.Tests {
 				Assert.Equal(1000 - 150 - 150, Main.Instance.Player.Money);
 
 				// The room let go over the first one (its quarter 8,8) ends the purchase as a cancel does: no ring, nothing
-				// sent, the shop back, and the wheel zooms again from the room-editing zoom.
-				Assert.True(OpenFromMall(run, "btn_build", "popup_build_shop"), run.Tail());
-				Assert.True(run.Press("popup_build_shop", "btn_build_room"), run.Tail());
-				Assert.True(run.TapItem(501), run.Tail());
-				run.Wait(30);
+				// sent, the shop back, and the wheel zooms again from the room-editing zoom. The offer of the scenario that
+				// three shop visits within its 10 s start may come over the held room and end the purchase: it is let go and
+				// the room taken again.
+				for (int i = 0; i < 3 && !Main.Instance.pickingContext.IsHoldingObject(); i++) {
+					Assert.True(OpenFromMall(run, "btn_build", "popup_build_shop"), run.Tail());
+					Assert.True(run.Press("popup_build_shop", "btn_build_room"), run.Tail());
+					Assert.True(run.TapItem(501), run.Tail());
+					run.Wait(30);
+					if (ScenarioManager.instance.isScenario) Assert.True(run.RunUntil(() => ShownPopup() != null, 300) && run.ClosePopups(), run.Tail());
+				}
+				Assert.True(Main.Instance.pickingContext.IsHoldingObject(), run.Tail());
 				Vector3 over = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(new Vector2(8, 8)));
 				UnityEngine.EngineHost.SetMouse(new Vector2(over.x, over.y), false);
 				run.Wait(5);
