@@ -215,9 +215,7 @@ namespace Game.Tests {
 				Assert.False(notification.Visible);
 
 				// the footer portrait opens the panel; Buy on an achievement's item opens the shop on it
-				Assert.True(run.Press("FOOTER_HUD", "pm_avatar"), run.Tail());
-				Assert.True(run.RunUntil(() => Top() == "popup_abilities", 120), run.Tail());
-				run.Wait(2);
+				Assert.True(OpenSkillsPanel(run), run.Tail());
 				Assert.True(run.Press(LineOf(dreams).GetComponentsInChildren<GUIButton>().First(b => b.buttonName == "bnt_buy")), run.Tail());
 				Assert.True(run.RunUntil(() => Top() != "popup_abilities" && PopupManager.instance.IsCurrentPopupShop, 120), "top " + Top() + "\n" + run.Tail());
 				// the bed bought there and placed meets the achievement: the notification shows its objective done
@@ -230,9 +228,7 @@ namespace Game.Tests {
 				Assert.False(notification.FindByTag("achievement_item_2").Visible);
 
 				// the reward of the finished achievement is claimed from its line
-				Assert.True(run.Press("FOOTER_HUD", "pm_avatar"), run.Tail());
-				Assert.True(run.RunUntil(() => Top() == "popup_abilities", 120), run.Tail());
-				run.Wait(2);
+				Assert.True(OpenSkillsPanel(run), run.Tail());
 				Assert.True(run.Press(LineOf(cinema).GetComponentsInChildren<GUIButton>().First(b => b.buttonName == "achievement_gain")), run.Tail());
 				Assert.Equal(MissionsConstants.MissionStatus.FINISH, cinema.Status);
 				Assert.True(run.RunUntil(() => !IsOpen("popup_abilities"), 60), run.Tail());
@@ -243,9 +239,7 @@ namespace Game.Tests {
 				Assert.True(run.Press("popup_item_created", "btn_dressing"), run.Tail());
 				Assert.True(run.ClosePopups(), run.Tail());
 				int love = Main.Instance.Player.LovePoints, xp = Main.Instance.Player.xp, shirts = Main.Instance.Player.ElemsWardrobe.Count(e => e.itemModel.id == 226);
-				Assert.True(run.Press("FOOTER_HUD", "pm_avatar"), run.Tail());
-				Assert.True(run.RunUntil(() => Top() == "popup_abilities", 120), run.Tail());
-				run.Wait(2);
+				Assert.True(OpenSkillsPanel(run), run.Tail());
 				Assert.True(run.Press(LineOf(dreams).GetComponentsInChildren<GUIButton>().First(b => b.buttonName == "achievement_gain")), run.Tail());
 				Assert.Equal(MissionsConstants.MissionStatus.FINISH, dreams.Status);
 				Assert.True(run.RunUntil(() => GameRun.Actions(run.Server, WSConst.ActionType.TYPE_ENDACHIEVEMENT).Any(a => a["id"].ToString() == "101"), 600), run.Tail());
@@ -305,6 +299,19 @@ namespace Game.Tests {
 			bool open = false;
 			PopupManager.instance.ParsePopups((p, u) => { open |= p.TypePopup == type && !p.isClosing(); return true; });
 			return open;
+		}
+
+		// The footer portrait opens the skills panel; a tap while the HUD is frozen (the game paused for a moment, as
+		// after a purchase) opens nothing, and the portrait is tapped again.
+		static bool OpenSkillsPanel(GameRun run) {
+			for (int i = 0; i < 3; i++) {
+				if (!run.ClosePopups() || !run.Press("FOOTER_HUD", "pm_avatar")) return false;
+				if (run.RunUntil(() => Top() == "popup_abilities", 300)) {
+					run.Wait(2);
+					return true;
+				}
+			}
+			return false;
 		}
 
 		static string Top() {
