@@ -410,13 +410,11 @@ namespace Game.Tests {
 					if (ScenarioManager.instance.isScenario) Assert.True(run.RunUntil(() => ShownPopup() != null, 300) && run.ClosePopups(), run.Tail());
 				}
 				Assert.True(Main.Instance.pickingContext.IsHoldingObject(), run.Tail());
-				Vector3 over = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(new Vector2(8, 8)));
-				UnityEngine.EngineHost.SetMouse(new Vector2(over.x, over.y), false);
-				run.Wait(5);
-				run.Tap(over.x, over.y);
+				run.DropAtQuarter(8, 8);
 				Assert.False(run.RunUntil(() => GameRun.Button(GUIManager.GUI_ELEM_TYPE.CURSOR_CIRCLE, "mc_fct_accept") != null, 30), run.Tail());
 				Assert.True(run.RunUntil(() => IsOpen("popup_build_shop"), 300), run.Tail());
 				Assert.True(run.Press("popup_build_shop", "btn_close"), run.Tail());
+				Vector3 over = Camera.main.WorldToScreenPoint(Utils.getWorldPositionFromQuarter(8, 8));
 				UnityEngine.EngineHost.SetMouse(new Vector2(over.x, over.y), false);
 				run.Player.Wheel(1);
 				Assert.Equal(Const.ZOOM_TAB[2], Camera.main.orthographicSize);
