@@ -103,10 +103,10 @@ public class AchivementsView : MonoBehaviour
 			btnBuy.SetCallBack(GUIManager.GUI_ELEM_TYPE.POPUP_ABILITY, OnBuy, null, null, null, null, null);
 			btnAsk.SetCallBack(GUIManager.GUI_ELEM_TYPE.POPUP_ABILITY, OnAsk, null, null, null, null, null);
 
-			// The buy and ask buttons carry the row index, and OnBuy and OnAsk use it to index
-			// m_previewList. That matches the row only while every earlier row added a preview.
-			btnBuy.Param(i); //index
-			btnAsk.Param(i); //index
+			// The buy and ask buttons carry the index of the row's preview in m_previewList, or -1
+			// when the row has no preview. OnBuy and OnAsk use it to index m_previewList.
+			btnBuy.Param(-1); //index
+			btnAsk.Param(-1); //index
 
 			if (m_achievement != null && m_achievement.GetNbObjectif() > i)
 			{
@@ -129,6 +129,8 @@ public class AchivementsView : MonoBehaviour
 							40.0f);
 					if (preview != null)
 					{
+						btnBuy.Param(m_previewList.Count); //index
+						btnAsk.Param(m_previewList.Count); //index
 						m_previewList.Add(preview);
 						preview.transform.localScale = Vector3.one;
 						holder.transform.localScale = Vector3.one;
@@ -274,6 +276,10 @@ public class AchivementsView : MonoBehaviour
 
 	private bool OnBuy(object param)
 	{
+		if ((int)param < 0)
+		{
+			return true;
+		}
 		// The popup closes before the shop is opened for the chosen item.
 		m_popupParent.ClosePopup();
 
@@ -289,6 +295,10 @@ public class AchivementsView : MonoBehaviour
 
 	private bool OnAsk(object param)
 	{
+		if ((int)param < 0)
+		{
+			return true;
+		}
 		ItemModel item = m_previewList[(int)param].elemModel.itemModel;
 
 		if (item != null)
