@@ -624,10 +624,13 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 			}
 			// If the tag matches no sequence, this recurses immediately with the same timer. It
 			// only ends when the controller returns another tag, or returns a negative tag once
-			// initialised; the loading path with a tag that is never found has no exit.
+			// initialised; the loading path with a tag that is never found plays nothing and waits.
 			if (m_currentSequence == null)
 			{
-				StartSequence();
+				if (m_initilized)
+				{
+					StartSequence();
+				}
 			}
 			else
 			{
