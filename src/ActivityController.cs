@@ -149,6 +149,7 @@ public class ActivityController : MonoBehaviour
                         && (currentActivity.elemForInteraction.graphicObject != null)))
                     {
                         if ((currentActivity.elemForInteraction == currentActivity.elemUsed) ||
+                            (currentActivity.elemUsed == null) ||
                             ((m_usedItemAnimsXMLLoader == null) &&
                             (currentActivity.elemUsed.graphicObject != null)))
                         {
@@ -209,11 +210,10 @@ public class ActivityController : MonoBehaviour
                             // Whole loops are moved into deltaTimeLoopCount and removed from the
                             // step: with dt 25 and loopDuration 10, two loops are counted and 5 s
                             // stays to be subtracted from loopTimeRemaining.
-                            currentActivity.deltaTimeLoopCount = currentActivity.deltaTimeLoopCount + Mathf.FloorToInt(currentActivityDt / currentActivity.loopDuration);
-                            // The subtraction uses the running total of folded loops, not only the
-                            // ones added this frame, so a second catch-up in the same activity
-                            // removes more than it added.
-                            currentActivityDt -= currentActivity.deltaTimeLoopCount * currentActivity.loopDuration;
+                            int foldedLoopCount = Mathf.FloorToInt(currentActivityDt / currentActivity.loopDuration);
+                            currentActivity.deltaTimeLoopCount = currentActivity.deltaTimeLoopCount + foldedLoopCount;
+                            // Only the loops folded this frame are removed from the step.
+                            currentActivityDt -= foldedLoopCount * currentActivity.loopDuration;
                         }
                     }
 
@@ -1651,11 +1651,11 @@ public class ActivityController : MonoBehaviour
 
                         // Graphics still missing send the activity back to waiting instead of
                         // pathing.
-                        if (((currentActivity.elemForInteraction.graphicObject == null) || (currentActivity.elemUsed != currentActivity.elemForInteraction && currentActivity.elemUsed.graphicObject == null)))
+                        if (((currentActivity.elemForInteraction.graphicObject == null) || (currentActivity.elemUsed != null && currentActivity.elemUsed != currentActivity.elemForInteraction && currentActivity.elemUsed.graphicObject == null)))
                         {
                             currentActivity.elemForInteraction.LoadGraph(false);
 
-                            if (currentActivity.elemForInteraction != currentActivity.elemUsed)
+                            if (currentActivity.elemForInteraction != currentActivity.elemUsed && currentActivity.elemUsed != null)
                             {
                                 currentActivity.elemUsed.LoadGraph(false);
                             }
@@ -2841,6 +2841,13 @@ public class ActivityController : MonoBehaviour
                 else
                 {
                     currentActivity.activityResult = ComputeResult(currentActivity);
+                }
+
+                if (currentActivity.activityResult == null)
+                {
+                    Debug.LogError("Activity " + currentActivityId + " crash: No result found");
+                    StopActivity(WSConst.ActivityBreakType.ACTIVITY_BREAK_CLASSIC);
+                    return true;
                 }
 
                 if (ActivityModel.IsActivityNeedLog(currentActivityId))
