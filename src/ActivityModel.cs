@@ -1575,19 +1575,20 @@ public class ActivityModel {
 			if (skill > 0)
 			{
 				GDConst.SKILLS skill_type = (GDConst.SKILLS)(skill - 1);
+				int savedSkillStage = skillStage;
 				if(_itemIdToCreate > 0)
 				{
 					ItemModel item = ItemModel.GetItemModel(_itemIdToCreate);
 
 					if(item != null) {
-						// Side effect: this overwrites the activity's own skillStage with the
-						// product's stage. It persists on this shared model and changes later
-						// GetSkillChanceToSucceed calls until another product is passed.
+						// The product's stage is used for this computation only. The activity's
+						// own skillStage is restored right after GetSkillChanceToSucceed.
 						skillStage = item.skillStage;
 					}
 				}
 
 				skillSuccessChance = GetSkillChanceToSucceed(_player, skill_type);
+				skillStage = savedSkillStage;
 			}
 			
 			float bonusPMRentedFactor = 0;
