@@ -35,7 +35,7 @@ public class AddGaugeConsequenceModel : ConsequenceModel
         // writes them back in this same order.
         gaugeEvolution = int.Parse(_strParamsList[0]);
         gaugeID = (GDConst.GAUGES)int.Parse(_strParamsList[1]);
-        this.m_frequency = float.Parse(_strParamsList[2]);
+        this.m_frequency = float.Parse(_strParamsList[2], System.Globalization.CultureInfo.InvariantCulture);
         // Any non-zero value enables ending the activity, not just 1.
         this.bEndActivity = int.Parse(_strParamsList[3]) == 0 ? false : true;
         return true;
@@ -126,10 +126,10 @@ public class AddGaugeConsequenceModel : ConsequenceModel
     {
         string ends = (this.bEndActivity) ? "1" : "0";
 
-        // Frequency uses the current culture's float format, as does float.Parse when loading.
+        // Frequency uses the invariant float format, as does float.Parse when loading.
         string strParams = this.gaugeEvolution.ToString()
                             + ";" + ((int)this.gaugeID).ToString()
-                            + ";" + this.m_frequency.ToString()
+                            + ";" + this.m_frequency.ToString(System.Globalization.CultureInfo.InvariantCulture)
                             + ";" + ends;
 
         return strParams;
@@ -170,9 +170,9 @@ public class AddGaugeConsequenceModel : ConsequenceModel
                 playerValue = (int)_player.GetGaugeMax(this.gaugeID) - playerValue;
             }
             int gEvolution = Mathf.Abs(this.gaugeEvolution);
-            // Integer division drops the remainder: 25 left with steps of 10 gives 2 steps, so
-            // with frequency 3 the result is 6.
-            int countGaugePass = playerValue / gEvolution;
+            // Rounds up so a partial final step counts: 25 left with steps of 10 gives 3 steps, so
+            // with frequency 3 the result is 9.
+            int countGaugePass = Mathf.CeilToInt((float)playerValue / gEvolution);
             timeToFinish = countGaugePass * this.m_frequency;
         }          
 
