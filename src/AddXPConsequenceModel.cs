@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -39,7 +40,7 @@ public class AddXPConsequenceModel : ConsequenceModel
     protected override bool SpecificInitParams(string[] _strParamsList)
     {
         this.xpEvolution = int.Parse(_strParamsList[0]);
-        this.m_frequency = float.Parse(_strParamsList[1]);
+        this.m_frequency = float.Parse(_strParamsList[1], CultureInfo.InvariantCulture);
 
         return true;
     }
@@ -71,10 +72,9 @@ public class AddXPConsequenceModel : ConsequenceModel
     ///<inheritdoc />
     public override string GetStringParams()
     {
-        // The frequency is appended through implicit string conversion, in the same culture format
-        // as ToString().
+        // The frequency is written in the invariant format that SpecificInitParams reads.
         string strParams = this.xpEvolution.ToString()
-                            + ";" + this.m_frequency;
+                            + ";" + this.m_frequency.ToString(CultureInfo.InvariantCulture);
 
         return strParams;
     }
