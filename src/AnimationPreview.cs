@@ -236,6 +236,11 @@ public class AnimationPreview : MonoBehaviour
 			_selectedObject.DebugEnable(false);
 		}
 		Screen.showCursor = false;
+		if (_frameTex != null)
+		{
+			Destroy(_frameTex);
+			_frameTex = null;
+		}
         instance = null;
         comboBoxControl = null;
         // Random missions were turned off in Start; the timer is reset before they are turned back
@@ -387,13 +392,18 @@ public class AnimationPreview : MonoBehaviour
 			curSelectedIndex = comboBoxControl.SelectedItemIndex;
 		}
 
-		// With no steps this array is empty and comboBoxList[curSelectedIndex] below throws.
+		// With no steps this array is empty; a single empty entry is put in its place below.
 		comboBoxList = new GUIContent[animNames.Length];
 		for (int i = 0; i < animNames.Length; ++i)
 		{
 			// The labels come from the sorted array, so the combo index is a sorted position; use
 			// sAnimTag.GetIndex to get back to the ListStep index.
 			comboBoxList[i] = new GUIContent(sAnimTag.GetData(i));
+		}
+		if (comboBoxList.Length == 0)
+		{
+			comboBoxList = new GUIContent[] { new GUIContent("") };
+			curSelectedIndex = 0;
 		}
 
 		// In PM mode the combo sits 50 pixels higher than its usual place.
@@ -490,6 +500,8 @@ public class AnimationPreview : MonoBehaviour
 	bool _currItemlocked = true;
 	bool _currAnimlocked = true;
 
+	private Texture2D _frameTex = null;
+
 	private void OnGUI()
 	{
 		// Middle-click flips the item lock and forces the animation lock to the same value, so the
@@ -512,9 +524,13 @@ public class AnimationPreview : MonoBehaviour
 
 		windowRect = GUI.Window(0, windowRect, ViewAnimPreview, "Animation viewer (Q)");
 		GUIStyle style=new GUIStyle(GUI.skin.box);
-		// A new texture and style are built on every OnGUI call, which runs several times per
-		// frame.
-		Texture2D tex = new Texture2D(1, 1);
+		// A new style is built on every OnGUI call, which runs several times per
+		// frame; the texture is created once and reused.
+		if (_frameTex == null)
+		{
+			_frameTex = new Texture2D(1, 1);
+		}
+		Texture2D tex = _frameTex;
 		style.normal.background = tex;
 
 		// SetPixel writes (1,1) on a 1x1 texture; with the default repeat wrap mode that lands on
@@ -867,6 +883,11 @@ public class AnimationPreview : MonoBehaviour
 				nameStates[nbStates + 1] = "show object";
 			}
 			
+			refreshItemCurrentAnimType();
+		}
+		else
+		{
+			nameStates = new string[0];
 			refreshItemCurrentAnimType();
 		}
 
