@@ -51,13 +51,13 @@ public class AppsFlyerUtil
 	}
 
 	/// <summary>
-	/// The product name becomes the event name. The price, formatted by the current culture,
+	/// The product name becomes the event name. The price, formatted by the invariant culture,
 	/// becomes its value.
 	/// </summary>
 	public static void trackIAP(string productname, float price, string currencyCode)
 	{
 		setCurrencyCode(currencyCode);
 
-		trackEvent(productname, price.ToString());
+		trackEvent(productname, price.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
 }
