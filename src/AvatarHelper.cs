@@ -119,6 +119,7 @@ public class AvatarHelper
 							UnityEngine.Object.DestroyImmediate(snapshot.gameObject);
 						}
 					}
+					ClearPnjPlanes(_baseMC);
 				}
 				
 				if(_avatarDesc.snapshotSize == AvatarDesc.SNAPSHOT_SIZE_AUTO)
@@ -197,6 +198,8 @@ public class AvatarHelper
 			
 			foreach (UMovieClipBase mc in bases)
 			{
+				ClearPnjPlanes(mc);
+				
 				//Remise à plat des game struct
 				Vector3 _pos			= mc.transform.position;
 				// Moves the plane one unit forward in depth so it draws in front of the slot
@@ -247,6 +250,20 @@ public class AvatarHelper
 		Utils.SetClipText(_guiMovieClip, "mc_txt_buddy_name", pnjName, Utils.TextFlag.Autofit);
 		
 		return true;
+	}
+	
+	private static void ClearPnjPlanes(UMovieClipBase _baseMC)
+	{
+		for (int i = _baseMC.transform.childCount - 1; i >= 0; --i)
+		{
+			Transform _child = _baseMC.transform.GetChild(i);
+			if (_child.name == "pnj")
+			{
+				if (_child.renderer != null && _child.renderer.sharedMaterial != null)
+					UnityEngine.Object.DestroyImmediate(_child.renderer.sharedMaterial);
+				UnityEngine.Object.DestroyImmediate(_child.gameObject);
+			}
+		}
 	}
 	
 	/// <summary>
