@@ -111,8 +111,8 @@ public class BtnItemShop : BtnItemShopBase
             checkLayer.Visible = m_isPossess;
         }
 
-        // This check layer may be null, in which case it is used without the null check above.
-        if (m_isPossess)
+        // This check layer may be null, so it is checked here as well.
+        if (m_isPossess && checkLayer != null)
         {
             checkLayer.Visible = m_isPossess;
         }
