@@ -160,7 +160,7 @@ public class BtnItemShopBase
         {
             foreach (GUIButton guiButton in m_guiButtonList)
             {
-                Object.Destroy(guiButton);
+                Object.Destroy(guiButton.gameObject);
             }
             m_guiButtonList.Clear();
         }
