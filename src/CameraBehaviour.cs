@@ -597,7 +597,7 @@ public class CameraBehaviour : MonoBehaviour
 			if (this.m_limitTranslationUp.y < this.m_limitTranslationDown.y)
 			{
 				float num7 = (this.m_limitTranslationDown.y - this.m_limitTranslationUp.y) / 2f;
-				this.m_limitTranslationUp.y -= num7;
+				this.m_limitTranslationUp.y += num7;
 				this.m_limitTranslationDown.y = this.m_limitTranslationUp.y;
 			}
 			if (this.m_limitTranslationRight.x < this.m_limitTranslationLeft.x)
