@@ -1317,7 +1317,7 @@ public class Character : Element
         Log.Print("SetEyesTexture Eyes cur=" + playerToApply.currentEyes + " new=" + model.id + " color cur=" + playerToApply.currentEyesColors + " new=" + color, 16384);
         playerToApply.currentEyes = model.id;
         playerToApply.currentEyesColors = color;
-        if (playerToApply.currentEyes != m_previousEyes || playerToApply.currentEyesColors != color)
+        if (playerToApply.currentEyes != m_previousEyes || playerToApply.currentEyesColors != m_previousEyesColors)
         {
             m_previousEyes = playerToApply.currentEyes;
             m_previousEyesColors = playerToApply.currentEyesColors;
@@ -1433,6 +1433,7 @@ public class Character : Element
         else
         {
             Log.Print("SetSkinHeadTexture skinHead cur=" + playerToApply.currentSkinHeadTexture + " new=0", 16384);
+            playerToApply.currentSkinHeadTexture = 0;
             if (playerToApply.currentSkinHeadTexture != m_previousSkinHeadTexture)
             {
                 m_previousSkinHeadTexture = 0;
