@@ -9,6 +9,11 @@ public class CharacterMixImage : MonoBehaviour {
 	/// </summary>
 	private bool m_complete = true;
 	
+	/// <summary>
+	/// The combined image of both snapshots, set once both are complete.
+	/// </summary>
+	public Texture2D MixedTexture { get; private set; }
+	
 	// Use this for initialization
 	void Start () 
 	{
@@ -48,5 +53,6 @@ public class CharacterMixImage : MonoBehaviour {
 		totalTexture.SetPixels(0, 0, m_firstSnapshot.Snapshot.width, m_firstSnapshot.Snapshot.height, firstPixels);
 		totalTexture.SetPixels(m_firstSnapshot.Snapshot.width, 0, m_secondSnapshot.Snapshot.width, m_secondSnapshot.Snapshot.height, secondPixels);
 		totalTexture.Apply();
+		MixedTexture = totalTexture;
 	}
 }
