@@ -130,8 +130,10 @@ public class CharacterSnapShot : MonoBehaviour {
 	
 	protected void LateUpdate(){
 		// Capture runs in LateUpdate of the frame after m_canDestroy turns true, so the camera has
-		// rendered the posed model into its target texture at least once.
-		if(m_canDestroy && m_perfectManObject!=null){
+		// rendered the posed model into its target texture at least once. A model kept after
+		// capture is captured once; a destroyed one is captured even if a downloaded picture
+		// completed first.
+		if(m_canDestroy && m_perfectManObject!=null && (m_destroyPerfectMan || m_state != State.Completed)){
 			if(Snapshot != null){
 				m_characModel.SetPopupPortrait();
 				
@@ -239,6 +241,7 @@ public class CharacterSnapShot : MonoBehaviour {
 
 		Snapshot.name = m_infoPlayer.idPlateform+"|"+m_infoPlayer.perfectManName;
 		SetTexturePlane();
+		m_state = State.Completed;
 	}
 	
 	protected void SetTexturePlane(){
@@ -351,7 +354,7 @@ public class CharacterSnapShot : MonoBehaviour {
 			obj = gameObject.AddComponent<ObjectLoader>();
 			obj.SetParams(wwwLoad,string.Empty,typeof(GameObject),new CallBackLoad(OnHairMeshLoaded));
 			
-			wwwLoad = ObjectFactory.instance.GetTexturePng("3d/android/textures/",item.nameTex);
+			wwwLoad = ObjectFactory.instance.GetTexturePng("3d/android/textures/",(item.nameTex == string.Empty)?item.nameResources:item.nameTex);
 			
 			obj = gameObject.AddComponent<ObjectLoader>();
 			obj.SetParams(wwwLoad,string.Empty,typeof(Texture),new CallBackLoad(OnHairTexLoaded),null,(item.nameTex == string.Empty)?item.nameResources:item.nameTex);
@@ -371,7 +374,7 @@ public class CharacterSnapShot : MonoBehaviour {
             else { 
                 bhasNoBearMesh = true; 
             }
-			wwwLoad = ObjectFactory.instance.GetTexturePng("3d/android/textures/",item.nameTex);
+			wwwLoad = ObjectFactory.instance.GetTexturePng("3d/android/textures/",(item.nameTex == string.Empty)?item.nameResources:item.nameTex);
 			obj = gameObject.AddComponent<ObjectLoader>();
 			obj.SetParams(wwwLoad,string.Empty,typeof(Texture),new CallBackLoad(OnBeardTexLoaded),null,(item.nameTex == string.Empty)?item.nameResources:item.nameTex);
 			// Beard also counts once; when the item has no resource name there is no mesh load and
