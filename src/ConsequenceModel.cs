@@ -713,7 +713,8 @@ public class ConsequenceModel
 			ConsequenceModel consequenceToApply = this;
 
 			m_isRequirementChecked = false;
-			CheckRequirements(perfectman.PlayerInfo);
+			if(! CheckRequirements(perfectman.PlayerInfo))
+				return;
 
 			// The PM copy replaces this instance only while the current activity is a PM action.
 			if (ConsequencePM != null && activity != null && activity.isPMAction)
@@ -774,9 +775,9 @@ public class ConsequenceModel
 				applyStep = (int)(m_nextLoopTimer / m_frequency);
 				if (applyStep > 0)
 				{
-					// The timing fields are written on the applied instance but read from this
-					// one, so with a PM copy they are kept on different objects.
-					consequenceToApply.m_lastLoopAppliedTime = loopTime - (float) (m_nextLoopTimer - applyStep * m_frequency);
+					// The timing fields are written and read on this instance, so a PM copy
+					// shares the same timing.
+					m_lastLoopAppliedTime = loopTime - (float) (m_nextLoopTimer - applyStep * m_frequency);
 					bActivate = consequenceToApply.SpecificApplyConsequence(perfectman, applyStep);
 				}
 
@@ -796,7 +797,7 @@ public class ConsequenceModel
 				}
 
 			}
-			else if(consequenceToApply.m_frequency == 0 && m_isApplyOnBegin)
+			else if(consequenceToApply.m_frequency == 0 && consequenceToApply.m_isApplyOnBegin)
 			{
 				if(perfectman.PlayerInfo.isMainPlayer || consequenceToApply.IsFriendConsequence())
 				{
@@ -854,7 +855,7 @@ public class ConsequenceModel
 				consequenceToApply = ConsequencePM;
 
 			bool bActivate = false;
-			if(consequenceToApply.m_frequency == 0 && !m_isApplyOnBegin)
+			if(consequenceToApply.m_frequency == 0 && !consequenceToApply.m_isApplyOnBegin)
 			{
 				if(perfectman.PlayerInfo.isMainPlayer || consequenceToApply.IsFriendConsequence())
 				{
