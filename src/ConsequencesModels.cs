@@ -29,6 +29,7 @@ public class EatFoodConsequenceModel : ConsequenceModel
 	protected override bool	SpecificApplyInitConsequence(Character perfectman)
 	{
 		bool		bEatInFridge		= false;
+		m_elemEat						= null;
 
         Element e = activity != null ? activity.elemUsed : null;
 		if(e != null && e.itemModel.isContainer)
@@ -726,6 +727,7 @@ public class CleanWasteConsequenceModel : ConsequenceModel
 			return true ;
 
         idWastes.Clear();
+        elemModelWasteList.Clear();
         Room room = Main.Instance.GetRoom(perfectman.roomId);
         List<Element> listElementToClean = room.GetElementTypeList<ItemModel.ItemTypeWastes>();
         Utils.SortElementListByDistance(ref listElementToClean, perfectman.position, (int)perfectman.roomId);
