@@ -30,6 +30,7 @@ public class ContainerObject : StandardObject
         _popupName = popupName;
 		
 		_itemList = new List<ItemModel>((int)capacity);
+		_ItemsTypeLists.Clear();
 		
 		base.SetElement(id, model, parent, bundleLoader, parameters);
 	}
