@@ -58,7 +58,7 @@ public class CreateMesh : MonoBehaviour {
 		uv1[1] = new Vector2(0,1);
 		uv1[2] = new Vector2(1,1);
 		uv1[3] = new Vector2(1,0);
-		mesh.uv1 = uv1;
+		mesh.uv = uv1;
 		
 		Vector2[] uv2 = new Vector2[4];
 		uv2[0] = new Vector2(0,0);
