@@ -788,10 +788,11 @@ public class Cursor : MonoBehaviour
 		if(_onRefuseBuy != null)
 		{
 			_onRefuseBuy(param);
+			_elemSelected = null;
 		}
 					
-		// _elemSelected is kept here, so CloseChoiceCircle still sees it and, with _modelToBuy
-		// set, calls the refuse callback a second time with a null param.
+		// _elemSelected is cleared once the refuse callback has run, so CloseChoiceCircle does
+		// not call it a second time.
 		_askConfirm = false;
 				
 		CloseChoiceCircle();
