@@ -78,7 +78,10 @@ public class DebugParserView : MonoBehaviour
 		// Cursor visibility is recomputed before the static reference is cleared, while
 		// isMouseOver can still test this window's rectangle.
 		Screen.showCursor = isMouseOver();
-		instance = null;
+		if (instance == this)
+		{
+			instance = null;
+		}
 	}
 
 	#endregion
