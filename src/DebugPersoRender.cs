@@ -26,18 +26,17 @@ public class DebugPersoRender : MonoBehaviour
 	{
 		if (Input.GetKeyDown(KeyCode.J) && Main.Instance.IsGDForceEnable)
 		{
-			if (!gameObject.activeSelf)
+			if (cam == null || !cam.enabled)
 			{
 				Activate();
 			}
 			else
 			{
-				gameObject.SetActive(false);
-				// cam is set only by Activate, so this branch expects Activate to have run first.
+				// Reached only once Activate has set cam and enabled it.
 				cam.enabled = false;
 			}
 		}
-		if (gameObject.activeSelf)
+		if (cam != null && cam.enabled)
 		{
 			cam.orthographicSize = size;
 		}
