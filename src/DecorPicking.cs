@@ -165,10 +165,13 @@ public class DecorPicking : IPickingState {
                 //replacing item
                 else if (_editedObject is ObjectPreview) {
                     RaycastHit hitItem;
-                    // A hit on a game object only picks it. The preview is then destroyed without
-                    // applying its model.
+                    // A hit on a game object picks it and applies the preview's model to it. The
+                    // preview is then destroyed.
                     if (RayCastManager.Instance.GetGameRayCastHit(RayCastManager.DEFAULT, out hitItem)) {
                         _pickedObject = hitItem.collider.GetComponent<Rooter>().rootElement as OutsideObject;
+                        if (_pickedObject != null) {
+                            _pickedObject.SetTexture((_editedObject as ObjectPreview).itemModel);
+                        }
                     } else {
                         if (_pickedObject != null) {
                             _pickedObject.SetTexture((_editedObject as ObjectPreview).itemModel);
