@@ -855,8 +855,8 @@ public class Disaster
 					int stepCount = 1;
 					while (countPunch > 0)
 					{
-						// CROISSANT uses the same widths as DECROISSANT and the same first slots,
-						// only visiting them from the highest index down.
+						// CROISSANT uses the same widths as DECROISSANT but fills them from the
+						// last slot backward, so late slots grow fastest.
 						int actualCount = count - stepCount;
 						if (actualCount == 0)
 						{
@@ -865,7 +865,7 @@ public class Disaster
 						}
 						for (int i = actualCount - 1; i>=0; --i)
 						{
-							m_sourceEmissionCountList[i]++;
+							m_sourceEmissionCountList[count - 1 - i]++;
 							countPunch--;
 						}
 
@@ -1231,9 +1231,9 @@ public class Disaster
 					Vector2 quarterPos = emptyQuarter[rand];
 					emptyQuarter.RemoveAt(rand);
 
-					// The bool argument here is a size, passed to the overload that also takes an
-					// aggregate flag, which therefore stays at its default of true.
-					if (CreateDisasterObject(quarterPos, model.m_sourceSizeOnStart))
+					// The size is passed to the overload that also takes the aggregate flag
+					// computed above.
+					if (CreateDisasterObject(quarterPos, model.m_sourceSizeOnStart, aggregate))
 					{
 						filled = true;
 						spawned++;
