@@ -841,11 +841,11 @@ public class DisasterModel : System.ICloneable
                 break;
 
             case KEY_SCALEMIN:
-                m_scaleMin = float.Parse(strValue);
+                m_scaleMin = float.Parse(strValue, System.Globalization.CultureInfo.InvariantCulture);
                 break;
 
             case KEY_SCALEMAX:
-                m_scaleMax = float.Parse(strValue);
+                m_scaleMax = float.Parse(strValue, System.Globalization.CultureInfo.InvariantCulture);
                 break;
 
             case KEY_EXPANSIONCHANCEMIN:
@@ -897,7 +897,7 @@ public class DisasterModel : System.ICloneable
                 break;
 
             case KEY_MOVESPEED:
-                m_moveSpeed = float.Parse(strValue);
+                m_moveSpeed = float.Parse(strValue, System.Globalization.CultureInfo.InvariantCulture);
                 break;
 
             case KEY_SOURCEDURATIONMIN:
