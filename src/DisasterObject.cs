@@ -370,13 +370,16 @@ public class DisasterObject : StandardObject
 					Room newRoom = Main.Instance.GetRoom((_listPath[_currentPlace] as GroundElement).roomId);
 					newRoom.AddElement(this);
 				}
-				else
+				else if(_listPath == null || _listPath.Count <= _currentPlace)
 				{
 					Quarter quarter = Utils.getQuarterFromWorldPosition(worldPosition);
-					Room oldRoom = Main.Instance.GetRoom(roomId);
-					oldRoom.RemoveElement(this);
-					Room newRoom = Main.Instance.GetRoom(quarter.roomId);
-					newRoom.AddElement(this);
+					if(quarter != null && quarter.roomId != roomId)
+					{
+						Room oldRoom = Main.Instance.GetRoom(roomId);
+						oldRoom.RemoveElement(this);
+						Room newRoom = Main.Instance.GetRoom(quarter.roomId);
+						newRoom.AddElement(this);
+					}
 				}
 				
 
