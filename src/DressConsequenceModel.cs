@@ -74,8 +74,12 @@ public class DressConsequenceModel : ConsequenceModel
                 {
                     result = GDConst.GET_DRESSED_RESULT.FAIL;
                 }
-                // Assumes the activity is not null; only the branch above checks it.
-                activity.isNewClothesSets = perfectman.GetDressed(result);
+                // The activity may be null; only store the result when one is attached.
+                var isNewClothesSets = perfectman.GetDressed(result);
+                if (activity != null)
+                {
+                    activity.isNewClothesSets = isNewClothesSets;
+                }
             }
             else
             {
