@@ -175,10 +175,10 @@ public abstract class EditableObject: Element {
         // m_initialized is set before the usury and dirt updates below, because showDust does
         // nothing while it is false.
         m_initialized = true;
-        // GetLayer result is used without a null check here, unlike InitInnerClip; a clip with no
-        // "layer_item" layer fails at this point.
+        // GetLayer result is checked here, as in InitInnerClip; a clip with no
+        // "layer_item" layer gets no inner clip.
         UMovieClipLayer layerInnerClip = _movieClip.GetLayer("layer_item");
-        _innerMovieClip = layerInnerClip.GetComponentInChildren<UMovieClip>();
+        _innerMovieClip = layerInnerClip != null ? layerInnerClip.GetComponentInChildren<UMovieClip>() : null;
                 
         UpdateUsuryGraph(true);
         UpdateDirtGraph(true);
