@@ -125,6 +125,7 @@ public class ElemAnimState : MonoBehaviour, IAnimationState
         if (parameters == null || parameters.Length < 4)
         {
             AskEnd(true);
+            return;
         }
         
         // Set params
@@ -145,7 +146,7 @@ public class ElemAnimState : MonoBehaviour, IAnimationState
         else
             _onAnimStateEnd = null;
         
-        // Init still runs after an early AskEnd(true). After that AskEnd, _hasEnded makes any
+        // Init runs only when no early AskEnd(true) has returned above. After that AskEnd, _hasEnded makes any
         // later AskEnd return without doing anything.
         Init();
     }
@@ -948,10 +949,12 @@ public class ElemAnimState : MonoBehaviour, IAnimationState
         if (animTag >= 0 && !forceEnd && _initilized)
         {
             StartSequence(animTag);
-            _askEnd = false;
-            return;
+            if (_currentSequence != null)
+            {
+                _askEnd = false;
+                return;
+            }
         }
-        else
         {
             _hasEnded = true;
             StopAllCoroutines();
