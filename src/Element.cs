@@ -1587,10 +1587,9 @@ public abstract class Element : MonoBehaviour
                             {
                                 deltaYPos = layerNum * 43.5f;
                             }
-                            foreach (Vector3 itShort in m_interactionShort)
+                            for (int i = 0; i < m_interactionShort.Length; i++)
                             {
-                                Vector3 itShortTemp = itShort;
-                                itShortTemp.y -= deltaYPos;
+                                m_interactionShort[i].y -= deltaYPos;
                             }
                         }
                     }
@@ -2245,9 +2244,8 @@ public abstract class Element : MonoBehaviour
 
             tmpListElem.Sort(delegate (ElemSortInfoStruct _elem1, ElemSortInfoStruct _elem2)
             {
-                // Sorts by ascending sleep frequency. Flooring the difference makes values closer
-                // than 1 compare equal, and differences between 0 and -1 also come out as -1.
-                return Mathf.FloorToInt(_elem1.fSortInfo - _elem2.fSortInfo);
+                // Sorts by ascending sleep frequency.
+                return _elem1.fSortInfo.CompareTo(_elem2.fSortInfo);
             }
             );
 
@@ -2269,8 +2267,8 @@ public abstract class Element : MonoBehaviour
             }
             tmpListElem.Sort(delegate (ElemSortInfoStruct _elem1, ElemSortInfoStruct _elem2)
             {
-                // Sorts by descending stupidity level, with the same flooring of the difference.
-                return Mathf.FloorToInt(_elem2.fSortInfo - _elem1.fSortInfo);
+                // Sorts by descending stupidity level.
+                return _elem2.fSortInfo.CompareTo(_elem1.fSortInfo);
             }
             );
             _listElem.Clear();
