@@ -597,15 +597,15 @@ public abstract class FacebookUtilBase
                 double dUID     = 0d;
 
                 jsonData.Start(0);
-                // uid is read as a double and turned back into a string, so the ID's text depends
-                // on double formatting.
+                // uid is read as a double and turned back into a string through an integer, so the
+                // ID's text is plain digits.
                 jsonData.Content("uid", ref dUID);
                 jsonData.Content("name", out name);
                 jsonData.Content("pic_square", out pic);
                 jsonData.Content("is_app_user", ref appUser);
                 jsonData.End();
 
-                uid  = dUID.ToString();
+                uid  = ((ulong)dUID).ToString();
                 // The pic_square value is discarded and replaced with the Graph picture URL built
                 // from the uid.
                 pic  = getFBImageURL(uid);
