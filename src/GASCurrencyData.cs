@@ -67,7 +67,7 @@ public class GASCurrencyData : CurrencyDataBase
 		};
 		WSRequestInfoCatalog.WSRequestInfoCatalogCallBack _onCatalogReceive = delegate(List<PackCreditsDescriptions> _result)
 		{
-			Log.Print("[1/3] OnCatalogReceive: size=" + _result.Count, 512);
+			Log.Print("[1/3] OnCatalogReceive: size=" + ((_result != null) ? _result.Count : 0), 512);
 			// A null result is replaced by an empty list so isAllDataReceived can still become
 			// true.
 			m_listCatalog = ((_result != null) ? _result : new List<PackCreditsDescriptions>());
@@ -83,7 +83,7 @@ public class GASCurrencyData : CurrencyDataBase
 		wSRequestInfoCatalog.PostRequest();
 		WSRequestPackCredit.WSRequestPackCreditsCallBack _onPackCreditsReceive = delegate(List<PackCreditsDescriptions> _result)
 		{
-			Log.Print("[2/3] OnPackCreditsReceive: size=" + _result.Count, 512);
+			Log.Print("[2/3] OnPackCreditsReceive: size=" + ((_result != null) ? _result.Count : 0), 512);
 			m_listPack = ((_result != null) ? _result : new List<PackCreditsDescriptions>());
 			if (isAllDataReceived() && _oncurrencyDataResult != null)
 			{
@@ -148,7 +148,7 @@ public class GASCurrencyData : CurrencyDataBase
 				int num = 0;
 				foreach (PackCreditsDescriptions mPPack in m_listPack)
 				{
-					if (!mPPack.actif)
+					if (mPPack == null || !mPPack.actif)
 					{
 						continue;
 					}
