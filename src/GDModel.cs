@@ -976,7 +976,7 @@ public class GDModel : UnityEngine.ScriptableObject
 	
 	public IEnumerator Deserialize()
 	{
-		// Runs only once per load. _isLoaded is never set to true in the shown code.
+		// Runs only once per load. _isLoaded is set to true once the sheet has been read.
 		if (isLoaded)
 			yield break;
 		
@@ -994,6 +994,7 @@ public class GDModel : UnityEngine.ScriptableObject
 			filecontent = ZipUtils.UnzipFileFromByteArray(loader.bytes);
 			XMLNode xmlDoc = xmlParser.Parse(filecontent);
 			Deserialize(xmlDoc);
+			_isLoaded = true;
 
 			ObjectFactory.instance.SaveBundle(loader);
 		}
@@ -2316,16 +2317,15 @@ public class GDModel : UnityEngine.ScriptableObject
 
 		int maxInf = ItemsSlices[ItemsSlices.Count-1];
 		
-		// A new bound that is not above the last one becomes last + 1 of the requested value. It
-		// does not become last + 1, so with a last bound of 20, adding 5 appends 6 and the list is
-		// no longer increasing.
+		// A new bound that is not above the last one becomes last + 1, so with a last bound of 20,
+		// adding 5 appends 21 and the list stays increasing.
 		if(maxInf < max)
 		{
 			ItemsSlices.Add(max);
 		}
 		else
 		{
-			ItemsSlices.Add(max+1);
+			ItemsSlices.Add(maxInf+1);
 		}
 	}
 
