@@ -192,6 +192,7 @@ public class GUIButton : MonoBehaviour
     public void DestroyCollider()
     {
         Destroy(_colliderObject);
+        _sizeCollider = Vector3.zero;
         // Clearing the flag makes InitButton rebuild the button on the next call.
         _initialized = false;
     }
