@@ -16,6 +16,9 @@ public class GUIElemBase : MonoBehaviour {
             if (GUIManager.Instance != null)
                 GUIManager.Instance.UpdateGuiElem(this);
             _movieClip = value;
+            m_dicTagMc.Clear();
+            m_dicTagAllMcs.Clear();
+            m_dicNameAllMcs.Clear();
             if (GUIManager.Instance != null)
                 GUIManager.Instance.UpdateGuiElem(this);
         }
@@ -137,8 +140,8 @@ public class GUIElemBase : MonoBehaviour {
     }
 
     /// <summary>
-    /// Results, including nulls, are cached per tag and never invalidated. A cached value can
-    /// therefore belong to a clip that has since been replaced through guiMovieClip.
+    /// Results, including nulls, are cached per tag until the clip is replaced through
+    /// guiMovieClip.
     /// </summary>
     protected UMovieClipBase FindByTag(string strTag) {
         UMovieClipBase mcTagged = null;
