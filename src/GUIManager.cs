@@ -182,7 +182,7 @@ public class GUIManager : MonoBehaviour {
                     foreach (uint itemIdToShow in missionPlayerInfo.ItemsToShow)
                     if (itemIdToShow != 0 && !m_listItemToShow.Contains(itemIdToShow)) {
                         m_listItemToShow.Add(itemIdToShow);
-                        Log.Print("       show item id="+itemIdToShow+" "+ItemModel.GetItemModel(itemIdToShow).getDebugName(), Log.CHANNEL.HUD);
+                        Log.Print("       show item id="+itemIdToShow+" "+(ItemModel.GetItemModel(itemIdToShow) != null ? ItemModel.GetItemModel(itemIdToShow).getDebugName() : ""), Log.CHANNEL.HUD);
                     }
                 }
 
@@ -215,10 +215,6 @@ public class GUIManager : MonoBehaviour {
         m_listLockedBtns.Clear();
         m_stateBtn.Clear();
 
-        // The buddies state is reset here because MobilePatch_SetTagVisible sets it again during
-        // the element updates. UpdateGuiElems runs those updates before this method.
-        PopupMobileBuddiesState.BuddiesState.ResetGuiElemVisible();
-        
         foreach (KeyValuePair<GUI_ELEM_TYPE, List<GUIElemConfig>> pair in m_listGuiElemConfig) {
             GUI_ELEM_TYPE menu       = pair.Key;
             List<GUIElemConfig> list = pair.Value;
@@ -392,6 +388,10 @@ public class GUIManager : MonoBehaviour {
     }
 
     public void UpdateGuiElems() {
+        // The buddies state is reset here because MobilePatch_SetTagVisible sets it again during
+        // the element updates below.
+        PopupMobileBuddiesState.BuddiesState.ResetGuiElemVisible();
+
         foreach (KeyValuePair<GUI_ELEM_TYPE, List<GUIElemBase>> pair in m_listGuiElem) {
             foreach (GUIElemBase elem in pair.Value) {
                 UpdateGuiElem(elem, pair.Key.ToString());
