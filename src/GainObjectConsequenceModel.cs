@@ -479,6 +479,7 @@ public class GainObjectConsequenceModel : ConsequenceModel
 		{
 			ComputeItemToCreate();
 		}
+		m_elemCreated = null;
 		if ( m_ItemToGain != null ) {
 			// Created at the default position. MoveNewItem places it when the consequence is sent.
 			// Returns true even when nothing was created.
