@@ -272,7 +272,7 @@ public class Grid
                 // listWallSections do not reach a destroyed component.
                 room.listWallSections.Remove(wall);
             }
-            UnityEngine.Object.Destroy(wall);
+            UnityEngine.Object.Destroy(wall.gameObject);
         }
     }
 
