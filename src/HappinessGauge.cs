@@ -124,13 +124,14 @@ public class HappinessGauge : MonoBehaviour
 			m_moodAppearing = false;
 
 			// Layer 17 marks the gauge as hidden and layer 11 as shown. MoodGaugeAppearing tests
-			// these same numbers, so they must stay in step. Unlike the line above, this
-			// dereferences m_mcMoodMain without a null check.
-			Utils.SetLayerRecursively(m_mcMoodMain.gameObject, 17);
+			// these same numbers, so they must stay in step.
+			if(m_mcMoodMain != null)
+				Utils.SetLayerRecursively(m_mcMoodMain.gameObject, 17);
 		}
 		else
 		{
-			Utils.SetLayerRecursively(m_mcMoodMain.gameObject, 11);
+			if(m_mcMoodMain != null)
+				Utils.SetLayerRecursively(m_mcMoodMain.gameObject, 11);
 
 			PlaySpark();
 		}
