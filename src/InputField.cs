@@ -186,7 +186,8 @@ public class InputField : MonoBehaviour {
 			float bestDist = Mathf.Infinity;
 			if (hits.Length>0)
 			{
-				Camera curentCamera = GameObject.Find("MaskCamera").GetComponent<Camera>();
+				GameObject maskCameraObject = GameObject.Find("MaskCamera");
+				Camera curentCamera = maskCameraObject != null ? maskCameraObject.GetComponent<Camera>() : null;
 				
 				for ( int i = 0;i< hits.Length;++i)
 				{
