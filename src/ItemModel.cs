@@ -614,7 +614,7 @@ public class ItemModel : IComparable<ItemModel>
         {
             return _item2.isPremium ? 1 : -1;
         }
-        return Mathf.CeilToInt(UnityEngine.Random.value - 0.5f);
+        return 0;
     }
 
     public bool IsEnergyFood()
@@ -1355,8 +1355,8 @@ public class ItemModel : IComparable<ItemModel>
     private static Dictionary<ItemType, List<ItemModel>> m_cacheDicTypeItems = new Dictionary<ItemType, List<ItemModel>>();
 
     /// <summary>
-    /// Returns null, not an empty list, until the catalog has loaded. The first list built for a
-    /// type is cached under that type and returned to later callers. InvalidateCache drops it.
+    /// Returns null, not an empty list, until the catalog has loaded. The first unfiltered list built
+    /// for a type is cached under that type and returned to later callers. InvalidateCache drops it.
     /// </summary>
     public static List<ItemModel> GetItemModelType(ItemType type, bool checkIntegrated = false)
     {
@@ -1367,7 +1367,7 @@ public class ItemModel : IComparable<ItemModel>
 
         List<ItemModel> listItemType;
         
-        if ((m_cacheDicTypeItems.TryGetValue(type, out listItemType) == false) || (listItemType == null))
+        if (checkIntegrated || (m_cacheDicTypeItems.TryGetValue(type, out listItemType) == false) || (listItemType == null))
         {        
             listItemType = new List<ItemModel>();
             foreach (ItemModel item in m_dicItems.Values)
@@ -1380,7 +1380,10 @@ public class ItemModel : IComparable<ItemModel>
                     }                
                 }            
             }            
-            m_cacheDicTypeItems[type] = listItemType;
+            if (!checkIntegrated)
+            {
+                m_cacheDicTypeItems[type] = listItemType;
+            }
         }
             
         return listItemType;
