@@ -249,6 +249,11 @@ public class LearningPool<T>
 			// length.
 			if (m_levelCount != value)
 			{
+				for (int i = value; i < m_levelIDLists.Count; i++)
+				{
+					foreach (T id in m_levelIDLists[i])
+						m_IDLevelList.Remove(id);
+				}
 	    		m_levelCount = value;
 
 				ReSizeList(ref m_levelSizeList, m_levelCount);
@@ -504,7 +509,7 @@ public class LearningPool<T>
 
         for (int i = 0; i < m_levelWeightList.Count; ++i)
         {
-            m_levelIDLists.Add(new List<T>(newLearningPool.m_levelSizeList[i]));
+            newLearningPool.m_levelIDLists[i] = new List<T>(newLearningPool.m_levelSizeList[i]);
         }
 
         if (_listOfChoice != null
@@ -539,14 +544,14 @@ public class LearningPool<T>
     /// Returns a level chosen at random by weight among levels that hold ids and have weight above
     /// 0, or -1 if none. Each weight w is scaled to sum*w/(1-w) so that level takes w of the total
     /// so far. Example: weights 50 then 25 give 0.5 then 0.5*0.25/0.75 ≈ 0.167, so the levels get
-    /// 75 and 25 percent. Cumulative sums are rounded up to ints.
+    /// 75 and 25 percent.
     /// </summary>
     public int GetRndFavoriteLevel()
     {
         int _favoriteLevel = -1;
         int levelCount = this.levelCount;
 
-        List<int>	LevelPercentList = new List<int>();
+        List<float>	LevelPercentList = new List<float>();
         List<int>	ListRelLevel = new List<int>();
 
         float sum = 0;
@@ -567,19 +572,18 @@ public class LearningPool<T>
 				
 
                 sum += weight;
-                // Ceiling keeps the cumulative bound at least 1 when the weights are small
-                // fractions.
-                LevelPercentList.Add(Mathf.CeilToInt(sum));
+                // Cumulative bounds stay as floats so small fractional weights keep their share.
+                LevelPercentList.Add(sum);
                 ListRelLevel.Add(iLevel);
             }
         }
 
         if (ListRelLevel.Count > 0)
         {
-			float randDecider = UnityEngine.Random.Range(0, LevelPercentList[ListRelLevel.Count - 1]);
+			float randDecider = UnityEngine.Random.Range(0f, LevelPercentList[ListRelLevel.Count - 1]);
 
 			// find the first index where weightChoice is higher than random result
-			int idxResult = LevelPercentList.FindIndex(delegate(int weightChoice)
+			int idxResult = LevelPercentList.FindIndex(delegate(float weightChoice)
 			                   {
 								return (randDecider <= weightChoice);
 			});
