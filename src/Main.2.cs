@@ -931,7 +931,10 @@ public partial class Main : MonoBehaviour
                 Element elem = ObjectFactory.instance.createObject(elementOnAnotherOne, parentGameScene);
 
                 if (elementOnAnotherOne == null || elem == null)
+                {
                     Debug.Log("if(model == null || elem == null)");
+                    continue;
+                }
 
                 elem.position = (onObject as StandardObject).GetReceiverPosition(elementOnAnotherOne.idPosOnOject);
 
