@@ -20,6 +20,7 @@ public partial class Main : MonoBehaviour
         // Every path below ends the purchase flow, so the game is unpaused first, whether the buy
         // succeeds, fails placement or lacks funds.
         PauseGame(false);
+        mainCamera.GetComponent<CameraBehaviour>().LockZoom = false;
         // The confirmation must carry the same reference as the item being bought. Otherwise
         // nothing is charged or logged, destroyNotUsedItem stays true, and the preview is thrown
         // away at the end.
