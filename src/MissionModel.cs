@@ -199,6 +199,7 @@ public MissionModel(XMLNode missionNode = null)
                     }
                     if (typeToSearch == MissionsConstants.MissionType.DAILY && mission.dayList != null && requirements == true)
                     {
+                        requirements = false;
                         foreach (int day in mission.dayList)
                         {
                             if (day == player.dayPlay)
