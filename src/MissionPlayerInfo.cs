@@ -1326,7 +1326,7 @@ public class MissionPlayerInfo
 				{
 					foreach(Element e in eList)
 					{					
-						if(e != null && e.isRepairable)
+						if(e != null && e.isRepairable && (!checkParamElem || CheckObjectifElement(objectifModel, e.ElemModel) > 0))
 						{
 							if(checkParamElem && CheckObjectifElement(objectifModel, e.ElemModel) > 0)
 							{								
@@ -1350,7 +1350,7 @@ public class MissionPlayerInfo
 				{
 					foreach(Element e in eList)
 					{
-						if(e != null && e.isCleanable)
+						if(e != null && e.isCleanable && (!checkParamElem || CheckObjectifElement(objectifModel, e.ElemModel) > 0))
 						{
 							if(checkParamElem && CheckObjectifElement(objectifModel, e.ElemModel) > 0)
 							{								
@@ -1374,7 +1374,7 @@ public class MissionPlayerInfo
 				{
 					foreach(Element e in eList)
 					{					
-						if(e != null && e.itemModel.stockable && !e.ElemModel.isStocked)
+						if(e != null && e.itemModel.stockable && !e.ElemModel.isStocked && (!checkParamElem || CheckObjectifElement(objectifModel, e.ElemModel) > 0))
 						{
 							if(checkParamElem && CheckObjectifElement(objectifModel, e.ElemModel) > 0)
 							{								
