@@ -47,12 +47,11 @@ public class MobileCurrencyData : CurrencyDataBase
 
 	protected void ReceivedPackCreditsCallBack(List<PackCreditsDescriptions> _packs)
 	{
-		// This reads _packs.Count before the null fallback on the next line, so a null list throws
-		// here.
-		Log.Print("[1/2] OnPackCreditsReceive: size=" + _packs.Count, 512);
+		// The null fallback runs first, so the count below is read from a non-null list.
 		m_listPack = (_packs != null) ? _packs : new List<PackCreditsDescriptions>();
+		Log.Print("[1/2] OnPackCreditsReceive: size=" + m_listPack.Count, 512);
 
-		string[] productSkus = new string[_packs.Count];
+		string[] productSkus = new string[m_listPack.Count];
 
 		int nCount = 0;
 		foreach(PackCreditsDescriptions pack in m_listPack)
