@@ -155,8 +155,13 @@ public class Morpher : MonoBehaviour
 	// meshIndex is here for in case there is more than 1 morph mesh
 	public void SetMorph(int meshIndex, float ratio, float tempo, float duration)
 	{
+		if (_init == false || meshIndex >= m_MeshesMorph.Length)
+		{
+			return;
+		}
+
 		// With both values zero or negative there is nothing to wait for, so the morph is applied
-		// at once. Unlike the immediate overload, this path checks neither _init nor meshIndex.
+		// at once. Like the immediate overload, this path checks _init and meshIndex first.
 		if (duration <= 0f && tempo <= 0f)
 		{
 			SetMorph(meshIndex, ratio);
