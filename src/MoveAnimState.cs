@@ -273,7 +273,7 @@ public class MoveAnimState : AnimState, IAnimationState
             // Refreshes the quarter right before the first step because lookAtGround reads
             // _currentQuarter to compute the turning angle.
             _currentQuarter = Utils.getQuarterFromWorldPositionAndPath(_perfectMan.worldPosition, _listPath);
-            if (_currentQuarter.tileRelated.walkable)
+            if (_currentQuarter != null && _currentQuarter.tileRelated.walkable)
             {
                 _currentTile = _currentQuarter.tileRelated;
             }
@@ -317,6 +317,8 @@ public class MoveAnimState : AnimState, IAnimationState
         {
             Room room = Main.Instance.GetRoom(ground.roomId);
 
+            if (room != null)
+
             foreach (WallObject door in room.Doors)
             {
                 if (door.Room1 == _perfectMan.roomId || door.Room2 == _perfectMan.roomId)
@@ -338,7 +340,7 @@ public class MoveAnimState : AnimState, IAnimationState
     private void lookAtGround(GroundElement ground)
     {
         Vector3 position = ground.worldPosition;
-        Vector3 target = _currentQuarter.worldPosition;
+        Vector3 target = _currentQuarter != null ? _currentQuarter.worldPosition : _perfectMan.worldPosition;
         Vector3 direction = position - target;
 
         // Adds rather than sets, so a turn still in progress is combined with the new one.
