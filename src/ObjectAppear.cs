@@ -37,9 +37,9 @@ public class ObjectAppear : MonoBehaviour
         {
             foreach(Material m in r.materials)
             {
-                // Replaces the whole colour, so RGB becomes black and only alpha changes over
+                // Keeps the existing RGB, so only alpha changes over
                 // time.
-                m.color = new Color(0.0f, 0.0f, 0.0f, newAlpha);
+                m.color = new Color(m.color.r, m.color.g, m.color.b, newAlpha);
             }
         }
     }
