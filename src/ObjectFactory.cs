@@ -1234,7 +1234,7 @@ public class ObjectFactory : MonoBehaviour
 			if (paramsValid = (parameters.Length > 1))
 			{
 				popupBase = gameObject.AddComponent<PopupAskFriendHelp>();
-				(popupBase as PopupAskFriendHelp).InitPopupAskFriendHelp(parent, parameters[0] as PlayerModel, parameters[1], parameters[2] as Main.CallBackFriend, (parameters.Length <= 3) ? 0 : ((int)parameters[3]), (List<uint>)((parameters.Length <= 4) ? null : parameters[4]), (List<uint>)((parameters.Length <= 5) ? null : parameters[5]));
+				(popupBase as PopupAskFriendHelp).InitPopupAskFriendHelp(parent, parameters[0] as PlayerModel, parameters[1], (parameters.Length <= 2) ? null : (parameters[2] as Main.CallBackFriend), (parameters.Length <= 3) ? 0 : ((int)parameters[3]), (List<uint>)((parameters.Length <= 4) ? null : parameters[4]), (List<uint>)((parameters.Length <= 5) ? null : parameters[5]));
 			}
 			break;
 		case "popup_loading":
@@ -1280,7 +1280,7 @@ public class ObjectFactory : MonoBehaviour
 			}
 			break;
 		case "popup_product_list":
-			if (paramsValid = (parameters.Length > 0))
+			if (paramsValid = (parameters.Length > 2))
 			{
 				bool showFooter2 = false;
 				if (parameters.Length > 1)
@@ -1372,7 +1372,7 @@ public class ObjectFactory : MonoBehaviour
 		string key = url.Substring(url.LastIndexOf("/") + 1);
 		WwwRes result = null;
 		Dictionary<string, ObjectFactory.WWWCount> loaders;
-		if (url.Contains("preview/android/"))
+		if (url.Contains("preview/android/") || (this._previewList.ContainsKey(key) && (this._previewList[key].loader == bundleLoader || (this._retryList.ContainsKey(key) && this._retryList[key].loader == bundleLoader))))
 		{
 			loaders = this._previewList;
 		}
@@ -1397,6 +1397,10 @@ public class ObjectFactory : MonoBehaviour
 				this._retryList.Remove(key);
 				value.loader.Dispose();
 				value.loader = null;
+			}
+			else
+			{
+				this._retryList[key] = value;
 			}
 		}
 		else if (loaders.ContainsKey(key))
