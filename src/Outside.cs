@@ -103,6 +103,9 @@ public class Outside
 		if (_generated || _listOutsideElements.Count > 0) {				
 			UnityEngine.Object.Destroy(_outsideGameObject);
 
+			foreach (Element elem in _listOutsideElements) {
+				UnityEngine.Object.Destroy(elem.gameObject);
+			}
 			_listOutsideElements.Clear();
 			_occupiedPositions.Clear();
 			_sidewalkPosition.Clear();
