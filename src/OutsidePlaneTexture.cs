@@ -128,6 +128,11 @@ public class OutsidePlaneTexture : MonoBehaviour
 					OnBecameInvisible();
 				}
 			}
+			else
+			{
+				isLoading = false;
+				applyTex(false);
+			}
 			return;
 		}
 		else
