@@ -389,7 +389,7 @@ public class PanelMail
 		if(m_mailInfo.senderPlayerModel != null && m_mailInfo.senderPlayerModel.idPlateform == _idAsk)
 		{
 			m_mailInfo.senderPlayerModel.facebookName = _name;
-			SetTxtSenderName(GetSenderName());
+			UpdateMailInfo();
 			SetTxtSenderLevel(GetSenderLevel());
 		}
 	}
