@@ -730,6 +730,10 @@ public class PickingContext : MonoBehaviour
                             {
                                 _curPickingState = (int)PickingState.DECOR_PICKER;
                             }
+                            else
+                            {
+                                _curPickingState = (int)PickingState.NOTHING_PICKER;
+                            }
                         }
                         else if (elemHit.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.WALL_DECORATION || elemHit.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.DISASTER 
                         || elemHit.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.WASTE_WALL || elemHit.rootElement.itemModel.itemTypeId == (uint)ItemModel.ItemType.WALL_OBJECT_TYPE)
@@ -744,7 +748,7 @@ public class PickingContext : MonoBehaviour
                     }
                 } 
 			}
-			return true;
+			return _raycastHit.collider != null;
 		}
 		return false;
 	}
