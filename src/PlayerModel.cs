@@ -658,7 +658,7 @@ public class PlayerModel
             // greater than 1050.
             int progressGap = gdModel.XPTable[gdModel.XPTable.Count - 1] - gdModel.XPTable[gdModel.XPTable.Count - 2];
             int maxXPXValue = gdModel.XPTable[gdModel.XPTable.Count - 1];
-            while (currentXP > maxXPXValue)
+            while (currentXP >= maxXPXValue + progressGap)
             {
                 _Level++;
                 maxXPXValue += progressGap;
@@ -910,8 +910,8 @@ public class PlayerModel
             }
             else
             {
-                SetGauge(GDConst.GAUGES.ENERGY, (int)GetGaugeMax(GDConst.GAUGES.ENERGY) - GetGauge(GDConst.GAUGES.ENERGY), 0);
-                SetGauge(GDConst.GAUGES.HAPPINESS, (int)GetGaugeMax(GDConst.GAUGES.HAPPINESS) - GetGauge(GDConst.GAUGES.HAPPINESS), 0);
+                SetGauge(GDConst.GAUGES.ENERGY, (int)GetGaugeMax(GDConst.GAUGES.ENERGY), 0);
+                SetGauge(GDConst.GAUGES.HAPPINESS, (int)GetGaugeMax(GDConst.GAUGES.HAPPINESS), 0);
                 System.Array.Copy(baseSkills, _skillsPlayer, _skillsPlayer.Length);
             }
         }
