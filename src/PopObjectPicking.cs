@@ -31,6 +31,8 @@ public class PopObjectPicking : IPickingState
 
     public void HitTest (RaycastHit hit)
     {
+        if (_col != null && _col != hit.collider)
+            _col.SendMessageUpwards("Out",SendMessageOptions.RequireReceiver);
         _col = hit.collider;
         // RequireReceiver logs an error when no component in the hierarchy handles the message.
         _col.SendMessageUpwards("Hover",SendMessageOptions.RequireReceiver);
