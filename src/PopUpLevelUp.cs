@@ -111,7 +111,7 @@ public class PopUpLevelUp : PopupBase
 			// both zero items and three or more.
 			if(nbItems == 1)
 			{
-				guiMovieClip.GetLayer(LAYER_UNBLOCKED_ITEM + 1).Visible = false;
+				guiMovieClip.GetLayer(LAYER_UNBLOCKED_ITEM + 1).Visible = true;
 				guiMovieClip.GetLayer(LAYER_UNBLOCKED_ITEM + 2).Visible = false;
 				guiMovieClip.GetLayer(LAYER_UNBLOCKED_ITEM + 3).Visible = false;
 			}
