@@ -107,8 +107,8 @@ public class PopupAskFriendHelp : PopupBase {
 		btnClose.SetCallBack( guiType, OnClose, null, null, null, null, null );
 		btnAccept.SetCallBack( guiType, OnAccept, null, null, null, null, null );
 
-		btnPrevious.Param(1);
-		btnNext.Param(-1);
+		btnPrevious.Param(-1);
+		btnNext.Param(1);
 	}
 
 	// internal methods
