@@ -839,9 +839,9 @@ public class PopupBuyAppearance : PopupShopBase
                     bCanClik = m_colorSelected != m_character.PlayerInfo.currentHairsColors;
                     break;
                 case BUY_APPEARENCE_TYPE.SURGERY:
-                    // Sheet 3 is the mouths sheet (see ShowMouths), yet eye colour is compared
-                    // here; on every other surgery sheet, including eyes, skin colour is compared.
-                    if (m_currentSheet == 3) // MOUTH SHEET
+                    // Sheet 1 is the eyes sheet (see ShowEyes), where eye colour is compared;
+                    // on every other surgery sheet skin colour is compared.
+                    if (m_currentSheet == 1) // EYES SHEET
                     {
                         bCanClik = m_colorSelected != m_character.PlayerInfo.currentEyesColors;
                     }
