@@ -84,6 +84,7 @@ public class PopupEstimate : PopupBase {
 	private Character3D	_modelPerfectMan;
 	private Camera 		_editCamera;
 	private GameObject  _plane;
+	private bool        _isShown = false;
 
 	public void InitPopupEstimate( WWW bundle,  Transform parent , string nameAsset , ItemModel itemModel , ElementModel productElemModel ){
 
@@ -324,11 +325,12 @@ public class PopupEstimate : PopupBase {
 		// layer.
 		_plane.renderer.material.SetTexture("_MainTex" , _editCamera.targetTexture);
 		_plane.renderer.material.shader = Shader.Find ("Unlit/Transparent");
-		// Hidden until Show, since the coroutine may finish while the popup is not yet visible.
-		_plane.renderer.enabled= false;
+		// Visible only if Show already ran, since the coroutine may finish while the popup is not yet visible.
+		_plane.renderer.enabled= _isShown;
 	}
 
 	public override void Show () {
+		_isShown = true;
 		// The plane may not exist yet if Show comes before InitPMView is done.
 		if( (_plane != null) && (_plane.renderer != null) ){
 			_plane.renderer.enabled = true;
@@ -337,6 +339,7 @@ public class PopupEstimate : PopupBase {
 	}
 
 	public override void Hide () {
+		_isShown = false;
 		if( (_plane != null) && (_plane.renderer != null) ){
 			_plane.renderer.enabled = false;
 		}
