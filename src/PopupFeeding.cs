@@ -374,6 +374,7 @@ public class PopupFeeding : PopupShopBase
         {
             m_selected.Remove(_giftResultData.elementModel.itemModel);
             CheckAllBtn();
+            UpdateBill();
         }
     }
 	
