@@ -359,6 +359,7 @@ public class PopupMailBox : PopupBase
 		{
 			if (_success)
 			{
+				MoveLayers(0);
 				InitMails();
 				UpdateScrollArea();
 				UpdateTxt();
