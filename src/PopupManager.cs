@@ -176,10 +176,10 @@ public class PopupManager : MonoBehaviour
 				if(parameters.Length == m_tempoPopup[i].parameters.Length) {
 					bool isSame = true;
 					for(int j=0; j<parameters.Length; j++) {
-						// Callback parameters and parameters whose text is empty are skipped, so
-						// entries differing only in those still count as the same.
-						if(parameters[j].GetType() != typeof(CallBackBtnMethod) && !string.IsNullOrEmpty(parameters[j].ToString())) {
-							if(parameters[j].ToString() != m_tempoPopup[i].parameters[j].ToString()) {
+						// Null parameters, callback parameters and parameters whose text is empty are
+						// skipped, so entries differing only in those still count as the same.
+						if(parameters[j] != null && parameters[j].GetType() != typeof(CallBackBtnMethod) && !string.IsNullOrEmpty(parameters[j].ToString())) {
+							if(m_tempoPopup[i].parameters[j] == null || parameters[j].ToString() != m_tempoPopup[i].parameters[j].ToString()) {
 								isSame = false;
 								break;
 							}
