@@ -357,7 +357,7 @@ class PopupMobileBuddiesState : PopupBase
 	}
 
 	/// <summary>
-	/// Only INVITE entries are destroyed here, and the caro and invite buttons are added again at
+	/// Only FRIEND entries are destroyed here, and the caro and invite buttons are added again at
 	/// the front of the list before the friend buttons.
 	/// </summary>
 	protected void UpdateScrollArea()
@@ -365,8 +365,8 @@ class PopupMobileBuddiesState : PopupBase
 		// destroy all btn
 		foreach (ButtonFriendBehaviour btnFriend in m_btns)
 		{
-			// destroy btn invite
-			if (btnFriend.GetButtonType() == ButtonFriendBehaviour.TYPE.INVITE)
+			// destroy btn friend
+			if (btnFriend.GetButtonType() == ButtonFriendBehaviour.TYPE.FRIEND)
 			{
 				btnFriend.SetVisible(false);
 				GameObject.Destroy(btnFriend);
