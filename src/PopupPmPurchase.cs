@@ -40,6 +40,7 @@ public class PopupPmPurchase : PopupBase
     private Character3D _modelPerfectMan;
     private Camera _editCamera;
     private GameObject _plane;
+    private bool _isShown;
 
     private bool _toSendOnClose;
 
@@ -167,9 +168,9 @@ public class PopupPmPurchase : PopupBase
         _plane.AddComponent<MeshRenderer>();
         _plane.renderer.material.SetTexture("_MainTex", _editCamera.targetTexture);
         _plane.renderer.material.shader = Shader.Find("Unlit/Transparent");
-        // The plane starts hidden and Show turns it on, so the render does not appear before the
+        // The plane stays hidden until Show has run, so the render does not appear before the
         // popup.
-        _plane.renderer.enabled = false;
+        _plane.renderer.enabled = _isShown;
     }
 
 
@@ -177,6 +178,7 @@ public class PopupPmPurchase : PopupBase
     {
         // The plane may not exist yet if the coroutine is still waiting, so Show and Hide check
         // for it.
+        _isShown = true;
         if (_plane != null && _plane.renderer != null)
             _plane.renderer.enabled = true;
         base.Show();
@@ -185,6 +187,7 @@ public class PopupPmPurchase : PopupBase
 
     public override void Hide()
     {
+        _isShown = false;
         if (_plane != null && _plane.renderer != null)
             _plane.renderer.enabled = false;
         base.Hide();
