@@ -325,22 +325,23 @@ public class PopupProductList : PopupBase {
 		//---------------------------------
 		// Set move incrementation
 		//---------------------------------
-		int maxBar = ((nItem + NB_COLUMN - 1) / NB_COLUMN);
-		maxBar -= NB_ROW; // 2 because view matrix is 3X2 size ( we substract indent rows )
+		int maxBar = ((nItem + NB_ROW - 1) / NB_ROW);
+		maxBar -= NB_COLUMN; // 3 because view matrix is 3X2 size ( we substract visible columns )
 		if(maxBar < 0)
 			maxBar = 0;
 
-		// define the incrementation on Y
-		int tileBar = (NB_ROW * Math.Abs((int)stepY));
+		// define the incrementation on X
+		int tileBar = Math.Abs((int)stepX);
 
 		// create the scroll bar
 		m_scroll = new ScrollBar(guiMovieClip, this.guiType, "scrollbar", "btn_arrow_up", "btn_arrow_down", "slider", 0, maxBar * tileBar, tileBar / 2, new CallBackBtnMethod(OnCallBackScroll));
 
 		Rect scrollArea = new Rect(SCISSOR_X, SCISSOR_Y, SCISSOR_WIDTH, SCISSOR_HEIGHT);
 		m_scrollTouchArea = ScrollTouchArea.Create(m_scrollLayer.gameObject, scrollArea, false, moveLayers, -0.5f);
-		// The width covers the filled columns rounded up to an even count; for example 7 columns
-		// (xRow = 7) give 15 + 8*stepX.
-		m_scrollTouchArea.SetSize(MARGIN_TOUCH_SCROLL_END + (stepX * (xRow + (xRow % 2 == 0 ? 0 : 1))));
+		// The width covers the used columns, a partial one included, rounded up to an even count;
+		// for example 7 columns give 15 + 8*stepX.
+		int nbCol = xRow + (yCol > 0 ? 1 : 0);
+		m_scrollTouchArea.SetSize(MARGIN_TOUCH_SCROLL_END + (stepX * (nbCol + (nbCol % 2 == 0 ? 0 : 1))));
 		m_scrollTouchArea.SetPos(0);
 
 	}
