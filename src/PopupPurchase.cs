@@ -38,6 +38,7 @@ public class PopupPurchase : PopupBase {
 	private GameObject _plane;
 
 	private bool _toSendOnClose;
+	private bool _isShown;
 
 	/// <summary> Constructor </summary>
 	public PopupPurchase():base(GUIManager.GUI_ELEM_TYPE.NONE){}
@@ -193,8 +194,8 @@ public class PopupPurchase : PopupBase {
 		// image of the character.
 		_plane.renderer.material.SetTexture("_MainTex", _editCamera.targetTexture);
 		_plane.renderer.material.shader = Shader.Find("Unlit/Transparent");
-		// Kept hidden until Show, so the character view only appears while the popup is visible.
-		_plane.renderer.enabled = false;
+		// Hidden unless Show has already run, so the character view only appears while the popup is visible.
+		_plane.renderer.enabled = _isShown;
 	}
 
 	public override void Show() {
@@ -208,7 +209,8 @@ public class PopupPurchase : PopupBase {
 		}
 
 		// The plane is created by the coroutine and may not exist yet when Show runs; it is then
-		// built with its renderer disabled.
+		// built with its renderer enabled.
+		_isShown = true;
 		if(_plane != null && _plane.renderer != null){
 			_plane.renderer.enabled = true;
 		}
@@ -217,6 +219,7 @@ public class PopupPurchase : PopupBase {
 	}
 	
 	public override void Hide() {
+		_isShown = false;
 		if(_plane != null && _plane.renderer != null){
 			_plane.renderer.enabled = false;
 		}
