@@ -390,7 +390,7 @@ public abstract class PopupShopGeneric : PopupShopBase
     {
         // Selecting the shop that is already current does nothing. The subcategory and scroll are
         // then kept, not reset.
-        if(m_currentShopType == _typeShop)
+        if(m_currentShopType == _typeShop && m_ItemShopList != null)
             return;
         m_currentShopType = _typeShop;
         
@@ -668,7 +668,7 @@ public abstract class PopupShopGeneric : PopupShopBase
 
         // The tab whose subcategory index matches is selected. If none matches, or the shop has no
         // button layer, "btn_all" is selected.
-        if(m_BtnLayerBtnDico.ContainsKey(m_currentBtnLayer))
+        if(m_currentBtnLayer != null && m_BtnLayerBtnDico.ContainsKey(m_currentBtnLayer))
         {
             string newSelection = string.Empty;
             List<string> btnNamesInLayer = m_BtnLayerBtnDico[m_currentBtnLayer];
