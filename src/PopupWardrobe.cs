@@ -692,9 +692,9 @@ public class PopupWardrobe : PopupBase
   {
     if (param == null)
       return true;
-    // Preview removal on roll-out only runs when an element is selected; with nothing selected it
+    // Preview removal on roll-out only runs when nothing is selected; with an element selected it
     // returns false and leaves the character as it is.
-    if(_elemClicked == null)
+    if(_elemClicked != null)
     return false;
     ElementModel elemt = param as ElementModel;
     if (elemt != null)
@@ -747,7 +747,7 @@ public class PopupWardrobe : PopupBase
     ElementModel VisibleElemToRemove = null;
 
     //get the element wear on free player to remove it
-    foreach (var idType in _character.PlayerInfo.currentClothesSets)
+    foreach (var idType in _character.TempPlayerInfo.currentClothesSets)
     {
       if (idType.Value == elemToRemove.id)
       {
