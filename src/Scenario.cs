@@ -288,24 +288,23 @@ public class Scenario
 
 			// apply consequences for intro
 			List<ConsequenceModel> consequenceList = model.consequenceIntroList;
-            // The mask is built from Count before the null check below, so a null intro list would
-            // throw here.
-            ComputeConsequencesBitSetMask(consequenceList.Count);
+            // The mask is built from Count once the list is known to be non-null.
 			if (consequenceList != null) {
+                ComputeConsequencesBitSetMask(consequenceList.Count);
                 HoneyTracksUtil.SetContextInfo(HoneyTracksUtil.CTXINFO.FROM_SCENARIO, model.id.ToString ());
                 int idx = 0;
                 foreach (ConsequenceModel consequenceModel in consequenceList)
                 {
-                    // idx only advances for consequences applied as new, so the index passed to
-                    // the logger counts those only.
+                    // idx advances for every consequence, so it matches the bit index.
                     if (!IsConsequencesApplied(idx))
                     {
-                        consequenceModel.ApplyResultConsequence(Main.Instance.myPerfectMan, model.id, idx++, 1, true);
+                        consequenceModel.ApplyResultConsequence(Main.Instance.myPerfectMan, model.id, idx, 1, true);
                     }
                     else
                     {
                         consequenceModel.ReApplyResultConsequence(Main.Instance.myPerfectMan);
                     }
+                    idx++;
                 }
                 // The replay flag covers intro only. Clearing it lets the result phase log and
                 // apply normally.
@@ -406,12 +405,13 @@ public class Scenario
 				{
                     if (!IsConsequencesApplied(idx))
                     {
-                        consequenceModel.ApplyResultConsequence(Main.Instance.myPerfectMan, model.id, idx++, 1, true);
+                        consequenceModel.ApplyResultConsequence(Main.Instance.myPerfectMan, model.id, idx, 1, true);
                     }
                     else
                     {
                         consequenceModel.ReApplyResultConsequence(Main.Instance.myPerfectMan);
                     }
+                    idx++;
                 }
 				// The gained object is queued only when a consequence list exists.
 				ApplyResultForScenarioElem();
