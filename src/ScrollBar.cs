@@ -186,9 +186,9 @@ public class ScrollBar
 		if( _slider != null && _maxValue-_minValue!=0)
 		{
 			int pos = Mathf.Clamp(_curValue, _minValue, _maxValue);
-			// pos is not offset by minValue, so the ratio only spans 0..1 when minValue is 0.
+			// pos is offset by minValue, so the ratio spans 0..1 for any range.
 			// Example: range 0..10 with value 5 gives ratio 0.5.
-			float ratio = ( (float)pos ) / (float)(_maxValue - _minValue);
+			float ratio = ( (float)(pos - _minValue) ) / (float)(_maxValue - _minValue);
 
 			// The top end sits one button height below the up button and the bottom end one height
 			// above the down button, so posMin is above posMax in world y.
@@ -268,7 +268,7 @@ public class ScrollBar
 		float newpos = ( (float)v- _posMinSlider ) / (_posMaxSlider - _posMinSlider) ;
 		// Truncation rounds towards zero. The offset is applied relative to the current value, so
 		// doScroll ends on the target.
-		int result = (int)(newpos * ( _maxValue - _minValue) ) ;
+		int result = _minValue + (int)(newpos * ( _maxValue - _minValue) ) ;
 		this.doScroll(result - _curValue);
 
 		return true;
