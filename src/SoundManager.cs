@@ -65,8 +65,16 @@ public class SoundManager : MonoBehaviour {
 		
 		foreach( string name in toPreload ) {
 			
-			LoadSFX( name, OnSoundLoaded, OnSoundLoadError );
+			if( string.IsNullOrEmpty( name ) ) {
+				_soundsToLoad--;
+			} else {
+				LoadSFX( name, OnSoundLoaded, OnSoundLoadError );
+			}
 			
+		}
+		
+		if( _soundsToLoad == 0 ) {
+			PreloadOver = true;
 		}
 		
 	}
@@ -105,6 +113,7 @@ public class SoundManager : MonoBehaviour {
 	public void PlayMusic (string name)
 	{
 		if(m_clipInMemory.ContainsKey(name)) {
+			_nextMusic = name;
 			OnClipMusic(m_clipInMemory[name]);
 		} else {
 			ResUtils.LoadAudioClip( "audio/android/musics/", name, gameObject, OnLoadingMusicComplete );
@@ -256,6 +265,8 @@ public class SoundManager : MonoBehaviour {
 	
 	private void OnClipSfxLoop(AudioClip clip) {
 		audio.clip = clip;
+		audio.loop = true;
+		audio.Play();
 	}
 	
 	private void OnLoadingSFXComplete(ObjectLoader loader) {

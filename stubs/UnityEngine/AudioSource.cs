@@ -2,6 +2,7 @@
 namespace UnityEngine {
 	public sealed class AudioSource : Behaviour {
 		public AudioClip clip { get; set; }
+		public bool loop { get; set; }
 		public bool mute { get; set; }
 
 		public void Play() {
