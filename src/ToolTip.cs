@@ -85,6 +85,7 @@ public class ToolTip : MonoBehaviour
 
 	private float m_timerDiseapear;
 	private float m_timerShow;
+	private float m_itemTextBoxHeight = -1f;
 
 	public bool m_isShow;
 	public bool m_startHide;
@@ -254,6 +255,8 @@ public class ToolTip : MonoBehaviour
 
 					// update Movieclip
 					MelviFen.Unity.UMovieClip toolTip = m_tabToolTip[((int)m_currentToolTip)];
+					toolTip.GetLayer( LAYER_BONUS_1 ).Visible = true;
+					toolTip.GetLayer( LAYER_BONUS_2 ).Visible = true;
 
 					// Set name & description
 					{
@@ -348,7 +351,9 @@ public class ToolTip : MonoBehaviour
 						title.SetText( txt.Split( '\n' )[0] );
 
 						// Permet l'affichage de 3 lignes, sinon le texte se superpose.
-						text.boxSize.y *= 3;
+						if( m_itemTextBoxHeight < 0f )
+							m_itemTextBoxHeight = text.boxSize.y;
+						text.boxSize.y = m_itemTextBoxHeight * 3;
 						text.SetText( txt.Replace( title.text, string.Empty ) );
 					}
 					else
