@@ -461,7 +461,7 @@ public static class Utils
 
 		float result = time;
 
-		if (obj.animation != null && obj.animation.clip.length > result)
+		if (obj.animation != null && obj.animation.clip != null && obj.animation.clip.length > result)
 		{
 			result = obj.animation.clip.length;
 		}
@@ -487,7 +487,7 @@ public static class Utils
 
 		float result = time;
 
-		if (obj.animation != null && obj.animation.clip.length != 0f)
+		if (obj.animation != null && obj.animation.clip != null && obj.animation.clip.length != 0f)
 		{
 			return obj.animation.clip.length;
 		}
@@ -762,14 +762,31 @@ public static class Utils
 		{
 			foreach(string name in names)
 			{
-				if(child.name == name)
+				if(child.name == name && index < children.Length)
 				{
 					children[index] = child;
 					++index;
 				}
 			}
-			Utils.exploreNames(children, index, child, names);
+			index = Utils.exploreNamesCount(children, index, child, names);
 		}
+	}
+
+	private static int exploreNamesCount(Transform[] children, int index, Transform parent, string[] names)
+	{
+		foreach (Transform child in parent)
+		{
+			foreach(string name in names)
+			{
+				if(child.name == name && index < children.Length)
+				{
+					children[index] = child;
+					++index;
+				}
+			}
+			index = Utils.exploreNamesCount(children, index, child, names);
+		}
+		return index;
 	}
 
 	/// <summary>
@@ -1054,7 +1071,7 @@ public static class Utils
 
         TextMesh textMesh = textField.GetComponent<TextMesh>();
 
-        while (GetHeightText(textField, message) > textField.Box.size.y)
+        while (textMesh.fontSize > 0 && GetHeightText(textField, message) > textField.Box.size.y)
         {
             textMesh.fontSize = textMesh.fontSize - 1;
             if (textMesh.fontSize == 0)
