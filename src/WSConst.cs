@@ -879,8 +879,8 @@ public class WSConst
     /// Built once from URL_OPENGRAPH_BASE when the type initializes. Reassigning URL_OPENGRAPH_BASE
     /// later leaves this value unchanged.
     /// </summary>
-    public static string URL_BASE_URL_OG_IMG = URL_OPENGRAPH_BASE + "resources/opengraph/img/";
-    public static string URL_BASE_URL_OG_VIDEO = URL_OPENGRAPH_BASE + "resources/opengraph/video/";
+    public static string URL_BASE_URL_OG_IMG = URL_OPENGRAPH_BASE + "/resources/opengraph/img/";
+    public static string URL_BASE_URL_OG_VIDEO = URL_OPENGRAPH_BASE + "/resources/opengraph/video/";
 
     public static string HONEYTRACKS_API_KEY = "YOUR_HONEYTRACKS_API_KEY";
 
