@@ -1052,6 +1052,7 @@ public class WSRequestDataPlayer : WSRequestModel
         object[] dataBS = new object[0];
         dataBS = WSBinaryString.ConvertByte(sizeDatas, kitsListData);
 
+        m_playerToFill.kitIdCountList.Clear();
         for (int i = 0; i < nbElem; i++)
         {
             // Kit ids start after the three header values.
@@ -1693,6 +1694,9 @@ public class WSRequestDataPlayer : WSRequestModel
                         break;
                     }
                 }
+
+                if (elem == null)
+                    continue;
 
                 m_gridModel.ListElemStocked.Remove(elem);
                 string turnItemsContainer = ItemModel.optionsContainer[gridStocker.itemModel.indexContainer];
@@ -2374,6 +2378,7 @@ public class WSRequestDataPlayer : WSRequestModel
                 else if (mail.MessageType == MailModel.MailType.PromoMail)
                 {
                     UnityEngine.Debug.LogError("Promo mail TODO reception complete");
+                    indexReturn += m_dataMailPromoSize.Count;
                 }
                 else if (mail.MessageType == MailModel.MailType.MissionMail)
                 {
