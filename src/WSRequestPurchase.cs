@@ -44,7 +44,6 @@ public abstract class WSRequestPurchase : WSRequestPurchaseBase
 	}
 	public override void ReceiveError(int nErrorType, int nErrorCode, string result)
 	{
-		base.ReceiveError(nErrorType, nErrorCode, result);
 		JSONInStream jis = new JSONInStream(result);
 		InitTransactionCode(jis);
 		base.ReceiveError(nErrorType, nErrorCode, result);
