@@ -442,9 +442,9 @@ public class WallSection : Element
             meshMaterials[0].SetTexture("_MainTex", texture);
 		}
 
-		// Only the margin-height wall gets a shortened V scale, so the texture is cropped instead
+		// Only the short wall gets a shortened V scale, so the texture is cropped instead
 		// of squashed; other heights keep V = 1.
-		if (height == _heightMargeWall) 
+		if (height == _heightMiniWall) 
 		{
             meshMaterials[0].mainTextureScale = new Vector2(meshMaterials[0].mainTextureScale.x, height / _heightWall);
 		}
@@ -520,11 +520,13 @@ public class WallSection : Element
 		objl.SetParams(loader, string.Empty, typeof(Texture), new CallBackLoad(OnLoadingNewWallpaper));
 		// The previous item model is kept so RestoreOldItem can return to it if the purchase is
 		// refused.
-		_oldItemModel = _model.itemModel;
-		_model.itemModel = newElemModel.itemModel;
+		if (newElemModel != null) {
+			_oldItemModel = _model.itemModel;
+			_model.itemModel = newElemModel.itemModel;
+		}
 		// For an item not yet bought, debris along the wall is hidden while confirmation is
 		// pending; RestoreOldItem shows it again.
-		if (newElemModel.yetToBuy) {
+		if (newElemModel != null && newElemModel.yetToBuy) {
 			showWastes(false);
 			Main.Instance.AskConfirmBuy(this, newElemModel);
 		}
