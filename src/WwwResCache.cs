@@ -530,7 +530,7 @@ public class WwwResCache
 
     /// <summary>
     /// Writes the data over any earlier file for the same path, then updates the index. A failed
-    /// file write leaves the index untouched.
+    /// file write removes any earlier index entry for the path.
     /// </summary>
     protected void _AddData(string strRemoteUrl, byte[] data) {
         Init();
@@ -558,6 +558,7 @@ public class WwwResCache
         }
         catch (System.Exception)
         {
+            m_index.Remove(nHash);
             return;
         }
 
@@ -593,9 +594,9 @@ public class WwwResCache
         }
 
         Entry e = m_index.Remove(nHash);
-        // index 更新失败了, 放弃整个 cache, 也不添加 entry
+        // Not in the index, so there is nothing more to remove.
         if (e == null)
-            Reset();
+            return;
     }
 
     protected void LimitSize() {
