@@ -60,7 +60,10 @@ public class GUIMissionAdd : MonoBehaviour
 	void OnDestroy()
 	{
 		Screen.showCursor = isMouseOver();
-		instance = null;
+		if (instance == this)
+		{
+			instance = null;
+		}
 	}
 
 	/// <summary>
