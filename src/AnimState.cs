@@ -1252,9 +1252,13 @@ public class AnimState : MonoBehaviour, IAnimationState
 		{
 
 			StartSequence( animTag );
-			_askEnd = false;
+			// A tag with no item or character sequence leaves none running: end below.
+			if ( null != _currentSequence )
+			{
+				_askEnd = false;
+				return;
+			}
 		}
-		else
 		{
 			_hasEnded = true;
 			_perfectMan.ShowAllClothType(true);
