@@ -120,11 +120,12 @@ public class RayCastManager : MonoBehaviour
                 float _nearestDis = float.PositiveInfinity;
                 if (hits.Length > 0)
                 {
-                    Camera mask_cam = GameObject.Find("MaskCamera").camera;
+                    GameObject mask_obj = GameObject.Find("MaskCamera");
+                    Camera mask_cam = mask_obj != null ? mask_obj.camera : null;
 
                     for (int i = 0; i < hits.Length; i++)
                     {
-                        if (hits[i].transform.gameObject.layer == 18)
+                        if (mask_cam != null && hits[i].transform.gameObject.layer == 18)
                         {
                             Vector3 point = mask_cam.
                                 WorldToViewportPoint(hits[i].point);
