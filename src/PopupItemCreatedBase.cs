@@ -64,6 +64,7 @@ public abstract class PopupItemCreatedBase : PopupBase
     private Character3D _modelPerfectMan = null;
     private Camera _editCamera = null;
     private GameObject _plane = null;
+    private bool _isShown = false;
     private CallBackItemUseResultMethod _onResult;
     private CallBackItemUseMethod _onItemUse;
     protected int _currencyQuantity  = 0;
@@ -531,13 +532,14 @@ public abstract class PopupItemCreatedBase : PopupBase
         _plane.renderer.material.SetTexture("_MainTex", _editCamera.targetTexture);
         _plane.renderer.material.shader = Shader.Find("Unlit/Transparent");
 
-        // Starts hidden; Show enables it and Hide disables it again, and both skip the plane while
-        // the coroutine has not created it.
-        _plane.renderer.enabled = false;
+        // Visible only if Show already ran; Show enables it and Hide disables it again, and both
+        // skip the plane while the coroutine has not created it.
+        _plane.renderer.enabled = _isShown;
     }
 
     public override void Show()
     {
+        _isShown = true;
         if ((_plane != null) && (_plane.renderer != null))
         {
             _plane.renderer.enabled = true;
@@ -548,6 +550,7 @@ public abstract class PopupItemCreatedBase : PopupBase
 
     public override void Hide()
     {
+        _isShown = false;
         if ((_plane != null) && (_plane.renderer != null))
         {
             _plane.renderer.enabled = false;
