@@ -75,7 +75,7 @@ public class PopupWaitTransaction : PopupBase
 
 	private void OnPurchaseResult(string strTransactionCode, WSRequestPurchaseBase.TransactionStatusData[] data)
 	{
-		// An error reply reports the result more than once; the first one counts.
+		// Only the first reported result counts.
 		if (m_resultReceived)
 		{
 			return;
