@@ -55,7 +55,7 @@ public class DirtConsequenceModel : ConsequenceModel
     protected override bool SpecificInitParams(string[] _strParamsList)
     {
         dirtEvolution = int.Parse(_strParamsList[0]);
-        this.m_frequency = float.Parse(_strParamsList[1]);
+        this.m_frequency = float.Parse(_strParamsList[1], System.Globalization.CultureInfo.InvariantCulture);
 
         return true;
     }
@@ -139,7 +139,7 @@ public class DirtConsequenceModel : ConsequenceModel
     /// <returns>array of strings</returns>
     public override string GetStringParams()
     {
-        string strParams = this.dirtEvolution.ToString() + ";" + this.m_frequency.ToString();
+        string strParams = this.dirtEvolution.ToString() + ";" + this.m_frequency.ToString(System.Globalization.CultureInfo.InvariantCulture);
         return strParams;
     }
 }
