@@ -23,7 +23,7 @@ public class LovePointsConsequenceModel : ConsequenceModel
 	{
 		// First param is the points, second the frequency. Both throw on bad input.
 		lovePointsEvolution = int.Parse(_strParamsList[0]);
-		m_frequency = float.Parse(_strParamsList[1]);
+		m_frequency = float.Parse(_strParamsList[1], System.Globalization.CultureInfo.InvariantCulture);
 		
 		return true;
 	}
@@ -46,7 +46,7 @@ public class LovePointsConsequenceModel : ConsequenceModel
 	
 	public override string GetStringParams ()
 	{
-		string strparams = lovePointsEvolution.ToString() + ";" + m_frequency;
+		string strparams = lovePointsEvolution.ToString() + ";" + m_frequency.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		return strparams;
 	}
 }
