@@ -23,7 +23,7 @@ public class MoneyConsequenceModel : ConsequenceModel
 	{
 		// First param is the amount, second the frequency. Both throw on bad input.
 		moneyEvolution = int.Parse(_strParamsList[0]);
-		m_frequency = float.Parse(_strParamsList[1]);
+		m_frequency = float.Parse(_strParamsList[1], System.Globalization.CultureInfo.InvariantCulture);
 		
 		return true;
 	}
@@ -46,7 +46,7 @@ public class MoneyConsequenceModel : ConsequenceModel
 	
 	public override string GetStringParams ()
 	{
-		string strparams = moneyEvolution.ToString() + ";" + m_frequency.ToString();
+		string strparams = moneyEvolution.ToString() + ";" + m_frequency.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		return strparams;
 	}
 }
