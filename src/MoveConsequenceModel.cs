@@ -57,7 +57,7 @@ public class MoveConsequenceModel : ConsequenceModel
         // CheckParams must run first, since it sets the mode that decides how the values are read.
         if (m_isRandomWalk)
         {
-            this.m_frequency = float.Parse(_strParamsList[0]);
+            this.m_frequency = float.Parse(_strParamsList[0], System.Globalization.CultureInfo.InvariantCulture);
         }
         else
         {
@@ -66,8 +66,8 @@ public class MoveConsequenceModel : ConsequenceModel
             
             // Grid coordinates are parsed as floats but saved floored to ints, so fractions do not
             // survive a save.
-            m_gridPos.x = float.Parse(_strParamsList[1]);
-            m_gridPos.y = float.Parse(_strParamsList[2]);
+            m_gridPos.x = float.Parse(_strParamsList[1], System.Globalization.CultureInfo.InvariantCulture);
+            m_gridPos.y = float.Parse(_strParamsList[2], System.Globalization.CultureInfo.InvariantCulture);
         }
         
 
@@ -130,7 +130,7 @@ public class MoveConsequenceModel : ConsequenceModel
         string strParams;
         if (m_isRandomWalk)
         {
-            strParams = this.m_frequency.ToString(); 
+            strParams = this.m_frequency.ToString(System.Globalization.CultureInfo.InvariantCulture); 
         }
         else
         {
