@@ -36,7 +36,7 @@ public class SkillConsequenceModel : ConsequenceModel
     {
         this.skillEvolution = int.Parse(_strParamsList[0]);
         this.skillID = (GDConst.SKILLS)int.Parse(_strParamsList[1]);
-        this.m_frequency = float.Parse(_strParamsList[2]);
+        this.m_frequency = float.Parse(_strParamsList[2], System.Globalization.CultureInfo.InvariantCulture);
 
         // Any non-zero value turns on ending the activity.
         this.bFinishActivity = int.Parse(_strParamsList[3]) == 0 ? false : true;
@@ -124,7 +124,7 @@ public class SkillConsequenceModel : ConsequenceModel
 
         string strParams = this.skillEvolution.ToString()
             + ";" + ((int)this.skillID).ToString()
-            + ";" + this.m_frequency.ToString()
+            + ";" + this.m_frequency.ToString(System.Globalization.CultureInfo.InvariantCulture)
             + ";" + ends;
 
         return strParams;
