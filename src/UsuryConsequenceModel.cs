@@ -55,7 +55,7 @@ public class UsuryConsequenceModel : ConsequenceModel
     protected override bool SpecificInitParams(string[] _strParamsList)
     {
         usuryEvolution = int.Parse(_strParamsList[0]);
-        this.m_frequency = float.Parse(_strParamsList[1]);
+        this.m_frequency = float.Parse(_strParamsList[1], System.Globalization.CultureInfo.InvariantCulture);
 
         // Any non-zero value means finish the activity on reaching the limit.
         this.bFinishActivity = int.Parse(_strParamsList[2]) == 0 ? false : true;
@@ -148,7 +148,7 @@ public class UsuryConsequenceModel : ConsequenceModel
         string ends = (this.bFinishActivity) ? "1" : "0";
 
         string strParams = this.usuryEvolution.ToString() 
-                            + ";" + this.m_frequency.ToString()
+                            + ";" + this.m_frequency.ToString(System.Globalization.CultureInfo.InvariantCulture)
                             + ";" + ends;
         return strParams;
     }
