@@ -29,7 +29,7 @@ public class WasteConsequenceModel : ConsequenceModel
 	{
 		this.itemCount = uint.Parse(_strParamsList[0]);
 		this.itemType = int.Parse(_strParamsList[1]);
-		this.m_frequency = float.Parse(_strParamsList[2]);
+		this.m_frequency = float.Parse(_strParamsList[2], System.Globalization.CultureInfo.InvariantCulture);
 		this.distanceMax = uint.Parse(_strParamsList[3]);
 
 		return true;
@@ -60,7 +60,7 @@ public class WasteConsequenceModel : ConsequenceModel
 	public override string GetStringParams()
 	{
 		string strParams = this.itemCount.ToString() + ";" + this.itemType.ToString() +  ";" +
-						   this.m_frequency.ToString() +  ";" + this.distanceMax.ToString();
+						   this.m_frequency.ToString(System.Globalization.CultureInfo.InvariantCulture) +  ";" + this.distanceMax.ToString();
 		return strParams;
 	}
 
