@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class EatFoodConsequenceModel : ConsequenceModel
 {
@@ -811,7 +812,7 @@ public class	NewMissionConsequenceModel	: MissionConsequenceModel
 	protected override bool	SpecificInitParams(string[]	_strParamsList)
 	{
 		// Both the mission id and the wait time must parse, or initialisation fails.
-		return(int.TryParse(_strParamsList[0], out missionId) && double.TryParse(_strParamsList[1] , out timeToWait));
+		return(int.TryParse(_strParamsList[0], out missionId) && double.TryParse(_strParamsList[1] , NumberStyles.Float, CultureInfo.InvariantCulture, out timeToWait));
 	}
 
 	public override bool CheckValidity(ref string _sInvalidDataStr)
@@ -828,7 +829,7 @@ public class	NewMissionConsequenceModel	: MissionConsequenceModel
 
 	public override string	GetStringParams()
 	{
-		return missionId.ToString() + ";" + timeToWait.ToString();
+		return missionId.ToString() + ";" + timeToWait.ToString(CultureInfo.InvariantCulture);
 	}
 
 	protected override void SendConsequenceToWS(uint fromId, int consequenceId, float progress)

@@ -5,6 +5,7 @@ using System.Collections;
 using System.IO;
 using ICSharpCode.SharpZipLib.GZip;
 using System.Collections.Generic;
+using System.Globalization;
 
 using FileAccess = System.IO.FileAccess;
 using IEnumerator = System.Collections.IEnumerator;
@@ -1036,65 +1037,65 @@ public class GDModel : UnityEngine.ScriptableObject
 			switch (val)
 			{
 			case TAG_GAMETIMEFACTOR:
-				gameTimeFactor = float.Parse(xmlNode.attributes["val"]);
+				gameTimeFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_TOOLTIP_APPEAR:
-				timerTooltipAppear = float.Parse(xmlNode.attributes["val"]);
+				timerTooltipAppear = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_TOOLTIP_DESEAPEAR:
-				timerToolTipDiseapear = float.Parse(xmlNode.attributes["val"]);
+				timerToolTipDiseapear = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_PAUSE_OUT_FOCUS:
-				timePauseOutFocus = float.Parse(xmlNode.attributes["val"]);
+				timePauseOutFocus = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_PAUSE_INACTIVE_USER:
-				timePauseInactiveUser = float.Parse(xmlNode.attributes["val"]);
+				timePauseInactiveUser = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_GAMETIMEFACTOR_LOGOUT:
-				gameTimeFactorLogOut = float.Parse(xmlNode.attributes["val"]);
+				gameTimeFactorLogOut = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_USURYFACTOR_LOGOUT:
-				usuryTimeFactorLogOut = float.Parse(xmlNode.attributes["val"]);
+				usuryTimeFactorLogOut = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_DIRTFACTOR_LOGOUT:
-				dirtTimeFactorLogOut = float.Parse(xmlNode.attributes["val"]);
+				dirtTimeFactorLogOut = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_USURY_STOCKFACTOR:
-				usuryStockFactor = float.Parse(xmlNode.attributes["val"]);
+				usuryStockFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_DIRT_STOCKFACTOR:
-				dirtStockFactor = float.Parse(xmlNode.attributes["val"]);	
+				dirtStockFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);	
 				break;
 			case TAG_USURY_TIME_FACTOR:
-				usuryTimeFactor = float.Parse(xmlNode.attributes["val"]);
+				usuryTimeFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_DIRT_TIME_FACTOR:
-				dirtTimeFactor = float.Parse(xmlNode.attributes["val"]);
+				dirtTimeFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_TIMEDAYCHANGETAG:
-				timeDayChange = double.Parse(xmlNode.attributes["val"]);
+				timeDayChange = double.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_PRICECOINLEVELFACTOR:
-				m_priceCoinLevelFactor = float.Parse(xmlNode.attributes["val"]);
+				m_priceCoinLevelFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_PRICELOVELEVELFACTOR:
-				m_priceLoveLevelFactor = float.Parse(xmlNode.attributes["val"]);
+				m_priceLoveLevelFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_PRICEPREMIUMFACTOR:
-				m_pricePremiumFactor = float.Parse(xmlNode.attributes["val"]);
+				m_pricePremiumFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_PRICESKILLBONUSFACTOR:
-				m_priceSkillBonusFactor = float.Parse(xmlNode.attributes["val"]);
+				m_priceSkillBonusFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 
 			case TAG_PRICESELL_USURYFACTOR:
-				priceSell_UsuryFactor = float.Parse(xmlNode.attributes["val"]);
+				priceSell_UsuryFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_PRICESELL_DIRTFACTOR:
-				priceSell_DirtFactor = float.Parse(xmlNode.attributes["val"]);
+				priceSell_DirtFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_PRICESELL_BADCONDITION_LIMIT:
-				priceSell_BadCondition_limit = float.Parse(xmlNode.attributes["val"]);
+				priceSell_BadCondition_limit = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			case TAG_PRICESELL_BADCONDITION_MAXPRICE:
 				priceSell_BadCondition_MaxPrice = int.Parse(xmlNode.attributes["val"]);
@@ -1224,15 +1225,15 @@ public class GDModel : UnityEngine.ScriptableObject
 				break;
 			
 			case TAG_MOOD_RED_MAX:
-				gaugeMoodRedMax = float.Parse(xmlNode.attributes["val"]);
+				gaugeMoodRedMax = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 				
 			case TAG_MOOD_ORANGE_MAX:
-				gaugeMoodOrangeMax = float.Parse(xmlNode.attributes["val"]);
+				gaugeMoodOrangeMax = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			case TAG_ITEM_WANTED_FOOD_CHANCE:
-				itemWantedFoodChance = float.Parse(xmlNode.attributes["val"]);
+				itemWantedFoodChance = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			case TAG_FUN_ITEM_USE_LIMIT_BASE:
@@ -1244,7 +1245,7 @@ public class GDModel : UnityEngine.ScriptableObject
 				break;
 			
 			case TAG_FUN_ITEM_USE_LIMIT_LEVEL_GAIN:
-				m_fun_item_use_limit_level_Gain = float.Parse(xmlNode.attributes["val"]);
+				m_fun_item_use_limit_level_Gain = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 
 			case TAG_FUN_HAPPINESS_GAIN_FREQUENCY:
@@ -1260,7 +1261,7 @@ public class GDModel : UnityEngine.ScriptableObject
 				break;
 			
 			case TAG_FUN_HAPPINESS_GAIN_LEVEL_GAIN:
-				m_fun_happiness_gain_level_Gain = float.Parse(xmlNode.attributes["val"]);
+				m_fun_happiness_gain_level_Gain = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			case TAG_SLEEPLEVEL_MALUS_ITEMTYPE:
@@ -1272,7 +1273,7 @@ public class GDModel : UnityEngine.ScriptableObject
 				break;
 			
 			case TAG_SLEEPLEVEL_BONUS_PREMIUM_LEVELFACTOR:
-				sleepLevel_Bonus_Premium_LevelFactor = float.Parse(xmlNode.attributes["val"]);
+				sleepLevel_Bonus_Premium_LevelFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			case TAG_SLEEPLEVEL_MALUS_USURY:
@@ -1284,19 +1285,19 @@ public class GDModel : UnityEngine.ScriptableObject
 				break;
 			
 			case TAG_SLEEP_DURATION_MAX:
-				sleep_Duration_Max = float.Parse(xmlNode.attributes["val"]);
+				sleep_Duration_Max = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			case TAG_SLEEP_DURATION_MIN:
-				sleep_Duration_Min = float.Parse(xmlNode.attributes["val"]);
+				sleep_Duration_Min = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			case TAG_SLEEP_CURVE_FACTOR:
-				sleep_Curve_Factor = float.Parse(xmlNode.attributes["val"]);
+				sleep_Curve_Factor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			case TAG_SLEEP_FREQUENCY_MIN:
-				sleep_Frequency_Min = float.Parse(xmlNode.attributes["val"]);
+				sleep_Frequency_Min = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			
@@ -1309,19 +1310,19 @@ public class GDModel : UnityEngine.ScriptableObject
 				break;
 			
 			case TAG_BONUSPMRENTEDFACTOR: 
-				bonusPMRentedFactor = float.Parse(xmlNode.attributes["val"]);
+				bonusPMRentedFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 
 			case TAG_BONUSPMFRIENDFACTOR: 
-				bonusPMFriendFactor = float.Parse(xmlNode.attributes["val"]);
+				bonusPMFriendFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			case TAG_MALUSDIRTFACTOR: 
-				malusDirtFactor = float.Parse(xmlNode.attributes["val"]);
+				malusDirtFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			case TAG_MALUSUSURYFACTOR: 
-				malusUsuryFactor = float.Parse(xmlNode.attributes["val"]);
+				malusUsuryFactor = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 			
 			case TAG_ACTIVITYSKILLGAIN: 
@@ -1391,7 +1392,7 @@ public class GDModel : UnityEngine.ScriptableObject
 				break;
 			
 			case TAG_HUNGRYSHAPERATIO:  
-				HungryShapeRatio = float.Parse(xmlNode.attributes["val"]);
+				HungryShapeRatio = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 				
 			case TAG_STRENGTHLOSSFREQUENCY:  
@@ -1399,7 +1400,7 @@ public class GDModel : UnityEngine.ScriptableObject
 				break;
 				
 			case TAG_FATHEAD_RATIO:  
-				fatHeadRatio = float.Parse(xmlNode.attributes["val"]);
+				fatHeadRatio = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 				
 			case TAG_HATHURTITEMID:  
@@ -1612,7 +1613,7 @@ public class GDModel : UnityEngine.ScriptableObject
 				break;
 				
 			case TAG_FRIEND_TIME_BETWEEN_GIFT: 
-				timeBetweenGift = float.Parse(xmlNode.attributes["val"]);
+				timeBetweenGift = float.Parse(xmlNode.attributes["val"], CultureInfo.InvariantCulture);
 				break;
 				
 			

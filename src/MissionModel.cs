@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using System.Linq;
  using ICSharpCode.SharpZipLib;
@@ -1174,7 +1175,7 @@ public MissionModel(XMLNode missionNode = null)
 
     private void InitTimer(XMLNode node)
     {
-        missionDuration = float.Parse(node.attributes["duration"]);
+        missionDuration = float.Parse(node.attributes["duration"], CultureInfo.InvariantCulture);
         time_out_result = uint.Parse(node.attributes["timeout_result"]);
     }
 

@@ -1018,7 +1018,7 @@ public static class Utils
 			return fDefaultValue;
 		}
 
-		float fAttrValue = float.Parse(strAttrValue);
+		float fAttrValue = float.Parse(strAttrValue, CultureInfo.InvariantCulture);
 
 		return fAttrValue;
 	}
