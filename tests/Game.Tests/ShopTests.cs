@@ -89,6 +89,23 @@ namespace Game.Tests {
 				Assert.Equal(550, Main.Instance.Player.Money);
 				Assert.Equal(sofas + 1, Placed(160));
 
+				// The same from the shop's "all" entry (the arrow back from the first shop): refused, the shop comes back,
+				// and its tabs list items again.
+				Assert.True(OpenFromMall(run, "btn_furnitures", "popup_furnitures_shop"), run.Tail());
+				Assert.True(run.Press("popup_furnitures_shop", "btn_arrow_previous"), run.Tail());
+				run.Wait(2);
+				Assert.True(run.TapItem(160), run.Tail());
+				Assert.True(run.DropInRoom(), run.Tail());
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_refuse"), run.Tail());
+				Assert.True(run.RunUntil(() => IsOpen("popup_furnitures_shop"), 300), run.Tail());
+				Assert.True(run.Press("popup_furnitures_shop", "btn_all"), run.Tail());
+				Assert.True(run.Press("popup_furnitures_shop", "btn_arrow_next"), run.Tail());
+				Assert.True(run.RunUntil(() => ShownPopup().GetComponentsInChildren<GUIButton>().Any(b => b.GetParam() is ItemModel), 30), run.Tail());
+				Assert.True(run.TapItem(160), run.Tail());
+				Assert.True(run.DropInRoom(), run.Tail());
+				Assert.True(run.Press("CURSOR_CIRCLE", "mc_fct_refuse"), run.Tail());
+				Assert.Equal(550, Main.Instance.Player.Money);
+
 				Assert.True(OpenFromMall(run, "btn_furnitures", "popup_furnitures_shop"), run.Tail());
 				Assert.True(run.Press("popup_furnitures_shop", "btn_livingroom_hightech"), run.Tail());
 				run.Wait(2);
@@ -176,6 +193,29 @@ namespace Game.Tests {
 				Assert.True(run.Press("popup_confirm_buy_sell", "btn_yes_price"), run.Tail());
 				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_SETPHYSICATTR) > 2, 3000), run.Tail());
 				Assert.Equal(1000 - 150 - GDModel.instance.priceColorHair - 100, Main.Instance.Player.Money);
+				run.Wait(5);
+				Assert.True(run.ClosePopups(), run.Tail());
+
+				// An eye colour alone, on the eyes tab: a new one (1, blue: its texture is loaded), then back to the first
+				// (0, the skin's colour too). Each unlocks the accept button, is asked with popup_gen, paid and applied.
+				int paid = 1000 - 150 - GDModel.instance.priceColorHair - 100;
+				foreach (int eyeColour in new[] { 1, 0 }) {
+					Assert.True(OpenFromMall(run, "btn_surgery", "popup_buy_surgery"), run.Tail());
+					Assert.True(run.Press("popup_buy_surgery", "btn_eyes"), run.Tail());
+					run.Wait(2);
+					int from = run.Log.Count, sent = Sent(run, WSConst.ActionType.TYPE_SETPHYSICATTR);
+					Assert.True(run.Press(ShownPopup().GetComponentsInChildren<GUIButton>().First(b => b.buttonName == "btn_color" && (int)b.GetParam() == eyeColour)), run.Tail());
+					Assert.True(run.Press("popup_buy_surgery", "btn_buy"), run.Tail());
+					Assert.True(run.RunUntil(() => IsOpen("popup_gen"), 300), "eye colour " + eyeColour + " " + run.Tail());
+					Assert.True(run.Press("popup_gen", "btn_yes"), run.Tail());
+					Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_SETPHYSICATTR) > sent, 3000), run.Tail());
+					paid -= GDModel.instance.priceColorEyes;
+					Assert.Equal(paid, Main.Instance.Player.Money);
+					Assert.Equal(eyeColour, Main.Instance.Player.currentEyesColors);
+					Assert.True(eyeColour == 0 || run.LoggedSince(from, "/textures/" + ItemModel.GetItemModel(Main.Instance.Player.currentEyes).nameResources + CharacterConstants.EYES_COLOR_NAME[eyeColour] + "."), run.Tail());
+					run.Wait(5);
+					Assert.True(run.ClosePopups(), run.Tail());
+				}
 			}
 		}
 
