@@ -217,8 +217,13 @@ namespace Game.Tests {
 		[Fact]
 		public void LanguageAndOptionsZoomMuteAndFullscreen() {
 			Environment.SetEnvironmentVariable("GAME_LANGUAGE", "French");
+			// a French device's culture (comma decimals) on the thread the game's frames run on: the game data
+			// (gdModel.xml val="0.5", consequence params) is written with dots and still loads
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
 			try {
 				using (GameRun run = BootHome(aiOff: true)) {
+					Assert.Equal(",", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
 					Assert.Equal(Const.LANGUAGE.FR, Const.CURRENT_LANG);
 					Assert.Equal("Acheter", MelviFen.Unity.UTextManager.GetText("txt_btn_buy"));
 					List<string> log;
@@ -280,6 +285,7 @@ namespace Game.Tests {
 				}
 			} finally {
 				Environment.SetEnvironmentVariable("GAME_LANGUAGE", null);
+				System.Globalization.CultureInfo.CurrentCulture = culture;
 			}
 		}
 
