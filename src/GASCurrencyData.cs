@@ -145,7 +145,7 @@ public class GASCurrencyData : CurrencyDataBase
 			}
 			if (m_currencyInfo != null)
 			{
-				int num = 0;
+				int convertedIndex = 0;
 				foreach (PackCreditsDescriptions mPPack in m_listPack)
 				{
 					if (mPPack == null || !mPPack.actif)
@@ -153,17 +153,17 @@ public class GASCurrencyData : CurrencyDataBase
 						continue;
 					}
 					float originalPrice = (float)mPPack.price;
-					float num2 = originalPrice;
-					num2 /= 10f;
+					float convertedPrice = originalPrice;
+					convertedPrice /= 10f;
 					// The raw price is divided by 10 before the exchange rate; with price 1000 and
 					// rate 0.07735 this gives 100 * 0.07735 = 7.735.
-					num2 *= m_currencyInfo.CreditsToCurrencyExchange;
+					convertedPrice *= m_currencyInfo.CreditsToCurrencyExchange;
 					// Flooring after scaling by Offset keeps two decimals when Offset is 100:
 					// 7.735 becomes floor(773.5) / 100 = 7.73, always rounding down.
-					mPPack.price = (double)(float)Math.Floor(num2 * m_currencyInfo.Offset) / (double)m_currencyInfo.Offset;
+					mPPack.price = (double)(float)Math.Floor(convertedPrice * m_currencyInfo.Offset) / (double)m_currencyInfo.Offset;
 					mPPack.currency = m_currencyInfo.Code;
-					Log.Print("Pack[" + num + "] " + mPPack.name + " price=" + mPPack.price + " (original price=" + originalPrice + "  currency coef=" + m_currencyInfo.CreditsToCurrencyExchange + " symbol=" + m_currencyInfo.Code + ")", 512);
-					num++;
+					Log.Print("Pack[" + convertedIndex + "] " + mPPack.name + " price=" + mPPack.price + " (original price=" + originalPrice + "  currency coef=" + m_currencyInfo.CreditsToCurrencyExchange + " symbol=" + m_currencyInfo.Code + ")", 512);
+					convertedIndex++;
 				}
 			}
 			m_fusionDone = true;
