@@ -411,7 +411,7 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 			m_elemToUse.itemModel.animModel = m_itemAnimInformation;
 			Vector3[] interactionPointTab = m_elemToUse.InteractionPointTab;
 			Vector2[] interactionPoufQuarterTab = m_elemToUse.InteractionPoufQuarterTab;
-			float num = float.MaxValue;
+			float nearestDistance = float.MaxValue;
 			m_onPoufPoint = false;
 			if (m_elemToUse.itemModel.alwaysAccessible)
 			{
@@ -423,10 +423,10 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 				{
 					foreach (Vector2 a in interactionPoufQuarterTab)
 					{
-						float num2 = Vector2.Distance(a, PerfectMan.position);
+						float poufDistance = Vector2.Distance(a, PerfectMan.position);
 						// Only an exact zero distance counts as standing on a pouf point; being
 						// near one is not enough here.
-						if (num2 == 0f)
+						if (poufDistance == 0f)
 						{
 							m_onPoufPoint = true;
 							break;
@@ -435,14 +435,14 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 				}
 				// The target is the interaction point closest to the character, compared with z
 				// flattened to zero, but m_target keeps the original z.
-				foreach (Vector3 vector in interactionPointTab)
+				foreach (Vector3 interactionPoint in interactionPointTab)
 				{
-					Vector3 a2 = new Vector3(vector.x, vector.y, 0f);
-					Vector3 a3 = a2 - PerfectMan.worldPosition;
-					if (a3.magnitude < num)
+					Vector3 flatPoint = new Vector3(interactionPoint.x, interactionPoint.y, 0f);
+					Vector3 offsetFromCharacter = flatPoint - PerfectMan.worldPosition;
+					if (offsetFromCharacter.magnitude < nearestDistance)
 					{
-						m_target = vector;
-						num = a3.magnitude;
+						m_target = interactionPoint;
+						nearestDistance = offsetFromCharacter.magnitude;
 					}
 				}
 			}
@@ -466,36 +466,36 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 		{
 			Vector2 position = m_elemToUse.position;
 			Quarter quarterFromWorldPosition = Utils.getQuarterFromWorldPosition(m_target);
-			Vector2 vector;
+			Vector2 targetPosition;
 			if (quarterFromWorldPosition != null)
 			{
-				vector = quarterFromWorldPosition.position;
+				targetPosition = quarterFromWorldPosition.position;
 			}
 			else
 			{
-				vector = Utils.getGroundPositionFromWorldPosition(m_target);
+				targetPosition = Utils.getGroundPositionFromWorldPosition(m_target);
 			}
-			string text = m_elemToUse.Orientation;
-			if (vector.x >= position.x && vector.x < position.x + (float)m_elemToUse.width)
+			string orientationName = m_elemToUse.Orientation;
+			if (targetPosition.x >= position.x && targetPosition.x < position.x + (float)m_elemToUse.width)
 			{
-				if (vector.y < position.y)
+				if (targetPosition.y < position.y)
 				{
-					text = "back2";
+					orientationName = "back2";
 				}
-				else if (vector.y > position.y)
+				else if (targetPosition.y > position.y)
 				{
-					text = "front2";
+					orientationName = "front2";
 				}
 			}
-			else if (vector.y >= position.y && vector.y < position.y + (float)m_elemToUse.height)
+			else if (targetPosition.y >= position.y && targetPosition.y < position.y + (float)m_elemToUse.height)
 			{
-				if (vector.x < position.x)
+				if (targetPosition.x < position.x)
 				{
-					text = "back1";
+					orientationName = "back1";
 				}
-				else if (vector.x > position.x)
+				else if (targetPosition.x > position.x)
 				{
-					text = "front1";
+					orientationName = "front1";
 				}
 			}
 			else
@@ -503,7 +503,7 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 				Debug.LogError(string.Concat(new object[]
 				{
 					"Position character :",
-					vector,
+					targetPosition,
 					" Position Elem : ",
 					position
 				}));
@@ -513,14 +513,14 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 			// then rotates by the given angle.
 			if (orientation == -1f || !isRelative)
 			{
-				text = "lookcamera";
+				orientationName = "lookcamera";
 				if (orientation == -1f)
 				{
 					orientation = 0f;
 				}
 			}
-			string text2 = text;
-			switch (text2)
+			string orientationToApply = orientationName;
+			switch (orientationToApply)
 			{
 				case "front1":
 					PerfectMan.LookAt(PerfectMan.worldPosition + CharacterConstants.ROTATION_UP);
@@ -538,8 +538,8 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 				{
 					// The rotation angle is 0, so the look direction is simply the fixed offset
 					// (0, -43.5, 0).
-					Vector3 vector2 = Quaternion.AngleAxis(0f, Vector3.back) * new Vector3(0f, -43.5f, 0f);
-					PerfectMan.LookAt(PerfectMan.worldPosition + vector2);
+					Vector3 lookOffset = Quaternion.AngleAxis(0f, Vector3.back) * new Vector3(0f, -43.5f, 0f);
+					PerfectMan.LookAt(PerfectMan.worldPosition + lookOffset);
 					break;
 				}
 			}
@@ -554,67 +554,67 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 			{
 				orientation = 0f;
 			}
-			Vector3 vector3 = Quaternion.AngleAxis(orientation, Vector3.back) * new Vector3(0f, -43.5f, 0f);
-			PerfectMan.LookAt(PerfectMan.worldPosition + vector3);
+			Vector3 lookOffset = Quaternion.AngleAxis(orientation, Vector3.back) * new Vector3(0f, -43.5f, 0f);
+			PerfectMan.LookAt(PerfectMan.worldPosition + lookOffset);
 		}
 	}
 
 	private void StartSequence()
 	{
-		bool flag = false;
-		int num = -1;
+		bool sequenceFound = false;
+		int animTag = -1;
 		// Before initialisation the loading animation is played (or the stand animation when no
 		// load tag is set); after that the activity controller picks the tag from the elapsed
 		// time.
 		if (m_initilized)
 		{
-			num = PerfectMan.activityController.GetSequenceAnimTag(m_timer);
+			animTag = PerfectMan.activityController.GetSequenceAnimTag(m_timer);
 		}
 		else
 		{
-			num = GDModel.instance.animLoad_Tag;
-			if (num == -1)
+			animTag = GDModel.instance.animLoad_Tag;
+			if (animTag == -1)
 			{
-				num = GDModel.instance.animStand_Tag;
+				animTag = GDModel.instance.animStand_Tag;
 			}
 		}
 		AnimationModel.AnimSequence currentSequence = m_currentSequence;
 		m_currentSequence = null;
-		Log.Print("ActivityAnimState.StartSequence animTag=" + num + " '" + AnimTagModel.GetAnimTagName(num), 4194304);
-		if (num >= 0)
+		Log.Print("ActivityAnimState.StartSequence animTag=" + animTag + " '" + AnimTagModel.GetAnimTagName(animTag), 4194304);
+		if (animTag >= 0)
 		{
 			// Lookup order is tool animations first, then item animations, then the character's
 			// own. A tool match leaves m_isPMSequence at its previous value.
-			if (m_initilized && m_itemToolAnimInformation != null && !flag)
+			if (m_initilized && m_itemToolAnimInformation != null && !sequenceFound)
 			{
 				foreach (AnimationModel.AnimSequence animSequence in m_itemToolAnimInformation.ListStep)
 				{
-					if (animSequence.tagID == num)
+					if (animSequence.tagID == animTag)
 					{
-						flag = true;
+						sequenceFound = true;
 						m_currentSequence = animSequence;
 						break;
 					}
 				}
 			}
-			if (m_initilized && m_itemAnimInformation != null && !flag)
+			if (m_initilized && m_itemAnimInformation != null && !sequenceFound)
 			{
 				foreach (AnimationModel.AnimSequence animSequence2 in m_itemAnimInformation.ListStep)
 				{
-					if (animSequence2.tagID == num)
+					if (animSequence2.tagID == animTag)
 					{
-						flag = true;
+						sequenceFound = true;
 						m_currentSequence = animSequence2;
 						m_isPMSequence = false;
 						break;
 					}
 				}
 			}
-			if (!flag && m_pmAnimInformation != null)
+			if (!sequenceFound && m_pmAnimInformation != null)
 			{
 				foreach (AnimationModel.AnimSequence animSequence3 in m_pmAnimInformation.ListStep)
 				{
-					if (animSequence3.tagID == num)
+					if (animSequence3.tagID == animTag)
 					{
 						m_currentSequence = animSequence3;
 						m_isPMSequence = true;
@@ -1238,18 +1238,18 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 		{
 			return 0f;
 		}
-		float num = 0f;
+		float duration = 0f;
 		// -1 means no duration is given. Only "anim 3d" elements then fall back to the clip
 		// length; other types get 0.
 		if (_animElem.durationInMs != -1)
 		{
-			num = (float)_animElem.durationInMs / 1000f;
+			duration = (float)_animElem.durationInMs / 1000f;
 		}
 		else if (_animElem.type == "anim 3d")
 		{
-			num = PerfectMan.AnimationLength(_animElem.name);
+			duration = PerfectMan.AnimationLength(_animElem.name);
 		}
-		return num;
+		return duration;
 	}
 
 	private float GetAnimElemTimeEnd(AnimationModel.AnimElem _animElem)
@@ -1258,12 +1258,12 @@ public class ActivityAnimState : MonoBehaviour, IAnimationState
 		{
 			return 0f;
 		}
-		float num = 0f;
+		float startTime = 0f;
 		// A start time of -1 counts as 0.
 		if (_animElem.timeInMs != -1)
 		{
-			num = (float)_animElem.timeInMs / 1000f;
+			startTime = (float)_animElem.timeInMs / 1000f;
 		}
-		return num + this.GetAnimElemDuration(_animElem);
+		return startTime + this.GetAnimElemDuration(_animElem);
 	}
 }
