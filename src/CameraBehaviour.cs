@@ -155,21 +155,21 @@ public class CameraBehaviour : MonoBehaviour
 		{
 			return;
 		}
-		float num = 0f;
+		float scrollDelta = 0f;
 		// The scroll wheel is ignored off-screen, under popups, or while camera input is locked.
 		if (Main.Instance.cursor.isMouseOnScreen && !Main.Instance.isCameraInputLocked && !PopupManager.instance.IsPopupShown)
 		{
-			num = Input.GetAxis("Mouse ScrollWheel");
+			scrollDelta = Input.GetAxis("Mouse ScrollWheel");
 		}
 		// Zoom also runs while limits are uninitialised, so the limits get built on the first
 		// usable frame.
-		if (num != 0f || !this.m_limitInitialized)
+		if (scrollDelta != 0f || !this.m_limitInitialized)
 		{
 			if (Main.isMouseOverGUI())
 			{
 				return;
 			}
-			this.UpdateZoom(num * 100f);
+			this.UpdateZoom(scrollDelta * 100f);
 		}
 		if (this.m_mainClass.InputAuthorized || this.m_mainClass.IsDecorMode)
 		{
@@ -181,12 +181,12 @@ public class CameraBehaviour : MonoBehaviour
 		}
 		if (Input.touchCount == 2 && Input.GetTouch(0).phase == TouchPhase.Moved && Input.GetTouch(1).phase == TouchPhase.Moved)
 		{
-			Vector2 a = Input.GetTouch(0).position - Input.GetTouch(1).position;
-			Vector2 a2 = Input.GetTouch(0).position - Input.GetTouch(0).deltaPosition - (Input.GetTouch(1).position - Input.GetTouch(1).deltaPosition);
-			float num2 = a.magnitude - a2.magnitude;
-			float num3 = Input.GetTouch(0).deltaPosition.magnitude / Input.GetTouch(0).deltaTime;
-			float num4 = Input.GetTouch(1).deltaPosition.magnitude / Input.GetTouch(1).deltaTime;
-			this._touchZoomDist += num2;
+			Vector2 touchGap = Input.GetTouch(0).position - Input.GetTouch(1).position;
+			Vector2 previousTouchGap = Input.GetTouch(0).position - Input.GetTouch(0).deltaPosition - (Input.GetTouch(1).position - Input.GetTouch(1).deltaPosition);
+			float pinchDelta = touchGap.magnitude - previousTouchGap.magnitude;
+			float touch0Speed = Input.GetTouch(0).deltaPosition.magnitude / Input.GetTouch(0).deltaTime;
+			float touch1Speed = Input.GetTouch(1).deltaPosition.magnitude / Input.GetTouch(1).deltaTime;
+			this._touchZoomDist += pinchDelta;
 			// Pinch distance accumulates until it reaches 50 pixels, and then exactly one zoom
 			// step is applied.
 			if (Mathf.Abs(this._touchZoomDist) >= 50f)
@@ -220,19 +220,19 @@ public class CameraBehaviour : MonoBehaviour
 			return;
 		}
 		this.m_limitInitialized = false;
-		float num = Camera.main.orthographicSize;
+		float orthoSize = Camera.main.orthographicSize;
 		if (this.freeCamera)
 		{
 			// The free zoom step grows with the current size. For example, at size 400 the step is
 			// 100 + 400/20 = 120.
-			float num2 = 100f + num / 20f;
+			float zoomStep = 100f + orthoSize / 20f;
 			if (changeValue < 0f)
 			{
-				num += num2;
+				orthoSize += zoomStep;
 			}
 			else if (changeValue > 0f)
 			{
-				num -= num2;
+				orthoSize -= zoomStep;
 			}
 		}
 		else
@@ -248,11 +248,11 @@ public class CameraBehaviour : MonoBehaviour
 				this.m_indexZoom = Mathf.Min(Const.ZOOM_TAB.Length - 1, this.m_indexZoom);
 			}
 			this.m_indexZoom = Mathf.Clamp(this.m_indexZoom, 0, Const.ZOOM_TAB.Length - 1);
-			num = Const.ZOOM_TAB[this.m_indexZoom];
+			orthoSize = Const.ZOOM_TAB[this.m_indexZoom];
 		}
 		// 140 is the smallest orthographic size allowed in both modes.
-		num = Mathf.Max(140f, num);
-		Camera.main.orthographicSize = num;
+		orthoSize = Mathf.Max(140f, orthoSize);
+		Camera.main.orthographicSize = orthoSize;
 		OutsideGround outsideGround = Main.Instance.GetOutsideGround();
 		if (outsideGround != null && Main.Instance.grid != null)
 		{
@@ -266,53 +266,53 @@ public class CameraBehaviour : MonoBehaviour
 			// snapped onto it, which avoids thin slivers between the two limits.
 			if (!this.m_lockTranslation && !this.m_disableSquareLimit)
 			{
-				float num3 = this.m_cornerDistanceMin / 2f;
-				float num4 = this.m_LimitTranslationUpperLeft.x - this.m_limitTranslationLeft.x;
-				if (num4 > 0f && num4 < num3)
+				float snapDistance = this.m_cornerDistanceMin / 2f;
+				float distanceToBox = this.m_LimitTranslationUpperLeft.x - this.m_limitTranslationLeft.x;
+				if (distanceToBox > 0f && distanceToBox < snapDistance)
 				{
 					this.m_limitTranslationLeft.x = this.m_LimitTranslationUpperLeft.x;
 				}
-				num4 = this.m_limitTranslationLeft.y - this.m_LimitTranslationBottomRight.y;
-				if (num4 > 0f && num4 < num3)
+				distanceToBox = this.m_limitTranslationLeft.y - this.m_LimitTranslationBottomRight.y;
+				if (distanceToBox > 0f && distanceToBox < snapDistance)
 				{
 					this.m_limitTranslationLeft.y = this.m_LimitTranslationBottomRight.y;
 				}
-				num4 = this.m_limitTranslationLeft.y - this.m_LimitTranslationUpperLeft.y;
-				if (num4 > 0f)
+				distanceToBox = this.m_limitTranslationLeft.y - this.m_LimitTranslationUpperLeft.y;
+				if (distanceToBox > 0f)
 				{
 					this.m_limitTranslationLeft.y = this.m_LimitTranslationUpperLeft.y;
 				}
-				num4 = this.m_limitTranslationRight.x - this.m_LimitTranslationBottomRight.x;
-				if (num4 > 0f && num4 < num3)
+				distanceToBox = this.m_limitTranslationRight.x - this.m_LimitTranslationBottomRight.x;
+				if (distanceToBox > 0f && distanceToBox < snapDistance)
 				{
 					this.m_limitTranslationRight.x = this.m_LimitTranslationBottomRight.x;
 				}
-				num4 = this.m_limitTranslationRight.y - this.m_LimitTranslationBottomRight.y;
-				if (num4 > 0f && num4 < num3)
+				distanceToBox = this.m_limitTranslationRight.y - this.m_LimitTranslationBottomRight.y;
+				if (distanceToBox > 0f && distanceToBox < snapDistance)
 				{
 					this.m_limitTranslationRight.y = this.m_LimitTranslationBottomRight.y;
 				}
-				num4 = this.m_limitTranslationRight.y - this.m_LimitTranslationUpperLeft.y;
-				if (num4 > 0f)
+				distanceToBox = this.m_limitTranslationRight.y - this.m_LimitTranslationUpperLeft.y;
+				if (distanceToBox > 0f)
 				{
 					this.m_limitTranslationRight.y = this.m_LimitTranslationUpperLeft.y;
 				}
 			}
 			if (this.freeCamera)
 			{
-				float num5 = Mathf.Abs(this.m_limitViewRight.x - this.m_limitViewDown.x);
+				float halfDiamondWidth = Mathf.Abs(this.m_limitViewRight.x - this.m_limitViewDown.x);
 				// The free-camera speed scales with the view width relative to the diamond width,
 				// so a wider zoom pans faster.
-				this.m_cameraSpeedMax = 400f + 14600f * this.m_viewWidth / num5;
+				this.m_cameraSpeedMax = 400f + 14600f * this.m_viewWidth / halfDiamondWidth;
 			}
 			else
 			{
 				this.m_indexZoom = Mathf.Min(Const.ZOOM_TAB.Length - 1, this.m_indexZoom);
 				// In stepped mode the speed runs from 1800 at index 0 down to 400 at the last
 				// index.
-				float num6 = 1f - (float)this.m_indexZoom / (float)(Const.ZOOM_TAB.Length - 1);
-				num6 = Mathf.Clamp01(num6);
-				this.m_cameraSpeedMax = 400f + 1400f * num6;
+				float speedRatio = 1f - (float)this.m_indexZoom / (float)(Const.ZOOM_TAB.Length - 1);
+				speedRatio = Mathf.Clamp01(speedRatio);
+				this.m_cameraSpeedMax = 400f + 1400f * speedRatio;
 			}
 			this.m_limitInitialized = true;
 		}
