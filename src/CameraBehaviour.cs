@@ -360,48 +360,48 @@ public class CameraBehaviour : MonoBehaviour
 	private bool ClampWorldPosInsideMap(ref Vector3 posWorld, Vector2 posMin, Vector2 posMax)
 	{
 		Vector2 groundPositionFromWorldPosition = Utils.getGroundPositionFromWorldPosition(posWorld);
-		bool flag = false;
+		bool clamped = false;
 		if (groundPositionFromWorldPosition.x > posMax.x)
 		{
-			float num = groundPositionFromWorldPosition.x - posMax.x;
+			float overflow = groundPositionFromWorldPosition.x - posMax.x;
 			groundPositionFromWorldPosition.x = posMax.x;
-			groundPositionFromWorldPosition.y += num;
-			flag = true;
+			groundPositionFromWorldPosition.y += overflow;
+			clamped = true;
 		}
 		else if (groundPositionFromWorldPosition.x < posMin.x)
 		{
-			float num2 = posMin.x - groundPositionFromWorldPosition.x;
+			float overflow = posMin.x - groundPositionFromWorldPosition.x;
 			groundPositionFromWorldPosition.x = posMin.x;
-			groundPositionFromWorldPosition.y += num2;
-			flag = true;
+			groundPositionFromWorldPosition.y += overflow;
+			clamped = true;
 		}
 		if (groundPositionFromWorldPosition.y > posMax.y)
 		{
-			float num3 = groundPositionFromWorldPosition.y - posMax.y;
+			float overflow = groundPositionFromWorldPosition.y - posMax.y;
 			groundPositionFromWorldPosition.y = posMax.y;
-			groundPositionFromWorldPosition.x += num3;
-			flag = true;
+			groundPositionFromWorldPosition.x += overflow;
+			clamped = true;
 		}
 		else if (groundPositionFromWorldPosition.y < posMin.y)
 		{
-			float num4 = posMin.y - groundPositionFromWorldPosition.y;
+			float overflow = posMin.y - groundPositionFromWorldPosition.y;
 			groundPositionFromWorldPosition.y = posMin.y;
-			groundPositionFromWorldPosition.x += num4;
-			flag = true;
+			groundPositionFromWorldPosition.x += overflow;
+			clamped = true;
 		}
 		// Shifting y above can push x back out of range, so x is clamped a second time without any
 		// shift.
 		if (groundPositionFromWorldPosition.x > posMax.x)
 		{
 			groundPositionFromWorldPosition.x = posMax.x;
-			flag = true;
+			clamped = true;
 		}
 		else if (groundPositionFromWorldPosition.x < posMin.x)
 		{
 			groundPositionFromWorldPosition.x = posMin.x;
-			flag = true;
+			clamped = true;
 		}
-		if (flag)
+		if (clamped)
 		{
 			posWorld = Utils.getWorldPositionFromQuarter(groundPositionFromWorldPosition);
 		}
@@ -415,26 +415,26 @@ public class CameraBehaviour : MonoBehaviour
 	/// </summary>
 	private void ComputeMapLimits()
 	{
-		Vector3 a = Camera.main.ScreenToWorldPoint(Vector3.zero);
+		Vector3 viewBottomLeft = Camera.main.ScreenToWorldPoint(Vector3.zero);
 		Vector3 position = new Vector3((float)Screen.width, (float)Screen.height, 0f);
-		Vector3 a2 = Camera.main.ScreenToWorldPoint(position);
-		this.m_viewWidth = Mathf.Abs(a2.x - a.x);
-		this.m_viewHeight = Mathf.Abs(a.y - a2.y);
-		float num = 0.2f;
-		float b = Mathf.Min(this.m_viewWidth, this.m_viewHeight);
-		this.m_smoothMarge = b * num;
+		Vector3 viewTopRight = Camera.main.ScreenToWorldPoint(position);
+		this.m_viewWidth = Mathf.Abs(viewTopRight.x - viewBottomLeft.x);
+		this.m_viewHeight = Mathf.Abs(viewBottomLeft.y - viewTopRight.y);
+		float smoothRatio = 0.2f;
+		float smallerViewSide = Mathf.Min(this.m_viewWidth, this.m_viewHeight);
+		this.m_smoothMarge = smallerViewSide * smoothRatio;
 		this.m_limitMapUp = default(Vector3);
 		this.m_limitMapDown = default(Vector3);
 		this.m_limitMapRight = default(Vector3);
 		this.m_limitMapLeft = default(Vector3);
-		float num2 = Mathf.Abs(38.9143f);
-		float num3 = Mathf.Abs(-77.81181f);
-		this.m_limitMapUp.y = num2 * 6f;
-		this.m_limitMapDown.y = -num2 * 406f;
-		this.m_limitMapRight.x = num3 * 206f;
+		float tileHeight = Mathf.Abs(38.9143f);
+		float tileWidth = Mathf.Abs(-77.81181f);
+		this.m_limitMapUp.y = tileHeight * 6f;
+		this.m_limitMapDown.y = -tileHeight * 406f;
+		this.m_limitMapRight.x = tileWidth * 206f;
 		this.m_limitMapLeft.x = -this.m_limitMapRight.x;
-		this.m_limitMapRight.y = this.m_limitMapDown.y / 2f + num2;
-		this.m_limitMapLeft.y = this.m_limitMapDown.y / 2f + num2;
+		this.m_limitMapRight.y = this.m_limitMapDown.y / 2f + tileHeight;
+		this.m_limitMapLeft.y = this.m_limitMapDown.y / 2f + tileHeight;
 		// All four corners are offset by quarter (-1,-1) so they line up with the grid's origin.
 		Vector3 worldPositionFromQuarter = Utils.getWorldPositionFromQuarter(-1, -1);
 		this.m_limitMapUp += worldPositionFromQuarter;
@@ -444,31 +444,31 @@ public class CameraBehaviour : MonoBehaviour
 		this.m_cornerDistanceMin = 1422.2222f;
 		if (!this.m_mainClass.IsDecorMode)
 		{
-			Vector3 a3 = new Vector3(Main.Instance.grid.limitGridUp.x, Main.Instance.grid.limitGridUp.y, 0f);
-			Vector3 a4 = new Vector3(Main.Instance.grid.limitGridLeft.x, Main.Instance.grid.limitGridLeft.y, 0f);
-			Vector3 a5 = new Vector3(Main.Instance.grid.limitGridDown.x, Main.Instance.grid.limitGridDown.y, 0f);
-			Vector3 a6 = new Vector3(Main.Instance.grid.limitGridRight.x, Main.Instance.grid.limitGridRight.y, 0f);
-			a3.y += num2 * 7f;
-			a5.y -= num2 * 7f;
-			a6.x += num3 * 7f;
-			a4.x += -num3 * 7f;
+			Vector3 gridUp = new Vector3(Main.Instance.grid.limitGridUp.x, Main.Instance.grid.limitGridUp.y, 0f);
+			Vector3 gridLeft = new Vector3(Main.Instance.grid.limitGridLeft.x, Main.Instance.grid.limitGridLeft.y, 0f);
+			Vector3 gridDown = new Vector3(Main.Instance.grid.limitGridDown.x, Main.Instance.grid.limitGridDown.y, 0f);
+			Vector3 gridRight = new Vector3(Main.Instance.grid.limitGridRight.x, Main.Instance.grid.limitGridRight.y, 0f);
+			gridUp.y += tileHeight * 7f;
+			gridDown.y -= tileHeight * 7f;
+			gridRight.x += tileWidth * 7f;
+			gridLeft.x += -tileWidth * 7f;
 			if (Main.Instance.isAddRoomMod)
 			{
-				float num4 = Mathf.Abs(-583.7145f);
-				a3.y += num4;
-				a5.y -= num4;
-				a4.x -= num4;
-				a6.x += num4;
+				float addRoomMargin = Mathf.Abs(-583.7145f);
+				gridUp.y += addRoomMargin;
+				gridDown.y -= addRoomMargin;
+				gridLeft.x -= addRoomMargin;
+				gridRight.x += addRoomMargin;
 			}
 			// These keep the left and right corners at least m_cornerDistanceMin away from the up
 			// corner horizontally and half that below it vertically, so the diamond never
 			// collapses to a sliver.
-			float num5 = this.m_cornerDistanceMin / 2f;
-			a4.x = Mathf.Min(a4.x, a3.x - this.m_cornerDistanceMin);
-			a4.y = Mathf.Min(a4.y, a3.y - num5);
-			a6.x = Mathf.Max(a6.x, a3.x + this.m_cornerDistanceMin);
-			a6.y = Mathf.Min(a6.y, a3.y - num5);
-			a5.y = Mathf.Min(a5.y, a3.y - num5);
+			float halfCornerDistance = this.m_cornerDistanceMin / 2f;
+			gridLeft.x = Mathf.Min(gridLeft.x, gridUp.x - this.m_cornerDistanceMin);
+			gridLeft.y = Mathf.Min(gridLeft.y, gridUp.y - halfCornerDistance);
+			gridRight.x = Mathf.Max(gridRight.x, gridUp.x + this.m_cornerDistanceMin);
+			gridRight.y = Mathf.Min(gridRight.y, gridUp.y - halfCornerDistance);
+			gridDown.y = Mathf.Min(gridDown.y, gridUp.y - halfCornerDistance);
 			// The one-unit inset keeps clamped corners strictly inside the map rectangle.
 			Vector2 posMin = Utils.getGroundPositionFromWorldPosition(this.m_limitMapUp);
 			posMin.x += 1f;
@@ -476,26 +476,26 @@ public class CameraBehaviour : MonoBehaviour
 			Vector2 posMax = Utils.getGroundPositionFromWorldPosition(this.m_limitMapDown);
 			posMax.x -= 1f;
 			posMax.y -= 1f;
-			this.ClampWorldPosInsideMap(ref a5, posMin, posMax);
-			this.ClampWorldPosInsideMap(ref a3, posMin, posMax);
-			this.ClampWorldPosInsideMap(ref a6, posMin, posMax);
-			this.ClampWorldPosInsideMap(ref a4, posMin, posMax);
+			this.ClampWorldPosInsideMap(ref gridDown, posMin, posMax);
+			this.ClampWorldPosInsideMap(ref gridUp, posMin, posMax);
+			this.ClampWorldPosInsideMap(ref gridRight, posMin, posMax);
+			this.ClampWorldPosInsideMap(ref gridLeft, posMin, posMax);
 			// A grid corner replaces a map corner only when it is tighter, so the limits never
 			// grow past the map.
-			if (a5.y > this.m_limitMapDown.y)
+			if (gridDown.y > this.m_limitMapDown.y)
 			{
-				this.m_limitMapDown = a5;
+				this.m_limitMapDown = gridDown;
 			}
-			if (a3.y < this.m_limitMapUp.y)
+			if (gridUp.y < this.m_limitMapUp.y)
 			{
 			}
-			if (a6.x < this.m_limitMapRight.x)
+			if (gridRight.x < this.m_limitMapRight.x)
 			{
-				this.m_limitMapRight = a6;
+				this.m_limitMapRight = gridRight;
 			}
-			if (a4.x > this.m_limitMapLeft.x)
+			if (gridLeft.x > this.m_limitMapLeft.x)
 			{
-				this.m_limitMapLeft = a4;
+				this.m_limitMapLeft = gridLeft;
 			}
 		}
 	}
@@ -506,28 +506,28 @@ public class CameraBehaviour : MonoBehaviour
 	/// </summary>
 	private void ComputeSquareLimits()
 	{
-		float num = this.m_viewWidth * 0.5f;
-		float num2 = this.m_viewHeight * 0.5f;
-		float num3 = Mathf.Abs(38.9143f);
-		float num4 = Mathf.Abs(-77.81181f);
-		float num5 = 4f * num4;
-		float num6 = 4f * num3;
-		this.m_limitViewPosUpperLeft = new Vector3(this.m_limitMapLeft.x - num5, this.m_limitMapUp.y + num6, 0f);
-		this.m_limitViewPosBottomRight = new Vector3(this.m_limitMapRight.x + num5, this.m_limitMapDown.y - num6, 0f);
-		this.m_LimitTranslationUpperLeft = new Vector3(this.m_limitViewPosUpperLeft.x + num, this.m_limitViewPosUpperLeft.y - num2, 0f);
-		this.m_LimitTranslationBottomRight = new Vector3(this.m_limitViewPosBottomRight.x - num, this.m_limitViewPosBottomRight.y + num2, 0f);
+		float halfViewWidth = this.m_viewWidth * 0.5f;
+		float halfViewHeight = this.m_viewHeight * 0.5f;
+		float tileHeight = Mathf.Abs(38.9143f);
+		float tileWidth = Mathf.Abs(-77.81181f);
+		float paddingX = 4f * tileWidth;
+		float paddingY = 4f * tileHeight;
+		this.m_limitViewPosUpperLeft = new Vector3(this.m_limitMapLeft.x - paddingX, this.m_limitMapUp.y + paddingY, 0f);
+		this.m_limitViewPosBottomRight = new Vector3(this.m_limitMapRight.x + paddingX, this.m_limitMapDown.y - paddingY, 0f);
+		this.m_LimitTranslationUpperLeft = new Vector3(this.m_limitViewPosUpperLeft.x + halfViewWidth, this.m_limitViewPosUpperLeft.y - halfViewHeight, 0f);
+		this.m_LimitTranslationBottomRight = new Vector3(this.m_limitViewPosBottomRight.x - halfViewWidth, this.m_limitViewPosBottomRight.y + halfViewHeight, 0f);
 		if (!this.freeCamera)
 		{
 			// If the box is narrower than the view, the camera is centred and translation is
 			// locked until the next zoom.
 			if (this.m_LimitTranslationUpperLeft.x > this.m_LimitTranslationBottomRight.x || this.m_LimitTranslationUpperLeft.y < this.m_LimitTranslationBottomRight.y)
 			{
-				float num7 = (this.m_LimitTranslationUpperLeft.x - this.m_LimitTranslationBottomRight.x) / 2f;
-				this.m_LimitTranslationUpperLeft.x -= num7;
+				float halfExcessX = (this.m_LimitTranslationUpperLeft.x - this.m_LimitTranslationBottomRight.x) / 2f;
+				this.m_LimitTranslationUpperLeft.x -= halfExcessX;
 				this.m_LimitTranslationBottomRight.x = this.m_LimitTranslationUpperLeft.x;
-				float num8 = (this.m_LimitTranslationBottomRight.y - this.m_LimitTranslationUpperLeft.y) / 2f;
-				this.m_LimitTranslationBottomRight.y -= num8;
-				this.m_LimitTranslationUpperLeft.y += num8;
+				float halfExcessY = (this.m_LimitTranslationBottomRight.y - this.m_LimitTranslationUpperLeft.y) / 2f;
+				this.m_LimitTranslationBottomRight.y -= halfExcessY;
+				this.m_LimitTranslationUpperLeft.y += halfExcessY;
 				this.m_lockTranslation = true;
 				base.transform.position = this.m_LimitTranslationUpperLeft + this.m_cameraOffsetZ;
 			}
@@ -558,37 +558,37 @@ public class CameraBehaviour : MonoBehaviour
 	/// </summary>
 	private void ComputeLimits()
 	{
-		float num = Mathf.Abs(38.9143f);
-		float num2 = Mathf.Abs(-77.81181f);
-		float num3 = OutsideGround.GetOutsideTilesMarge() * num2;
-		float num4 = OutsideGround.GetOutsideTilesMarge() * num;
-		this.m_limitViewUp = new Vector3(this.m_limitMapUp.x, this.m_limitMapUp.y + num4, 0f);
-		this.m_limitViewDown = new Vector3(this.m_limitMapDown.x, this.m_limitMapDown.y - num4 + num, 0f);
-		this.m_limitViewRight = new Vector3(this.m_limitMapRight.x + num3, this.m_limitMapRight.y + num, 0f);
-		this.m_limitViewLeft = new Vector3(this.m_limitMapLeft.x - num3, this.m_limitMapLeft.y + num, 0f);
-		Vector2 groundPositionFromWorldPosition = Utils.getGroundPositionFromWorldPosition(this.m_limitViewLeft);
-		Vector2 groundPositionFromWorldPosition2 = Utils.getGroundPositionFromWorldPosition(this.m_limitViewRight);
-		Vector2 groundPositionFromWorldPosition3 = Utils.getGroundPositionFromWorldPosition(this.m_limitViewDown);
-		Vector2 groundPositionFromWorldPosition4 = Utils.getGroundPositionFromWorldPosition(this.m_limitViewUp);
-		float num5 = groundPositionFromWorldPosition3.x;
-		float num6 = groundPositionFromWorldPosition3.y;
-		if (groundPositionFromWorldPosition2.x > num5)
+		float tileHeight = Mathf.Abs(38.9143f);
+		float tileWidth = Mathf.Abs(-77.81181f);
+		float marginX = OutsideGround.GetOutsideTilesMarge() * tileWidth;
+		float marginY = OutsideGround.GetOutsideTilesMarge() * tileHeight;
+		this.m_limitViewUp = new Vector3(this.m_limitMapUp.x, this.m_limitMapUp.y + marginY, 0f);
+		this.m_limitViewDown = new Vector3(this.m_limitMapDown.x, this.m_limitMapDown.y - marginY + tileHeight, 0f);
+		this.m_limitViewRight = new Vector3(this.m_limitMapRight.x + marginX, this.m_limitMapRight.y + tileHeight, 0f);
+		this.m_limitViewLeft = new Vector3(this.m_limitMapLeft.x - marginX, this.m_limitMapLeft.y + tileHeight, 0f);
+		Vector2 groundLeft = Utils.getGroundPositionFromWorldPosition(this.m_limitViewLeft);
+		Vector2 groundRight = Utils.getGroundPositionFromWorldPosition(this.m_limitViewRight);
+		Vector2 groundDown = Utils.getGroundPositionFromWorldPosition(this.m_limitViewDown);
+		Vector2 groundUp = Utils.getGroundPositionFromWorldPosition(this.m_limitViewUp);
+		float maxX = groundDown.x;
+		float maxY = groundDown.y;
+		if (groundRight.x > maxX)
 		{
-			num5 = groundPositionFromWorldPosition2.x;
+			maxX = groundRight.x;
 		}
-		if (groundPositionFromWorldPosition.y > num6)
+		if (groundLeft.y > maxY)
 		{
-			num6 = groundPositionFromWorldPosition.y;
+			maxY = groundLeft.y;
 		}
-		groundPositionFromWorldPosition3.x = num5;
-		groundPositionFromWorldPosition3.y = num6;
-		groundPositionFromWorldPosition2.x = num5;
-		groundPositionFromWorldPosition.y = num6;
-		groundPositionFromWorldPosition2.y = groundPositionFromWorldPosition4.y;
-		groundPositionFromWorldPosition.x = groundPositionFromWorldPosition4.x;
-		this.m_limitViewDown = Utils.getWorldPositionFromQuarter(groundPositionFromWorldPosition3);
-		this.m_limitViewLeft = Utils.getWorldPositionFromQuarter(groundPositionFromWorldPosition);
-		this.m_limitViewRight = Utils.getWorldPositionFromQuarter(groundPositionFromWorldPosition2);
+		groundDown.x = maxX;
+		groundDown.y = maxY;
+		groundRight.x = maxX;
+		groundLeft.y = maxY;
+		groundRight.y = groundUp.y;
+		groundLeft.x = groundUp.x;
+		this.m_limitViewDown = Utils.getWorldPositionFromQuarter(groundDown);
+		this.m_limitViewLeft = Utils.getWorldPositionFromQuarter(groundLeft);
+		this.m_limitViewRight = Utils.getWorldPositionFromQuarter(groundRight);
 		this.ComputeTranslationLimits();
 		// When the view is larger than the allowed area, opposite translation corners are
 		// collapsed to their midpoint so the camera stays centred.
@@ -596,14 +596,14 @@ public class CameraBehaviour : MonoBehaviour
 		{
 			if (this.m_limitTranslationUp.y < this.m_limitTranslationDown.y)
 			{
-				float num7 = (this.m_limitTranslationDown.y - this.m_limitTranslationUp.y) / 2f;
-				this.m_limitTranslationUp.y += num7;
+				float halfExcessY = (this.m_limitTranslationDown.y - this.m_limitTranslationUp.y) / 2f;
+				this.m_limitTranslationUp.y += halfExcessY;
 				this.m_limitTranslationDown.y = this.m_limitTranslationUp.y;
 			}
 			if (this.m_limitTranslationRight.x < this.m_limitTranslationLeft.x)
 			{
-				float num8 = (this.m_limitTranslationLeft.x - this.m_limitTranslationRight.x) / 2f;
-				this.m_limitTranslationLeft.x -= num8;
+				float halfExcessX = (this.m_limitTranslationLeft.x - this.m_limitTranslationRight.x) / 2f;
+				this.m_limitTranslationLeft.x -= halfExcessX;
 				this.m_limitTranslationRight.x = this.m_limitTranslationLeft.x;
 			}
 		}
@@ -616,31 +616,31 @@ public class CameraBehaviour : MonoBehaviour
 	/// </summary>
 	private void ComputeTranslationLimits()
 	{
-		float num = this.m_viewWidth * 0.5f;
-		float num2 = this.m_viewHeight * 0.5f;
-		Vector3 vector = new Vector3(this.m_limitViewUp.x + num, this.m_limitViewUp.y - num2, 0f);
-		Vector3 vector2 = new Vector3(this.m_limitViewUp.x - num, this.m_limitViewUp.y - num2, 0f);
-		Vector3 vector3 = new Vector3(this.m_limitViewDown.x + num, this.m_limitViewDown.y + num2, 0f);
-		Vector3 vector4 = new Vector3(this.m_limitViewDown.x - num, this.m_limitViewDown.y + num2, 0f);
-		Vector3 vector5 = new Vector3(this.m_limitViewRight.x - num, this.m_limitViewRight.y - num2, 0f);
-		Vector3 vector6 = new Vector3(this.m_limitViewRight.x - num, this.m_limitViewRight.y + num2, 0f);
-		Vector3 vector7 = new Vector3(this.m_limitViewLeft.x + num, this.m_limitViewLeft.y - num2, 0f);
-		Vector3 vector8 = new Vector3(this.m_limitViewLeft.x + num, this.m_limitViewLeft.y + num2, 0f);
-		if (!this.GetIntersection(ref this.m_limitTranslationUp, vector7, vector, vector2, vector5))
+		float halfViewWidth = this.m_viewWidth * 0.5f;
+		float halfViewHeight = this.m_viewHeight * 0.5f;
+		Vector3 upOffsetRight = new Vector3(this.m_limitViewUp.x + halfViewWidth, this.m_limitViewUp.y - halfViewHeight, 0f);
+		Vector3 upOffsetLeft = new Vector3(this.m_limitViewUp.x - halfViewWidth, this.m_limitViewUp.y - halfViewHeight, 0f);
+		Vector3 downOffsetRight = new Vector3(this.m_limitViewDown.x + halfViewWidth, this.m_limitViewDown.y + halfViewHeight, 0f);
+		Vector3 downOffsetLeft = new Vector3(this.m_limitViewDown.x - halfViewWidth, this.m_limitViewDown.y + halfViewHeight, 0f);
+		Vector3 rightOffsetDown = new Vector3(this.m_limitViewRight.x - halfViewWidth, this.m_limitViewRight.y - halfViewHeight, 0f);
+		Vector3 rightOffsetUp = new Vector3(this.m_limitViewRight.x - halfViewWidth, this.m_limitViewRight.y + halfViewHeight, 0f);
+		Vector3 leftOffsetDown = new Vector3(this.m_limitViewLeft.x + halfViewWidth, this.m_limitViewLeft.y - halfViewHeight, 0f);
+		Vector3 leftOffsetUp = new Vector3(this.m_limitViewLeft.x + halfViewWidth, this.m_limitViewLeft.y + halfViewHeight, 0f);
+		if (!this.GetIntersection(ref this.m_limitTranslationUp, leftOffsetDown, upOffsetRight, upOffsetLeft, rightOffsetDown))
 		{
-			this.m_limitTranslationUp = new Vector3(this.m_limitViewUp.x, this.m_limitViewUp.y - num2, 0f);
+			this.m_limitTranslationUp = new Vector3(this.m_limitViewUp.x, this.m_limitViewUp.y - halfViewHeight, 0f);
 		}
-		if (!this.GetIntersection(ref this.m_limitTranslationDown, vector8, vector3, vector4, vector6))
+		if (!this.GetIntersection(ref this.m_limitTranslationDown, leftOffsetUp, downOffsetRight, downOffsetLeft, rightOffsetUp))
 		{
-			this.m_limitTranslationDown = new Vector3(this.m_limitViewDown.x, this.m_limitMapDown.y + num2, 0f);
+			this.m_limitTranslationDown = new Vector3(this.m_limitViewDown.x, this.m_limitMapDown.y + halfViewHeight, 0f);
 		}
-		if (!this.GetIntersection(ref this.m_limitTranslationRight, vector2, vector5, vector6, vector4))
+		if (!this.GetIntersection(ref this.m_limitTranslationRight, upOffsetLeft, rightOffsetDown, rightOffsetUp, downOffsetLeft))
 		{
-			this.m_limitTranslationRight = new Vector3(this.m_limitViewRight.x - num, this.m_limitViewRight.y, 0f);
+			this.m_limitTranslationRight = new Vector3(this.m_limitViewRight.x - halfViewWidth, this.m_limitViewRight.y, 0f);
 		}
-		if (!this.GetIntersection(ref this.m_limitTranslationLeft, vector, vector7, vector8, vector3))
+		if (!this.GetIntersection(ref this.m_limitTranslationLeft, upOffsetRight, leftOffsetDown, leftOffsetUp, downOffsetRight))
 		{
-			this.m_limitTranslationLeft = new Vector3(this.m_limitViewLeft.x + num, this.m_limitViewLeft.y, 0f);
+			this.m_limitTranslationLeft = new Vector3(this.m_limitViewLeft.x + halfViewWidth, this.m_limitViewLeft.y, 0f);
 		}
 	}
 
