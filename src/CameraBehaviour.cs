@@ -647,22 +647,22 @@ public class CameraBehaviour : MonoBehaviour
 	private bool GetIntersection(ref Vector3 intersection, Vector3 point_1_A, Vector3 point_1_B, Vector3 point_2_A, Vector3 point_2_B)
 	{
 		intersection = Vector3.zero;
-		Vector3 lhs = point_1_B - point_1_A;
-		Vector3 rhs = point_2_B - point_2_A;
-		Vector3 lhs2 = point_2_A - point_1_A;
-		Vector3 rhs2 = Vector3.Cross(lhs, rhs);
-		Vector3 vector = Vector3.Cross(lhs2, rhs);
-		float num = Vector3.Dot(lhs2, rhs2);
-		// The coplanarity test uses a 1e-5 tolerance; with parallel segments rhs2 is zero and the
+		Vector3 direction1 = point_1_B - point_1_A;
+		Vector3 direction2 = point_2_B - point_2_A;
+		Vector3 startOffset = point_2_A - point_1_A;
+		Vector3 normal = Vector3.Cross(direction1, direction2);
+		Vector3 offsetCross = Vector3.Cross(startOffset, direction2);
+		float coplanarity = Vector3.Dot(startOffset, normal);
+		// The coplanarity test uses a 1e-5 tolerance; with parallel segments normal is zero and the
 		// division yields NaN, which fails the range check, so false is returned.
-		if (num < 1E-05f && num > -1E-05f)
+		if (coplanarity < 1E-05f && coplanarity > -1E-05f)
 		{
-			// num2 is the parameter along the first segment, so 0..1 means the hit lies between
+			// segmentParam is the parameter along the first segment, so 0..1 means the hit lies between
 			// point_1_A and point_1_B.
-			float num2 = Vector3.Dot(vector, rhs2) / rhs2.sqrMagnitude;
-			if (num2 >= 0f && num2 <= 1f)
+			float segmentParam = Vector3.Dot(offsetCross, normal) / normal.sqrMagnitude;
+			if (segmentParam >= 0f && segmentParam <= 1f)
 			{
-				intersection = point_1_A + lhs * num2;
+				intersection = point_1_A + direction1 * segmentParam;
 				return true;
 			}
 		}
@@ -703,9 +703,9 @@ public class CameraBehaviour : MonoBehaviour
 
 	private float GetSmoothFactor(float ratio)
 	{
-		float num = 1f - ratio;
-		num *= num;
-		return 1f - num;
+		float inverseRatio = 1f - ratio;
+		inverseRatio *= inverseRatio;
+		return 1f - inverseRatio;
 	}
 
 	private bool ApplySquareLimits()
@@ -714,29 +714,29 @@ public class CameraBehaviour : MonoBehaviour
 		if (this.m_limitInitialized && !this.m_disableSquareLimit)
 		{
 			float x = base.transform.position.x;
-			float num = 0f;
+			float correctionX = 0f;
 			if (x < this.m_LimitTranslationUpperLeft.x)
 			{
-				num = this.m_LimitTranslationUpperLeft.x - x;
+				correctionX = this.m_LimitTranslationUpperLeft.x - x;
 			}
 			else if (x > this.m_LimitTranslationBottomRight.x)
 			{
-				num = this.m_LimitTranslationBottomRight.x - x;
+				correctionX = this.m_LimitTranslationBottomRight.x - x;
 			}
 			float y = base.transform.position.y;
-			float num2 = 0f;
+			float correctionY = 0f;
 			if (y > this.m_LimitTranslationUpperLeft.y)
 			{
-				num2 = this.m_LimitTranslationUpperLeft.y - y;
+				correctionY = this.m_LimitTranslationUpperLeft.y - y;
 			}
 			else if (y < this.m_LimitTranslationBottomRight.y)
 			{
-				num2 = this.m_LimitTranslationBottomRight.y - y;
+				correctionY = this.m_LimitTranslationBottomRight.y - y;
 			}
-			if (num2 != 0f || num != 0f)
+			if (correctionY != 0f || correctionX != 0f)
 			{
 				result = true;
-				base.transform.position = new Vector3(num + base.transform.position.x, num2 + base.transform.position.y, base.transform.position.z);
+				base.transform.position = new Vector3(correctionX + base.transform.position.x, correctionY + base.transform.position.y, base.transform.position.z);
 			}
 		}
 		return result;
@@ -748,11 +748,11 @@ public class CameraBehaviour : MonoBehaviour
 	/// </summary>
 	private Vector3 Project(Vector3 line1, Vector3 line2, Vector3 toProject)
 	{
-		float num = (line2.y - line1.y) / (line2.x - line1.x);
-		float num2 = line1.y - num * line1.x;
-		float num3 = (num * toProject.y + toProject.x - num * num2) / (num * num + 1f);
-		float num4 = (num * num * toProject.y + num * toProject.x + num2) / (num * num + 1f);
-		return new Vector3(num3, num4, 0f);
+		float slope = (line2.y - line1.y) / (line2.x - line1.x);
+		float intercept = line1.y - slope * line1.x;
+		float projectedX = (slope * toProject.y + toProject.x - slope * intercept) / (slope * slope + 1f);
+		float projectedY = (slope * slope * toProject.y + slope * toProject.x + intercept) / (slope * slope + 1f);
+		return new Vector3(projectedX, projectedY, 0f);
 	}
 
 	/// <summary>
@@ -770,137 +770,137 @@ public class CameraBehaviour : MonoBehaviour
 			{
 				return true;
 			}
-			Vector3 a = this.m_limitTranslationUp - this.m_limitTranslationDown;
-			a.z = 0f;
-			Vector3 a2 = this.m_limitTranslationRight - this.m_limitTranslationLeft;
-			a2.z = 0f;
+			Vector3 verticalDiagonal = this.m_limitTranslationUp - this.m_limitTranslationDown;
+			verticalDiagonal.z = 0f;
+			Vector3 horizontalDiagonal = this.m_limitTranslationRight - this.m_limitTranslationLeft;
+			horizontalDiagonal.z = 0f;
 			// A degenerate diamond with zero width or height has no edges to project onto, so the
 			// camera is pinned to the up corner.
-			if (a2.x == 0f && a2.y == 0f)
+			if (horizontalDiagonal.x == 0f && horizontalDiagonal.y == 0f)
 			{
 				base.transform.position = this.m_limitTranslationUp + this.m_cameraOffsetZ;
 				return true;
 			}
-			if (a.x == 0f && a.y == 0f)
+			if (verticalDiagonal.x == 0f && verticalDiagonal.y == 0f)
 			{
 				base.transform.position = this.m_limitTranslationUp + this.m_cameraOffsetZ;
 				return true;
 			}
-			Vector3 a3 = base.transform.position - this.m_limitTranslationDown;
-			a3.z = 0f;
-			Vector3 a4 = base.transform.position - this.m_limitTranslationLeft;
-			a4.z = 0f;
+			Vector3 fromDown = base.transform.position - this.m_limitTranslationDown;
+			fromDown.z = 0f;
+			Vector3 fromLeft = base.transform.position - this.m_limitTranslationLeft;
+			fromLeft.z = 0f;
 			// The signs of these two z cross products tell which side of each diagonal the camera
 			// is on, and that picks the single edge of the diamond facing it.
-			Vector3 lhs = Vector3.Cross(a2, a4);
-			Vector3 lhs2 = Vector3.Cross(a, a3);
-			float z = lhs2.z;
-			float z2 = lhs.z;
+			Vector3 crossHorizontal = Vector3.Cross(horizontalDiagonal, fromLeft);
+			Vector3 crossVertical = Vector3.Cross(verticalDiagonal, fromDown);
+			float sideOfVertical = crossVertical.z;
+			float sideOfHorizontal = crossHorizontal.z;
 			// On a diagonal the quadrant is ambiguous, so nothing is clamped this frame.
-			if (z == 0f || z2 == 0f)
+			if (sideOfVertical == 0f || sideOfHorizontal == 0f)
 			{
 				return false;
 			}
-			Vector3 line;
-			Vector3 line2;
-			if (z < 0f)
+			Vector3 edgeStart;
+			Vector3 edgeEnd;
+			if (sideOfVertical < 0f)
 			{
-				if (z2 < 0f)
+				if (sideOfHorizontal < 0f)
 				{
-					line = this.m_limitTranslationRight;
-					line2 = this.m_limitTranslationDown;
+					edgeStart = this.m_limitTranslationRight;
+					edgeEnd = this.m_limitTranslationDown;
 				}
 				else
 				{
-					line = this.m_limitTranslationUp;
-					line2 = this.m_limitTranslationRight;
+					edgeStart = this.m_limitTranslationUp;
+					edgeEnd = this.m_limitTranslationRight;
 				}
 			}
-			else if (z2 < 0f)
+			else if (sideOfHorizontal < 0f)
 			{
-				line = this.m_limitTranslationDown;
-				line2 = this.m_limitTranslationLeft;
+				edgeStart = this.m_limitTranslationDown;
+				edgeEnd = this.m_limitTranslationLeft;
 			}
 			else
 			{
-				line = this.m_limitTranslationLeft;
-				line2 = this.m_limitTranslationUp;
+				edgeStart = this.m_limitTranslationLeft;
+				edgeEnd = this.m_limitTranslationUp;
 			}
-			Vector3 b = this.Project(line, line2, base.transform.position);
-			Vector3 lhs3 = b - base.transform.position;
-			Vector3 rhs = line2 - line;
-			Vector3 lhs4 = Vector3.Cross(rhs, lhs3);
+			Vector3 projected = this.Project(edgeStart, edgeEnd, base.transform.position);
+			Vector3 toProjected = projected - base.transform.position;
+			Vector3 edgeDirection = edgeEnd - edgeStart;
+			Vector3 edgeCross = Vector3.Cross(edgeDirection, toProjected);
 			// The camera is moved only when it lies outside the chosen edge, which shows as a
 			// negative z of the cross product.
-			if (lhs4.z < 0f)
+			if (edgeCross.z < 0f)
 			{
 				result = true;
-				b.z = base.transform.position.z;
-				base.transform.position = b;
+				projected.z = base.transform.position.z;
+				base.transform.position = projected;
 				// Movement lost to the clamp is given back along the edge so the camera slides
 				// instead of sticking. For example, a translation of 10 with 4 travelled leaves 6
 				// applied along the edge direction.
-				float num = Mathf.Sqrt(this.m_translation.x * this.m_translation.x + this.m_translation.y * this.m_translation.y);
-				if (num > 0f)
+				float translationLength = Mathf.Sqrt(this.m_translation.x * this.m_translation.x + this.m_translation.y * this.m_translation.y);
+				if (translationLength > 0f)
 				{
-					Vector3 vector = base.transform.position - this.m_previousPosition;
-					float f = Mathf.Sqrt(vector.x * vector.x + vector.y * vector.y);
-					float d = num - f;
-					if (d > 0f)
+					Vector3 moved = base.transform.position - this.m_previousPosition;
+					float movedLength = Mathf.Sqrt(moved.x * moved.x + moved.y * moved.y);
+					float leftover = translationLength - movedLength;
+					if (leftover > 0f)
 					{
-						rhs.Normalize();
-						Vector3 vector2 = d * rhs;
+						edgeDirection.Normalize();
+						Vector3 slide = leftover * edgeDirection;
 						// The leftover movement's signs follow the input direction, so the slide
 						// goes the way the player was pushing and never reverses.
 						if (this.m_translation.x > 0f)
 						{
-							vector2.x = Mathf.Abs(vector2.x);
-							if (rhs.x > 0f)
+							slide.x = Mathf.Abs(slide.x);
+							if (edgeDirection.x > 0f)
 							{
-								vector2.y = -Mathf.Abs(vector2.y);
+								slide.y = -Mathf.Abs(slide.y);
 							}
 							else
 							{
-								vector2.y = Mathf.Abs(vector2.y);
+								slide.y = Mathf.Abs(slide.y);
 							}
 						}
 						else if (this.m_translation.x < 0f)
 						{
-							vector2.x = -Mathf.Abs(vector2.x);
-							if (rhs.x > 0f)
+							slide.x = -Mathf.Abs(slide.x);
+							if (edgeDirection.x > 0f)
 							{
-								vector2.y = -Mathf.Abs(vector2.y);
+								slide.y = -Mathf.Abs(slide.y);
 							}
 							else
 							{
-								vector2.y = Mathf.Abs(vector2.y);
+								slide.y = Mathf.Abs(slide.y);
 							}
 						}
 						else if (this.m_translation.y > 0f)
 						{
-							vector2.y = Mathf.Abs(vector2.y);
-							if (rhs.y > 0f)
+							slide.y = Mathf.Abs(slide.y);
+							if (edgeDirection.y > 0f)
 							{
-								vector2.x = Mathf.Abs(vector2.x);
+								slide.x = Mathf.Abs(slide.x);
 							}
 							else
 							{
-								vector2.x = -Mathf.Abs(vector2.x);
+								slide.x = -Mathf.Abs(slide.x);
 							}
 						}
 						else if (this.m_translation.y < 0f)
 						{
-							vector2.y = -Mathf.Abs(vector2.y);
-							if (rhs.y > 0f)
+							slide.y = -Mathf.Abs(slide.y);
+							if (edgeDirection.y > 0f)
 							{
-								vector2.x = Mathf.Abs(vector2.x);
+								slide.x = Mathf.Abs(slide.x);
 							}
 							else
 							{
-								vector2.x = -Mathf.Abs(vector2.x);
+								slide.x = -Mathf.Abs(slide.x);
 							}
 						}
-						base.transform.position = new Vector3(vector2.x + base.transform.position.x, vector2.y + base.transform.position.y, base.transform.position.z);
+						base.transform.position = new Vector3(slide.x + base.transform.position.x, slide.y + base.transform.position.y, base.transform.position.z);
 					}
 				}
 				// The slide may have carried the camera past a corner, so the corners are checked
