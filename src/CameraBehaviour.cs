@@ -959,15 +959,15 @@ public class CameraBehaviour : MonoBehaviour
 				return;
 			}
 		}
-		Vector2 vector = Vector2.zero;
-		float num = Time.deltaTime * this.m_cameraSpeedMax;
+		Vector2 direction = Vector2.zero;
+		float moveStep = Time.deltaTime * this.m_cameraSpeedMax;
 		if (!Main.Instance.isCameraInputLocked)
 		{
-			vector.x = Input.GetAxis("Horizontal");
-			vector.y = Input.GetAxis("Vertical");
+			direction.x = Input.GetAxis("Horizontal");
+			direction.y = Input.GetAxis("Vertical");
 		}
 		// A picking drag is applied once, inverted, and then consumed.
-		if (vector.SqrMagnitude() == 0f && this.m_pickingTranslate.SqrMagnitude() > 0f)
+		if (direction.SqrMagnitude() == 0f && this.m_pickingTranslate.SqrMagnitude() > 0f)
 		{
 			this.m_translation = -this.m_pickingTranslate;
 			this.m_pickingTranslate.x = 0f;
@@ -977,9 +977,9 @@ public class CameraBehaviour : MonoBehaviour
 		float num2 = (float)Mathf.Min(Screen.width, Screen.height);
 		if (this.m_cursor != null && this.m_cursor.isMouseOnScreen && this.m_cursor.IsCursorVisible() && !Main.Instance.isCameraInputLocked && ((Main.Instance.myPerfectMan != null && Main.Instance.myPerfectMan.isSelected) || Main.Instance.GetEditionMode()))
 		{
-			float num3 = num2 / 6f;
-			float num4 = num2 / 5f;
-			float num5 = 1f;
+			float edgeTolerance = num2 / 6f;
+			float cornerBand = num2 / 5f;
+			float edgeBand = 1f;
 			Vector3 screenPosition = this.m_cursor.GetDecaledScreenPosition();
 			if ((double)screenPosition.y > (double)Screen.height / 2.0)
 			{
@@ -989,7 +989,7 @@ public class CameraBehaviour : MonoBehaviour
 			// the screen border, so picking an object near the edge does not scroll the view.
 			if (this.m_mainClass.pickingContext != null && (this.m_mainClass.pickingContext.IsHoldingObject() || DisasterManager.instance.isDisaster))
 			{
-				num5 = num2 / 8f;
+				edgeBand = num2 / 8f;
 				if (!this.m_previousHolding)
 				{
 					this.m_onHoldingPosition = screenPosition;
@@ -997,8 +997,8 @@ public class CameraBehaviour : MonoBehaviour
 				}
 				else if (!this.m_enableLimitTranslation)
 				{
-					Vector3 a = screenPosition - this.m_onHoldingPosition;
-					if (a.sqrMagnitude > 5f)
+					Vector3 holdOffset = screenPosition - this.m_onHoldingPosition;
+					if (holdOffset.sqrMagnitude > 5f)
 					{
 						if (screenPosition.y < 1f || screenPosition.x < 1f || screenPosition.y > (float)(Screen.height - 2) || screenPosition.x > (float)(Screen.width - 2))
 						{
@@ -1013,63 +1013,63 @@ public class CameraBehaviour : MonoBehaviour
 				this.m_previousHolding = false;
 				this.m_enableLimitTranslation = true;
 			}
-			if (vector.SqrMagnitude() == 0f && screenPosition.x >= -num3 && screenPosition.x < (float)Screen.width + num3 && screenPosition.y >= -num3 && screenPosition.y < (float)Screen.height + num3)
+			if (direction.SqrMagnitude() == 0f && screenPosition.x >= -edgeTolerance && screenPosition.x < (float)Screen.width + edgeTolerance && screenPosition.y >= -edgeTolerance && screenPosition.y < (float)Screen.height + edgeTolerance)
 			{
-				vector.x = 0f;
-				vector.y = 0f;
-				if (screenPosition.x <= num5)
+				direction.x = 0f;
+				direction.y = 0f;
+				if (screenPosition.x <= edgeBand)
 				{
-					vector.x = -1f;
+					direction.x = -1f;
 				}
-				else if (screenPosition.x >= (float)(Screen.width - 1) - num5)
+				else if (screenPosition.x >= (float)(Screen.width - 1) - edgeBand)
 				{
-					vector.x = 1f;
+					direction.x = 1f;
 				}
-				if (screenPosition.y <= num5)
+				if (screenPosition.y <= edgeBand)
 				{
-					vector.y = -1f;
+					direction.y = -1f;
 				}
-				else if (screenPosition.y >= (float)(Screen.height - 1) - num5)
+				else if (screenPosition.y >= (float)(Screen.height - 1) - edgeBand)
 				{
-					vector.y = 1f;
+					direction.y = 1f;
 				}
-				// Near a corner the diagonal band is wider (num4) than the edge band, and the
+				// Near a corner the diagonal band is wider (cornerBand) than the edge band, and the
 				// direction is normalised so diagonal speed matches straight speed.
-				if (vector.x != 0f)
+				if (direction.x != 0f)
 				{
-					if (screenPosition.y <= num4)
+					if (screenPosition.y <= cornerBand)
 					{
-						vector.y = -1f;
+						direction.y = -1f;
 					}
-					else if (screenPosition.y >= (float)(Screen.height - 1) - num4)
+					else if (screenPosition.y >= (float)(Screen.height - 1) - cornerBand)
 					{
-						vector.y = 1f;
+						direction.y = 1f;
 					}
-					vector.Normalize();
+					direction.Normalize();
 				}
-				else if (vector.y != 0f)
+				else if (direction.y != 0f)
 				{
-					if (screenPosition.x <= num4)
+					if (screenPosition.x <= cornerBand)
 					{
-						vector.x = -1f;
+						direction.x = -1f;
 					}
-					else if (screenPosition.x >= (float)(Screen.width - 1) - num4)
+					else if (screenPosition.x >= (float)(Screen.width - 1) - cornerBand)
 					{
-						vector.x = 1f;
+						direction.x = 1f;
 					}
-					vector.Normalize();
+					direction.Normalize();
 				}
 			}
-			if (vector.SqrMagnitude() == 0f)
+			if (direction.SqrMagnitude() == 0f)
 			{
 				this.m_enableLimitTranslation = true;
 			}
 			else if (!this.m_enableLimitTranslation)
 			{
-				vector = Vector3.zero;
+				direction = Vector3.zero;
 			}
 		}
-		this.m_translation = vector * num;
+		this.m_translation = direction * moveStep;
 		if (this.m_translation.sqrMagnitude != 0f)
 		{
 			if (this.m_cameraSwipeSpeed.sqrMagnitude > 0f)
@@ -1098,14 +1098,14 @@ public class CameraBehaviour : MonoBehaviour
 				{
 					num6 = this.m_cameraSwipeInitSpeed.magnitude * (1f - num6 * num6);
 				}
-				Vector3 a2 = -this.m_cameraSwipeSpeed.normalized * num6 * Time.deltaTime;
-				if (this.m_cameraSwipeSpeed.sqrMagnitude <= a2.sqrMagnitude)
+				Vector3 decelerationStep = -this.m_cameraSwipeSpeed.normalized * num6 * Time.deltaTime;
+				if (this.m_cameraSwipeSpeed.sqrMagnitude <= decelerationStep.sqrMagnitude)
 				{
 					this.m_cameraSwipeSpeed = Vector3.zero;
 				}
 				else
 				{
-					this.m_cameraSwipeSpeed += a2;
+					this.m_cameraSwipeSpeed += decelerationStep;
 				}
 			}
 		}
@@ -1117,32 +1117,32 @@ public class CameraBehaviour : MonoBehaviour
 			}
 			else
 			{
-				Vector3 a3 = this.m_GoToDestination - base.transform.position;
-				a3.z = 0f;
-				float num7 = a3.magnitude;
-				a3.Normalize();
-				float num8 = num2 / 12f;
-				Vector3 lhs = Camera.main.WorldToScreenPoint(this.m_GoToDestination) - Camera.main.WorldToScreenPoint(base.transform.position);
-				lhs.z = 0f;
-				float num9 = lhs.magnitude;
+				Vector3 toDestination = this.m_GoToDestination - base.transform.position;
+				toDestination.z = 0f;
+				float distanceToDestination = toDestination.magnitude;
+				toDestination.Normalize();
+				float easeRadius = num2 / 12f;
+				Vector3 screenOffset = Camera.main.WorldToScreenPoint(this.m_GoToDestination) - Camera.main.WorldToScreenPoint(base.transform.position);
+				screenOffset.z = 0f;
+				float screenDistance = screenOffset.magnitude;
 				// Within a twelfth of the screen from the target, the speed eases quadratically,
 				// never below 5% of full speed.
-				float num10 = num9 / num8;
-				num10 *= num10;
-				if (num10 < 0.95f)
+				float easeFactor = screenDistance / easeRadius;
+				easeFactor *= easeFactor;
+				if (easeFactor < 0.95f)
 				{
-					num *= num10 + 0.05f;
+					moveStep *= easeFactor + 0.05f;
 				}
-				if (num > num7)
+				if (moveStep > distanceToDestination)
 				{
-					num = num7;
+					moveStep = distanceToDestination;
 					this.m_GoTo = false;
 				}
-				else if (num7 < 1f)
+				else if (distanceToDestination < 1f)
 				{
 					this.m_GoTo = false;
 				}
-				this.m_translation = a3 * num;
+				this.m_translation = toDestination * moveStep;
 			}
 		}
 	}
