@@ -173,7 +173,7 @@ public class PopupEstimate : PopupBase {
 				SetGain(b.GetMovieClip(), GDModel.instance.estimationLikeGain);
 				break;
 			case BTN_WONDERFULL:
-				b.SetCallBack(guiType, new CallBackBtnMethod(OnBtnThisIsLegendWaitForItDary));
+				b.SetCallBack(guiType, new CallBackBtnMethod(OnBtnWonderfull));
 				SetGain(b.GetMovieClip(), GDModel.instance.estimationWonderfullGain);
 				break;
 			}
@@ -200,7 +200,7 @@ public class PopupEstimate : PopupBase {
 		return OnBtnClosePopup(obj);
 	}
 
-	private bool OnBtnThisIsLegendWaitForItDary(object obj){
+	private bool OnBtnWonderfull(object obj){
 		Main.Instance.Player.perfectMan.evolveGaugeWithNotification( GDConst.GAUGES.HAPPINESS ,  GDModel.instance.estimationWonderfullGain);
 		EvaluateActivity( GDConst.EVALUATION.WONDERFULL);
 		return OnBtnClosePopup(obj);
