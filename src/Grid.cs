@@ -1386,7 +1386,7 @@ public class Grid
         m_listCardboardElem.Remove(_idToRemove);
     }
 
-    public List<uint> GetCarBardList()
+    public List<uint> GetCardboardList()
     {
         return m_listCardboardElem;
     }

@@ -250,7 +250,7 @@ public partial class Main : MonoBehaviour
     {
         // The id list is copied first because RemoveCardBoard changes the grid's list while this
         // loop walks over it.
-        List<uint> listCardboardIds = new List<uint>(m_gridGame.GetCarBardList());
+        List<uint> listCardboardIds = new List<uint>(m_gridGame.GetCardboardList());
         foreach (uint cardBoardId in listCardboardIds)
         {
             m_gridGame.RemoveCardBoard(cardBoardId);
