@@ -1327,13 +1327,13 @@ public class PopupCaveFridge : PopupBase {
 
 	private bool OnTrash(object obj)
 	{
-		PopupManager.instance.OpenPopup("popup_gen", "txt_popup_trah_item_confirm", obj, new CallBackBtnMethod(OnConfirmTrashSell), new CallBackBtnMethod(OnAnnulTrah));
+		PopupManager.instance.OpenPopup("popup_gen", "txt_popup_trah_item_confirm", obj, new CallBackBtnMethod(OnConfirmTrashSell), new CallBackBtnMethod(OnAnnulTrash));
 		return true;
 	}
 
 	private bool OnSell(object obj)
 	{
-		PopupManager.instance.OpenPopup("popup_gen", "txt_popup_sell_item_confirm", obj, new CallBackBtnMethod(OnConfirmTrashSell), new CallBackBtnMethod(OnAnnulTrah));
+		PopupManager.instance.OpenPopup("popup_gen", "txt_popup_sell_item_confirm", obj, new CallBackBtnMethod(OnConfirmTrashSell), new CallBackBtnMethod(OnAnnulTrash));
 		return true;
 	}
 
@@ -1363,7 +1363,7 @@ public class PopupCaveFridge : PopupBase {
 		return true;
 	}
 
-	private bool OnAnnulTrah(object obj)
+	private bool OnAnnulTrash(object obj)
 	{
 		return true;
 	}
