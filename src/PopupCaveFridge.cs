@@ -41,7 +41,7 @@ public class PopupCaveFridge : PopupBase {
 
 	private const string PRICE_TXT_TAG = "txt_nbr_price_item";
 
-	public const int MAX_HODLERS = 100;
+	public const int MAX_HOLDERS = 100;
 	
 	#endregion
 	
