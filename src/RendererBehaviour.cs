@@ -178,17 +178,17 @@ public class RendererBehaviour : MonoBehaviour
                     {
                         // Back in view before the delay ran out, so it is taken out of the unload
                         // queue and stays loaded.
-                        ElemToCache ciblame = _listToCache.Find(obj => obj.Elem == elem);
-                        if (ciblame != null)
+                        ElemToCache cacheEntry = _listToCache.Find(obj => obj.Elem == elem);
+                        if (cacheEntry != null)
                         {
-                            _listToCache.Remove(ciblame);
-                            ciblame.Elem = null;
+                            _listToCache.Remove(cacheEntry);
+                            cacheEntry.Elem = null;
                         }
                     }
                 }else if(elem.IsAssetLoaded())
                 {
-                    ElemToCache ciblame = _listToCache.Find(obj => obj.Elem == elem);
-                    if(ciblame == null)
+                    ElemToCache cacheEntry = _listToCache.Find(obj => obj.Elem == elem);
+                    if(cacheEntry == null)
                     {
                         _listToCache.Add(new ElemToCache(elem, _mainClass.ActualTime));
                     }
