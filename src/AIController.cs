@@ -1737,10 +1737,10 @@ public class AIController : MonoBehaviour
                     float wheel = UnityEngine.Random.Range(0, 100);
                     if (Main.Instance.gdModel.waste_ChanceToSpawn[m_perfectMan.PlayerInfo.getSkillStage(GDConst.SKILLS.CLEANNESS)] > wheel)
                     {
-                        List<ElementModel> erisLists = Main.Instance.SpawnItemsType(ItemModel.ItemType.WASTE_OTHER, 1, m_perfectMan.position, (uint)Main.Instance.gdModel.waste_DistanceMaxToSpawn);
-                        foreach (ElementModel eris in erisLists)
+                        List<ElementModel> wastes = Main.Instance.SpawnItemsType(ItemModel.ItemType.WASTE_OTHER, 1, m_perfectMan.position, (uint)Main.Instance.gdModel.waste_DistanceMaxToSpawn);
+                        foreach (ElementModel waste in wastes)
                         {
-                            ActionLoggerManager.instance.AddAction(new CreateWasteLog(eris));
+                            ActionLoggerManager.instance.AddAction(new CreateWasteLog(waste));
                         }
                     }
                 }
