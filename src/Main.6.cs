@@ -78,8 +78,8 @@ public partial class Main : MonoBehaviour
 						{
 							if (elem.itemModel.canSupport)
 							{
-								StandardObject sensei = elem as StandardObject;
-								if (sensei != null && sensei.PutOn(standard, true))
+								StandardObject support = elem as StandardObject;
+								if (support != null && support.PutOn(standard, true))
 								{
 									putted = true;
 									break;
