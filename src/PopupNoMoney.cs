@@ -162,10 +162,10 @@ public class PopupNoMoney : PopupBase
 
         // GetChild(0) throws if the holder has no children, so the null check does not cover an
         // empty holder. Hiding the first child keeps it from covering the render.
-        Transform seins = (guiMovieClip.FindByTag(PM_HOLDER).transform.GetChild(0));
+        Transform pmHolderChild = (guiMovieClip.FindByTag(PM_HOLDER).transform.GetChild(0));
         
-        if (seins != null)
-            seins.gameObject.SetActive(false);
+        if (pmHolderChild != null)
+            pmHolderChild.gameObject.SetActive(false);
 
 
         Utils.SetClipText(guiMovieClip, LAYER_BTN_ADD, TXT_BTN_CREDIT, Utils.TextFlag.VerticalCenter);
