@@ -198,9 +198,9 @@ public class DisasterPicking : IPickingState {
 					if (lHitList.Count != 0) {
 						 List<Rooter> rooterList = new List<Rooter>();
 						 foreach (RaycastHit hit in lHitList) {
-							 Rooter noderRoot = hit.collider.GetComponent<Rooter>();
-							 noderRoot.HitDisance = Vector3.Distance(hit.point, noderRoot.rootElement.worldPosition);
-							 rooterList.Add(noderRoot);
+							 Rooter rooter = hit.collider.GetComponent<Rooter>();
+							 rooter.HitDisance = Vector3.Distance(hit.point, rooter.rootElement.worldPosition);
+							 rooterList.Add(rooter);
 						 }
 
 						// Here we sort the RayCastHit in ascendent order depending on if they are close them to the camera or not
