@@ -942,9 +942,9 @@ public MissionModel(XMLNode missionNode = null)
         {
             dayList = new List<int> ();
             char[] splitter = { ';' };
-            string[] listDats = strDays.Split (splitter, StringSplitOptions.RemoveEmptyEntries);
+            string[] listDays = strDays.Split (splitter, StringSplitOptions.RemoveEmptyEntries);
 
-            foreach (string d  in listDats)
+            foreach (string d  in listDays)
             {
                 int tmpIntVal = -1;
                 bool retour = int.TryParse(d, out tmpIntVal);
