@@ -1390,11 +1390,11 @@ public class AIController : MonoBehaviour
 
         if (m_nextPlayerCommand != null)
         {
-            bool amieableChase = false;
+            bool takeCommandNow = false;
             if (m_perfectMan.aiController.isBusy
                 && !InteractionManager.Instance.IsEnabled(InteractionsModel.Type.AbortActivity))
             {
-                amieableChase = false;
+                takeCommandNow = false;
             }
             else
             {
@@ -1403,10 +1403,10 @@ public class AIController : MonoBehaviour
                 // DO_SOMETHING.
                 if(!m_perfectMan.activityController.isActivityRunning || m_perfectMan.activityController.isWalkingArround || m_perfectMan.activityController.currentActivity == null
                 || (m_perfectMan.activityController.GetEnergyCost() == 0 && m_perfectMan.aiController.isAbortEnabled && m_nextPlayerCommand.commandType == PlayerCommand.PLAYER_COMMANDS.DO_SOMETHING))
-                    amieableChase = true;
+                    takeCommandNow = true;
             }
             
-            if (amieableChase)
+            if (takeCommandNow)
             {
                 ManagePlayerCommand();
             }
