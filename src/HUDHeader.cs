@@ -1450,9 +1450,9 @@ public class HUDHeader : GUIElemBase {
 			m_hudVisitFriend.Visible = true;
 			
 			// collection popup bg filters
-			bool visible_nemo = Main.Instance.GetScenePlayer().IsCapucine;
+			bool visibleCaro = Main.Instance.GetScenePlayer().IsCapucine;
 			UMovieClipBase lcBgFilter = m_hudVisitFriend.FindByTag("mc_popup_visit");
-			Utils.SetClipLayerVisibleByScale(lcBgFilter as UMovieClip, "layer_caro",  visible_nemo);
+			Utils.SetClipLayerVisibleByScale(lcBgFilter as UMovieClip, "layer_caro",  visibleCaro);
 		}
 		else if (m_hudVisitFriend != null)
 		{
