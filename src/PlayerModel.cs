@@ -1066,16 +1066,16 @@ public class PlayerModel
         {
             // The item is unequipped from both the owning player's set and the character's
             // temporary set when it is worn in either.
-            Dictionary<uint, uint> currentPerfectManClothesSets = null, powningPerfectManClothesSets = null;
+            Dictionary<uint, uint> currentPerfectManClothesSets = null, owningPerfectManClothesSets = null;
             PlayerModel playerModel = perfectMan.TempPlayerInfo;
-            powningPerfectManClothesSets = currentClothesSets;
+            owningPerfectManClothesSets = currentClothesSets;
             if (playerModel != null)
             {
                 currentPerfectManClothesSets = playerModel.currentClothesSets;
             }
-            if (powningPerfectManClothesSets != null
-                && powningPerfectManClothesSets.ContainsKey(elem.itemModel.itemTypeId)
-                && elem.id == powningPerfectManClothesSets[elem.itemModel.itemTypeId])
+            if (owningPerfectManClothesSets != null
+                && owningPerfectManClothesSets.ContainsKey(elem.itemModel.itemTypeId)
+                && elem.id == owningPerfectManClothesSets[elem.itemModel.itemTypeId])
             {
                 perfectMan.RemoveClothSetType(elem.itemModel.itemTypeId, true, true);
             }
