@@ -205,9 +205,9 @@ public class PopupPmPurchase : PopupBase
 			// This assumes the accept layer exists, while the refuse layer is checked for null.
 			idLayer.Visible = _scenarioPopup.isAcceptButton;
 
-			UMovieClipLayer idRefouLayer = guiMovieClip.GetLayer(LAYER_BTN_REFOUND);
-			if (idRefouLayer != null)
-				idRefouLayer.Visible = _scenarioPopup.isRefuseButton;
+			UMovieClipLayer refuseLayer = guiMovieClip.GetLayer(LAYER_BTN_REFOUND);
+			if (refuseLayer != null)
+				refuseLayer.Visible = _scenarioPopup.isRefuseButton;
 		}
 
         foreach (GUIButton button in buttons)
