@@ -43,7 +43,7 @@ public class CharacterSnapShot : MonoBehaviour {
 	private  State m_state = State.Init;
 	private bool m_localResource = false;
 	protected float timeDelay = 0;
-    protected bool bhasNoBearMesh = false;
+    protected bool bhasNoBeardMesh = false;
 
 	public bool Complete {
 		get{
@@ -369,10 +369,10 @@ public class CharacterSnapShot : MonoBehaviour {
 				wwwLoad = ObjectFactory.instance.GetBundleLoader("3d/android/objects/",item.nameResources,string.Empty);
 				obj = gameObject.AddComponent<ObjectLoader>();
 				obj.SetParams(wwwLoad,string.Empty,typeof(GameObject),new CallBackLoad(OnBeardMeshLoaded));
-                bhasNoBearMesh = false;
+                bhasNoBeardMesh = false;
 			} 
             else { 
-                bhasNoBearMesh = true; 
+                bhasNoBeardMesh = true; 
             }
 			wwwLoad = ObjectFactory.instance.GetTexturePng("3d/android/textures/",(item.nameTex == string.Empty)?item.nameResources:item.nameTex);
 			obj = gameObject.AddComponent<ObjectLoader>();
@@ -638,7 +638,7 @@ public class CharacterSnapShot : MonoBehaviour {
 	protected void OnBeardLoaded(){
 		// Without a mesh the beard is set from the texture alone and m_beardMesh is passed as
 		// null.
-		if(m_beardTex!=null && (bhasNoBearMesh || (!bhasNoBearMesh && m_beardMesh!=null))){
+		if(m_beardTex!=null && (bhasNoBeardMesh || (!bhasNoBeardMesh && m_beardMesh!=null))){
             m_characModel.SetBeard(m_beardMesh,m_beardTex);
 			m_characModel.SetHairColor(m_infoPlayer.currentHairsColors);
 			m_beardMesh = null;
