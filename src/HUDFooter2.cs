@@ -608,11 +608,11 @@ public class HUDFooter2 : GUIElemBase
 			// Need to access all the sub children till we get the sprite with the actual width stored in it
 			// Sub child 0 is the group which holds the scaled sprite
 			// Scaled sprite does not know its width in raw format
-			UMovieClipElement esub1 = background.GetComponentInChildren<UMovieClipElement>();
-			esub1 = esub1.GetComponentInChildren<UMovieClipElement>();
+			UMovieClipElement subElement = background.GetComponentInChildren<UMovieClipElement>();
+			subElement = subElement.GetComponentInChildren<UMovieClipElement>();
 
 			// if sub child is 0. ie. the outer scaled group. get the first child to get the raw width
-			Transform tr = esub1.transform.GetChild(0);
+			Transform tr = subElement.transform.GetChild(0);
 			// Scale is reset first so the bounds give the raw authored width and not the width
 			// stretched on a previous call.
 			tr.localScale = Vector3.one;
