@@ -714,7 +714,7 @@ public class WSRequestDataPlayer : WSRequestModel
         if (idIndex == 0)
             return elemToRet;
 
-        LocalizationObject loco = (LocalizationObject)(char)param[1];
+        LocalizationObject location = (LocalizationObject)(char)param[1];
         int layer = (char)param[2];
         int x = (int)param[3];
         int y = (int)param[4];
@@ -751,7 +751,7 @@ public class WSRequestDataPlayer : WSRequestModel
         // ApplyDatasStocker later moves any that no container claims into the wardrobe.
         if (imToRet.itemTypeId == 57 || imToRet.itemTypeId == 59 || imToRet.itemTypeId == 58
             || imToRet.itemTypeId == 60 || imToRet.itemTypeId == 61)
-            loco = LocalizationObject.LOCATION_STOCKER;
+            location = LocalizationObject.LOCATION_STOCKER;
 
         elemToRet = new ElementModel((uint)idIndex, imToRet, new Vector2(x, y), "front1", 0, ElementModel.ElemState.NORMAL);
 
@@ -764,21 +764,21 @@ public class WSRequestDataPlayer : WSRequestModel
         elemToRet.QuarterHeight = (uint)widthId;
 
         // Items with no location are queued on Main for placement later.
-        if (loco == LocalizationObject.LOCATION_UNDEFINED)
+        if (location == LocalizationObject.LOCATION_UNDEFINED)
         {
             Main.Instance.AddElemModelToLocate(elemToRet);
         }
         else
         {
-            if (loco == LocalizationObject.LOCATION_MISSION_MAILBOX)
+            if (location == LocalizationObject.LOCATION_MISSION_MAILBOX)
             {
                 m_playerToFill.AddElemMissionInMailBox(elemToRet);
             }
-            else if (loco == LocalizationObject.LOCATION_STOCKER)
+            else if (location == LocalizationObject.LOCATION_STOCKER)
             {
                 m_gridModel.ListElemStocked.Add(elemToRet);
             }
-            else if (loco == LocalizationObject.LOCATION_SUPPORT)
+            else if (location == LocalizationObject.LOCATION_SUPPORT)
             {
                 m_gridModel.ListElementOnAnotherOne.Add(elemToRet);
             }
@@ -789,7 +789,7 @@ public class WSRequestDataPlayer : WSRequestModel
 
             // Wall items are also added to the scene above, then snapped to their wall. The map
             // must already be decoded, or GetRoomById has no room to return.
-            if (loco == LocalizationObject.LOCATION_WALL)
+            if (location == LocalizationObject.LOCATION_WALL)
             {
                 RoomInformation room = m_gridModel.GetRoomById((uint)roomId);
 
