@@ -2550,7 +2550,7 @@ public class Character : Element
         _playerInfo.RemoveItemSkillBonus(oldItem);
         _playerInfo.AddItemSkillBonus(newItem);
     }
-    #endregion syynccc WebService
+    #endregion
     #region visu : chapeau, accessoire
     /// <summary>
     /// Essaye le chapeau.
@@ -5639,7 +5639,7 @@ public class Character : Element
 		}
 	}
 	#endregion
-	#region Venter
+	#region Energy
 	public void AskForEnergy()
 	{
 		if(_playerInfo != null && _playerInfo.isMainPlayer)
