@@ -974,7 +974,7 @@ public class CameraBehaviour : MonoBehaviour
 			this.m_pickingTranslate.y = 0f;
 			return;
 		}
-		float num2 = (float)Mathf.Min(Screen.width, Screen.height);
+		float num2 = Mathf.Min(Screen.width, Screen.height);
 		if (this.m_cursor != null && this.m_cursor.isMouseOnScreen && this.m_cursor.IsCursorVisible() && !Main.Instance.isCameraInputLocked && ((Main.Instance.myPerfectMan != null && Main.Instance.myPerfectMan.isSelected) || Main.Instance.GetEditionMode()))
 		{
 			float edgeTolerance = num2 / 6f;
