@@ -249,7 +249,7 @@ public static class Utils
 		// Inverse of getWorldPositionFromQuarter. Ground x = -21.75 gives -(-21.75 - 21.75) / 43.5
 		// = 1, so quarter line 1.
 		Vector2 vector2 = new Vector2(-(vector.x - 21.75f)/ 43.5f, -(vector.y - 21.75f) / 43.5f);
-		return new Vector2((float)Mathf.RoundToInt(vector2.x),(float)Mathf.RoundToInt(vector2.y));
+		return new Vector2(Mathf.RoundToInt(vector2.x),Mathf.RoundToInt(vector2.y));
 	}
 
 	/// <summary>
