@@ -76,7 +76,6 @@ public class SleepDressedConsequenceModel : ConsequenceModel
     
     public override string GetStringParams()
     {
-        string strParams = string.Empty;
-        return strParams;
+        return string.Empty;
     }
 }
