@@ -1668,9 +1668,7 @@ public class MissionPlayerInfo
 	private uint CheckObjectifAnimEnd(ObjectifModel objective, params object[] args)
 	{
 		//always true, just need that the animation has finished
-		uint value = 1;
-		
-		return value;
+		return 1;
 	}
 
 	private uint CheckObjectifFBConnect(ObjectifModel objective, params object[] args)
