@@ -535,8 +535,7 @@ public partial class Main : MonoBehaviour {
 	/// Returns an empty list, so PreloadPMAnims receives no tags.
 	/// </summary>
 	private List<int> GetPreloadAnimList() {
-		List<int> firstAnimsTags = new List<int>();
-		return firstAnimsTags;
+		return new List<int>();
 	}
 	private IEnumerator LoadAnimations() {
 		Log.Print("LoadAnimations...", Log.LogType.W_STARTING_STATE);
