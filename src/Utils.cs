@@ -1117,9 +1117,7 @@ public static class Utils
 
 	public static string OpenFilePanel(string title, string path, string typeFileList)
 	{
-		string dllPath = string.Empty;
-
-		return dllPath;
+		return string.Empty;
 	}
 
 	public static string PrepareURLForOpenGraph(string url)
