@@ -13,8 +13,6 @@ public class MobileCapabilitiesIOS : MobileCapabilitiesBase
 
 	public CapabilityValue HasLowMemory()
 	{
-		CapabilityValue nLowMemory = CapabilityValue.No;
-	  
-		return nLowMemory;
+		return CapabilityValue.No;
 	}
 }
