@@ -2247,9 +2247,7 @@ public class PlayerModel
 
     public int GetBitStatesData()
     {
-        int _data = m_bitStates.Data;
-
-        return _data;
+        return m_bitStates.Data;
     }
 
     private void _SetBitState(PMState.TYPE state, bool stateValue)
