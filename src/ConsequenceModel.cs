@@ -978,9 +978,7 @@ public class ConsequenceModel
 		if (_isPmAction && ConsequencePM != null)
 			return ConsequencePM.GetTimeToFinish(_player, true);
 		
-		float time = -1;
-		
-		return time;
+		return -1;
 	}
 
 	public virtual string GetInfosForExportExcel()
