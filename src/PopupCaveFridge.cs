@@ -1510,7 +1510,7 @@ public class PopupCaveFridge : PopupBase {
 		PopupConstants.TypeFood result = PopupConstants.TypeFood.None;
 		// Type id 31 marks food. dirShape decides the food kind: 1 is fast food, 0 is light, and
 		// anything else with energy is special. Any other food is None.
-		if(elem.itemModel.itemTypeId == 31)	// l'element est dans la categorie bouffe
+		if(elem.itemModel.itemTypeId == (uint)ItemModel.ItemType.FOOD)	// l'element est dans la categorie bouffe
 		{
 			if(elem.itemModel.dirShape == 1)
 			{
