@@ -430,7 +430,7 @@ public class	EatWayConsequenceModel	: ConsequenceModel
 				m_isFridgeUsed			= true;
 			}
 		}
-		else if(usedElem != null && usedElem.itemModel != null && usedElem.itemModel.itemTypeId == 31u)
+		else if(usedElem != null && usedElem.itemModel != null && usedElem.itemModel.itemTypeId == (uint)ItemModel.ItemType.FOOD)
 		{
 			m_foodInfosActivityParam.m_foodElement 	= usedElem ;
 		}
