@@ -1333,7 +1333,7 @@ public class Disaster
 		ItemModel preyItemModel = ItemModel.GetItemModel(itemId);
 		// Only items of item type 34 are accepted as disaster objects; any other configured id
 		// spawns nothing.
-		if (preyItemModel == null || preyItemModel.itemTypeId != 34)
+		if (preyItemModel == null || preyItemModel.itemTypeId != (uint)ItemModel.ItemType.DISASTER)
 		{
 			return false;
 		}
