@@ -338,7 +338,7 @@ public abstract class ShopBase : GUIElemBase, IFooterState {
         // Only kit-type items (type 100) on a kit layout are tinted by tier. Each threshold is
         // exclusive, so a bonus equal to kitLevelSilver is silver. Example: with bronze 20, silver
         // 40 and gold 60, a bonus of 40 is silver and 59 is silver.
-        if (kit && item.itemTypeId == 100)
+        if (kit && item.itemTypeId == (uint)ItemModel.ItemType.KIT)
         {
             if(item.bonusSuccess < _gdModel.kitLevelBronze)
                 color = KIT_COLOR;
@@ -565,7 +565,7 @@ public abstract class ShopBase : GUIElemBase, IFooterState {
                 continue;
 
             // si item non kit
-            if (i.itemTypeId != 100)
+            if (i.itemTypeId != (uint)ItemModel.ItemType.KIT)
             {
                 // Each category is added once, in order of first appearance, and that order sets
                 // the tab order.
