@@ -346,7 +346,7 @@ public class Grid
                     {
                         // Items of type 5 are doors; these keep their visibility whatever state
                         // the wall takes.
-                        if(elem.itemModel.itemTypeId != 5)
+                        if(elem.itemModel.itemTypeId != (uint)ItemModel.ItemType.DOORS)
                             elem.SetVisible(false);
                     }
                 }
@@ -359,7 +359,7 @@ public class Grid
                     {
                         foreach (Element elem in listWallElem)
                         {
-                            if(elem.itemModel.itemTypeId != 5)
+                            if(elem.itemModel.itemTypeId != (uint)ItemModel.ItemType.DOORS)
                                 elem.SetVisible(true);
                         }
                     }
@@ -486,7 +486,7 @@ public class Grid
                 }
             }
 
-            if(_elem.itemModel != null && _elem.itemModel.itemTypeId == 5)
+            if(_elem.itemModel != null && _elem.itemModel.itemTypeId == (uint)ItemModel.ItemType.DOORS)
             {
                // Type 5 items are doors and get linked to the rooms on both sides of them.
                AddDoorPrivate(_elem as WallObject);
@@ -546,7 +546,7 @@ public class Grid
         if(m_listElementsInScene.Remove(_element))
         {
 
-            if (_element.itemModel != null && _element.itemModel.itemTypeId == 5)
+            if (_element.itemModel != null && _element.itemModel.itemTypeId == (uint)ItemModel.ItemType.DOORS)
             {
                 RemoveDoorPrivate(_element as WallObject);
             }
@@ -620,7 +620,7 @@ public class Grid
         {
             // Every door is taken off its old rooms, then its room ids are worked out again and it
             // is added back, so doors pick up a room that was just built next to them.
-            if (elem == null || elem.itemModel == null || elem.itemModel.itemTypeId != 5)
+            if (elem == null || elem.itemModel == null || elem.itemModel.itemTypeId != (uint)ItemModel.ItemType.DOORS)
             {
                 continue;
             }
