@@ -118,12 +118,12 @@ public class ObjectPreview : MonoBehaviour
             if (_model != null)
             {
                 // for pretty visual preview
-                if (_model.itemModel.itemTypeId == 105 && _model.itemModel.decorType == ItemModel.TYPE_DECOR.TEXTURE_SOL)
+                if (_model.itemModel.itemTypeId == (uint)ItemModel.ItemType.DECOR && _model.itemModel.decorType == ItemModel.TYPE_DECOR.TEXTURE_SOL)
                 {
                     meshFilter.mesh = ObjectFactory.instance.createPlane(SIZE_PLANE_FLOOR);
                     holder.transform.localEulerAngles = ROTATION_FLOOR;
                 }
-                else if (_model.itemModel.itemTypeId == 1)
+                else if (_model.itemModel.itemTypeId == (uint)ItemModel.ItemType.GROUND_TYPE)
                 {
                     meshFilter.mesh = ObjectFactory.instance.createPlane(SIZE_PLANE_FLOOR);
                     holder.transform.localEulerAngles = ROTATION_FLOOR;
