@@ -323,7 +323,7 @@ public class StandardObject : EditableObject {
 				_originStateListOn = null;
 
 				// Items of type 101 are never logged to the server.
-				if(itemModel.itemTypeId != 101)
+				if(itemModel.itemTypeId != (uint)ItemModel.ItemType.ROOM)
 				{
 					if (!_model.yetToBuy) 
 					{
@@ -686,7 +686,7 @@ public class StandardObject : EditableObject {
 			
 			// For type 101 supports, nothing is logged and false is returned even though the
 			// object was placed.
-			if(itemModel.itemTypeId == 101) 
+			if(itemModel.itemTypeId == (uint)ItemModel.ItemType.ROOM) 
 			{
 				return retValue;
 			}
