@@ -2142,7 +2142,7 @@ public class ActivityController : MonoBehaviour
 
                             default:
 
-                                if (itemModel.itemTypeId == 61) // is Hat type Id
+                                if (itemModel.itemTypeId == (uint)ItemModel.ItemType.HAT_TYPE) // is Hat type Id
                                 {
                                     itemFailId = GDModel.instance.missedDefaultHat;
                                 }
