@@ -133,7 +133,7 @@ public class GUIManager : MonoBehaviour {
         GameObject tooltip = Instantiate(Resources.Load("Models/960x640/popup_game_embedded/INTERFACE_POPUP_GAME_mc_tooltip")) as GameObject;
         tooltip.name = "Tooltip";
         tooltip.transform.parent = GameObject.FindGameObjectWithTag("GUI").transform;
-        Utils.SetLayerRecursively(tooltip, 11);
+        Utils.SetLayerRecursively(tooltip, LAYER_GUI);
         m_toolTip = tooltip.AddComponent<ToolTip>();
 
         m_itemIdAuthorizedShop = new List<uint>();
@@ -492,7 +492,7 @@ public class GUIManager : MonoBehaviour {
         InitFromMissions(null);
 
         GameObject ui = GameObject.FindGameObjectWithTag("GUI");
-        Utils.SetLayerRecursively(ui, 11);
+        Utils.SetLayerRecursively(ui, LAYER_GUI);
     }
 
     public Camera GUICamera {
