@@ -1,9 +1,9 @@
-// [L2] Character life (J07-J15), from the start: a returning player (named, INITIALIZED, so no first run,
+// Character life, from the start: a returning player (named, INITIALIZED, so no first run,
 // with gdModel's start furniture) signs in as a guest, the session-opening popups are closed, and the
 // character lives: the AI's behaviours and activities, boredom and a wish, gains (tapped or at their end),
 // the offline catch-up (time, wastes, states kept or reset after days away, the day count), cleaning wastes,
-// the doctor, energy running out (popup_no_energy, the special food) and a love cake's in-love state. (J15's
-// popup_energy has no opener in the code: Character.ManageEnergyCost is called by nothing.)
+// the doctor, energy running out (popup_no_energy, the special food) and a love cake's in-love state. (The
+// energy popup, popup_energy, has no opener in the code: Character.ManageEnergyCost is called by nothing.)
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;

@@ -1,5 +1,5 @@
-// [L7] Disasters (J39) and [L10] app info and logout, options and sound, the action log, server errors,
-// notifications and analytics (J51-J56), each from the start through the game's own code: a player made by
+// Disasters and app info and logout, options and sound, the action log, server errors,
+// notifications and analytics, each from the start through the game's own code: a player made by
 // the server stand-in (initialised, GD-force so the AIViewer debug panel opens with its key), the home
 // loaded, the popups of the arrival closed, then the job run by its buttons, keys and taps.
 using System;
@@ -77,7 +77,7 @@ namespace Game.Tests {
 
 		static bool AiDisabled { get { return Main.Instance.Player.GetState(PMState.TYPE.IADISABLE); } }
 
-		// J39 Fix: the fire stops the AI and logs its start; the player chooses Fix and cuts the flames down by
+		// Fix: the fire stops the AI and logs its start; the player chooses Fix and cuts the flames down by
 		// tapping them; when none is left the fire ends by itself (END_TYPE.SELF with the XP gain) and the AI
 		// comes back.
 		[Fact]
@@ -122,7 +122,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J39 Rescue: cockroaches rescued for their price end at once (END_TYPE.RESCUE); then a flood whose
+		// Rescue: cockroaches rescued for their price end at once (END_TYPE.RESCUE); then a flood whose
 		// rescue the player can no longer pay gives popup_no_money and goes on: once the AIViewer's window (over
 		// the popups' close buttons) is shut, the close lets the disaster popup take taps again (Fix).
 		[Fact]
@@ -164,7 +164,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J51 (+ J55, J56 at the arrival, J54's upgrade request): the header's info button opens popup_app_info,
+		// The header's info button opens popup_app_info,
 		// whose Legal, Privacy and Contact buttons open their pages and whose Logout ends the session and
 		// restarts the game at the connect menu. On the way in, the analytics calls reached their stand-ins and
 		// the local notifications were cancelled, then the player's return and the next daily reward scheduled.
@@ -181,7 +181,7 @@ namespace Game.Tests {
 				Assert.Contains(log, l => l.StartsWith("HoneyTracks (stand-in) [") && l.Contains("] Login"));
 				Assert.Contains(log, l => l.Contains("HoneyTracks (stand-in)") && l.Contains("Loading Screen Finish"));
 
-				// (J54) the server asks for a newer version: popup_ok, whose OK opens the store's page (the batch
+				// the server asks for a newer version: popup_ok, whose OK opens the store's page (the batch
 				// stays unanswered until the logout's restart)
 				run.Server.ForcedVersionErrorCode = (int)WSManager.VersionError.RES_UPGRADE;
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_VERSION_ERROR);
@@ -208,7 +208,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J52: the device's language (French here) sets the game's language and texts, and its locale (fr_FR)
+		// The device's language (French here) sets the game's language and texts, and its locale (fr_FR)
 		// reaches the web bridge, the analytics and the return notification's text; the header's options
 		// button opens its drop-down (OptionsBehaviour, made by HUDHeader.InitOptions): zoom in changes the
 		// camera's zoom, sound mutes effects and music together, music only the music, fullscreen switches the
@@ -310,7 +310,7 @@ namespace Game.Tests {
 			return Time.time - from;
 		}
 
-		// J54: the transport errors and each exit type of the server's answer get WSManager's handling: retry
+		// The transport errors and each exit type of the server's answer get WSManager's handling: retry
 		// posts the batch again, a full queue shows popup_wait and posts again, a refused sign-in popup_ok whose
 		// OK resyncs, a data error popup_restart (error id user.batch) whose restart resyncs (a resync reloads
 		// the scene and loads the player again), a version error popup_error whose button resyncs, the IP limit
@@ -369,7 +369,7 @@ namespace Game.Tests {
 				ForceNextBatchAnswer(run, WSManager.TypeRequest.EXIT_DATA_IP_LIMIT);
 				WaitHome(run);
 				Assert.True(run.PlayerLoads() > loads, "the player was not loaded again\n" + run.Tail());
-				// (J56: each of these starts cancelled the notifications of the one before: one return reminder)
+				// (each of these starts cancelled the notifications of the one before: one return reminder)
 				Assert.Single(PushNotificationsAndroid.scheduledLocalNotifications, n => n.userData == "RETURN");
 
 				// a disabled game: popup_error (the maintenance text) with no button to go on: last
@@ -418,7 +418,7 @@ namespace Game.Tests {
 			return pause != null && pause.activeInHierarchy;
 		}
 
-		// J54: a data error for a GD-force player shows popup_error whose button resyncs (popup_restart for
+		// A data error for a GD-force player shows popup_error whose button resyncs (popup_restart for
 		// others: the test above); maintenance shows popup_service_error and leaves the batch unanswered (no more
 		// batch goes); then a player who touches nothing for the GD model's timePauseInactiveUser (30 minutes of
 		// game time: the host runs 2 s frames meanwhile; the AI and the random missions, which would open popups
@@ -486,7 +486,7 @@ namespace Game.Tests {
 			return ids;
 		}
 
-		// J53: the changes go to game/player/actions/ in batches; a batch the program could not send (the server
+		// The changes go to game/player/actions/ in batches; a batch the program could not send (the server
 		// down) is kept in the local storage, and the next start sends it.
 		[Fact]
 		public void UnsentBatchesAreKeptAndSentAtTheNextStart() {
@@ -520,7 +520,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J39 after a stop: a fire still running when the program stops is known to the server (its start
+		// After a stop: a fire still running when the program stops is known to the server (its start
 		// log); at the next start the reconnection settles it: the elements around its source take the
 		// damage, the end is logged as END_TYPE.RECO and the AI runs again.
 		[Fact]

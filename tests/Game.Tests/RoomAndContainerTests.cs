@@ -1,4 +1,4 @@
-// [L3] Room commands (J16-J19, J28, J29) and [L5] containers (J31-J33), from the start: a returning player
+// Room commands and containers, from the start: a returning player
 // (named, INITIALIZED, so no first run) signs in as a guest, the session-opening popups are closed, and the
 // home holds gdModel's start furniture (bed, wardrobe, fridge, TV, shower) served by the server stand-in.
 using System;
@@ -83,7 +83,7 @@ namespace Game.Tests {
 			return GameRun.Actions(run.Server, type).Any(action => match == null || match(action));
 		}
 
-		// J16: a tap on the TV, still in its cardboard box, unpacks it (UnboxItemLog reaches the server) and opens no
+		// A tap on the TV, still in its cardboard box, unpacks it (UnboxItemLog reaches the server) and opens no
 		// ring; a tap on the placed wardrobe opens the action ring with its possibilities; "open" opens popup_wardrobe.
 		// (The AI is off so the wandering character cannot end up in front of the tapped object.)
 		[Fact]
@@ -106,7 +106,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J28: move_item on the ring lifts the wardrobe; dropping it on a taken place (the bed) is refused and it
+		// move_item on the ring lifts the wardrobe; dropping it on a taken place (the bed) is refused and it
 		// goes back; dropping it on a free place puts it there (PutOnFloorLog reaches the server); rotate turns it.
 		[Fact]
 		public void MoveItemPutsObjectOnFreePlaceOnly() {
@@ -158,7 +158,7 @@ namespace Game.Tests {
 			run.Tap(screen.x, screen.y);
 		}
 
-		// J29: an item that arrives with no place opens popup_item_outofroom; Place (btn_use) hands it to the
+		// An item that arrives with no place opens popup_item_outofroom; Place (btn_use) hands it to the
 		// player, who drops it in the room.
 		[Fact]
 		public void ItemWithNoPlaceIsPlacedFromItsPopup() {
@@ -175,7 +175,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J18: a tap on a free floor tile makes the character walk there (GotoCommand along the path); dragging the
+		// A tap on a free floor tile makes the character walk there (GotoCommand along the path); dragging the
 		// character and dropping it on the bed makes it use the bed (it sleeps there). The AI is off (IADISABLE) so
 		// nothing else moves the character.
 		[Fact]
@@ -214,7 +214,7 @@ namespace Game.Tests {
 			Assert.False(Main.Instance.pickingContext.IsHoldingObject());
 		}
 
-		// J19: a drag on the room pans the camera; the wheel zooms one step a notch, no further than the limits.
+		// A drag on the room pans the camera; the wheel zooms one step a notch, no further than the limits.
 		[Fact]
 		public void DragPansCameraAndWheelZoomsWithinLimits() {
 			using (GameRun run = BootIntoGame()) {
@@ -237,7 +237,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J31: the wardrobe (a T-shirt and a sweater in it) opens from the ring; the T-shirt tried and sold there
+		// The wardrobe (a T-shirt and a sweater in it) opens from the ring; the T-shirt tried and sold there
 		// leaves the wardrobe, pays its price and reaches the server; trying the sweater and Wear dresses the
 		// character through the get-dressed activity, whose consequence reaches the server.
 		[Fact]
@@ -275,7 +275,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J17: the TV's activity chosen on the ring (its only activity, watch TV) becomes the character's command: it
+		// The TV's activity chosen on the ring (its only activity, watch TV) becomes the character's command: it
 		// goes to the TV and watches it, and the TV plays its screen_on state (Anim_150).
 		// A computer desk (bought in the furniture shop, living room desks, and put in the room) has two activities:
 		// its ring opens popup_actions_list with both; Draw there, which makes a product, opens popup_product_list
@@ -318,7 +318,7 @@ namespace Game.Tests {
 			return PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().Count(b => b.buttonName.StartsWith("btn_item_"));
 		}
 
-		// J17, busy: a sick character is first sick on the floor, which can't be interrupted; the TV's activity
+		// Busy: a sick character is first sick on the floor, which can't be interrupted; the TV's activity
 		// chosen on its ring then is not taken: the character shows the "no" bubble and goes on being sick.
 		[Fact]
 		public void BusyCharacterSaysNoToACommand() {
@@ -340,7 +340,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J29/J33: food that arrives with no place goes into the fridge from its popup (logged as put in the
+		// Food that arrives with no place goes into the fridge from its popup (logged as put in the
 		// stocker), except that with no energy left an energy food is eaten instead of stored (energy up, logged
 		// as eaten); a harmless mistake: once the fridge (10 places) is full, storing one more asks to clean it
 		// (popup_gen) and stores nothing.
@@ -401,7 +401,7 @@ namespace Game.Tests {
 			return PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().FirstOrDefault(b => b.GetParam() == stored && b.gameObject.activeInHierarchy);
 		}
 
-		// J32: the fridge opens from the ring (popup_fridge) with its fast food (a burger, a sandwich); selling the
+		// The fridge opens from the ring (popup_fridge) with its fast food (a burger, a sandwich); selling the
 		// burger there takes it out of the fridge, pays its price and reaches the server; trashing the sandwich (not
 		// sellable) takes it out and pays nothing; the next category shows the light food (the salad), the one
 		// after the energy food (the energy drink), which Eat makes the character eat: hunger goes down (its
@@ -490,7 +490,7 @@ namespace Game.Tests {
 			Assert.True(run.Press(popup.TypePopup, button.buttonName), run.Tail());
 		}
 
-		// J33: buying a fridge while one is placed asks to upgrade it (the confirmation ring over the placed one):
+		// Buying a fridge while one is placed asks to upgrade it (the confirmation ring over the placed one):
 		// a bigger one replaces it; a smaller one is warned about (popup_gen), and refused there nothing is bought
 		// and the big one stays.
 		[Fact]
@@ -519,8 +519,8 @@ namespace Game.Tests {
 			}
 		}
 
-		// J33: with a cellar placed (it arrives with no place and is put in the room), "store" on the ring of the
-		// bed takes the bed out of the room into the cellar, logged as put in the stocker; J32: the cellar's popup
+		// With a cellar placed (it arrives with no place and is put in the room), "store" on the ring of the
+		// bed takes the bed out of the room into the cellar, logged as put in the stocker; the cellar's popup
 		// browses it by category and Use puts it back in the room. With a table placed too (it arrives with no place),
 		// a burger from the fridge is set on the table and "fridge" on its ring puts it back into the fridge.
 		[Fact]
@@ -552,7 +552,7 @@ namespace Game.Tests {
 				Assert.Null(GameObject.Find("item_bed_001"));
 				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_PUTINSTOCKER, a => a["instid"] != null && (uint)a["instid"] == bedModel.id), 1200), run.Tail());
 
-				// J32: the cellar opens from its ring (popup_cave) with the bed; the kitchen category hides it, the
+				// The cellar opens from its ring (popup_cave) with the bed; the kitchen category hides it, the
 				// bedroom one shows it; Use takes it out of the cellar into the player's hands, and it is put in the
 				// room again (a free place, away from the character).
 				TapObject(run, "item_cave_001");
@@ -574,7 +574,7 @@ namespace Game.Tests {
 				Assert.NotNull(GameObject.Find("item_bed_001"));
 				Assert.True(run.RunUntil(() => Logged(run, WSConst.ActionType.TYPE_PUTONFLOOR, a => (uint)a["instid"] == bedModel.id), 1200), run.Tail());
 
-				// J33, food: the burger taken out of the fridge (Eat on a food that gives no energy puts it in the
+				// Food: the burger taken out of the fridge (Eat on a food that gives no energy puts it in the
 				// player's hands) is set on the table (logged as put on the support); "fridge" on its ring puts it
 				// back into the fridge, logged as put in the stocker.
 				TapObject(run, "item_fridge_001", true);

@@ -1,4 +1,4 @@
-// [L4] Shops (J20-J27): from the start, with a player whose character exists (the first run skipped), the HUD
+// Shops: from the start, with a player whose character exists (the first run skipped), the HUD
 // mall button, the shops it opens, buying, selling, the men in grey and building, through the game's own code.
 using System;
 using System.IO;
@@ -49,7 +49,7 @@ namespace Game.Tests {
 			Assert.True(run.DropInRoom(), run.Tail());
 		}
 
-		// J20: the mall opens the circle shop, each entry its shop.
+		// The mall opens the circle shop, each entry its shop.
 		[Fact]
 		public void MallOpensEachShop() {
 			using (GameRun run = Boot()) {
@@ -70,7 +70,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J21: a sofa (450) bought with 1000 and put in the room; the same refused at the confirmation; a TV (600) with
+		// A sofa (450) bought with 1000 and put in the room; the same refused at the confirmation; a TV (600) with
 		// the 550 left: no money, nothing bought.
 		[Fact]
 		public void BuyFurniture() {
@@ -119,7 +119,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J22: a pizza (not stockable) is eaten at once; a burger (stockable) goes to the fridge.
+		// A pizza (not stockable) is eaten at once; a burger (stockable) goes to the fridge.
 		[Fact]
 		public void BuyFood() {
 			using (GameRun run = Boot(1000)) {
@@ -143,7 +143,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J23: a T-shirt tried on and bought: it is in the wardrobe, the clothes are logged.
+		// A T-shirt tried on and bought: it is in the wardrobe, the clothes are logged.
 		[Fact]
 		public void BuyClothes() {
 			using (GameRun run = Boot(1000)) {
@@ -158,7 +158,8 @@ namespace Game.Tests {
 			}
 		}
 
-		// J24: a new hair style and a new hair colour at the salon, a new face at the surgeon, applied and paid.
+		// A new hair style and a new hair colour at the salon, a new face and then an eye colour alone at the surgeon,
+		// applied and paid.
 		[Fact]
 		public void BuyAppearance() {
 			using (GameRun run = Boot(1000)) {
@@ -254,7 +255,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J25: the sofa bought is sold from its ring: its sell price comes back, the sale is logged.
+		// The sofa bought is sold from its ring: its sell price comes back, the sale is logged.
 		[Fact]
 		public void SellPlacedObject() {
 			using (GameRun run = Boot(1000)) {
@@ -277,7 +278,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J25: a keepsake with no resale value (Garden gnome, trashable, not sellable) bought at the decoration shop and
+		// A keepsake with no resale value (Garden gnome, trashable, not sellable) bought at the decoration shop and
 		// put in the room: its ring offers trash, not sell: trashed, it is gone, no money comes back, the trash is logged.
 		[Fact]
 		public void TrashPlacedObject() {
@@ -319,7 +320,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J26: the men in grey: confirmed, the call is logged at once with the money and love kept (the rooms, the
+		// The men in grey: confirmed, the call is logged at once with the money and love kept (the rooms, the
 		// items and the body valued, the price of the call paid in coins), and the next start runs the tutorial with
 		// the mission after the men in grey.
 		[Fact]
@@ -368,7 +369,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J27: at the works shop, a tiled floor put on the room's floor and a striped wallpaper on a wall, each paid; a
+		// At the works shop, a tiled floor put on the room's floor and a striped wallpaper on a wall, each paid; a
 		// small room bought and put next to the first one: it is built (BuyRoomLog) and under construction for its
 		// 600 minutes, its building site shows with the time left, and a tap on its floor asks friends to help;
 		// launched again ten hours on (the server's clock), the game finds it done and says so.

@@ -1,4 +1,4 @@
-// [L8] Friends and social (J40-J46) and [L9] store and currency (J47-J50): from the start, with a player whose
+// Friends and social, and the store and currency: from the start, with a player whose
 // character exists (the first run skipped), through the game's own code: the friends popup and profile, a
 // visit (its wastes cleaned, a friend the server no longer knows), the mailbox and its gifts, gifts and invites
 // through the Facebook stand-in, asking friends for help, the guest account link, sharing; the credit packs, a
@@ -103,7 +103,7 @@ namespace Game.Tests {
 
 		// ------------------------------------------------------------------------------------------ store
 
-		/// <summary>J49 + J47: the catalogue from the start, popup_credits lists the packs with their store
+		/// <summary>The catalogue from the start, popup_credits lists the packs with their store
 		/// prices; a purchase billing refuses shows the failure and credits nothing.</summary>
 		[Fact]
 		public void CreditPacksListedAndUnpaidPurchaseRefused() {
@@ -125,7 +125,7 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>J47: a purchase the test marks paid runs the whole pipeline: the server records it, the store
+		/// <summary>A purchase the test marks paid runs the whole pipeline: the server records it, the store
 		/// consumes it, popup_earn_currency shows the coins and its OK credits them (UseTransactionLog).</summary>
 		[Fact]
 		public void PaidPurchaseCreditsTheCoins() {
@@ -145,12 +145,12 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_TRANSACTION_CONSUME) > 0, 600), run.Tail());
 				Assert.Equal(money + 1000, Main.Instance.Player.Money);
 				Assert.Equal(serverMoney + 1000, ServerPlayer(run).Money);
-				// J55: the revenue is tracked through AppsFlyerUtil.trackIAP (its stand-in logs it)
+				// The revenue is tracked through AppsFlyerUtil.trackIAP (its stand-in logs it)
 				Assert.True(run.RunUntil(() => { lock (run.Log) return run.Log.Any(l => l.StartsWith("AppsFlyer (stand-in) event credits_pack_1 = ") && l.EndsWith("(EUR)")); }, 600), run.Tail());
 			}
 		}
 
-		/// <summary>J48: a paid purchase interrupted before the server heard of it (server down) stays pending in
+		/// <summary>A paid purchase interrupted before the server heard of it (server down) stays pending in
 		/// the store; the next start's CheckPurchases step finishes it and the coins are credited.</summary>
 		[Fact]
 		public void PendingPurchaseFinishedAtNextStart() {
@@ -193,7 +193,7 @@ namespace Game.Tests {
 
 		// ------------------------------------------------------------------------------------------ mail
 
-		/// <summary>J50: the mailbox's promo button; an unknown code shows its error and adds nothing, a known
+		/// <summary>The mailbox's promo button; an unknown code shows its error and adds nothing, a known
 		/// one closes the popup and its items fill the mailbox and the HUD counter.</summary>
 		[Fact]
 		public void PromoCodeFillsTheMailbox() {
@@ -221,9 +221,9 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>J42: gifts in the pending items show in the mailbox; the first row, checked by a tap, is deleted
+		/// <summary>Gifts in the pending items show in the mailbox; the first row, checked by a tap, is deleted
 		/// (TYPE_DELETEPENDINGITEM); opening the other gives popup_item_gift, whose use button places it
-		/// (TYPE_USEPENDINGITEM) and closes the mailbox; the server's list and the HUD counter follow. J29: sent to
+		/// (TYPE_USEPENDINGITEM) and closes the mailbox; the server's list and the HUD counter follow. Sent to
 		/// a cellar with no free slot it stays in the mailbox; held, it is put down on a free place only.</summary>
 		[Fact]
 		public void MailboxGiftsAreUsedOrDeleted() {
@@ -242,7 +242,7 @@ namespace Game.Tests {
 
 				Assert.True(run.Press("POPUP_MAIL_BOX", "btn_mailbox_message", 1), run.Tail());
 				Assert.True(WaitOpen(run, "popup_item_gift"), run.Tail());
-				// J29: to the cellar with no free slot (the home has no cellar), it asks to clean up and stays in the mailbox.
+				// To the cellar with no free slot (the home has no cellar), it asks to clean up and stays in the mailbox.
 				Assert.True(run.Press("POPUP_ITEM_CREATED", "btn_cave"), run.Tail());
 				Assert.True(WaitOpen(run, "popup_gen"), run.Tail());
 				Assert.True(run.Press("popup_gen", "btn_no"), run.Tail());
@@ -254,7 +254,7 @@ namespace Game.Tests {
 				// Placing it closes the mailbox: the item is in the player's hand.
 				Assert.True(run.RunUntil(() => PopupManager.instance.CurrentPopupType != "popup_mail_box" && !PopupManager.instance.IsPopupShown, 120), run.Tail());
 				Assert.True(run.RunUntil(() => MailCounter() == "0", 60), run.Tail());
-				// J29: let go over a taken place (the bed), it stays in hand; on a free place it is put there.
+				// Let go over a taken place (the bed), it stays in hand; on a free place it is put there.
 				run.DropAtQuarter(3, 3);
 				Assert.True(Main.Instance.pickingContext.IsHoldingObject(), run.Tail());
 				run.DropAtQuarter(6, 6);
@@ -274,7 +274,7 @@ namespace Game.Tests {
 			run.Wait(10);
 		}
 
-		/// <summary>J04: gifts received today (the gift code's) bring the "new mail" popup_ok at the next start.</summary>
+		/// <summary>Gifts received today (the gift code's) bring the "new mail" popup_ok at the next start.</summary>
 		[Fact]
 		public void NewMailPopupAtTheNextStart() {
 			string home = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
@@ -291,7 +291,7 @@ namespace Game.Tests {
 
 		// ------------------------------------------------------------------------------------------ social
 
-		/// <summary>J45: as a guest, the HUD gift button asks to link the account; confirming signs in with
+		/// <summary>As a guest, the HUD gift button asks to link the account; confirming signs in with
 		/// Facebook and migrates the account: the session becomes a Facebook one and the server's account
 		/// carries the Facebook id.</summary>
 		[Fact]
@@ -308,7 +308,7 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>J40: signed in with Facebook, the HUD friends button opens the friends popup with a button a
+		/// <summary>Signed in with Facebook, the HUD friends button opens the friends popup with a button a
 		/// friend who plays; the second friend's Profile opens popup_profile, which asks the server for that friend's
 		/// data and draws the friend, dirty (the dirty hair and beard models), with no exception.</summary>
 		[Fact]
@@ -335,7 +335,7 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>J43: signed in with Facebook, a friend's Gift button (friends popup) sends a free gift: a
+		/// <summary>Signed in with Facebook, a friend's Gift button (friends popup) sends a free gift: a
 		/// Facebook request, which the server turns into the friend's pending item (game/facebook/validaterequests).</summary>
 		[Fact]
 		public void FreeGiftSentToAFriend() {
@@ -351,7 +351,7 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>J41: a friend's Visit loads the friend's home (TYPE_ENTERFRIENDAPARTMENT) with the friend's
+		/// <summary>A friend's Visit loads the friend's home (TYPE_ENTERFRIENDAPARTMENT) with the friend's
 		/// wastes spawned; the player pans the room (a drag) to each waste and taps it: each one cleaned gives its
 		/// coins and a TYPE_CLEANFRIENDWASTE, the last one love and popup_share_visit instead; the HUD home button
 		/// brings the player back home (TYPE_LEAVEFRIENDAPARTMENT). Then a friend whose account the server no
@@ -444,7 +444,7 @@ namespace Game.Tests {
 			return Main.Instance.FindElementListByItemType(Utils.GetEnumValuesList<ItemModel.ItemTypeFriendWastes>()).Where(e => e != null && !e.isBeingDestroyed).ToArray();
 		}
 
-		/// <summary>J44: signed in with Facebook, with a Facebook friend who has not installed the game (the stand-in's
+		/// <summary>Signed in with Facebook, with a Facebook friend who has not installed the game (the stand-in's
 		/// FB_FRIENDS_WITHOUT_APP): the friends popup's invite button opens the friend picker, which offers that
 		/// friend only (not the players); inviting sends the Facebook request and TYPE_INVITATION_SET. Then the Ask
 		/// button of an achievement's item opens popup_ask_friend_help with the playing friends only; one picked,
@@ -492,7 +492,7 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>J46: at the session start a player who has not liked the page gets popup_like; its like button
+		/// <summary>At the session start a player who has not liked the page gets popup_like; its like button
 		/// opens the page (logged) and the session start goes on (the catalogue step).</summary>
 		[Fact]
 		public void LikePopupOpensThePage() {
@@ -504,7 +504,7 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>J46: signed in with Facebook, a furniture bought from the shop (the buy ring's accept) posts its
+		/// <summary>Signed in with Facebook, a furniture bought from the shop (the buy ring's accept) posts its
 		/// Open Graph "buy" story through the Facebook stand-in.</summary>
 		[Fact]
 		public void PurchasePostsItsOpenGraphStory() {
@@ -518,7 +518,7 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>J43: signed in with Facebook, the HUD gift button opens the friend picker; picking a friend and
+		/// <summary>Signed in with Facebook, the HUD gift button opens the friend picker; picking a friend and
 		/// sending makes a Facebook request that the server turns into the friend's pending item.</summary>
 		[Fact]
 		public void HudGiftThroughTheFriendPicker() {
@@ -534,7 +534,7 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>J46: signed in with Facebook, a haircut bought in the hair salon offers popup_share_screen_shot when
+		/// <summary>Signed in with Facebook, a haircut bought in the hair salon offers popup_share_screen_shot when
 		/// the salon closes; its share button sends the before / after picture through the Facebook stand-in.</summary>
 		[Fact]
 		public void HaircutScreenshotShared() {

@@ -1,8 +1,8 @@
-// [L11] The game's own tools (J57-J60), from the start: a returning player signs in as a guest and reaches
+// The game's own tools, from the start: a returning player signs in as a guest and reaches
 // the loaded game; the tools are then joined as the code implies: the debug keys for a player whose server
 // data ("general" privilege bits: 1 GD force, 2 QA) gives the right, their IMGUI panels clicked by label,
 // the in-game tests and the parser view added to the scene as the editor's scene would hold them.
-// J30 (decor editor) has no test: nothing in the program can switch it on (see the README).
+// The decor editor has no test: nothing in the program can switch it on (see the README).
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -44,7 +44,7 @@ namespace Game.Tests {
 		}
 
 		// Lines logged since index from that hold text.
-		// J57: P opens the AIViewer; its buttons force the day and a state, start each disaster, clean all,
+		// P opens the AIViewer; its buttons force the day and a state, start each disaster, clean all,
 		// force credits and love (GDForce*Log sent), and reset the player (game/resetgdplayer/, then the game
 		// resyncs on a fresh player of the same account).
 		[Fact]
@@ -113,7 +113,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J57: who gets the keys is the server's privilege data: a QA player has R (AIViewer, drawn without
+		// Who gets the keys is the server's privilege data: a QA player has R (AIViewer, drawn without
 		// its GD window) and H (HoneyTracksViewer) but not the GD keys P and Q; a plain player has none.
 		[Fact]
 		public void DebugKeysFollowThePrivilegesTheServerSends() {
@@ -141,7 +141,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J58: the AIViewer's Missions button opens GUIMissionAdd; an unknown id offers no Add; a known id is
+		// The AIViewer's Missions button opens GUIMissionAdd; an unknown id offers no Add; a known id is
 		// added (as INTRO, the window closes); listed under Current, its X removes it as a GD command
 		// (GDForceRemoveMissionLog); a running mission's Success, and a daily one's Fail, force its result
 		// (GDForceMissionResultLog).
@@ -262,7 +262,7 @@ namespace Game.Tests {
 			return pm.currentAnimState is PreviewAnimState && pm.ModelCharac.animation.IsPlaying(clip);
 		}
 
-		// J59: Q swaps the AIViewer for the AnimationPreview (random missions off while it is open, on again
+		// Q swaps the AIViewer for the AnimationPreview (random missions off while it is open, on again
 		// when it closes). Its window lists the character's sequences (android/Anim_pm) by tag; the picked one
 		// plays on the character (PREVIEWANIM); its Tag button opens GUIAnimTagEdition, which offers the tags
 		// no sequence uses, gives the picked one to the sequence and closes (the preview relists the steps);
@@ -346,7 +346,7 @@ namespace Game.Tests {
 			}
 		}
 
-		// J60: the four in-game tests placed in the scene with the TestRunner, as the harness implies, once the
+		// The four in-game tests placed in the scene with the TestRunner, as the harness implies, once the
 		// game (Main, the item catalogue) is loaded. TestMersenneTwister and TestSceneReader pass. Two are stale
 		// against the game's own code and fail, reported by the runner, which goes on: TestItemReader reads a
 		// new ItemsReader, whose list only LoadItems fills, and LoadItems is retired ("the item XML is not used

@@ -1,4 +1,4 @@
-// [L1] The first run (tutorial, character creation) and [L6] missions, achievements, level-up and skills,
+// The first run (tutorial, character creation) and missions, achievements, level-up and skills,
 // scenarios and the daily reward, from the start through the game's own code.
 using System;
 using System.IO;
@@ -395,7 +395,7 @@ namespace Game.Tests {
 			Assert.False(Main.Instance.Player.GetState(PMState.TYPE.TUTORIAL));
 			Assert.False(Main.Instance.Player.GetState(PMState.TYPE.IADISABLE));
 			Assert.True(run.RunUntil(() => HasActions(run, WSConst.ActionType.TYPE_ACTIVITY_CONSEQUENCE_STOPTUTO), 600), run.Tail());
-			// J55: and the tutorial's end is tracked through AppsFlyerUtil (its stand-in logs it)
+			// and the tutorial's end is tracked through AppsFlyerUtil (its stand-in logs it)
 			lock (run.Log) Assert.Contains(run.Log, l => l.StartsWith("AppsFlyer (stand-in) event tutorialFinished"));
 			// the flow goes on to the normal game: the day's reward opens over the chalkboard
 			Assert.True(run.RunUntil(() => Top() == "popup_daily_reward", 300), run.Tail());
