@@ -298,7 +298,9 @@ namespace Game.Tests {
 				Assert.Equal(1000 - 50, money);
 				Element gnome = Main.Instance.listRooms.SelectMany(r => r.listElements).First(e => e != null && e.itemModel.id == 173);
 
-				// The character comes to see the new gnome and stands over it: a tap on the floor sends it away.
+				// The character runs to admire the new gnome and stands over it; once it is done (a tap while it admires is
+				// dropped), a tap on the floor sends it away.
+				Assert.True(run.RunUntil(() => Main.Instance.myPerfectMan.activityController.currentActivity == null, 1500), run.Tail());
 				run.DropAtQuarter(5, 7);
 				Assert.True(run.RunUntil(() => Main.Instance.myPerfectMan.position == new Vector2(5, 7), 1500), run.Tail());
 				Assert.True(run.Tap(gnome.name), run.Tail());
