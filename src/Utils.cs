@@ -758,18 +758,7 @@ public static class Utils
 
 	public static void exploreNames(Transform[] children, int index, Transform parent, string[] names)
 	{
-		foreach (Transform child in parent)
-		{
-			foreach(string name in names)
-			{
-				if(child.name == name && index < children.Length)
-				{
-					children[index] = child;
-					++index;
-				}
-			}
-			index = Utils.exploreNamesCount(children, index, child, names);
-		}
+		Utils.exploreNamesCount(children, index, parent, names);
 	}
 
 	private static int exploreNamesCount(Transform[] children, int index, Transform parent, string[] names)
