@@ -318,7 +318,6 @@ public class MoveAnimState : AnimState, IAnimationState
             Room room = Main.Instance.GetRoom(ground.roomId);
 
             if (room != null)
-
             foreach (WallObject door in room.Doors)
             {
                 if (door.Room1 == _perfectMan.roomId || door.Room2 == _perfectMan.roomId)
