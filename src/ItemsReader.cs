@@ -227,6 +227,8 @@ public class ItemsReader
 		if (loader.text != null && loader.text != string.Empty)
 		{
 			XMLParser xmlParser = new XMLParser();
+			// The file is shipped zipped, as every file of GetXmlLoader.
+			_xmlDoc = xmlParser.Parse(ZipUtils.UnzipFileFromByteArray(loader.bytes));
 			//WARNING : the item XML is not used at all anymore
 			UnityEngine.Debug.LogError(" !! Should not happen !!!");
 		}
