@@ -52,8 +52,11 @@ public partial class Main : MonoBehaviour
                     null,
                     new object[] { true });
 
-        // wait the perfectman xml's to be loaded
-        yield return m_pmAnimLoaded;
+        // wait the perfectman xml's to be loaded (or its loader to give up)
+        while (!m_pmAnimLoaded && !_pmAnimLoaderXml.IsStoped)
+        {
+            yield return null;
+        }
     }
 
 

@@ -7,6 +7,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -65,6 +66,8 @@ namespace Game.Tests {
 					Character3D model = Main.Instance.myPerfectMan.modelInterface;
 					Assert.True(model != null && model.IsInit, run.Tail());
 					Assert.True(Main.Instance.IsTutorial(), run.Tail());
+					// the character's animation xml (Anim_pm) was loaded before the start went on
+					Assert.True((bool)typeof(Main).GetField("m_pmAnimLoaded", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Main.Instance), run.Tail());
 
 					// first run: the tutorial starts and its first mission asks for the character (the landlady's
 					// words over it first): appearance (Accept needs one change), then the name
