@@ -1061,13 +1061,17 @@ public partial class Main : MonoBehaviour
         // go up in parent to find the MC game object who has "position" variable initialized.
         Transform parent = gameObject.transform.parent;
         // This climbs to the nearest ancestor with a UMovieClip. With none, parent ends as null
-        // and parent.name throws.
+        // and no element is related.
         for (; parent != null; parent = parent.parent)
         {
             if (parent.GetComponent<UMovieClip>() != null)
             {
                 break;
             }
+        }
+        if (parent == null)
+        {
+            return null;
         }
 
         Debug.Log("parent found : " + parent.name);
