@@ -304,9 +304,8 @@ public class PopupActionsList : PopupBase
 	//---------------------------------------------
 	public static bool executeActivity(Element _element, ActivityModel _activity, bool _isActionOnGrab)
 	{
-		// With exactly one product the action is sent directly, with false in place of
-		// _isActionOnGrab. With several, the player picks one. With none, nothing is sent, yet the
-		// method still returns true.
+		// With exactly one product the action is sent directly. With several, the player picks one.
+		// With none, nothing is sent, yet the method still returns true.
 		if (_activity.isProductNeeded)
 		{
 			// Open popup product/slice list
@@ -314,7 +313,7 @@ public class PopupActionsList : PopupBase
 			if (productIdList.Count == 1)
 			{
 				// Send action
-				Main.Instance.myPerfectMan.UseElement(_element, _activity.id, productIdList[0], false, false, WSConst.ActivityBreakType.ACTIVITY_BREAK_UNKNOWN);
+				Main.Instance.myPerfectMan.UseElement(_element, _activity.id, productIdList[0], false, _isActionOnGrab, WSConst.ActivityBreakType.ACTIVITY_BREAK_UNKNOWN);
 			}
 			else if (productIdList.Count > 0)
 			{
