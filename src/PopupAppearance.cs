@@ -670,12 +670,9 @@ public class PopupAppearance : PopupBase
                 break;
             case ShopModel.SHOP_TUTORIAL_SHEET.HAIRS:
             case ShopModel.SHOP_TUTORIAL_SHEET.BEARDS:
-                // m_colorList points at the shared HAIR_COLOR array itself, not a copy. SetValue
-                // below writes into CharacterConstants.HAIR_COLOR for everyone. Each pass reads
-                // HAIR_COLOR through the mobile index table while also overwriting its first
-                // entries, so the result depends on the order of that table and on earlier passes,
-                // including the same loop in RandomHair.
-                m_colorList = CharacterConstants.HAIR_COLOR;
+                // m_colorList is a copy of HAIR_COLOR whose first entries show HAIR_COLOR through
+                // the mobile index table; SetColor maps those slots back the same way.
+                m_colorList = (Color[])CharacterConstants.HAIR_COLOR.Clone();
 
                 for (int i = 0; i < CharacterConstants.HAIR_COLOR_MOBILE.Length; ++i)
                 {
@@ -1214,10 +1211,10 @@ public class PopupAppearance : PopupBase
 			m_character.SetHair(model, true , true);
         }
 
-        // hairsColor is the shared HAIR_COLOR array, so this loop rewrites the global table just
-        // like ShowColors does. The random index is taken from the first HAIR_COLOR_MOBILE.Length
-        // entries only.
-        Color[] hairsColor = CharacterConstants.HAIR_COLOR;
+        // hairsColor is a copy of HAIR_COLOR laid out as ShowColors shows it. The random slot is
+        // taken from the first HAIR_COLOR_MOBILE.Length entries only and mapped to its HAIR_COLOR
+        // index.
+        Color[] hairsColor = (Color[])CharacterConstants.HAIR_COLOR.Clone();
         int hairColorLenght = hairsColor.Length;
         hairColorLenght = CharacterConstants.HAIR_COLOR_MOBILE.Length;
 
@@ -1228,7 +1225,7 @@ public class PopupAppearance : PopupBase
         }
 
         int hairColor = UnityEngine.Random.Range(0, hairColorLenght);
-        m_character.SetHairColor(hairColor, true);
+        m_character.SetHairColor(CharacterConstants.HAIR_COLOR_MOBILE[hairColor], true);
 
         if (m_state == APPEARANCE_STATE.BEARDS ||
             m_state == APPEARANCE_STATE.HAIRS)
@@ -1266,7 +1263,8 @@ public class PopupAppearance : PopupBase
                 break;
             case APPEARANCE_STATE.HAIRS:
             case APPEARANCE_STATE.BEARDS:
-                m_character.SetHairColor(iColor, true);
+                // The first slots show HAIR_COLOR through HAIR_COLOR_MOBILE (see ShowColors).
+                m_character.SetHairColor(iColor < CharacterConstants.HAIR_COLOR_MOBILE.Length ? CharacterConstants.HAIR_COLOR_MOBILE[iColor] : iColor, true);
                 break;
             case APPEARANCE_STATE.EYES:
 				// Eye color is applied by re-texturing the current eyes item with the new color.

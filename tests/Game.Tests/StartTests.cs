@@ -78,6 +78,8 @@ namespace Game.Tests {
 					Assert.True(run.RunUntil(() => PopupIs("popup_apearence"), 60), run.Tail());
 					run.Wait(30);
 					Assert.True(run.Press("popup_apearence", "btn_random"), run.Tail());
+					// the game's hair colours stay as they are (the fourth of them is not turned into another)
+					Assert.NotEqual(CharacterConstants.HAIR_COLOR[3], CharacterConstants.HAIR_COLOR[8]);
 					run.Wait(30);
 					Assert.True(run.Press("popup_apearence", "btn_accept"), run.Tail());
 					Assert.True(run.RunUntil(() => PopupOpen("popup_name"), 300), run.Tail());

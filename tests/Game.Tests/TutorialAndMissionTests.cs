@@ -339,8 +339,13 @@ namespace Game.Tests {
 			Assert.True(run.Press("popup_apearence", "btn_eyes"), run.Tail());
 			run.Wait(60);
 			Assert.True(run.Press("popup_apearence", ItemNotWorn(ItemModel.ItemType.EYES_TYPE, id => id == pm.TempPlayerInfo.currentEyes)), run.Tail());
-			// the hair sheet, then its second colour
+			// the hair sheet, then its fourth colour: the hair takes the colour its swatch shows, and the game's hair
+			// colours stay as they are (the fourth of them is not turned into another); then its second colour
 			Assert.True(run.Press("popup_apearence", "btn_hair"), run.Tail());
+			Assert.True(run.Press("popup_apearence", "btn_color_04"), run.Tail());
+			Assert.Equal(PopupManager.instance.currentPopup.GetComponentsInChildren<GUIButton>().First(b => b.buttonName == "btn_color_04")
+				.GetComponentsInChildren<UMovieClipElement>().First(e => e.tagInstance == "color").Color, CharacterConstants.HAIR_COLOR[pm.TempPlayerInfo.currentHairsColors]);
+			Assert.NotEqual(CharacterConstants.HAIR_COLOR[3], CharacterConstants.HAIR_COLOR[8]);
 			Assert.True(run.Press("popup_apearence", "btn_color_02"), run.Tail());
 			string head = Heads(pm.TempPlayerInfo);
 			uint eyes = pm.TempPlayerInfo.currentEyes;
