@@ -36,7 +36,7 @@ public class OutsidePlaneTexture : MonoBehaviour
 		this.gameObject.renderer.enabled = true;
 	}
 	
-	private void onDestroy()
+	private void OnDestroy()
 	{
 		if(currentTex != null && m_bOwnedTexture)
 		{
@@ -44,7 +44,6 @@ public class OutsidePlaneTexture : MonoBehaviour
 			currentTex=null;
 		}
 		
-		Destroy(renderer.material.mainTexture);
 		renderer.material.mainTexture=null;
 	}
 	/// <summary>
