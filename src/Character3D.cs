@@ -506,10 +506,12 @@ public class Character3D : MonoBehaviour
         bool applyPause = false;
 
         // If the model was paused, it is unpaused for the setup and paused again at the end. Time
-        // and speed then apply to an enabled Animation, and the paused state is kept.
+        // and speed then apply to an enabled Animation, and the paused state is kept. The clip saved
+        // by the pause is dropped first, so unpausing here does not replay it over this one.
         if (isPaused)
         {
             applyPause = true;
+            _isPausedAnim = false;
             Pause(false);
         }
 

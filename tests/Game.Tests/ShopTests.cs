@@ -143,7 +143,16 @@ namespace Game.Tests {
 			}
 		}
 
-		// A T-shirt tried on and bought: it is in the wardrobe, the clothes are logged.
+		// The character model's PlayAnimation runs going on (read from the engine stand-in's running coroutines).
+		static int PlayAnimationRuns() {
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+			var running = (System.Collections.IList)typeof(Coroutine).Assembly.GetType("UnityEngine.Coroutines").GetField("s_running", flags).GetValue(null);
+			return running.Cast<Coroutine>().Count(c => !(bool)typeof(Coroutine).GetField("m_done", flags).GetValue(c)
+				&& typeof(Coroutine).GetField("m_routine", flags).GetValue(c).GetType().Name.Contains("PlayAnimation"));
+		}
+
+		// A T-shirt tried on and bought: it is in the wardrobe, the clothes are logged. While the shop holds the game
+		// paused, the character's animations played meanwhile do not keep starting one another anew.
 		[Fact]
 		public void BuyClothes() {
 			using (GameRun run = Boot(1000)) {
@@ -155,6 +164,9 @@ namespace Game.Tests {
 				Assert.True(run.RunUntil(() => Sent(run, WSConst.ActionType.TYPE_SETCLOTHES) > 0 && Sent(run, WSConst.ActionType.TYPE_BUYITEM) > 0, 3000), run.Tail());
 				Assert.Equal(1000 - 120, Main.Instance.Player.Money);
 				Assert.Contains(Main.Instance.Player.ElemsWardrobe, e => e.itemModel.id == 227);
+				Assert.True(Main.Instance.isGamePaused);
+				run.Wait(100);
+				Assert.InRange(PlayAnimationRuns(), 0, 2);
 			}
 		}
 
