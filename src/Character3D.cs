@@ -1271,16 +1271,14 @@ public class Character3D : MonoBehaviour
             _currentBeard.transform.localEulerAngles = Vector3.zero;
 
             Utils.SetLayerRecursively(_currentBeard, gameObject.layer);
-            if (_dirtyBeard)
+            // A beard without the dirty meshes is dressed as a clean one.
+            Transform tsfMorph = _currentBeard.transform.Find("MPM_MESH_beard_morph_dirty");
+            Transform tsfMain = _currentBeard.transform.Find("Dummy_head_obj/MPM_MESH_beard_dirty");
+            if (_dirtyBeard && tsfMain != null && tsfMorph != null)
             {
-                Transform tsfMorph = _currentBeard.transform.Find("MPM_MESH_beard_morph_dirty");
-                Transform tsfMain = _currentBeard.transform.Find("Dummy_head_obj/MPM_MESH_beard_dirty");
-                if (tsfMain == null || tsfMorph == null)
-                    return;
-
-                // sharedMesh is changed in place, so the blend also changes the mesh shared with
-                // the source asset.
-                Mesh mshMain = tsfMain.GetComponent<MeshFilter>().sharedMesh;
+                // The blend goes into this beard's own copy of the mesh, so the source asset and
+                // its other instances (the clone's) keep their mesh.
+                Mesh mshMain = tsfMain.GetComponent<MeshFilter>().mesh;
                 Mesh mshMorph = tsfMorph.GetComponent<MeshFilter>().sharedMesh;
 
                 // The dirty beard is a per-vertex blend between the two meshes by the ratio, for
@@ -1391,7 +1389,7 @@ public class Character3D : MonoBehaviour
 
                     if (trsfMain != null)
                     {
-                        Mesh mshMain = trsfMain.GetComponent<MeshFilter>().sharedMesh;
+                        Mesh mshMain = trsfMain.GetComponent<MeshFilter>().mesh;
                         Mesh mshMorph = trsfMorph.GetComponent<MeshFilter>().sharedMesh;
 
                         if (mshMain.vertices.Length == mshMorph.vertices.Length)
@@ -1416,6 +1414,11 @@ public class Character3D : MonoBehaviour
                         Destroy(trsfMorph.transform.parent.gameObject);
                         mat = trsfMain.GetComponent<Renderer>().material;
                     }
+                }
+                else
+                {
+                    // A hair without the dirty meshes is dressed as a clean one.
+                    mat = _currentHair.transform.GetChild(0).GetComponent<Renderer>().material;
                 }
             }
             else

@@ -232,6 +232,23 @@ namespace Game.Tests {
 			}
 		}
 
+		// A dirty character (cleanness half way below the dirty threshold) at the hair salon, which shows it again: its
+		// dirty hair and beard are blended toward their dirty shape (views: 0.3 and 0.2 wide, the dirty shapes 0.02
+		// wider) by the dirty ratio once, not again on the models they come from.
+		[Fact]
+		public void DirtyCharacterAtTheSalon() {
+			using (GameRun run = Boot(1000, setup: p => p.Gauges = new[] { 100, 0, 10, 100, 100 })) {
+				Assert.True(OpenFromMall(run, "btn_hairstyle", "popup_buy_hair"), run.Tail());
+				run.Wait(100);
+				Character3D model = Main.Instance.myPerfectMan.ModelCharac;
+				float dirty = GDModel.instance.dirtyHairBeard_cleanGaugeValue;
+				float ratio = (dirty - Main.Instance.Player.GetGauge(GDConst.GAUGES.CLEANNESS)) / dirty;
+				Func<string, float> width = mesh => model.GetComponentsInChildren<MeshFilter>().Single(f => f.name == mesh).sharedMesh.bounds.size.x;
+				Assert.Equal(0.3 + 0.02 * ratio, width("MPM_MESH_hair_dirty"), 3);
+				Assert.Equal(0.2 + 0.02 * ratio, width("MPM_MESH_beard_dirty"), 3);
+			}
+		}
+
 		// The shops refuse what the money does not cover: the food, clothes and hair salon show popup_no_money and
 		// nothing is bought or changed.
 		[Fact]
