@@ -1312,7 +1312,7 @@ public class Character3D : MonoBehaviour
                                                   "MPM_BIP_ Neck/MPM_BIP_ Head/MPM_MESH_head").GetComponent<Renderer>().materials;
             foreach (Material mt in matParent)
             {
-                mt.SetTexture("_MainTex", _skinBodyTexture);
+                mt.SetTexture("_MainTex", _skinHeadTexture);
             }
         }
         else if (texBeard != null)
@@ -1332,7 +1332,7 @@ public class Character3D : MonoBehaviour
                                                   "MPM_BIP_ Neck/MPM_BIP_ Head/MPM_MESH_head").GetComponent<Renderer>().materials;
             foreach (Material mt in matParent)
             {
-                mt.SetTexture("_MainTex", _skinBodyTexture);
+                mt.SetTexture("_MainTex", _skinHeadTexture);
             }
         }
 		

@@ -234,7 +234,7 @@ namespace Game.Tests {
 
 		// A dirty character (cleanness half way below the dirty threshold) at the hair salon, which shows it again: its
 		// dirty hair and beard are blended toward their dirty shape (views: 0.3 and 0.2 wide, the dirty shapes 0.02
-		// wider) by the dirty ratio once, not again on the models they come from.
+		// wider) by the dirty ratio once, not again on the models they come from; its head shows its own skin.
 		[Fact]
 		public void DirtyCharacterAtTheSalon() {
 			using (GameRun run = Boot(1000, setup: p => p.Gauges = new[] { 100, 0, 10, 100, 100 })) {
@@ -246,6 +246,8 @@ namespace Game.Tests {
 				Func<string, float> width = mesh => model.GetComponentsInChildren<MeshFilter>().Single(f => f.name == mesh).sharedMesh.bounds.size.x;
 				Assert.Equal(0.3 + 0.02 * ratio, width("MPM_MESH_hair_dirty"), 3);
 				Assert.Equal(0.2 + 0.02 * ratio, width("MPM_MESH_beard_dirty"), 3);
+				Renderer head = model.GetComponentsInChildren<Renderer>().Single(r => r.name == "MPM_MESH_head");
+				Assert.Same(model.SkinHead, head.materials[0].GetTexture("_MainTex"));
 			}
 		}
 
