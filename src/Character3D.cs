@@ -584,6 +584,10 @@ public class Character3D : MonoBehaviour
                 bundle = null;
             }
             ObjectFactory.instance.SaveBundle(animBundle);
+            if (clipAnim == null)
+            {
+                yield break;
+            }
         }
 
 		clipAnim.wrapMode = mode;

@@ -487,7 +487,8 @@ namespace Game.Tests {
 		}
 
 		// The changes go to game/player/actions/ in batches; a batch the program could not send (the server
-		// down) is kept in the local storage, and the next start sends it.
+		// down) is kept in the local storage, and the next start sends it. Meanwhile a character animation that
+		// cannot be loaded is left out without an exception.
 		[Fact]
 		public void UnsentBatchesAreKeptAndSentAtTheNextStart() {
 			string home = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
@@ -505,6 +506,7 @@ namespace Game.Tests {
 						Func<int> unsent = () => KeptBatches(key).Where(id => !server.ActionBatches.Any(b => b.BatchId == id)).DefaultIfEmpty(-1).First();
 						Assert.True(run.RunUntil(() => unsent() >= 0, 3000), "nothing kept\n" + run.Tail());
 						keptBatch = unsent();
+						lock (run.Log) Assert.DoesNotContain(run.Log, l => l.Contains("at Character3D.LoadAnim"));
 					}
 					// (on a new free port: the one given up may have been taken meanwhile)
 					server.Start();
