@@ -738,7 +738,10 @@ public class Character3D : MonoBehaviour
 						_assets3d[index].transform.localPosition = localPosition;
 						_assets3d[index].transform.localEulerAngles = localEulerAngles;
                         _assets3d[index].transform.localScale = localScale;
-                        _assets3d[index].animation.wrapMode = mode;
+                        if (_assets3d[index].animation != null)
+                        {
+                            _assets3d[index].animation.wrapMode = mode;
+                        }
 
                         Utils.SetLayerRecursively(_assets3d[index], gameObject.layer);
 
