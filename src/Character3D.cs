@@ -606,15 +606,12 @@ public class Character3D : MonoBehaviour
             {
                 if (speed < 0)
                 {
-                    // Speed is set on the clip state of this character's Animation, looked up by
-                    // the prop clip's name, while time and wrap mode are set on the prop's own
-                    // Animation.
-                    animation[asset.animation.clip.name].speed = speed;
+                    asset.animation[asset.animation.clip.name].speed = speed;
                     asset.animation[asset.animation.clip.name].time = asset.animation[asset.animation.clip.name].length;
                 }
                 else
                 {
-                    animation[asset.animation.clip.name].speed = speed;
+                    asset.animation[asset.animation.clip.name].speed = speed;
                     asset.animation.Rewind();
                 }
 
@@ -1895,11 +1892,13 @@ public class Character3D : MonoBehaviour
                         _onPauseAnimationTime = animation[_currentClipAnimName].time;
                     }
 
-                    if (_currentAsset3DClipAnimName != string.Empty &&
-                       animation[_currentAsset3DClipAnimName] != null)
+                    // The prop's time is read from the first prop's own Animation, which unpausing
+                    // gives back to it.
+                    if (_currentAsset3DClipAnimName != string.Empty && _assets3d[0] != null &&
+                       _assets3d[0].animation != null && _assets3d[0].animation[_currentAsset3DClipAnimName] != null)
                     {
                         _isPausedAnim = true;
-                        _onPauseAsset3dAnimationTime = animation[_currentAsset3DClipAnimName].time;
+                        _onPauseAsset3dAnimationTime = _assets3d[0].animation[_currentAsset3DClipAnimName].time;
                     }
                 }
                 else
